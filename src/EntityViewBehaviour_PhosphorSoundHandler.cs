@@ -1,0 +1,41 @@
+using UnityEngine;
+
+/// <summary>
+/// Plays the launch sound at drop and the impact sound on the phosphor impact event.
+/// </summary>
+public class EntityViewBehaviour_PhosphorSoundHandler : EntityBehaviourBase<EntityView>
+{
+    public AudioSource LaunchSound;
+
+    public AudioSource ImpactSound;
+
+    public override string BehaviourId
+    {
+        get { return "PhosphorSoundHandler"; }
+    }
+
+    protected override void Setup(EntityModel model, EntityView behaviourHandler)
+    {
+        base.Setup(model, behaviourHandler);
+        Model.OnGenericEvent += HandleGenericEvent;
+    }
+
+    private void HandleGenericEvent(string eventName, object ignoredValue)
+    {
+        if (eventName == "PhosphorImpactDamage")
+        {
+            ImpactSound.Play();
+        }
+    }
+
+    protected override void HandleEntityDropped()
+    {
+        LaunchSound.Play();
+    }
+
+    protected override void OnDestroyBehaviour()
+    {
+        base.OnDestroyBehaviour();
+        Model.OnGenericEvent -= HandleGenericEvent;
+    }
+}

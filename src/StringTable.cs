@@ -1,0 +1,21 @@
+/// <summary>
+/// A localized string row with one property per language code.
+/// </summary>
+public class StringTable : IUniqueId
+{
+    public string uniqueID { get; set; }
+
+    public string category { get; set; }
+
+    public string en { get; set; }
+
+    public string de { get; set; }
+
+    public string fr { get; set; }
+
+    public string it { get; set; }
+
+    public string es { get; set; }
+
+    public string ru { get; set; }
+}

@@ -1,0 +1,48 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SystemPopup : MonoBehaviour 
+{
+	[SerializeField] Text headerTF;
+	[SerializeField] Text bodyTF;
+	[SerializeField] Button confirmBtn;
+	[SerializeField] Button cancelBtn;
+
+	public void ShowPopup(bool bShow, string strHeader, string strBody, System.Action okFunc = null, System.Action cancelFunc = null)
+	{		
+		if(headerTF)
+		{
+			headerTF.text = strHeader;
+		}
+
+		if(bodyTF){
+			bodyTF.text = strBody;
+		}
+
+		gameObject.SetActive(bShow);
+
+        callbackOK = okFunc;
+        callbackCancel = cancelFunc;
+
+        // This only hides the cancel button; nothing here shows it again.
+        if (cancelFunc == null)
+        {
+            cancelBtn.gameObject.SetActive(false);
+        }
+    }
+    
+    public void OnOK()
+    {
+        if (callbackOK != null)
+        {
+            callbackOK();
+        }
+        else
+        {
+            // With no OK callback, confirming restarts the app.
+            AlmeliaUtility.RestartApp(false);
+        }
+    }
+    System.Action callbackOK;
+    System.Action callbackCancel;
+}

@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public class UpgradeInformation
+{
+    public unitData unit;
+
+    public CardCollectionInfo cardInfo;
+
+    public UpgradeCostData upgInfo;
+}
