@@ -1,0 +1,54 @@
+// The host's typed commands: each line of standard input is "name arguments..."; other host files add theirs
+// with Commands.Register, and what `show` prints with Commands.ShowProviders.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static class Commands
+{
+	static readonly Dictionary<string, Action<string[]>> handlers = new Dictionary<string, Action<string[]>>();
+
+	/// <summary>Each provider returns the lines `show` prints (the UI's texts and buttons, for example).
+	/// With none registered, `show` prints the hierarchy of the active objects.</summary>
+	public static readonly List<Func<IEnumerable<string>>> ShowProviders = new List<Func<IEnumerable<string>>>();
+
+	public static void Register(string name, Action<string[]> handler) { handlers[name] = handler; }
+
+	static Commands()
+	{
+		Register("frames", args => Engine.RunFrames(args.Length > 0 ? int.Parse(args[0]) : 1));
+		Register("show", args => Show());
+		Register("quit", args => Application.Quit());
+	}
+
+	/// <summary>Runs one typed line; false if the command is unknown.</summary>
+	public static bool Run(string line)
+	{
+		var parts = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+		if (parts.Length == 0) return true;
+		if (!handlers.TryGetValue(parts[0], out var handler)) return false;
+		handler(parts.Skip(1).ToArray());
+		return true;
+	}
+
+	static void Show()
+	{
+		var lines = ShowProviders.Count > 0 ? ShowProviders.SelectMany(p => p()) : Hierarchy();
+		foreach (var line in lines) Console.WriteLine(line);
+	}
+
+	static IEnumerable<string> Hierarchy()
+	{
+		foreach (var root in Engine.Objects().Where(g => g.transform.parent == null && g.activeInHierarchy).ToList())
+			foreach (var line in Hierarchy(root.transform, "")) yield return line;
+	}
+
+	static IEnumerable<string> Hierarchy(Transform t, string indent)
+	{
+		yield return indent + t.name;
+		foreach (Transform child in t)
+			if (child.gameObject.activeSelf)
+				foreach (var line in Hierarchy(child, indent + "  ")) yield return line;
+	}
+}
