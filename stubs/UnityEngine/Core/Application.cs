@@ -23,6 +23,7 @@ namespace UnityEngine
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
+        internal static void ClearLogHandlers() { logMessageReceived = null; }
         internal static void RaiseLog(string condition, string stackTrace, LogType type) { logMessageReceived?.Invoke(condition, stackTrace, type); }
 
         public static string persistentDataPath { get { return Engine.PersistentDataPath; } }

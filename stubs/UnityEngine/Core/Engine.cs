@@ -3,7 +3,8 @@
 //
 //   Engine.Reset()                  destroys every object silently (no callbacks), clears scenes, scene and prefab
 //                                   builders, coroutines, invokes and the PlayerPrefs cache; time, frame count and
-//                                   timeScale back to start; then raises OnReset. Tests call it first.
+//                                   timeScale back to start; drops the handlers of SceneManager's events and of
+//                                   Application.logMessageReceived; then raises OnReset. Tests call it first.
 //   Engine.Frame() / RunFrames(n)   one / n frames of FrameStep simulated seconds: pending scene loads, Start,
 //                                   fixed steps (BeforeFixedUpdate, FixedUpdate, AfterFixedUpdate, WaitForFixedUpdate),
 //                                   BeforeUpdate, Update, Invoke, coroutines, LateUpdate, AfterLateUpdate,
@@ -90,6 +91,7 @@ namespace UnityEngine
             FixedStep = 0.02f; FrameStep = 1f / 30f; buildDepth = 0; inFixedUpdate = false;
             QuitRequested = false; OpenedUrls.Clear();
             PlayerPrefs.ClearCache();
+            Application.ClearLogHandlers();
             ResetScenes();
             OnReset?.Invoke();
         }

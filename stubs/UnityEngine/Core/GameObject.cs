@@ -32,9 +32,11 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public Scene scene { get { return new Scene(sceneHandle); } }
         public bool activeSelf { get { return active; } }
-        public bool activeInHierarchy
+        /// <summary>False for a prefab template, which stays outside any scene.</summary>
+        public bool activeInHierarchy { get { return activeInTree && sceneHandle != Engine.AssetScene; } }
+        internal bool activeInTree
         {
-            get { return active && !destroyed && (transform.parentTransform == null || transform.parentTransform.gameObject.activeInHierarchy); }
+            get { return active && !destroyed && (transform.parentTransform == null || transform.parentTransform.gameObject.activeInTree); }
         }
 
         public void SetActive(bool value)
@@ -82,7 +84,7 @@ namespace UnityEngine
         {
             var found = new List<Component>();
             for (var t = transform; t != null; t = t.parentTransform)
-                if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents(type));
+                if (includeInactive || t.gameObject.activeInTree) found.AddRange(t.gameObject.GetComponents(type));
             return found.ToArray();
         }
 

@@ -24,6 +24,7 @@ namespace UnityEngine
 
         static void ResetScenes()
         {
+            SceneManager.ClearHandlers();
             scenes.Clear(); loadedScenes.Clear(); sceneBuilders.Clear(); sceneOps.Clear();
             prefabBuilders.Clear(); prefabs.Clear(); bundles.Clear();
             buildingScene = null;
@@ -149,6 +150,7 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
         public static event Action<Scene, Scene> activeSceneChanged;
+        internal static void ClearHandlers() { sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null; }
         internal static void RaiseLoaded(Scene s, LoadSceneMode m) { sceneLoaded?.Invoke(s, m); }
         internal static void RaiseUnloaded(Scene s) { sceneUnloaded?.Invoke(s); }
         internal static void RaiseActiveChanged(Scene a, Scene b) { activeSceneChanged?.Invoke(a, b); }

@@ -156,7 +156,7 @@ namespace UnityEngine
         /// <summary>This object and its descendants, depth first; inactive branches only if asked.</summary>
         internal IEnumerable<GameObject> Subtree(bool includeInactive)
         {
-            if (!includeInactive && !gameObject.activeInHierarchy) yield break;
+            if (!includeInactive && !gameObject.activeInTree) yield break;
             yield return gameObject;
             foreach (var c in children.ToArray())
                 foreach (var go in c.Subtree(includeInactive)) yield return go;
