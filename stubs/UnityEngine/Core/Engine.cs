@@ -23,6 +23,10 @@
 //   Engine.SetApplicationPause(bool), Engine.Quit()   OnApplicationPause(bool) / OnApplicationQuit to all.
 //   Engine.QuitRequested            set by Application.Quit; Engine.OpenedUrls: the URLs Application.OpenURL got.
 //   Engine.Objects()                every live GameObject of the loaded scenes (inactive ones too).
+// Notes for the other stand-ins: the life cycle (Awake, OnEnable, Start, Update, ... OnDestroy) is called on every
+// Behaviour, not only MonoBehaviours, so a stand-in component may have these methods. An AsyncOperation subclass
+// (a web request, say) calls Complete() when it is done; coroutines that yield it resume then. A stand-in that
+// subscribes to SceneManager's events or Application.logMessageReceived does it again in OnReset.
 using System;
 using System.Collections;
 using System.Collections.Generic;

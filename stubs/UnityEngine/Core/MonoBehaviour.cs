@@ -100,7 +100,6 @@ namespace UnityEngine
         public bool isDone { get { return done; } }
         public float progress { get { return done ? 1f : progressValue; } }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         Action<AsyncOperation> onCompleted;
         public event Action<AsyncOperation> completed { add { if (done) value(this); else onCompleted += value; } remove { onCompleted -= value; } }
         internal void Complete() { done = true; onCompleted?.Invoke(this); }

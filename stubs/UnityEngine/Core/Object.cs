@@ -8,7 +8,7 @@ namespace UnityEngine
     public class Object
     {
         static int nextId;
-        internal readonly int id = ++nextId;
+        internal readonly int id = System.Threading.Interlocked.Increment(ref nextId);
         internal bool destroyed;
         string objectName = "";
 

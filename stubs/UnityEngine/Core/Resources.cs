@@ -96,7 +96,6 @@ namespace UnityEngine
             return request;
         }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 
     public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
@@ -149,14 +148,12 @@ namespace UnityEngine
             request.Complete();
             return request;
         }
-        public static AssetBundle[] GetAllLoadedAssetBundles() { return loaded.Where(b => b).ToArray(); }
 
         public string[] GetAllAssetNames()
         {
             return Directory.GetFiles(folder, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal)
                 .Select(f => Path.GetRelativePath(folder, f).Replace('\\', '/').ToLowerInvariant()).ToArray();
         }
-        public bool Contains(string name) { return FindFile(name) != null; }
         string FindFile(string name)
         {
             return Engine.FindDataFile(folder, name) ?? Directory.GetFiles(folder, "*", SearchOption.AllDirectories)
@@ -180,7 +177,7 @@ namespace UnityEngine
         public void Unload(bool unloadAllLoadedObjects) { loaded.Remove(this); destroyed = true; }
     }
 
-    public class AssetBundleRequest : ResourceRequest { public Object[] allAssets { get { return new[] { asset }; } } }
+    public class AssetBundleRequest : ResourceRequest { }
     public class AssetBundleCreateRequest : AsyncOperation { public AssetBundle assetBundle { get; internal set; } }
     public class AssetBundleManifest : Object { }
 }

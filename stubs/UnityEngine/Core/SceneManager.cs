@@ -134,8 +134,6 @@ namespace UnityEngine.SceneManagement
         public string name { get { return Data?.name; } }
         public int buildIndex { get { return Data?.buildIndex ?? -1; } }
         public bool isLoaded { get { return Data?.loaded ?? false; } }
-        public string path { get { return Data == null ? "" : "Assets/Scenes/" + Data.name + ".unity"; } }
-        public int rootCount { get { return Engine.Roots(handle).Count; } }
         public bool IsValid() { return Data != null; }
         public GameObject[] GetRootGameObjects() { return Engine.Roots(handle).ToArray(); }
         public bool Equals(Scene other) { return handle == other.handle; }
@@ -156,7 +154,6 @@ namespace UnityEngine.SceneManagement
         internal static void RaiseActiveChanged(Scene a, Scene b) { activeSceneChanged?.Invoke(a, b); }
 
         public static int sceneCount { get { return Engine.loadedScenes.Count; } }
-        public static int sceneCountInBuildSettings { get { return Engine.SceneNames.Count; } }
         public static Scene GetActiveScene() { return new Scene(Engine.activeScene); }
         public static bool SetActiveScene(Scene scene)
         {

@@ -10,7 +10,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get { return Engine.frameCount == 0 ? 0f : Engine.FrameStep; } }
         public static float fixedTime { get { return (float)Engine.fixedTime; } }
         public static float fixedDeltaTime { get { return Engine.FixedStep; } set { Engine.FixedStep = value; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         /// <summary>0 pauses: scaled time stops and FixedUpdate does not run.</summary>
         public static float timeScale { get { return Engine.timeScale; } set { Engine.timeScale = value < 0 ? 0 : value; } }
         /// <summary>The simulated real time (unscaled), so that runs repeat exactly.</summary>
