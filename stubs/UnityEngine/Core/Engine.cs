@@ -81,7 +81,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         static readonly List<KeyValuePair<Object, double>> destroys = new List<KeyValuePair<Object, double>>();
-        static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
         /// <summary>While above 0, new objects are being built (scene, prefab, clone): no life cycle yet.</summary>
         internal static int buildDepth;
 
@@ -184,11 +184,12 @@ namespace UnityEngine
         /// <summary>Finds a message method by name on the type or its bases, private ones too (cached).</summary>
         internal static MethodInfo FindMethod(Type type, string name)
         {
-            string key = type.AssemblyQualifiedName + ":" + name;
+            var key = (type, name);
             if (methodCache.TryGetValue(key, out var found)) return found;
             for (var t = type; found == null && t != null && t != typeof(Object); t = t.BaseType)
                 found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition);
+                    .Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition)
+                    .OrderBy(m => m.GetParameters().Length).FirstOrDefault();
             return methodCache[key] = found;
         }
 
