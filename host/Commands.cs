@@ -1,8 +1,10 @@
-// The host's typed commands: each line of standard input is "name arguments..."; other host files add theirs
-// with Commands.Register, and what `show` prints with Commands.ShowProviders.
+// The host's typed commands: each line of standard input is "name arguments...". Another host file adds its own
+// in a static class with a `public static void RegisterCommands()` method (found and called here at start) that
+// calls Commands.Register, and adds what `show` prints to Commands.ShowProviders.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 public static class Commands
@@ -20,6 +22,8 @@ public static class Commands
 		Register("frames", args => Engine.RunFrames(args.Length > 0 ? int.Parse(args[0]) : 1));
 		Register("show", args => Show());
 		Register("quit", args => Application.Quit());
+		foreach (var type in typeof(Commands).Assembly.GetTypes())
+			type.GetMethod("RegisterCommands", BindingFlags.Public | BindingFlags.Static, null, Type.EmptyTypes, null)?.Invoke(null, null);
 	}
 
 	/// <summary>Runs one typed line; false if the command is unknown.</summary>
