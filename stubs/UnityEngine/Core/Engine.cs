@@ -127,8 +127,9 @@ namespace UnityEngine
             ForEachBehaviour("LateUpdate");
             AfterLateUpdate?.Invoke();
             ResumeCoroutines(2);
-            foreach (var d in destroys.ToArray())
-                if (d.Value <= time) { destroys.Remove(d); DestroyNow(d.Key); }
+            var due = destroys.Where(d => d.Value <= time).Select(d => d.Key).ToList();
+            destroys.RemoveAll(d => d.Value <= time);
+            foreach (var obj in due) DestroyNow(obj);
         }
 
         /// <summary>Calls Start where due, then the method (if any) on every active and enabled behaviour.</summary>
