@@ -19,6 +19,7 @@ public class AchievementDataCollectorHandler : DataCollectorHandlerBase, IBacken
     private Dictionary<string, int> CollectedAchievementSteps;
 
     public static AchievementDataCollectorHandler Instance;
+    public enum ElementType { HighestArena }
 
     /// <summary>
     /// A duplicate destroys its own object, yet DontDestroyOnLoad is still called for it below.

@@ -187,7 +187,7 @@ public class AnalyticsDataManager : MonoBehaviour {
         string HAC_c_version = GameVersion.GetGameVersionString();
         string HAC_c_gametime = gameTime.ToString();
         int HAC_c_ismultiplayer = GameManager.IsSinglePlayer ? 0 : 1;
-		int HAC_c_isCampaign = GameManager.Instance.CurrentMatchConfig.MatchMode == MatchMode.Singleplayer ? 1 : 0;
+		int HAC_c_isCampaign = GameManager.Instance.CurrentMatchConfig.MatchMode == MatchMode.SinglePlayer ? 1 : 0;
         string HAC_c_opname = GameManager.Instance.CurrentMatchConfig.EnemyInfo.Name;
         // Behavior counters are sent before the analytics event and do not wait for its result.
         sendPlayerBehaviorData(HAC_c_isCampaign == 1, HAC_c_playerScore, HAC_c_enemyScore);

@@ -195,7 +195,7 @@ public class BackendManager : MonoBehaviour
                 //Try Social Login
                 GoogleLoginManager.GoogleLogin(false, true, (result) =>
                 {
-                    if (result != null && result.errorType == AuthenticationErrorType.SUCCESS)
+                    if (result != null && result.errorType == LoginErrorType.E_Success)
                     {
                         this.OnLoginSuccess(callback);
                     }

@@ -43,7 +43,7 @@ public class CommandoPointsBar : FillBar
 
     private void SetupForPlayer()
     {
-        if (PlayerClientTypeToRepresent == PlayerClientType.LOCAL) // this bar represents the player that is on this mobile
+        if (PlayerClientTypeToRepresent == PlayerClientType.Local) // this bar represents the player that is on this mobile
             PlayerToRepresent = Level.Instance.GetPlayerForSlot(GameManager.Instance.PlayerFaction);
         else
         {

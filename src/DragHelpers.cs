@@ -7,7 +7,8 @@ using Warzone.UI;
 public enum DragDistanceType
 {
     Card,
-    Ammo
+    Ammo,
+    Short = Card
 }
 
 /// <summary>

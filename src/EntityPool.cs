@@ -39,7 +39,7 @@ public class EntityPool : MonoBehaviour
 
         switch (type)
         {
-            case EntityTypes.Projectile:
+            case EntityTypes.Projectiles:
                 {
                     ProjectileBase newProjectile = null;
                     //Search if we have created projectiles of the same type in the pool we instantiate this one.
@@ -97,7 +97,7 @@ public class EntityPool : MonoBehaviour
 
         switch (type)
         {
-            case EntityTypes.Projectile:
+            case EntityTypes.Projectiles:
                 entity.transform.parent = bulletContainer.transform;
                 transform.localPosition = Vector3.zero;
                 bulletPool.Add(entity);

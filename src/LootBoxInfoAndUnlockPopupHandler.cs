@@ -177,7 +177,7 @@ public class LootBoxInfoAndUnlockPopupHandler : MonoBehaviour {
 	void StartUnlockSuccess(LuckyBoxUnlockInfo info){
 		Debug.LogWarning ("SUCCESS STARTING UNLOCK PROCESS");
 		// Rebuilds the slot screen so it reflects the slot now unlocking.
-		UIManager.instance.ReinitialiseScreen (UIManager.Screen.End_Lootbox_ScreenHandler);
+		UIManager.instance.ReinitialiseScreen ((int)UIManager.Screen.End_Lootbox_ScreenHandler);
 		Close ();
 	}
 
@@ -207,7 +207,7 @@ public class LootBoxInfoAndUnlockPopupHandler : MonoBehaviour {
 		LuckyBoxProvider.Instance.ShowUIDelegate = () => UIManager.instance.SetCameraActivationState(true);
 		LuckyBoxProvider.Instance.ShowLuckyBoxAsync(boxInfo, () =>
 		{
-			UIManager.instance.ReinitialiseScreen(UIManager.Screen.End_Lootbox_ScreenHandler);
+			UIManager.instance.ReinitialiseScreen((int)UIManager.Screen.End_Lootbox_ScreenHandler);
 			UIManager.instance.SetUIInteractionState(true, true);
 			Close();
 		});

@@ -255,7 +255,7 @@ public class LootBoxUnlockDisplay : MonoBehaviour
 		LuckyBoxProvider.Instance.ShowUIDelegate = () => UIManager.instance.SetCameraActivationState(true);
 		LuckyBoxProvider.Instance.ShowLuckyBoxAsync(boxInfo, () =>
 		{
-			UIManager.instance.ReinitialiseScreen(UIManager.Screen.End_Lootbox_ScreenHandler);
+			UIManager.instance.ReinitialiseScreen((int)UIManager.Screen.End_Lootbox_ScreenHandler);
 			UIManager.instance.SetUIInteractionState(true, true);
 		});
 		UIManager.instance.RefreshHeader();

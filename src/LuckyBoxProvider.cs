@@ -107,7 +107,7 @@ public class LuckyBoxProvider : MonoBehaviour
                         string boxId = lootBox.boxID;
 
                         // Only LOOT boxes are opened here.
-                        if (collectResult.Type == LootBoxType.LOOT)
+                        if (collectResult.Type == CollectLuckyBoxResultData.RewardType.CoinBox)
                         {
                             OpenLuckyBox(BackendManager.Instance, LuckyBox.SlotType.Loot, boxId, 0, 0, callback);
                         }

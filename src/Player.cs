@@ -184,7 +184,7 @@ public class Player {
 
             // In single player missions the bot data's energy multiplier is stacked
             // multiplicatively onto the energy generation speed.
-            if (GameManager.Instance.CurrentMatchConfig.MatchMode == GameMode.Singleplayermission) {
+            if (GameManager.Instance.CurrentMatchConfig.MatchMode == MatchMode.SinglePlayer) {
                 multiplayerBotData botEnemyData = GlobalAppData.instance.allBotDataDictionary[GameManager.Instance.CurrentMatchConfig.MissionId];
                 StatModDefinition botRoundHealth = new StatModDefinition { StatName = "EnergyGenerationSpeed", Value = botEnemyData.playerEnergyMultiplier, Type = StatModType.Permanent, InfluenceType = StatModInfluenceType.Multiplicative, InfluenceTarget = InfluenceTarget.Player, Duration = 0f };
                 StatModSystem.AddStatMod(botRoundHealth, GetPlayerOriginDef());

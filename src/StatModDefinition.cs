@@ -9,6 +9,9 @@ public struct StatModDefinition{
 	public StatModInfluenceType InfluenceType;
 	public InfluenceTarget InfluenceTarget;
 	public string UniqueId;
+	public static class StandardStatNames {
+		public const string MaxHealth = "MaxHealth", CPCost = "CPCost", Stun = "Stun", MoveSpeed = "MoveSpeed", AttackSpeed = "AttackSpeed", DamageOverTime = "DamageOverTime";
+	}
 	
 	/// <summary>
 	/// UniqueId is left out of the comparison, so two definitions that differ only in UniqueId

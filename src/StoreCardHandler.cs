@@ -302,7 +302,7 @@ public class StoreCardHandler : MonoBehaviour
     iconHolder.sprite = GlobalAppData.instance.GetUnitIcon(data.uniqueID);
 
     // Soft bundles are always priced in hard currency.
-    currencyIcons[(int)CurrencyType.StandardCurrency].gameObject.SetActive(false);
+    currencyIcons[(int)CurrencyType.SoftCurrency].gameObject.SetActive(false);
     currencyIcons[(int)CurrencyType.HardCurrency].gameObject.SetActive(true);
 
     if (itemNameTF != null)

@@ -17,6 +17,8 @@ public class ConditionalTutorialAnimHandler
 public class UIManager : MonoBehaviour
 {
     public static UIManager instance = null;     
+    /// <summary>Screens by ScreenHandlerBase.Index; the loot box slots are on the middle (fight) screen.</summary>
+    public enum Screen { End_Lootbox_ScreenHandler = 0 }
 
     public bool bShowingCommanderPopup { get; private set; }
     public bool bShowingArenaPopup { get; private set; }
