@@ -1,0 +1,6 @@
+/// <summary>
+/// The data a LocalisationEntry is initialised from.
+/// </summary>
+public class LocalisationEntryDataHolder
+{
+}
