@@ -1,0 +1,5 @@
+public interface IBehaviourTree
+{
+    void Setup(Entity entity);
+    void TickBehaviour();
+}

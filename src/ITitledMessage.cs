@@ -1,0 +1,6 @@
+public interface ITitledMessage
+{
+    string GetTitle();
+    string GetMessageContent();
+    string GetTime();
+}

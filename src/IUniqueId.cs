@@ -1,0 +1,7 @@
+/// <summary>
+/// A data row keyed by its id.
+/// </summary>
+public interface IUniqueId
+{
+    string uniqueID { get; set; }
+}
