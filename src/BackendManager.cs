@@ -2432,7 +2432,7 @@ public class BackendManager : MonoBehaviour
             else
             {
                 string battleId = result.response["battleId"].ToString();
-                GameMode gameMode = result.response["selectedMap"].ToString().ParseValue<GameMode>();
+                GameMode gameMode = EnumHelper.ParseValue<GameMode>(result.response["selectedMap"].ToString());
 
                 Debug.Log($"BackendManager: Successfully requested a friendly battle.");
                 successCallback(battleId, gameMode);
@@ -2461,7 +2461,7 @@ public class BackendManager : MonoBehaviour
             else
             {
                 string id = result.response["battleId"].ToString();
-                GameMode gameMode = result.response["selectedMap"].ToString().ParseValue<GameMode>();
+                GameMode gameMode = EnumHelper.ParseValue<GameMode>(result.response["selectedMap"].ToString());
 
                 Debug.Log($"BackendManager: Successfully accepted friendly battle.");
                 successCallback(id, gameMode);

@@ -24,7 +24,7 @@ public class CardUpgradePopupHandler : MonoBehaviour {
         // (level - 1).
         int level = GlobalAppData.instance.playerProfile.cardCollection[unit.uniqueID].level;
         UpgradeInformation running = GlobalAppData.instance.GetUpgradeInfo(unit.uniqueID, level - 1);
-        levelDisplay.Initialise(level, running.upgInfo.cardCost);
+        levelDisplay.Initialise(level, running.upgInfo.cardCost, null);
         coreStats.InitialiseAndShowUpgradeInfo(unit, level, true);
 
         foreach (WeaponDisplayElement element in weaponDisplayElements) { element.gameObject.SetActive(false); }

@@ -133,7 +133,7 @@ public class EntityConfig
 			string[] statModIds = data.statModEffects.Split(':');
 
 			foreach (string single_statModId in statModIds) {
-				StatModDefinition newstatModDef = StatModData.GetStatModDefForId(single_statModId, level, 1);
+				StatModDefinition newstatModDef = StatModData.GetStatModDefForId(single_statModId, 1, level);
 				config.StatModEffects.Add(newstatModDef);
 			}
 		}

@@ -71,7 +71,7 @@ public class FriendlyBattlePopupHandler : MonoBehaviour  {
         (string battleId, GameMode mode) =>
         {
             gameObject.SetActive(false);
-            GameManager.Instance.StartFriendlyBattle(battleId, mode);
+            GameManager.Instance.StartFriendlyBattle(battleId, mode, true);
 
         }, (string battleId) =>
         {

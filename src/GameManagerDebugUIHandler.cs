@@ -49,7 +49,7 @@ public class GameManagerDebugUIHandler : MonoBehaviour
   {
     // The game mode comes from the scene name, but the match type is always MultiPlayer.
     GameManager.Instance.CurrentMatchConfig = MatchConfig.GetMatchConfig(sceneName, GetGameModeForSceneName(sceneName), MatchType.MultiPlayer);
-    GameManager.Instance.StartSinglePlayerGame();
+    GameManager.Instance.StartSinglePlayerGame(3, true);
   }
 
   public void TestMaintenance()

@@ -36,7 +36,7 @@ public class GlobalClanLeaderboard : MonoBehaviour
             foreach(ClanData clan in leaderboard)
             {
                 ClanScrollerEntry obj = Instantiate(scrollerPrefab);
-                obj.Initialise(clan, clanInfoPopup);
+                obj.Initialise(clan, clanInfoPopup, null, false);
                 obj.gameObject.transform.position = Vector3.zero;
                 // SetParent keeps world position by default, so position and scale are reset
                 // around it to sit correctly in the layout.

@@ -316,7 +316,7 @@ public class HeroDisplayHandler : MonoBehaviour {
         // card input
         Vector3 dragStartMousePos = IngameUI.Instance.Canvas.worldCamera.WorldToScreenPoint(this.HeroUnitSprite.transform.position);
         InputHandler.Instance.StartDragging(dragStartMousePos);
-        CardDragHandler.Instance.RegisterDragCardObj(this.HeroUnitSprite.gameObject, DragDistanceType.Short);
+        CardDragHandler.Instance.RegisterDragCardObj(this.HeroUnitSprite.gameObject, DragDistanceType.Card);
     }
 
     public void DeselectHeroUnit() {
@@ -335,7 +335,7 @@ public class HeroDisplayHandler : MonoBehaviour {
             return;
         }
 
-        if(SelectAnimator.gameObject.GetActive()) {
+        if(SelectAnimator.gameObject.activeSelf) {
             SelectAnimator.SetBool("Selected", newState);
         }
 

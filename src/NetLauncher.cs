@@ -564,8 +564,8 @@ public class NetLauncher : Photon.PunBehaviour
         // backend.
         BackendManager.Instance.ClanCancelFriendlyBattleRquest(
             battleId: GameManager.Instance.CurrentFriendlyBattleConfig.BattleId,
-            onSuccess: (bool wasSuccess) => { },
-            onFail: () => { }
+            successCallback: (bool wasSuccess) => { },
+            errorCallback: () => { }
             );
 
         GameManager.Instance.AfterMatchCleanup();

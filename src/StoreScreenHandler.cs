@@ -448,7 +448,7 @@ public class StoreScreenHandler : ScreenHandlerBase
                         UIManager.instance.SetUIInteractionState(true, true);
                     };
 
-                    var asyncOpenBox = LuckyBoxProvider.Instance.ShowLuckyBoxAsync(boxInfo, () => {});
+                    LuckyBoxProvider.Instance.ShowLuckyBoxAsync(boxInfo, () => {});
 
                     BackendManager.Instance.SendTransactionData(
                         "hc", 
@@ -501,7 +501,7 @@ public class StoreScreenHandler : ScreenHandlerBase
                 UIManager.instance.SetCameraActivationState(true);
             };
 
-            var asyncOpenBox = LuckyBoxProvider.Instance.ShowLuckyBoxAsync(boxInfo, () => {
+            LuckyBoxProvider.Instance.ShowLuckyBoxAsync(boxInfo, () => {
                 
                 GlobalAppData.instance.GetBackendManager().GetUserData((success, profile) => {
                     var globalAppData = GlobalAppData.instance;
@@ -553,7 +553,7 @@ public class StoreScreenHandler : ScreenHandlerBase
             UIManager.instance.SetCameraActivationState(true);
         };
 
-        var asyncOpenBox = LuckyBoxProvider.Instance.ShowLuckyBoxAsync(boxInfo, () => {
+        LuckyBoxProvider.Instance.ShowLuckyBoxAsync(boxInfo, () => {
             
             firstTimeBuyerPackHandler.Hide();
             GlobalAppData.instance.GetBackendManager().GetUserData((success, profile) => {
@@ -812,7 +812,7 @@ public class StoreScreenHandler : ScreenHandlerBase
                 UIManager.instance.SetCameraActivationState(true);
             };
 
-            var asyncOpenBox = LuckyBoxProvider.Instance.ShowLuckyBoxAsync(data, LuckBoxDisplayCallback);
+            LuckyBoxProvider.Instance.ShowLuckyBoxAsync(data, LuckBoxDisplayCallback);
         }
     }
 

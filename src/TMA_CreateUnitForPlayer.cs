@@ -27,7 +27,7 @@ public class TMA_CreateUnitForPlayer : TutorialMatchActionBase
         PlayerSlot slot = GetPlayerSlotForIndex(PlayerSlot_i);
 
         // Positions are integers, so units are placed on whole-number coordinates.
-        Level.Instance.AddEntitiesForPlayerAtPos(EntityId_s, slot, new Vector2(PosX_i, PosY_i));
+        Level.Instance.AddEntitiesForPlayerAtPos(EntityId_s, slot, new Vector2(PosX_i, PosY_i), 1);
 
         // Finishes at once without waiting on the spawn.
         MarkActionAsFinished();

@@ -464,7 +464,7 @@ public class UIManager : MonoBehaviour
     {
         BackendManager.Instance.GetPlayerData(username,
             PlayerSearchType.ByName,
-            onSuccess: delegate (ProfileData receivedProfile, ClanInfo clanInfo, bool isOwnProfile)
+            successCallback: delegate (ProfileData receivedProfile, ClanInfo clanInfo, bool isOwnProfile)
             {
                 UIManager.instance.ShowPlayerProfilePopup(receivedProfile, clanInfo, isOwnProfile);
 
@@ -472,7 +472,7 @@ public class UIManager : MonoBehaviour
                 // opens.
                 successCallback.Invoke();
             },
-            onError: delegate (string errorMsg)
+            errorCallback: delegate (string errorMsg)
             {
                
             });
@@ -482,13 +482,13 @@ public class UIManager : MonoBehaviour
     {
         BackendManager.Instance.GetPlayerData(playerId,
             PlayerSearchType.ByID,
-            onSuccess: delegate (ProfileData receivedProfile, ClanInfo clanInfo, bool isOwnProfile)
+            successCallback: delegate (ProfileData receivedProfile, ClanInfo clanInfo, bool isOwnProfile)
             {
                 UIManager.instance.ShowPlayerProfilePopup(receivedProfile, clanInfo, isOwnProfile);
 
                 successCallback.Invoke();
             },
-            onError: delegate (string errorMsg)
+            errorCallback: delegate (string errorMsg)
             {
 
             });
