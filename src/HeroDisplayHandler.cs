@@ -316,7 +316,7 @@ public class HeroDisplayHandler : MonoBehaviour {
         // card input
         Vector3 dragStartMousePos = IngameUI.Instance.Canvas.worldCamera.WorldToScreenPoint(this.HeroUnitSprite.transform.position);
         InputHandler.Instance.StartDragging(dragStartMousePos);
-        CardDragHandler.Instance.RegisterDragCardObj(this.HeroUnitSprite.gameObject, DragDistanceType.Card);
+        CardDragHandler.Instance.RegisterDragCardObj(this.HeroUnitSprite.gameObject, DragDistanceType.Short);
     }
 
     public void DeselectHeroUnit() {

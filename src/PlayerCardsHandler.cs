@@ -328,7 +328,7 @@ public class PlayerCardsHandler : MonoBehaviour {
         Vector3 dragStartPos = IngameUI.Instance.Canvas.worldCamera.WorldToScreenPoint(CardHandlers[pos].transform.position); // all required because the cards are childs of a layout group
         InputHandler.Instance.StartDragging(dragStartPos);
         IngameCardHandler currentHandler = CardHandlers[pos];
-        CardDragHandler.Instance.RegisterDragCardObj(currentHandler.gameObject, DragDistanceType.Card);
+        CardDragHandler.Instance.RegisterDragCardObj(currentHandler.gameObject, DragDistanceType.Short);
 
         // only meant for units that are played manually via input (player hand)
         // IMPORTATNT: Create card after initiating drag because otherwise we might accidently pick up a card we didn't want
@@ -347,7 +347,7 @@ public class PlayerCardsHandler : MonoBehaviour {
         InputHandler.Instance.SetDragging(true, false, new Vector3());
         IngameCardHandler currentHandler = CardHandlers[pos];
 
-        CardDragHandler.Instance.RegisterDragCardObj(currentHandler.transform.parent.gameObject, DragDistanceType.Card);
+        CardDragHandler.Instance.RegisterDragCardObj(currentHandler.transform.parent.gameObject, DragDistanceType.Short);
         CreateDebugEntityInHandForCardPos(pos);
 
 
