@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -60,17 +59,30 @@ public class LuckyBox
 
         private static int FreeBoxMaximum
         {
-            get { return GlobalAppData.instance != null ? GlobalAppData.instance.globalVariableDictionary.freeBoxMaximum() : 0; }
+            get { return ReadGlobalVariable(x => x.freeBoxMaximum()); }
         }
 
         private static int FreeBoxRefillSpeed
         {
-            get { return GlobalAppData.instance != null ? GlobalAppData.instance.globalVariableDictionary.freeBoxRefillSpeed() : 0; }
+            get { return ReadGlobalVariable(x => x.freeBoxRefillSpeed()); }
         }
 
         private static int MaxBattleBoxCount
         {
-            get { return GlobalAppData.instance != null ? GlobalAppData.instance.globalVariableDictionary.maxBattleBoxCount() : 0; }
+            get { return ReadGlobalVariable(x => x.maxBattleBoxCount()); }
+        }
+
+        /// <summary>
+        /// 0 until the global variables are loaded.
+        /// </summary>
+        private static int ReadGlobalVariable(System.Func<GlobalVariableDictionary, int> read)
+        {
+            GlobalAppData appData = GlobalAppData.instance;
+            if (appData == null || appData.globalVariableDictionary == null || appData.globalVariableDictionary.dictionary == null)
+            {
+                return 0;
+            }
+            return read(appData.globalVariableDictionary);
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace AssetBundles
     /// <summary>
     /// Keeps the loaded AssetBundles by name (with a reference count) and hands out asset load
     /// operations. Bundles are read from files named after the bundle under BaseLocation
-    /// (the streaming assets folder unless set).
+    /// (the application's data folder unless set).
     /// </summary>
     public static class AssetBundleManager
     {
@@ -19,7 +19,7 @@ namespace AssetBundles
 
         public static string BaseLocation
         {
-            get { return m_BaseLocation ?? Application.streamingAssetsPath; }
+            get { return m_BaseLocation ?? Application.dataPath; }
             set { m_BaseLocation = value; }
         }
 
@@ -53,8 +53,11 @@ namespace AssetBundles
                 return null;
             }
             LoadedAssetBundle bundle;
-            m_LoadedAssetBundles.TryGetValue(assetBundleName, out bundle);
-            return bundle;
+            if (m_LoadedAssetBundles.TryGetValue(assetBundleName, out bundle) && bundle.m_AssetBundle != null)
+            {
+                return bundle;
+            }
+            return null;
         }
 
         /// <summary>
@@ -63,7 +66,7 @@ namespace AssetBundles
         public static AssetBundleLoadAssetOperation LoadAssetAsync(string assetBundleName, string assetName, System.Type type)
         {
             string error;
-            if (GetLoadedAssetBundle(assetBundleName, out error) == null && error == null)
+            if (GetLoadedAssetBundle(assetBundleName, out error) == null)
             {
                 LoadAssetBundle(assetBundleName);
             }
@@ -82,7 +85,10 @@ namespace AssetBundles
             }
             if (--bundle.m_ReferencedCount <= 0)
             {
-                bundle.m_AssetBundle.Unload(false);
+                if (bundle.m_AssetBundle != null)
+                {
+                    bundle.m_AssetBundle.Unload(false);
+                }
                 m_LoadedAssetBundles.Remove(assetBundleName);
             }
         }
