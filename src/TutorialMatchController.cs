@@ -8,7 +8,7 @@ using UnityEngine;
 /// by its TMA_* class and given its serialized fields. Once the match runs, the first step is
 /// queued; the actions of a step run one after the other, each once the one before has finished,
 /// and then the next queued step (see QueueNUFStep) starts. The inspector lists hold the scene
-/// objects the actions refer to by id.
+/// objects the actions refer to by id. Without a match (no Level) the steps start at once.
 /// </summary>
 public class TutorialMatchController : MonoBehaviour
 {
@@ -74,7 +74,7 @@ public class TutorialMatchController : MonoBehaviour
 
     private IEnumerator Start()
     {
-        yield return new WaitUntil(() => Level.Instance != null && Level.Instance.CurrentGameState == GameState.Running);
+        yield return new WaitUntil(() => Level.Instance == null || Level.Instance.CurrentGameState == GameState.Running);
         if (!string.IsNullOrEmpty(FirstStepId))
         {
             QueueNUFStep(FirstStepId);
