@@ -159,8 +159,7 @@ public class GameDataLoader : MonoBehaviour
 
         foreach (KeyValuePair<string, object> entry in dictionary)
         {
-            PropertyInfo property = type.GetProperty(entry.Key, flags)
-                ?? type.GetProperty(entry.Key, flags | BindingFlags.IgnoreCase);
+            PropertyInfo property = FindMember(type.GetProperties(flags), entry.Key);
             if (property != null && property.CanWrite && property.GetSetMethod() != null && property.GetIndexParameters().Length == 0)
             {
                 object converted;
@@ -171,7 +170,7 @@ public class GameDataLoader : MonoBehaviour
                 continue;
             }
 
-            FieldInfo field = type.GetField(entry.Key, flags) ?? type.GetField(entry.Key, flags | BindingFlags.IgnoreCase);
+            FieldInfo field = FindMember(type.GetFields(flags), entry.Key);
             if (field != null && !field.IsInitOnly)
             {
                 object converted;
@@ -182,6 +181,30 @@ public class GameDataLoader : MonoBehaviour
             }
         }
         return result;
+    }
+
+    /// <summary>
+    /// The member of that name (exact first, then ignoring case); of a hidden and a hiding member
+    /// the most derived one.
+    /// </summary>
+    private static T FindMember<T>(T[] members, string name) where T : MemberInfo
+    {
+        T found = null;
+        foreach (StringComparison comparison in new[] { StringComparison.Ordinal, StringComparison.OrdinalIgnoreCase })
+        {
+            foreach (T member in members)
+            {
+                if (string.Equals(member.Name, name, comparison) && (found == null || found.DeclaringType.IsAssignableFrom(member.DeclaringType)))
+                {
+                    found = member;
+                }
+            }
+            if (found != null)
+            {
+                return found;
+            }
+        }
+        return null;
     }
 
     private static bool TryConvert(object value, Type targetType, out object converted)
