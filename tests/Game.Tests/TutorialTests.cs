@@ -27,7 +27,6 @@ public class TutorialTests
         Text message = new GameObject("Message").AddComponent<Text>();
         message.transform.SetParent(prefab.transform, false);
         typeof(DialogBoxElementBase).GetField("messageTF", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(box, message);
-        prefab.SetActive(false);
 
         dialogUI = new GameObject("DialogUI").AddComponent<DialogUIHandler>();
         dialogUI.gameObject.AddComponent<RectTransform>();
