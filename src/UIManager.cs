@@ -466,7 +466,7 @@ public class UIManager : MonoBehaviour
     {
         BackendManager.Instance.GetPlayerData(username,
             PlayerSearchType.ByName,
-            onSuccess: delegate (ProfileData receivedProfile, ClanInfo clanInfo, bool isOwnProfile)
+            successCallback: delegate (ProfileData receivedProfile, ClanInfo clanInfo, bool isOwnProfile)
             {
                 UIManager.instance.ShowPlayerProfilePopup(receivedProfile, clanInfo, isOwnProfile);
 
@@ -474,7 +474,7 @@ public class UIManager : MonoBehaviour
                 // opens.
                 successCallback.Invoke();
             },
-            onError: delegate (string errorMsg)
+            errorCallback: delegate (string errorMsg)
             {
                
             });
@@ -484,13 +484,13 @@ public class UIManager : MonoBehaviour
     {
         BackendManager.Instance.GetPlayerData(playerId,
             PlayerSearchType.ByID,
-            onSuccess: delegate (ProfileData receivedProfile, ClanInfo clanInfo, bool isOwnProfile)
+            successCallback: delegate (ProfileData receivedProfile, ClanInfo clanInfo, bool isOwnProfile)
             {
                 UIManager.instance.ShowPlayerProfilePopup(receivedProfile, clanInfo, isOwnProfile);
 
                 successCallback.Invoke();
             },
-            onError: delegate (string errorMsg)
+            errorCallback: delegate (string errorMsg)
             {
 
             });
