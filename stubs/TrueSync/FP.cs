@@ -5,14 +5,13 @@ using System;
 namespace TrueSync
 {
     [Serializable]
-    public struct FP : IEquatable<FP>, IComparable<FP>, IComparable
+    public struct FP : IEquatable<FP>
     {
         private const int FractionalBits = 32;
         private const long OneRaw = 1L << FractionalBits;
 
-        public long _serializedValue;
+        private long _serializedValue;
 
-        public static readonly FP Zero = new FP(0L);
         public static readonly FP One = new FP(OneRaw);
         public static readonly FP MaxValue = new FP(long.MaxValue);
         public static readonly FP MinValue = new FP(long.MinValue);
@@ -22,10 +21,6 @@ namespace TrueSync
             _serializedValue = raw;
         }
 
-        public long RawValue { get { return _serializedValue; } }
-
-        public static FP FromRaw(long raw) { return new FP(raw); }
-
         public static implicit operator FP(int value) { return new FP((long)value << FractionalBits); }
         public static implicit operator FP(long value) { return new FP(value << FractionalBits); }
         public static implicit operator FP(float value) { return FromDouble(value); }
@@ -33,6 +28,7 @@ namespace TrueSync
 
         public static explicit operator float(FP value) { return (float)value.AsDouble(); }
         public static explicit operator double(FP value) { return value.AsDouble(); }
+        /// <summary>The integer part, rounded towards minus infinity.</summary>
         public static explicit operator int(FP value) { return (int)(value._serializedValue >> FractionalBits); }
         public static explicit operator long(FP value) { return value._serializedValue >> FractionalBits; }
 
@@ -46,10 +42,7 @@ namespace TrueSync
         }
 
         public float AsFloat() { return (float)this; }
-        public double AsDouble() { return (double)_serializedValue / OneRaw; }
-        /// <summary>Integer part, rounded towards minus infinity as the raw shift does.</summary>
-        public int AsInt() { return (int)this; }
-        public long AsLong() { return (long)this; }
+        private double AsDouble() { return (double)_serializedValue / OneRaw; }
 
         public static FP operator +(FP a, FP b) { return new FP(a._serializedValue + b._serializedValue); }
         public static FP operator -(FP a, FP b) { return new FP(a._serializedValue - b._serializedValue); }
@@ -76,30 +69,9 @@ namespace TrueSync
         public static bool operator <=(FP a, FP b) { return a._serializedValue <= b._serializedValue; }
         public static bool operator >=(FP a, FP b) { return a._serializedValue >= b._serializedValue; }
 
-        public static FP Abs(FP value) { return value._serializedValue < 0 ? -value : value; }
-
-        /// <summary>Square root by integer Newton iteration on the raw value (raw * 2^32).</summary>
-        public static FP Sqrt(FP value)
-        {
-            if (value._serializedValue < 0) throw new ArgumentOutOfRangeException("value", "Negative value has no square root.");
-            if (value._serializedValue == 0) return Zero;
-            UInt128 n = (UInt128)(ulong)value._serializedValue << FractionalBits;
-            UInt128 x = (UInt128)Math.Sqrt((double)n) + 1;
-            while (true)
-            {
-                UInt128 y = (x + n / x) >> 1;
-                if (y >= x) break;
-                x = y;
-            }
-            while (x * x > n) x--;
-            return new FP((long)x);
-        }
-
         public bool Equals(FP other) { return _serializedValue == other._serializedValue; }
         public override bool Equals(object obj) { return obj is FP && Equals((FP)obj); }
         public override int GetHashCode() { return _serializedValue.GetHashCode(); }
-        public int CompareTo(FP other) { return _serializedValue.CompareTo(other._serializedValue); }
-        public int CompareTo(object obj) { return obj is FP ? CompareTo((FP)obj) : 1; }
         public override string ToString() { return AsFloat().ToString(); }
     }
 }

@@ -20,8 +20,6 @@ namespace TrueSync
         }
 
         public Vector3 ToVector() { return new Vector3(x.AsFloat(), y.AsFloat(), z.AsFloat()); }
-
-        public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
     }
 
     [Serializable]
@@ -43,8 +41,6 @@ namespace TrueSync
         public static TSVector2 operator *(TSVector2 v, FP f) { return new TSVector2(v.x * f, v.y * f); }
 
         public Vector2 ToVector() { return new Vector2(x.AsFloat(), y.AsFloat()); }
-
-        public override string ToString() { return "(" + x + ", " + y + ")"; }
     }
 
     public static class TSVectorExtensions

@@ -26,9 +26,6 @@ namespace TrueSync
         [System.NonSerialized]
         public TSPlayerInfo owner;
 
-        [System.NonSerialized]
-        public TSPlayerInfo localOwner;
-
         private TSTransform2D _tsTransform2D;
 
         /// <summary>The object's TSTransform2D; added on first use if the object has none.</summary>

@@ -68,7 +68,6 @@ namespace TrueSync
             foreach (var b in behaviours)
             {
                 if (b == null || !started.Add(b)) continue;
-                b.localOwner = localPlayer;
                 if (b.owner == null) b.owner = localPlayer;
                 Run(b, b.OnSyncedStart);
             }
