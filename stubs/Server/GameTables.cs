@@ -14,7 +14,8 @@ public class GameTables
     public const int LuckyBoxSlots = 4;
     public const int FreeBoxMaximum = 2;            // GlobalVariables freeBoxMaximum
     public const int FreeBoxRefillSeconds = 14400;  // GlobalVariables freeBoxRefillSpeed
-    public const int MaxBattleBoxCount = 10;        // GlobalVariables maxBattleBoxCount
+    public const int MaxBattleBoxCount = 3;         // GlobalVariables maxBattleBoxCount
+    public const int BattleBoxGaugePerBox = 5;      // towers destroyed a battle box, as LuckyBox.LuckyBoxStatus counts
     public const int BoxUnlockSeconds = 10800;      // luckyBoxData unlockTime
     public const int BoxScMin = 20, BoxScMax = 60, BoxCards = 3;
     public const int ClanGiftCooldownHours = 8;     // GlobalVariables cardRequestCooldown

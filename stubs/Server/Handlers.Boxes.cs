@@ -16,8 +16,8 @@ public partial class GameServer
         endpoints["CollectLuckyBox"] = r =>
         {
             JsonObject player = Session(r);
-            JsonObject boxes = Boxes(player);
-            int max = Tables.GlobalInt("maxBattleBoxCount", GameTables.MaxBattleBoxCount);
+            JsonObject boxes = BattleBoxes(player);
+            int max = Tables.GlobalInt("maxBattleBoxCount", GameTables.MaxBattleBoxCount) * GameTables.BattleBoxGaugePerBox;
             boxes["battleBoxGauge"] = Math.Min(max, Json.Int(boxes, "battleBoxGauge") + Math.Max(0, Json.Int(r, "lbGauge")));
             var (slot, reward) = WinBox(player);
             var data = new JsonObject
@@ -112,24 +112,37 @@ public partial class GameServer
         }
     }
 
+    /// <summary>The battle box counters are the day's: towers destroyed (the gauge, BattleBoxGaugePerBox
+    /// a box, up to maxBattleBoxCount boxes) and battle boxes opened.</summary>
+    JsonObject BattleBoxes(JsonObject player)
+    {
+        JsonObject boxes = Boxes(player);
+        string today = Clock().ToString("yyyy-MM-dd");
+        if (Json.Str(boxes, "battleDay") != today)
+        {
+            boxes["battleDay"] = today;
+            boxes["battleBoxGauge"] = 0;
+            boxes["battleBoxOpenCount"] = 0;
+        }
+        return boxes;
+    }
+
+    /// <summary>The status as LuckyBox.LuckyBoxStatus reads it.</summary>
     JsonObject BoxStatus(JsonObject player)
     {
         RefillFreeBoxes(player);
-        JsonObject boxes = Boxes(player);
+        JsonObject boxes = BattleBoxes(player);
         int max = Tables.GlobalInt("freeBoxMaximum", GameTables.FreeBoxMaximum);
         int refill = Math.Max(1, Tables.GlobalInt("freeBoxRefillSpeed", GameTables.FreeBoxRefillSeconds));
         int free = Json.Int(boxes, "freeBoxes");
         DateTime next = DateTime.UnixEpoch.AddMilliseconds(Json.Long(boxes, "freeBoxSince") + refill * 1000L);
-        int maxGauge = Tables.GlobalInt("maxBattleBoxCount", GameTables.MaxBattleBoxCount);
-        int gauge = Json.Int(boxes, "battleBoxGauge");
         return new JsonObject
         {
-            ["freeBoxAmount"] = free, ["freeBoxMaximum"] = max,
-            ["secondsToNextFreeBox"] = free >= max ? 0 : Math.Max(0, (int)(next - Clock()).TotalSeconds),
-            ["nextFreeBoxTime"] = free >= max ? null : Json.Iso(next),
-            ["battleBoxGauge"] = gauge, ["maxBattleBoxCount"] = maxGauge, ["battleBoxLocked"] = gauge < maxGauge,
+            ["freeBoxCount"] = free,
+            ["remainingFreeBoxTime"] = free >= max ? 0 : Math.Max(0, (int)Math.Ceiling((next - Clock()).TotalSeconds)),
+            ["battleBoxGauge"] = Json.Int(boxes, "battleBoxGauge"),
             ["battleBoxOpenCount"] = Json.Int(boxes, "battleBoxOpenCount"),
-            ["lootBoxAmount"] = Json.Arr(boxes, "pending").Count,
+            ["lootBoxCount"] = Inventory(player).Count(slot => slot == null),
         };
     }
 
@@ -164,10 +177,12 @@ public partial class GameServer
         }
         else if (slotType == "Battle")
         {
-            if (Json.Int(boxes, "battleBoxGauge") < Tables.GlobalInt("maxBattleBoxCount", GameTables.MaxBattleBoxCount))
-                throw new ApiError(403, "The battle box is not full");
-            boxes["battleBoxGauge"] = 0;
-            boxes["battleBoxOpenCount"] = Json.Int(boxes, "battleBoxOpenCount") + 1;
+            BattleBoxes(player);
+            int opened = Json.Int(boxes, "battleBoxOpenCount");
+            if (Json.Int(boxes, "battleBoxGauge") / GameTables.BattleBoxGaugePerBox <= opened
+                || opened >= Tables.GlobalInt("maxBattleBoxCount", GameTables.MaxBattleBoxCount))
+                throw new ApiError(403, "No battle box earned");
+            boxes["battleBoxOpenCount"] = opened + 1;
         }
         else if (slotType == "FirstTimeBuyer")
         {
