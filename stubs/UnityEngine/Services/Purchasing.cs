@@ -1,0 +1,145 @@
+// Stand-in for Unity IAP (UnityEngine.Purchasing), a billing service: there is no store. Products
+// come from the ConfigurationBuilder; initialising answers OnInitialized a frame later; every
+// purchase is declined (OnPurchaseFailed with PaymentDeclined) a frame later. Only a test may make
+// the next purchase go through, by setting FakeStore.PayNextPurchase (nothing in the game, the
+// host or the settings does): then ProcessPurchase gets the product with a receipt.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Purchasing
+{
+    public enum ProductType { Consumable = 0, NonConsumable = 1, Subscription = 2 }
+    public enum PurchaseProcessingResult { Complete = 0, Pending = 1 }
+    public enum InitializationFailureReason { PurchasingUnavailable = 0, NoProductsAvailable = 1, AppNotKnown = 2 }
+    public enum PurchaseFailureReason
+    {
+        PurchasingUnavailable = 0, ExistingPurchasePending = 1, ProductUnavailable = 2, SignatureInvalid = 3,
+        UserCancelled = 4, PaymentDeclined = 5, DuplicateTransaction = 6, Unknown = 7
+    }
+
+    public interface IPurchasingModule { }
+    public interface IExtensionProvider { }
+
+    public interface IStoreController
+    {
+        ProductCollection products { get; }
+        void InitiatePurchase(Product product);
+        void InitiatePurchase(string productId);
+        void ConfirmPendingPurchase(Product product);
+    }
+
+    public interface IStoreListener
+    {
+        void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+        void OnInitializeFailed(InitializationFailureReason error);
+        PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
+        void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason);
+    }
+
+    public class ProductDefinition
+    {
+        public string id { get; internal set; }
+        public ProductType type { get; internal set; }
+    }
+
+    public class Product
+    {
+        public ProductDefinition definition { get; internal set; }
+        public bool availableToPurchase { get { return true; } }
+        public bool hasReceipt { get { return receipt != null; } }
+        public string receipt { get; internal set; }
+        public string transactionID { get; internal set; }
+    }
+
+    public class ProductCollection
+    {
+        internal readonly List<Product> list = new List<Product>();
+        public Product[] all { get { return list.ToArray(); } }
+        public Product WithID(string id) { return list.Find(p => p.definition.id == id); }
+    }
+
+    public class PurchaseEventArgs
+    {
+        internal PurchaseEventArgs(Product product) { purchasedProduct = product; }
+        public Product purchasedProduct { get; private set; }
+    }
+
+    public class StandardPurchasingModule : IPurchasingModule
+    {
+        public static StandardPurchasingModule Instance() { return new StandardPurchasingModule(); }
+    }
+
+    public class ConfigurationBuilder
+    {
+        internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
+
+        public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) { return new ConfigurationBuilder(); }
+
+        public ConfigurationBuilder AddProduct(string id, ProductType type)
+        {
+            products.Add(new ProductDefinition { id = id, type = type });
+            return this;
+        }
+    }
+
+    public static class UnityPurchasing
+    {
+        public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+        {
+            var store = new FakeStore(listener);
+            foreach (ProductDefinition d in builder.products) store.products.list.Add(new Product { definition = d });
+            FakeStore.NextFrame(() =>
+            {
+                if (store.products.list.Count == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
+                else listener.OnInitialized(store, store);
+            });
+        }
+    }
+
+    /// <summary>The store that answers the game (not Unity API). Declines every purchase but one a test allowed.</summary>
+    public sealed class FakeStore : IStoreController, IExtensionProvider
+    {
+        static int transactions;
+
+        /// <summary>Set only by tests: the next purchase is paid, then it goes back to false.</summary>
+        public static bool PayNextPurchase;
+
+        readonly IStoreListener listener;
+
+        internal FakeStore(IStoreListener listener) { this.listener = listener; }
+
+        static FakeStore() { Engine.OnReset += () => PayNextPurchase = false; }
+
+        public ProductCollection products { get; } = new ProductCollection();
+
+        public void InitiatePurchase(Product product) { InitiatePurchase(product.definition.id); }
+
+        public void InitiatePurchase(string productId)
+        {
+            Product product = products.WithID(productId);
+            bool pay = PayNextPurchase && product != null;
+            if (pay) PayNextPurchase = false;
+            NextFrame(() =>
+            {
+                if (product == null) listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable);
+                else if (!pay) listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                else
+                {
+                    product.transactionID = "fake-" + ++transactions;
+                    product.receipt = "{\"Store\":\"fake\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"" + productId + "\"}";
+                    listener.ProcessPurchase(new PurchaseEventArgs(product));
+                }
+            });
+        }
+
+        /// <summary>The purchase is done with: the product's receipt goes.</summary>
+        public void ConfirmPendingPurchase(Product product) { product.receipt = null; }
+
+        internal static void NextFrame(Action action)
+        {
+            Action once = null;
+            once = () => { Engine.BeforeUpdate -= once; action(); };
+            Engine.BeforeUpdate += once;
+        }
+    }
+}
