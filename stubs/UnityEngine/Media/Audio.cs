@@ -43,6 +43,12 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
+        public bool playOnAwake { get; set; } = true;
+
+        // Called by the engine's life cycle, as for any Behaviour: a source plays when it becomes
+        // enabled (if playOnAwake) and stops when disabled.
+        void OnEnable() { if (playOnAwake) Play(); }
+        void OnDisable() { Stop(); }
 
         /// <summary>Seconds into the clip.</summary>
         public float time

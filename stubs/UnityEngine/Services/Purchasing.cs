@@ -100,6 +100,7 @@ namespace UnityEngine.Purchasing
     public sealed class FakeStore : IStoreController, IExtensionProvider
     {
         static int transactions;
+        static List<Action> answers;
 
         /// <summary>Set only by tests: the next purchase is paid, then it goes back to false.</summary>
         public static bool PayNextPurchase;
@@ -135,11 +136,21 @@ namespace UnityEngine.Purchasing
         /// <summary>The purchase is done with: the product's receipt goes.</summary>
         public void ConfirmPendingPurchase(Product product) { product.receipt = null; }
 
+        /// <summary>Answers wait for the next frame, as a store's do; a reset drops them.</summary>
         internal static void NextFrame(Action action)
         {
-            Action once = null;
-            once = () => { Engine.BeforeUpdate -= once; action(); };
-            Engine.BeforeUpdate += once;
+            if (answers == null)
+            {
+                answers = new List<Action>();
+                Engine.OnReset += () => answers.Clear();
+                Engine.BeforeUpdate += () =>
+                {
+                    Action[] due = answers.ToArray();
+                    answers.Clear();
+                    foreach (Action a in due) a();
+                };
+            }
+            answers.Add(action);
         }
     }
 }
