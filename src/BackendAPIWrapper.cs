@@ -29,7 +29,8 @@ public static class BackendAPIWrapper
     }
 
     /// <summary>
-    /// Sets the base URL from the setting, unless it was set before, and starts the HTTP layer.
+    /// Sets the base URL from the setting (ALMELIA_SERVER_URL, default this machine's port 5080),
+    /// unless it was set before, and starts the HTTP layer.
     /// </summary>
     public static void Initialize()
     {
@@ -42,6 +43,8 @@ public static class BackendAPIWrapper
         {
             AlmeliaAPISettings.BaseUrl += "/";
         }
+        // GameSparks events go to the same server.
+        GameSparksSettings.ServerUrl = AlmeliaAPISettings.BaseUrl;
         AlmeliaAPI.InitializeHttp();
         initialized = true;
     }

@@ -177,6 +177,7 @@ public class BackendManager : MonoBehaviour
             case RuntimePlatform.WindowsEditor:
             case RuntimePlatform.OSXEditor:
             case RuntimePlatform.WindowsPlayer:
+            case RuntimePlatform.LinuxPlayer: case RuntimePlatform.OSXPlayer:
                 this.DeviceLogin((result) =>
                 {
                     if (result != null && result.success == true)
