@@ -13,6 +13,12 @@ namespace UnityEngine
         public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
     }
     public abstract class PropertyAttribute : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class TooltipAttribute : PropertyAttribute
+    {
+        public readonly string tooltip;
+        public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+    }
 
     /// <summary>AddComponent adds the required components first.</summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
