@@ -293,6 +293,36 @@ public class CoreTests
     }
 
     [Fact]
+    public void StopwatchFollowsScaledTimeOrRealTimeWhilePaused()
+    {
+        var scaled = new Stopwatch();
+        var unscaled = new Stopwatch(StopWatchUpdateType.UnscaledTime);
+        int timeUps = 0;
+        unscaled.OnTimeIsUp += () => timeUps++;
+        scaled.Start(10f);
+        unscaled.Start(0.5f);
+        Time.timeScale = 0f;
+        for (int i = 0; i < 30; i++)
+        {
+            Engine.Frame();
+            scaled.UpdateTime();
+            unscaled.UpdateTime();
+        }
+        Assert.Equal(0f, scaled.TimePassedSinceStart);
+        Assert.Equal(0.5f, unscaled.TimePassedSinceStart);
+        Assert.Equal(1, timeUps);
+    }
+
+    [Fact]
+    public void AbTestGroupIsKeptInPlayerPrefsAcrossSessions()
+    {
+        var drawn = ABTestManager.GetTestGroup(ABTestManager.TestType.TutorialMap);
+        Engine.Reset();
+        Assert.True(PlayerPrefs.HasKey("ABTestGroup_TutorialMap"));
+        Assert.Equal(drawn, ABTestManager.GetTestGroup(ABTestManager.TestType.TutorialMap));
+    }
+
+    [Fact]
     public void HostCommandsRunFramesAndShowTheActiveHierarchy()
     {
         var turner = Make<TurnElement>("Turner");
