@@ -330,8 +330,8 @@ namespace UnityEngine
             else if (obj is Component comp)
             {
                 Teardown(comp);
-                comp.destroyed = true;
                 comp.gameObject.components.Remove(comp);
+                comp.destroyed = true;
             }
             else
             {
