@@ -37,8 +37,8 @@ public partial class GameServer
     public GameServer(string storePath, string dataFolder)
     {
         this.storePath = storePath;
-        Tables = new GameTables(dataFolder);
         state = Load(storePath);
+        Tables = new GameTables(dataFolder, Json.Obj(state, "uploadedTables"));
         RegisterPlayerHandlers();
         RegisterStoreHandlers();
         RegisterBoxHandlers();

@@ -23,10 +23,20 @@ public class GameTables
 
     readonly Dictionary<string, List<JsonObject>> tables = new();
     readonly string folder;
+    readonly JsonObject uploaded;
 
-    public GameTables(string dataFolder)
+    /// <summary>uploaded: tables sent by the game's data-table uploader, which stand before the files.</summary>
+    public GameTables(string dataFolder, JsonObject uploaded)
     {
         folder = dataFolder;
+        this.uploaded = uploaded;
+    }
+
+    /// <summary>Replaces a table with uploaded rows (a JSON array).</summary>
+    public void Upload(string name, JsonArray rows)
+    {
+        uploaded[name] = rows;
+        tables.Remove(name);
     }
 
     /// <summary>The data/ folder found upwards from the current and the program's directory.</summary>
@@ -49,7 +59,11 @@ public class GameTables
         if (tables.TryGetValue(name, out var rows)) return rows;
         rows = new List<JsonObject>();
         string path = folder == null ? null : Path.Combine(folder, name + ".json");
-        if (path != null && File.Exists(path))
+        if (uploaded[name] is JsonArray sent)
+        {
+            rows.AddRange(sent.OfType<JsonObject>());
+        }
+        else if (path != null && File.Exists(path))
         {
             JsonNode root = JsonNode.Parse(File.ReadAllText(path));
             JsonArray array = root as JsonArray ?? (root as JsonObject)?.Select(p => p.Value).OfType<JsonArray>().FirstOrDefault();

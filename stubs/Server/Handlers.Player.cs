@@ -33,6 +33,12 @@ public partial class GameServer
             JsonArray events = Json.Arr(state, "events");
             events.Add(new JsonObject { ["time"] = Json.Iso(Clock()), ["eventKey"] = Json.Str(r, "eventKey"), ["attributes"] = Json.Clone(r["attributes"]) });
             while (events.Count > 500) events.RemoveAt(0);
+            // The data-table uploader's event replaces the server's table.
+            if (Json.Str(r, "eventKey") == "CC_UpdateDataTable" && r["attributes"] is JsonObject table
+                && Json.ParseOrNull(Json.Str(table, "data")) is JsonArray rows && !string.IsNullOrEmpty(Json.Str(table, "tableName")))
+            {
+                Tables.Upload(Json.Str(table, "tableName"), rows);
+            }
             return new JsonObject { ["recorded"] = events.Count };
         };
 

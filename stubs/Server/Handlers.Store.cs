@@ -21,6 +21,7 @@ public partial class GameServer
         endpoints["PurchaseCurrencyBundle_iOS"] = PurchaseCurrencyBundle;
 
         scripts["CC_BuyStoreCards"] = BuyStoreCards;
+        scripts["CC_UpgradeCardSimple"] = UpgradeCard;
         scripts["CC_GetBoughtSpecialOffers"] = (p, a) => new JsonObject { ["boughtSpecialOffers"] = Json.Clone(Json.Arr(p, "boughtSpecialOffers")) };
         scripts["CC_BuySpecialOffer"] = BuySpecialOffer;
         scripts["CC_PurchaseSCBundle"] = (p, a) =>
@@ -78,6 +79,28 @@ public partial class GameServer
         {
             ["newSCAmount"] = Currency(player, "softCurrency"), ["scCosts"] = cost,
             ["updatedCardCollection"] = new JsonObject { [cardId] = Json.Clone(card) },
+        };
+    }
+
+    /// <summary>A card goes up one level for the cards and soft currency its level's upgrade costs;
+    /// the player gains its xp.</summary>
+    JsonObject UpgradeCard(JsonObject player, Dictionary<string, string> param)
+    {
+        string cardId = P(param, "cardId") ?? "";
+        if (Json.Obj(Profile(player), "cardCollection")[cardId] is not JsonObject card) return Error("CARD_NOT_OWNED");
+        int level = Json.Int(card, "level", 1);
+        var cost = Tables.UpgradeCost(Tables.Rarity(cardId), level);
+        if (cost == null) return Error("MAX_LEVEL_REACHED");
+        if (Json.Int(card, "owned") < cost.Value.amount) return Error("NOT_ENOUGH_CARDS");
+        if (Currency(player, "softCurrency") < cost.Value.gold) return Error("NOT_ENOUGH_SC");
+        Pay(player, cost.Value.gold, 0);
+        card["owned"] = Json.Int(card, "owned") - cost.Value.amount;
+        card["level"] = level + 1;
+        AddCurrency(player, "xp", cost.Value.xp);
+        return new JsonObject
+        {
+            ["updatedCardCollectionEntry"] = Json.Clone(card), ["newXPAmount"] = Currency(player, "xp"),
+            ["newSCAmount"] = Currency(player, "softCurrency"),
         };
     }
 

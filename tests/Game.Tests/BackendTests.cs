@@ -149,6 +149,32 @@ public class BackendTests : IDisposable
     }
 
     [Fact]
+    public void CardGoesUpALevelForItsCardsAndCoinsOnlyWhileTheyLast()
+    {
+        Login();
+        bool bought = false;
+        backend.BuySpecialOffer("so_1", () => bought = true, () => Assert.Fail("purchase failed"));
+        WaitFor(() => bought);
+
+        CardCollectionInfo upgraded = null;
+        int gainedXP = 0;
+        string error = null;
+        backend.UpgradeCard(GlobalAppData.instance.playerProfile.cardCollection["ud_1"], (card, xp) => { upgraded = card; gainedXP = xp; }, e => error = e);
+        WaitFor(() => upgraded != null || error != null);
+        Assert.Null(error);
+        Assert.Equal(2, upgraded.level);
+        Assert.Equal(0, upgraded.owned);
+        Assert.Equal(4, gainedXP);
+        Assert.Equal(380, (int)GlobalAppData.instance.playerProfile.softCurrency);
+
+        upgraded = null;
+        backend.UpgradeCard(GlobalAppData.instance.playerProfile.cardCollection["ud_1"], (card, xp) => upgraded = card, e => error = e);
+        WaitFor(() => upgraded != null || error != null);
+        Assert.Equal("NOT_ENOUGH_CARDS", error);
+        Assert.Equal(2, ServerProfile().cardCollection["ud_1"].level);
+    }
+
+    [Fact]
     public void FreeLuckyBoxOpensWithItsTableContents()
     {
         Login();
