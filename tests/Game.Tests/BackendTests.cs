@@ -13,7 +13,7 @@ using Zaltavik;
 [Collection("Engine")]
 public class BackendTests : IDisposable
 {
-    // The server's tables: start values, two special offers, two boxes, one card.
+    // The server's tables: start values, two special offers, two boxes, one card and its upgrade cost.
     static readonly Dictionary<string, string> Tables = new Dictionary<string, string>
     {
         { "GlobalVariables", "[{\"uniqueID\":\"StartSoftCurrency\",\"Value\":1000},{\"uniqueID\":\"StartHand\",\"Value\":\"ud_1:ud_2\"}]" },
@@ -22,6 +22,7 @@ public class BackendTests : IDisposable
         { "luckyBoxData", "[{\"uniqueID\":\"lbi_01_1\",\"name\":\"free_box\",\"scLootMin\":25,\"scLootMax\":25,\"cardLootAmount\":3}," +
                           "{\"uniqueID\":\"lbi_07_1\",\"name\":\"wood_box\",\"scLootMin\":5,\"scLootMax\":5,\"cardLootAmount\":1,\"unlockTime\":3600}]" },
         { "unitData", "[{\"uniqueID\":\"ud_1\",\"bActive\":true,\"rarity\":0,\"arena\":1}]" },
+        { "cardUpgradeMatrix", "[{\"cardLevel\":1,\"common_Amount\":1,\"common_Gold\":5,\"common_XP\":1},{\"cardLevel\":2,\"common_Amount\":2,\"common_Gold\":20,\"common_XP\":4},{\"cardLevel\":3,\"common_Amount\":4,\"common_Gold\":50,\"common_XP\":8}]" },
     };
 
     readonly string root;
