@@ -81,7 +81,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         static readonly List<KeyValuePair<Object, double>> destroys = new List<KeyValuePair<Object, double>>();
-        static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
         /// <summary>While above 0, new objects are being built (scene, prefab, clone): no life cycle yet.</summary>
         internal static int buildDepth;
 
@@ -127,8 +127,9 @@ namespace UnityEngine
             ForEachBehaviour("LateUpdate");
             AfterLateUpdate?.Invoke();
             ResumeCoroutines(2);
-            foreach (var d in destroys.ToArray())
-                if (d.Value <= time) { destroys.Remove(d); DestroyNow(d.Key); }
+            var due = destroys.Where(d => d.Value <= time).Select(d => d.Key).ToList();
+            destroys.RemoveAll(d => d.Value <= time);
+            foreach (var obj in due) DestroyNow(obj);
         }
 
         /// <summary>Calls Start where due, then the method (if any) on every active and enabled behaviour.</summary>
@@ -184,11 +185,12 @@ namespace UnityEngine
         /// <summary>Finds a message method by name on the type or its bases, private ones too (cached).</summary>
         internal static MethodInfo FindMethod(Type type, string name)
         {
-            string key = type.AssemblyQualifiedName + ":" + name;
+            var key = (type, name);
             if (methodCache.TryGetValue(key, out var found)) return found;
             for (var t = type; found == null && t != null && t != typeof(Object); t = t.BaseType)
                 found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition);
+                    .Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition)
+                    .OrderBy(m => m.GetParameters().Length).FirstOrDefault();
             return methodCache[key] = found;
         }
 
