@@ -74,20 +74,18 @@ namespace Zaltavik
 
             if (error != null)
             {
-                if (reqContainer.ErrorCallback != null)
-                {
-                    reqContainer.ErrorCallback(error);
-                }
-                else
-                {
-                    Debug.LogError("[Almelia] " + reqContainer.ApiEndpoint + " failed: " + error);
-                }
+                Fail(reqContainer, error);
                 yield break;
             }
 
             object data = response.GetValueOrNull("data");
             reqContainer.JsonResponse = MiniJSON.Json.Serialize(data ?? new Dictionary<string, object>());
             reqContainer.DeserializeResultJson();
+            if (reqContainer.ApiResult == null)
+            {
+                Fail(reqContainer, "Invalid result from " + reqContainer.ApiEndpoint);
+                yield break;
+            }
 
             LoginResult login = reqContainer.ApiResult as LoginResult;
             if (login != null && login.success && !string.IsNullOrEmpty(login.sessionTicket))
@@ -95,6 +93,18 @@ namespace Zaltavik
                 authKey = login.sessionTicket;
             }
             reqContainer.InvokeSuccessCallback();
+        }
+
+        private static void Fail(RequestContainer reqContainer, string error)
+        {
+            if (reqContainer.ErrorCallback != null)
+            {
+                reqContainer.ErrorCallback(error);
+            }
+            else
+            {
+                Debug.LogError("[Almelia] " + reqContainer.ApiEndpoint + " failed: " + error);
+            }
         }
     }
 }

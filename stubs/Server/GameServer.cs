@@ -122,6 +122,11 @@ public partial class GameServer
             {
                 return new JsonObject { ["code"] = e.Code, ["status"] = e.Message };
             }
+            catch (Exception e) when (e is InvalidOperationException || e is FormatException || e is ArgumentException || e is NullReferenceException)
+            {
+                Console.Error.WriteLine($"{endpoint}: {e}");
+                return new JsonObject { ["code"] = 500, ["status"] = endpoint + " failed: " + e.Message };
+            }
         }
     }
 
