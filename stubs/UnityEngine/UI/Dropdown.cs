@@ -1,0 +1,61 @@
+// Stand-in for Unity's UnityEngine.UI.Dropdown: its options, the chosen value and the caption that
+// shows it; no list is drawn.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class Dropdown : Selectable
+    {
+        [Serializable]
+        public class OptionData
+        {
+            public OptionData() { }
+            public OptionData(string text) { this.text = text; }
+            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
+            public string text { get; set; }
+            public Sprite image { get; set; }
+        }
+
+        [Serializable]
+        public class DropdownEvent : UnityEvent<int> { }
+
+        [SerializeField] private Text m_CaptionText;
+        [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
+        [SerializeField] private int m_Value;
+        [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
+
+        public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
+        public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
+        public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+
+        public int value
+        {
+            get { return m_Value; }
+            set
+            {
+                int v = Mathf.Clamp(value, 0, Math.Max(0, m_Options.Count - 1));
+                if (v == m_Value) return;
+                m_Value = v;
+                RefreshShownValue();
+                m_OnValueChanged.Invoke(m_Value);
+            }
+        }
+
+        public void RefreshShownValue()
+        {
+            if (m_CaptionText != null)
+                m_CaptionText.text = m_Value < m_Options.Count ? m_Options[m_Value].text ?? "" : "";
+        }
+
+        public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
+        public void AddOptions(List<string> options)
+        {
+            foreach (var s in options) m_Options.Add(new OptionData(s));
+            RefreshShownValue();
+        }
+
+        public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
+    }
+}

@@ -1,0 +1,140 @@
+// Tests of the game's UI scripts as the UI, input and camera stand-ins run them, driven through the
+// host's typed lines (click, drag, type, show).
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[Collection("Engine")]
+public class UiTests : IDisposable
+{
+    public UiTests()
+    {
+        Engine.Reset();
+        InputCommands.Register();
+    }
+
+    public void Dispose() { Commands.ShowProviders.Clear(); }
+
+    static RectTransform Canvas()
+    {
+        var go = new GameObject("Canvas", typeof(RectTransform));
+        go.AddComponent<Canvas>();
+        return (RectTransform)go.transform;
+    }
+
+    static T Ui<T>(string name, Transform parent, Vector2 pos, Vector2 size) where T : Component
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        var rt = (RectTransform)go.transform;
+        rt.SetParent(parent, false);
+        rt.sizeDelta = size;
+        rt.anchoredPosition = pos;
+        return go.AddComponent<T>();
+    }
+
+    static string Run(string line)
+    {
+        var old = Console.Out;
+        var sw = new StringWriter();
+        Console.SetOut(sw);
+        try { Assert.True(Commands.Run(line)); }
+        finally { Console.SetOut(old); }
+        return sw.ToString();
+    }
+
+    static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)
+            .SetValue(target, value);
+    }
+
+    [Fact]
+    public void DragAlongTheSwarmSliderScalesTheSwarm()
+    {
+        var canvas = Canvas();
+        var bar = Ui<Slider>("ScaleSlider", canvas, Vector2.zero, new Vector2(400f, 40f));
+        bar.minValue = 0.5f;
+        bar.maxValue = 1.5f;
+        var root = new GameObject("Swarm");
+        var manager = new GameObject("Manager").AddComponent<welvavel_swarm_manager>();
+        Set(manager, "swarmRoot", root.transform);
+        var handler = new GameObject("SliderHandler").AddComponent<slider>();
+        handler.theSlider = bar;
+        handler.sm = manager;
+        Engine.Frame();
+
+        // The 1080-wide screen puts the 400-wide slider at x 340..740: 590 is 62.5% along.
+        Run("drag 345 960 590 960");
+
+        Assert.Equal(1.125f, bar.value, 3);
+        Assert.Equal(1.125f, root.transform.localScale.x, 3);
+        Assert.False(Input.GetMouseButton(0));
+    }
+
+    [Fact]
+    public void FillBarShowsTheShareOfTheMaximumAndStopsAtFull()
+    {
+        var canvas = Canvas();
+        var bar = Ui<Slider>("Fill", canvas, Vector2.zero, new Vector2(200f, 20f));
+        var fill = Ui<FillBar>("HP", canvas, Vector2.zero, new Vector2(200f, 20f));
+        Set(fill, "fillbar", bar);
+        fill.MaxValue = 1000f;
+
+        fill.CurrentValue = 250f;
+        fill.UpdateFill();
+        Assert.Equal(0.25f, bar.value);
+
+        fill.CurrentValue = 1500f;
+        fill.UpdateFill();
+        Assert.Equal(1f, bar.value);
+    }
+
+    [Fact]
+    public void ClickOnAButtonRunsItsListenerOnlyWhileInteractable()
+    {
+        var canvas = Canvas();
+        var group = Ui<CanvasGroup>("Menu", canvas, Vector2.zero, new Vector2(600f, 600f));
+        var button = Ui<Button>("ShowIcon", group.transform, Vector2.zero, new Vector2(200f, 80f));
+        var toggle = Ui<ToggleGameObject>("Icons", group.transform, Vector2.zero, new Vector2(10f, 10f));
+        var on = new GameObject("On");
+        var off = new GameObject("Off");
+        Set(toggle, "activeIcon", on);
+        Set(toggle, "inactiveIcon", off);
+        button.onClick.AddListener(() => toggle.Initialise(true));
+
+        Run("click Canvas/Menu/ShowIcon");
+        Assert.True(on.activeSelf);
+        Assert.False(off.activeSelf);
+
+        toggle.Initialise(false);
+        group.interactable = false;
+        Assert.Contains("button Canvas/Menu/ShowIcon (not interactable)", Run("show"));
+        Run("click ShowIcon");
+        Assert.False(on.activeSelf);
+    }
+
+    [Fact]
+    public void UiElementFollowsAWorldObjectThroughTheCamera()
+    {
+        var cam = new GameObject("Main Camera").AddComponent<Camera>();
+        cam.tag = "MainCamera";
+        cam.orthographic = true;
+        cam.orthographicSize = 10f;
+        cam.transform.position = new Vector3(0f, 0f, -10f);
+        var canvas = Canvas();
+        var layer = Ui<Image>("Layer", canvas, Vector2.zero, new Vector2(1080f, 1920f));
+        var marker = Ui<Image>("Marker", layer.transform, Vector2.zero, new Vector2(10f, 10f));
+        var unit = new GameObject("Unit");
+        // The view is 11.25 x 20 units around the camera: y 5 is three quarters up, x -2.8125 a quarter of the way across.
+        unit.transform.position = new Vector3(-2.8125f, 5f, 0f);
+
+        var mapper = new UIElementToWorldPosMapper();
+        mapper.Setup(unit, marker.gameObject, Camera.main, new Vector2(1f, 2f));
+        mapper.UpdatePosition();
+
+        Assert.Equal(0.25f * 1080f + 1f, marker.rectTransform.anchoredPosition.x, 2);
+        Assert.Equal(0.75f * 1920f + 2f, marker.rectTransform.anchoredPosition.y, 2);
+    }
+}
