@@ -137,4 +137,22 @@ public class UiTests : IDisposable
         Assert.Equal(0.25f * 1080f + 1f, marker.rectTransform.anchoredPosition.x, 2);
         Assert.Equal(0.75f * 1920f + 2f, marker.rectTransform.anchoredPosition.y, 2);
     }
+
+    [Fact]
+    public void ButtonInAClonedPrefabCallsTheClonesHandler()
+    {
+        var canvas = Canvas();
+        Engine.RegisterPrefab("UI/Blocker", () =>
+        {
+            var blocker = Ui<RaycastBlockerHandler>("Blocker", null, Vector2.zero, new Vector2(1080f, 1920f));
+            var close = Ui<Button>("Close", blocker.transform, Vector2.zero, new Vector2(100f, 100f));
+            close.onClick.AddListener(blocker.Hide);
+            return blocker.gameObject;
+        });
+        var copy = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UI/Blocker"), canvas, false);
+
+        Run("click Blocker(Clone)/Close");
+
+        Assert.False(copy.activeSelf);
+    }
 }

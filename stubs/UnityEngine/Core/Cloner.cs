@@ -99,6 +99,8 @@ namespace UnityEngine
         {
             if (value == null || value is string || value.GetType().IsValueType) return value;
             if (map.TryGetValue(value, out var mapped)) return mapped;
+            // A UnityEvent listener on a component of the cloned hierarchy calls the clone's component.
+            if (value is Delegate d && d.Target != null && map.TryGetValue(d.Target, out var target)) return Delegate.CreateDelegate(d.GetType(), target, d.Method);
             if (value is Object) return value;
             var type = value.GetType();
             if (value is Array array)
