@@ -177,6 +177,7 @@ public class BackendManager : MonoBehaviour
             case RuntimePlatform.WindowsEditor:
             case RuntimePlatform.OSXEditor:
             case RuntimePlatform.WindowsPlayer:
+            case RuntimePlatform.LinuxPlayer: case RuntimePlatform.OSXPlayer:
                 this.DeviceLogin((result) =>
                 {
                     if (result != null && result.success == true)
@@ -195,7 +196,7 @@ public class BackendManager : MonoBehaviour
                 //Try Social Login
                 GoogleLoginManager.GoogleLogin(false, true, (result) =>
                 {
-                    if (result != null && result.errorType == AuthenticationErrorType.SUCCESS)
+                    if (result != null && result.errorType == LoginErrorType.E_Success)
                     {
                         this.OnLoginSuccess(callback);
                     }
@@ -2432,7 +2433,7 @@ public class BackendManager : MonoBehaviour
             else
             {
                 string battleId = result.response["battleId"].ToString();
-                GameMode gameMode = result.response["selectedMap"].ToString().ParseValue<GameMode>();
+                GameMode gameMode = EnumHelper.ParseValue<GameMode>(result.response["selectedMap"].ToString());
 
                 Debug.Log($"BackendManager: Successfully requested a friendly battle.");
                 successCallback(battleId, gameMode);
@@ -2461,7 +2462,7 @@ public class BackendManager : MonoBehaviour
             else
             {
                 string id = result.response["battleId"].ToString();
-                GameMode gameMode = result.response["selectedMap"].ToString().ParseValue<GameMode>();
+                GameMode gameMode = EnumHelper.ParseValue<GameMode>(result.response["selectedMap"].ToString());
 
                 Debug.Log($"BackendManager: Successfully accepted friendly battle.");
                 successCallback(id, gameMode);

@@ -335,7 +335,7 @@ public class HeroDisplayHandler : MonoBehaviour {
             return;
         }
 
-        if(SelectAnimator.gameObject.GetActive()) {
+        if(SelectAnimator.gameObject.activeSelf) {
             SelectAnimator.SetBool("Selected", newState);
         }
 

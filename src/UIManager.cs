@@ -17,6 +17,8 @@ public class ConditionalTutorialAnimHandler
 public class UIManager : MonoBehaviour
 {
     public static UIManager instance = null;     
+    /// <summary>Screens by ScreenHandlerBase.Index; the loot box slots are on the middle (fight) screen.</summary>
+    public enum Screen { End_Lootbox_ScreenHandler = 0 }
 
     public bool bShowingCommanderPopup { get; private set; }
     public bool bShowingArenaPopup { get; private set; }
@@ -464,7 +466,7 @@ public class UIManager : MonoBehaviour
     {
         BackendManager.Instance.GetPlayerData(username,
             PlayerSearchType.ByName,
-            onSuccess: delegate (ProfileData receivedProfile, ClanInfo clanInfo, bool isOwnProfile)
+            successCallback: delegate (ProfileData receivedProfile, ClanInfo clanInfo, bool isOwnProfile)
             {
                 UIManager.instance.ShowPlayerProfilePopup(receivedProfile, clanInfo, isOwnProfile);
 
@@ -472,7 +474,7 @@ public class UIManager : MonoBehaviour
                 // opens.
                 successCallback.Invoke();
             },
-            onError: delegate (string errorMsg)
+            errorCallback: delegate (string errorMsg)
             {
                
             });
@@ -482,13 +484,13 @@ public class UIManager : MonoBehaviour
     {
         BackendManager.Instance.GetPlayerData(playerId,
             PlayerSearchType.ByID,
-            onSuccess: delegate (ProfileData receivedProfile, ClanInfo clanInfo, bool isOwnProfile)
+            successCallback: delegate (ProfileData receivedProfile, ClanInfo clanInfo, bool isOwnProfile)
             {
                 UIManager.instance.ShowPlayerProfilePopup(receivedProfile, clanInfo, isOwnProfile);
 
                 successCallback.Invoke();
             },
-            onError: delegate (string errorMsg)
+            errorCallback: delegate (string errorMsg)
             {
 
             });
