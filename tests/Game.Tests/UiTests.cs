@@ -155,4 +155,29 @@ public class UiTests : IDisposable
 
         Assert.False(copy.activeSelf);
     }
+
+    [Fact]
+    public void RectSizeFitterGrowsWithItsListButNotBelowItsMinimum()
+    {
+        var canvas = Canvas();
+        var list = Ui<VerticalLayoutGroup>("List", canvas, Vector2.zero, new Vector2(300f, 10f));
+        list.spacing = 10f;
+        list.padding = new RectOffset(0, 0, 5, 5);
+        var fitter = list.gameObject.AddComponent<RectSizeFitter>();
+        fitter.ControlledAxis = ControlledAxis.Vertical;
+        fitter.MinSize = 100f;
+        var rows = new GameObject[3];
+        for (int i = 0; i < 3; i++) rows[i] = Ui<Image>("Row" + i, list.transform, Vector2.zero, new Vector2(300f, 50f)).gameObject;
+        Engine.Frame();
+
+        var rect = (RectTransform)list.transform;
+        Assert.Equal(180f, rect.rect.height, 3);
+        // Rows stack down from the top edge: the third one's centre is 5 + 2 * 60 + 25 below it.
+        Assert.Equal(-150f, ((RectTransform)rows[2].transform).anchoredPosition.y, 3);
+
+        rows[1].SetActive(false);
+        rows[2].SetActive(false);
+        Engine.Frame();
+        Assert.Equal(100f, rect.rect.height, 3);
+    }
 }

@@ -51,8 +51,8 @@ namespace UnityEngine.UI
             float shift = (vMin - value * room) - cMin;
             if (Mathf.Abs(shift) < 1e-4f) return;
             Vector3 inView = axis == 0 ? new Vector3(shift, 0f, 0f) : new Vector3(0f, shift, 0f);
-            Vector3 world = View.TransformVector(inView);
-            Vector3 local = content.parent != null ? content.parent.InverseTransformVector(world) : world;
+            Vector3 world = View.TransformPoint(inView) - View.TransformPoint(Vector3.zero);
+            Vector3 local = content.parent != null ? content.parent.InverseTransformPoint(world + content.parent.position) : world;
             content.anchoredPosition += new Vector2(local.x, local.y);
             m_OnValueChanged.Invoke(normalizedPosition);
         }
