@@ -39,7 +39,7 @@ public class DeployTimer : EntityFollowingUIElement
         }
         if (remainingTimeTF != null)
         {
-            remainingTimeTF.text = Mathf.CeilToInt(Mathf.Max(0f, deployTime - passed)).ToString();
+            remainingTimeTF.text = ((int)System.Math.Ceiling(Mathf.Max(0f, deployTime - passed))).ToString();
         }
     }
 

@@ -141,7 +141,7 @@ public class LuckyBox
                 }
                 remaining = refillSpeed - ((elapsed - remainingFreeBoxTime) % refillSpeed);
             }
-            return Mathf.CeilToInt(remaining);
+            return (int)System.Math.Ceiling(remaining);
         }
 
         public int GetBattleBoxGauge()

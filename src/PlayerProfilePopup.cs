@@ -157,7 +157,7 @@ public class PlayerProfilePopup : MonoBehaviour
         if(handDisplay != null)
         {
             if(bIsLocalPlayer)
-                handDisplay.Initialise(hand);
+                handDisplay.Initialise(hand, null, null, null, null);
             else
                 handDisplay.InitialiseForOtherPlayer(profile);
         }

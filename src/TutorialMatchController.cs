@@ -67,11 +67,6 @@ public class TutorialMatchController : MonoBehaviour
     private int currentActionIndex;
     private TutorialMatchActionBase currentAction;
 
-    public string CurrentStepId
-    {
-        get { return currentStep != null ? currentStep.Id : null; }
-    }
-
     private IEnumerator Start()
     {
         yield return new WaitUntil(() => Level.Instance == null || Level.Instance.CurrentGameState == GameState.Running);

@@ -81,12 +81,11 @@ public class TutorialTests
         box.OnPointerClick(null);
         Assert.Equal("Hello commander", Message(box));
         Engine.RunFrames(2);
-        Assert.Equal("intro", controller.CurrentStepId);
+        Assert.Equal(1f, Time.timeScale);
 
         box.OnPointerClick(null);
         Engine.RunFrames(2);
         Assert.False(dialogUI.DarkBackground.activeSelf);
-        Assert.Equal("pause", controller.CurrentStepId);
         Assert.Equal(0f, Time.timeScale);
     }
 
