@@ -237,4 +237,28 @@ public class ServicesTests
         Assert.Equal(new DateTime(2017, 7, 14, 2, 40, 0), mail.GetRegisterTime());
         Assert.Equal(TimeSpan.FromMinutes(1), mail.GetExpireTime() - mail.GetRegisterTime());
     }
+
+    [Fact]
+    public void IntroScreenReportsTheEndOnceTheAnimatorEntersTheFinishedState()
+    {
+        MatchIntroScreenHandler intro = Make<MatchIntroScreenHandler>("Intro");
+        intro.Animator = intro.gameObject.AddComponent<Animator>();
+        intro.Animator.AddState("Hidden");
+        intro.Animator.AddState("Show", 2f, "Finished");
+        intro.Animator.AddState("Finished");
+        intro.Animator.AddTransition("Hidden", "Show", "Show");
+        intro.Animator.AddBehaviour(ScriptableObject.CreateInstance<AnimatorFinished>(), "Finished");
+        intro.TxtLocalPlayerName = Make<Text>("Local");
+        intro.TxtOtherPlayerName = Make<Text>("Other");
+        intro.TxtArenaName = Make<Text>("Arena");
+        int finished = 0;
+        intro.OnAnimationFinished += () => finished++;
+
+        intro.Setup("Ann", "Bot", "Arena 1");
+        intro.StartAnimation();
+        Engine.RunFrames(30);
+        Assert.Equal(0, finished);
+        Engine.RunFrames(60);
+        Assert.Equal(1, finished);
+    }
 }
