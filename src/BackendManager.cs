@@ -177,6 +177,7 @@ public class BackendManager : MonoBehaviour
             case RuntimePlatform.WindowsEditor:
             case RuntimePlatform.OSXEditor:
             case RuntimePlatform.WindowsPlayer:
+            case RuntimePlatform.LinuxPlayer: case RuntimePlatform.OSXPlayer:
                 this.DeviceLogin((result) =>
                 {
                     if (result != null && result.success == true)
@@ -195,7 +196,7 @@ public class BackendManager : MonoBehaviour
                 //Try Social Login
                 GoogleLoginManager.GoogleLogin(false, true, (result) =>
                 {
-                    if (result != null && result.errorType == AuthenticationErrorType.SUCCESS)
+                    if (result != null && result.errorType == LoginErrorType.E_Success)
                     {
                         this.OnLoginSuccess(callback);
                     }
