@@ -261,4 +261,25 @@ public class ServicesTests
         Engine.RunFrames(60);
         Assert.Equal(1, finished);
     }
+
+    [Fact]
+    public void StoreBundlePurchaseIsAnsweredUnpaidAndTheStoreTakesTheNextOne()
+    {
+        GlobalAppData appData = MakeAppData();
+        currencyBundleData bundle = new currencyBundleData { uniqueID = "cb_1", bundleID = "hc_bundle_1", userSegment = "" };
+        appData.currencyBundles.Add(bundle);
+        IAPHelper.Instance.Initialize();
+        Engine.Frame();
+
+        GameObject storeObject = new GameObject("Store");
+        storeObject.SetActive(false);
+        StoreScreenHandler store = storeObject.AddComponent<StoreScreenHandler>();
+        FieldInfo running = typeof(StoreScreenHandler).GetField("isRunningIAP", BindingFlags.NonPublic | BindingFlags.Static);
+        MethodInfo purchase = typeof(StoreScreenHandler).GetMethod("PurchaseBundle", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        purchase.Invoke(store, new object[] { bundle });
+        Assert.True((bool)running.GetValue(null));
+        Engine.Frame();
+        Assert.False((bool)running.GetValue(null));
+    }
 }
