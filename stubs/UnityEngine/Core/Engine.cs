@@ -3,7 +3,8 @@
 //
 //   Engine.Reset()                  destroys every object silently (no callbacks), clears scenes, scene and prefab
 //                                   builders, coroutines, invokes and the PlayerPrefs cache; time, frame count and
-//                                   timeScale back to start; then raises OnReset. Tests call it first.
+//                                   timeScale back to start; drops the handlers of SceneManager's events and of
+//                                   Application.logMessageReceived; then raises OnReset. Tests call it first.
 //   Engine.Frame() / RunFrames(n)   one / n frames of FrameStep simulated seconds: pending scene loads, Start,
 //                                   fixed steps (BeforeFixedUpdate, FixedUpdate, AfterFixedUpdate, WaitForFixedUpdate),
 //                                   BeforeUpdate, Update, Invoke, coroutines, LateUpdate, AfterLateUpdate,
@@ -22,6 +23,10 @@
 //   Engine.SetApplicationPause(bool), Engine.Quit()   OnApplicationPause(bool) / OnApplicationQuit to all.
 //   Engine.QuitRequested            set by Application.Quit; Engine.OpenedUrls: the URLs Application.OpenURL got.
 //   Engine.Objects()                every live GameObject of the loaded scenes (inactive ones too).
+// Notes for the other stand-ins: the life cycle (Awake, OnEnable, Start, Update, ... OnDestroy) is called on every
+// Behaviour, not only MonoBehaviours, so a stand-in component may have these methods. An AsyncOperation subclass
+// (a web request, say) calls Complete() when it is done; coroutines that yield it resume then. A stand-in that
+// subscribes to SceneManager's events or Application.logMessageReceived does it again in OnReset.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -76,7 +81,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         static readonly List<KeyValuePair<Object, double>> destroys = new List<KeyValuePair<Object, double>>();
-        static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
         /// <summary>While above 0, new objects are being built (scene, prefab, clone): no life cycle yet.</summary>
         internal static int buildDepth;
 
@@ -90,6 +95,7 @@ namespace UnityEngine
             FixedStep = 0.02f; FrameStep = 1f / 30f; buildDepth = 0; inFixedUpdate = false;
             QuitRequested = false; OpenedUrls.Clear();
             PlayerPrefs.ClearCache();
+            Application.ClearLogHandlers();
             ResetScenes();
             OnReset?.Invoke();
         }
@@ -121,8 +127,9 @@ namespace UnityEngine
             ForEachBehaviour("LateUpdate");
             AfterLateUpdate?.Invoke();
             ResumeCoroutines(2);
-            foreach (var d in destroys.ToArray())
-                if (d.Value <= time) { destroys.Remove(d); DestroyNow(d.Key); }
+            var due = destroys.Where(d => d.Value <= time).Select(d => d.Key).ToList();
+            destroys.RemoveAll(d => d.Value <= time);
+            foreach (var obj in due) DestroyNow(obj);
         }
 
         /// <summary>Calls Start where due, then the method (if any) on every active and enabled behaviour.</summary>
@@ -178,11 +185,12 @@ namespace UnityEngine
         /// <summary>Finds a message method by name on the type or its bases, private ones too (cached).</summary>
         internal static MethodInfo FindMethod(Type type, string name)
         {
-            string key = type.AssemblyQualifiedName + ":" + name;
+            var key = (type, name);
             if (methodCache.TryGetValue(key, out var found)) return found;
             for (var t = type; found == null && t != null && t != typeof(Object); t = t.BaseType)
                 found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition);
+                    .Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition)
+                    .OrderBy(m => m.GetParameters().Length).FirstOrDefault();
             return methodCache[key] = found;
         }
 

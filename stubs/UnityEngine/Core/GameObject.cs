@@ -32,9 +32,11 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public Scene scene { get { return new Scene(sceneHandle); } }
         public bool activeSelf { get { return active; } }
-        public bool activeInHierarchy
+        /// <summary>False for a prefab template, which stays outside any scene.</summary>
+        public bool activeInHierarchy { get { return activeInTree && sceneHandle != Engine.AssetScene; } }
+        internal bool activeInTree
         {
-            get { return active && !destroyed && (transform.parentTransform == null || transform.parentTransform.gameObject.activeInHierarchy); }
+            get { return active && !destroyed && (transform.parentTransform == null || transform.parentTransform.gameObject.activeInTree); }
         }
 
         public void SetActive(bool value)
@@ -61,10 +63,8 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
-        public Component GetComponent(string type) { return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type); }
         public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
         public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
         public T GetComponentInChildren<T>(bool includeInactive = false) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
         public Component GetComponentInChildren(Type type, bool includeInactive = false) { return GetComponentsInChildren(type, includeInactive).FirstOrDefault(); }
@@ -73,7 +73,6 @@ namespace UnityEngine
         {
             return transform.Subtree(includeInactive).SelectMany(go => go.GetComponents(type)).ToArray();
         }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
 
         public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
         public Component GetComponentInParent(Type type) { return GetComponentsInParent(type).FirstOrDefault(); }
@@ -82,7 +81,7 @@ namespace UnityEngine
         {
             var found = new List<Component>();
             for (var t = transform; t != null; t = t.parentTransform)
-                if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents(type));
+                if (includeInactive || t.gameObject.activeInTree) found.AddRange(t.gameObject.GetComponents(type));
             return found.ToArray();
         }
 
@@ -101,10 +100,6 @@ namespace UnityEngine
             foreach (var go in transform.Subtree(false)) go.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
         }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (var t = transform; t != null; t = t.parentTransform) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
 
         /// <summary>Finds an active object by name, or by path ("a/b/c") from a root.</summary>
         public static GameObject Find(string name)

@@ -24,6 +24,7 @@ namespace UnityEngine
 
         static void ResetScenes()
         {
+            SceneManager.ClearHandlers();
             scenes.Clear(); loadedScenes.Clear(); sceneBuilders.Clear(); sceneOps.Clear();
             prefabBuilders.Clear(); prefabs.Clear(); bundles.Clear();
             buildingScene = null;
@@ -133,8 +134,6 @@ namespace UnityEngine.SceneManagement
         public string name { get { return Data?.name; } }
         public int buildIndex { get { return Data?.buildIndex ?? -1; } }
         public bool isLoaded { get { return Data?.loaded ?? false; } }
-        public string path { get { return Data == null ? "" : "Assets/Scenes/" + Data.name + ".unity"; } }
-        public int rootCount { get { return Engine.Roots(handle).Count; } }
         public bool IsValid() { return Data != null; }
         public GameObject[] GetRootGameObjects() { return Engine.Roots(handle).ToArray(); }
         public bool Equals(Scene other) { return handle == other.handle; }
@@ -149,12 +148,12 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
         public static event Action<Scene, Scene> activeSceneChanged;
+        internal static void ClearHandlers() { sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null; }
         internal static void RaiseLoaded(Scene s, LoadSceneMode m) { sceneLoaded?.Invoke(s, m); }
         internal static void RaiseUnloaded(Scene s) { sceneUnloaded?.Invoke(s); }
         internal static void RaiseActiveChanged(Scene a, Scene b) { activeSceneChanged?.Invoke(a, b); }
 
         public static int sceneCount { get { return Engine.loadedScenes.Count; } }
-        public static int sceneCountInBuildSettings { get { return Engine.SceneNames.Count; } }
         public static Scene GetActiveScene() { return new Scene(Engine.activeScene); }
         public static bool SetActiveScene(Scene scene)
         {
