@@ -1,8 +1,11 @@
-// Tests of the game's scripts that run on the physics, media and services stand-ins: renderers and
-// materials, legacy animation, particles and audio listeners, as the engine runs them frame by frame.
+// Tests of the game's scripts that run on the physics, media and services stand-ins: line-of-sight
+// casts against collider shapes and layers, animator state machines with their behaviours,
+// renderers and materials, legacy animation, particles and audio listeners, as the engine runs
+// them frame by frame.
 using System;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [Collection("Engine")]
@@ -88,5 +91,77 @@ public class MediaPhysicsTests
         matchListener.gameObject.SetActive(false);
         Engine.Frame();
         Assert.True(menuListener.enabled);
+    }
+
+    static T Collider<T>(string name, string layer, Vector3 position) where T : Collider2D
+    {
+        var go = new GameObject(name) { layer = LayerMask.NameToLayer(layer) };
+        go.transform.position = position;
+        return go.AddComponent<T>();
+    }
+
+    [Fact]
+    public void VisionIsBlockedOnlyByAVisBlockerOnTheLine()
+    {
+        var wall = Collider<BoxCollider2D>("Wall", "VisBlocker", new Vector3(0f, 3f, 0f));
+        wall.size = new Vector2(4f, 0.5f);
+        var shooter = new Vector3(0f, 0f, 0f);
+
+        Assert.True(Physics2DHelper.RaycastHitsColliderWithLayer(shooter, new Vector3(1f, 6f, 0f), "VisBlocker"));
+        Assert.False(Physics2DHelper.RaycastHitsColliderWithLayer(shooter, new Vector3(6f, 1f, 0f), "VisBlocker"));
+        Assert.False(Physics2DHelper.RaycastHitsColliderWithLayer(shooter, new Vector3(0f, 2.5f, 0f), "VisBlocker"));
+        Assert.False(Physics2DHelper.RaycastHitsColliderWithLayer(shooter, new Vector3(1f, 6f, 0f), "NoSuchLayer"));
+
+        // Turned by 90 degrees the wall no longer crosses the line to (2, 6).
+        Assert.True(Physics2DHelper.RaycastHitsColliderWithLayer(shooter, new Vector3(2f, 6f, 0f), "VisBlocker"));
+        wall.transform.eulerAngles = new Vector3(0f, 0f, 90f);
+        Assert.False(Physics2DHelper.RaycastHitsColliderWithLayer(shooter, new Vector3(2f, 6f, 0f), "VisBlocker"));
+
+        wall.enabled = false;
+        Assert.False(Physics2DHelper.RaycastHitsColliderWithLayer(shooter, new Vector3(0f, 6f, 0f), "VisBlocker"));
+    }
+
+    [Fact]
+    public void VisionLooksPastCollidersOnOtherLayersAndThroughCircles()
+    {
+        Collider<CircleCollider2D>("Unit", "Ground", new Vector3(0f, 2f, 0f)).radius = 1f;
+        var rock = Collider<CircleCollider2D>("Rock", "VisBlocker", new Vector3(0f, 5f, 0f));
+        rock.radius = 0.5f;
+        rock.transform.localScale = new Vector3(4f, 4f, 1f);
+
+        Assert.True(Physics2DHelper.RaycastHitsColliderWithLayer(Vector3.zero, new Vector3(0f, 3.5f, 0f), "VisBlocker"));
+        Assert.False(Physics2DHelper.RaycastHitsColliderWithLayer(Vector3.zero, new Vector3(0f, 2.5f, 0f), "VisBlocker"));
+        Assert.False(Physics2DHelper.RaycastHitsColliderWithLayer(Vector3.zero, new Vector3(4f, 8f, 0f), "VisBlocker"));
+    }
+
+    [Fact]
+    public void MatchIntroReportsTheEndOfItsAnimationOnce()
+    {
+        var intro = Make<MatchIntroScreenHandler>("MatchIntro");
+        intro.TxtLocalPlayerName = Make<Text>("Local");
+        intro.TxtOtherPlayerName = Make<Text>("Other");
+        intro.TxtArenaName = Make<Text>("Arena");
+        intro.Animator = intro.gameObject.AddComponent<Animator>();
+        intro.Animator.AddState("Hidden");
+        intro.Animator.AddState("Show", 2f, "Finished");
+        intro.Animator.AddState("Finished");
+        intro.Animator.AddBehaviour(new AnimatorFinished(), "Finished");
+        int finished = 0;
+        intro.OnAnimationFinished += () => finished++;
+
+        intro.Setup("Ann", "Bot", "Arena 1");
+        Engine.RunFrames(30);
+        Assert.Equal(0, finished);
+        intro.StartAnimation();
+        Engine.RunFrames(30);
+        Assert.True(intro.Animator.GetCurrentAnimatorStateInfo(0).IsName("Show"));
+        Assert.Equal(0, finished);
+        Engine.RunFrames(32);
+        Assert.Equal(1, finished);
+        Assert.Equal("Bot", intro.TxtOtherPlayerName.text);
+
+        intro.StartAnimation();
+        Engine.RunFrames(70);
+        Assert.Equal(1, finished);
     }
 }
