@@ -27,17 +27,19 @@ namespace UnityEngine
 
         public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
 
+        /// <summary>As in Unity, empty while the collider is out of the simulation (disabled, say).</summary>
         public Bounds bounds
         {
             get
             {
+                if (!InSimulation) return new Bounds();
                 Shape2D s = WorldShape();
                 Vector2 c = s.Center, size = s.Max - s.Min;
                 return new Bounds(new Vector3(c.x, c.y, transform.position.z), new Vector3(size.x, size.y, DepthSpan));
             }
         }
 
-        public bool OverlapPoint(Vector2 point) { return WorldShape().Contains(point); }
+        public bool OverlapPoint(Vector2 point) { return InSimulation && WorldShape().Contains(point); }
 
         /// <summary>The shape in local coordinates (before offset), turned into world space by WorldShape.</summary>
         internal abstract Shape2D WorldShape();
