@@ -236,8 +236,12 @@ public class BackendTests : IDisposable
 
         PlayerPrefs.DeleteAll();
         Login();
-        AchievementDataCollectorHandler achievements = new GameObject("Achievements").AddComponent<AchievementDataCollectorHandler>();
-        achievements.Setup();
+        // Joining updates the achievements that the data tables define for it.
+        foreach (string element in new[] { "CardsCollected", "HighestArena", "JoinedClan" })
+        {
+            GlobalAppData.instance.achievementDataList.Add(new achievementData { uniqueID = "ac_" + element, trackedElement = element, trackType = "int", requirements = "5" });
+        }
+        new GameObject("Achievements").AddComponent<AchievementDataCollectorHandler>().Setup();
         bool? joined = null;
         backend.JoinClan(clanId, ok => joined = ok);
         WaitFor(() => joined.HasValue);
