@@ -211,7 +211,6 @@ public partial class GameServer
         int arena = Math.Max(1, Currency(player, "arenaLevel"));
         int scMin = Json.Int(row, "scLootMin"), scMax = Math.Max(scMin, Json.Int(row, "scLootMax"));
         int sc = random.Next(scMin, scMax + 1);
-        int hc = Json.Int(row, "hcLoot");
 
         var pool = Tables.ActiveUnits().Where(u => Json.Int(u, "arena") <= arena && Json.Str(u, "cardType") != "None")
             .Select(u => (id: Json.Str(u, "uniqueID"), rarity: Math.Clamp(Json.Int(u, "rarity"), 0, 3))).ToList();
@@ -236,11 +235,10 @@ public partial class GameServer
             AddCards(player, pick.id, 1);
         }
         AddCurrency(player, "softCurrency", sc);
-        AddCurrency(player, "hardCurrency", hc);
         return new JsonObject
         {
             ["boxID"] = boxId, ["name"] = Json.Str(row, "name") ?? "reward_box", ["cardDrops"] = drops,
-            ["sc"] = sc, ["hc"] = hc, ["bonusRate"] = 0,
+            ["sc"] = sc, ["hc"] = 0, ["bonusRate"] = 0,
         };
     }
 }
