@@ -13,7 +13,7 @@ using Zaltavik;
 [Collection("Engine")]
 public class BackendTests : IDisposable
 {
-    // The server's tables: start values, two special offers, two boxes, one card and its upgrade cost.
+    // The server's tables: start values, two special offers, two boxes, a season with a prize, one card and its upgrade cost.
     static readonly Dictionary<string, string> Tables = new Dictionary<string, string>
     {
         { "GlobalVariables", "[{\"uniqueID\":\"StartSoftCurrency\",\"Value\":1000},{\"uniqueID\":\"StartHand\",\"Value\":\"ud_1:ud_2\"}]" },
@@ -21,6 +21,8 @@ public class BackendTests : IDisposable
                               "{\"uniqueID\":\"so_2\",\"id\":\"ud_2\",\"type\":\"card\",\"amount\":1,\"priceSC\":600,\"priceHC\":0}]" },
         { "luckyBoxData", "[{\"uniqueID\":\"lbi_01_1\",\"name\":\"free_box\",\"scLootMin\":25,\"scLootMax\":25,\"cardLootAmount\":3}," +
                           "{\"uniqueID\":\"lbi_07_1\",\"name\":\"wood_box\",\"scLootMin\":5,\"scLootMax\":5,\"cardLootAmount\":1,\"unlockTime\":3600}]" },
+        { "SeasonConfig", "[{\"uniqueID\":\"season\",\"startDay\":1,\"durationHour\":168,\"rewards\":\"1:rw_1\"}]" },
+        { "rewardData", "[{\"uniqueID\":\"rw_1\",\"type\":\"sc\",\"amount\":100}]" },
         { "unitData", "[{\"uniqueID\":\"ud_1\",\"bActive\":true,\"rarity\":0,\"arena\":1}]" },
         { "cardUpgradeMatrix", "[{\"cardLevel\":1,\"common_Amount\":1,\"common_Gold\":5,\"common_XP\":1},{\"cardLevel\":2,\"common_Amount\":2,\"common_Gold\":20,\"common_XP\":4},{\"cardLevel\":3,\"common_Amount\":4,\"common_Gold\":50,\"common_XP\":8}]" },
     };
@@ -263,5 +265,72 @@ public class BackendTests : IDisposable
         backend.JoinClan(clanId, ok => joined = ok);
         WaitFor(() => joined.HasValue);
         Assert.False(joined.Value);
+    }
+
+    [Fact]
+    public void ChatMessageReachesTheClanNewsAndItsListener()
+    {
+        Login();
+        bool created = false;
+        backend.CreateClan(new ClanData { clanName = "Beta" }, ok => created = ok);
+        WaitFor(() => created);
+        var heard = new List<NewsItem>();
+        backend.RegisterClanNewsListener(heard.Add);
+        List<NewsItem> news = null;
+        backend.RequestClanNewsItems(list => news = list);
+        WaitFor(() => news != null);
+        Assert.Empty(news);
+
+        bool? posted = null;
+        backend.PostMessageToClan("hello clan", ok => posted = ok);
+        WaitFor(() => posted.HasValue);
+        Assert.True(posted.Value);
+        WaitFor(() => heard.Count > 0);
+        NewsItem message = Assert.Single(heard);
+        Assert.Equal("hello clan", message.body);
+        Assert.Equal(NewsItemType.ClanChatMesasge, message.newsType);
+
+        news = null;
+        backend.RequestClanNewsItems(list => news = list);
+        WaitFor(() => news != null);
+        Assert.Equal("hello clan", Assert.Single(news).body);
+        backend.UnRegisterClanNewsListener(heard.Add);
+    }
+
+    [Fact]
+    public void SeasonEndSendsThePrizeToTheInboxAndItIsClaimedOnce()
+    {
+        Login();
+        SeasonInfo season = null;
+        backend.GetSeasonInfo(info => season = info);
+        WaitFor(() => season != null);
+        Assert.True(season.isRunning);
+
+        now = now.AddDays(8);
+        season = null;
+        backend.GetSeasonInfo(info => season = info);
+        WaitFor(() => season != null);
+        Assert.True(DateTime.Parse(season.nextTriggeringTime).ToUniversalTime() > now);
+
+        InboxStatus status = null;
+        backend.GetInboxStatus(s => status = s);
+        WaitFor(() => status != null);
+        Assert.Equal(1, status.unreadCount);
+        List<MailEntity> mails = null;
+        backend.GetInbox((ok, list) => mails = list);
+        WaitFor(() => mails != null);
+        MailEntity prize = Assert.Single(mails);
+        Assert.Equal("rw_1", prize.rewardID);
+
+        string claimed = null;
+        backend.ClaimInboxItem(prize.GetID(), (type, box) => claimed = type.ToString(), () => claimed = "error");
+        WaitFor(() => claimed != null);
+        Assert.Equal(RewardType.SoftCurrency.ToString(), claimed);
+        Assert.Equal(1100, (int)ServerProfile().softCurrency);
+
+        claimed = null;
+        backend.ClaimInboxItem(prize.GetID(), (type, box) => claimed = type.ToString(), () => claimed = "error");
+        WaitFor(() => claimed != null);
+        Assert.Equal("error", claimed);
     }
 }
