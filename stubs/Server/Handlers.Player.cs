@@ -1,5 +1,4 @@
 // Part of the game's server stand-in: login, user data, the cloud-code entry, and the player's own scripts.
-using System.Text.Json;
 using System.Text.Json.Nodes;
 
 namespace AlmeliaServer;
@@ -125,8 +124,7 @@ public partial class GameServer
         };
     }
 
-    /// <summary>Stores the profile fields sent. A field that holds a number keeps a number when it
-    /// comes as numeric text; the ids stay the server's.</summary>
+    /// <summary>Stores the profile fields sent; the ids stay the server's.</summary>
     JsonObject UpdateUserData(JsonObject request)
     {
         JsonObject profile = Profile(Session(request));
@@ -134,14 +132,7 @@ public partial class GameServer
         foreach (var pair in userData.ToList())
         {
             if (pair.Key == "userID" || pair.Key == "shortID" || pair.Key == "gameID") continue;
-            JsonNode value = Json.Clone(pair.Value);
-            if (profile[pair.Key] is JsonValue old && old.GetValueKind() == JsonValueKind.Number &&
-                value is JsonValue text && text.GetValueKind() == JsonValueKind.String &&
-                double.TryParse(text.GetValue<string>(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double number))
-            {
-                value = JsonValue.Create(number);
-            }
-            profile[pair.Key] = value;
+            profile[pair.Key] = Json.Clone(pair.Value);
         }
         return new JsonObject();
     }
