@@ -58,7 +58,7 @@ public static class InputCommands
 			if (text != null && text.isActiveAndEnabled) yield return "text " + PathOf(t) + ": \"" + text.text + "\"";
 			var button = t.GetComponent<Button>();
 			if (button != null && button.isActiveAndEnabled)
-				yield return "button " + PathOf(t) + (button.IsInteractable() ? "" : " (not interactable)");
+				yield return "button " + PathOf(t) + (button.IsInteractable() ? " [interactable]" : " [not interactable]");
 		}
 	}
 

@@ -110,7 +110,7 @@ public class UiTests : IDisposable
 
         toggle.Initialise(false);
         group.interactable = false;
-        Assert.Contains("button Canvas/Menu/ShowIcon (not interactable)", Run("show"));
+        Assert.Contains("button Canvas/Menu/ShowIcon [not interactable]", Run("show"));
         Run("click ShowIcon");
         Assert.False(on.activeSelf);
     }
