@@ -6,7 +6,8 @@ using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
-    public class Selectable : UIBehaviour
+    // Takes the press as Unity's does, so that the click that follows is its own.
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         [SerializeField] private bool m_Interactable = true;
 
@@ -14,6 +15,9 @@ namespace UnityEngine.UI
 
         // Interactable, and no enclosing CanvasGroup forbids it.
         public virtual bool IsInteractable() { return m_Interactable && CanvasGroup.Allows(transform, false); }
+
+        public virtual void OnPointerDown(PointerEventData eventData) { }
+        public virtual void OnPointerUp(PointerEventData eventData) { }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -52,7 +56,7 @@ namespace UnityEngine.UI
     }
 
     // Left to right: a press or drag on it sets the value from the pointer's place along its width.
-    public class Slider : Selectable, IPointerDownHandler, IDragHandler
+    public class Slider : Selectable, IDragHandler
     {
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }
@@ -91,7 +95,7 @@ namespace UnityEngine.UI
             if (r.width > 0f) normalizedValue = (local.x - r.x) / r.width;
         }
 
-        public virtual void OnPointerDown(PointerEventData eventData) { if (IsActive() && IsInteractable()) FollowPointer(eventData); }
+        public override void OnPointerDown(PointerEventData eventData) { if (IsActive() && IsInteractable()) FollowPointer(eventData); }
         public virtual void OnDrag(PointerEventData eventData) { if (IsActive() && IsInteractable()) FollowPointer(eventData); }
     }
 }
