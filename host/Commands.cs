@@ -12,7 +12,7 @@ public static class Commands
 	static readonly Dictionary<string, Action<string[]>> handlers = new Dictionary<string, Action<string[]>>();
 
 	/// <summary>Each provider returns the lines `show` prints (the UI's texts and buttons, for example).
-	/// With none registered, `show` prints the hierarchy of the active objects.</summary>
+	/// When they print nothing, `show` prints the hierarchy of the active objects.</summary>
 	public static readonly List<Func<IEnumerable<string>>> ShowProviders = new List<Func<IEnumerable<string>>>();
 
 	public static void Register(string name, Action<string[]> handler) { handlers[name] = handler; }
@@ -38,7 +38,8 @@ public static class Commands
 
 	static void Show()
 	{
-		var lines = ShowProviders.Count > 0 ? ShowProviders.SelectMany(p => p()) : Hierarchy();
+		var lines = ShowProviders.SelectMany(p => p()).ToList();
+		if (lines.Count == 0) lines = Hierarchy().ToList();
 		foreach (var line in lines) Console.WriteLine(line);
 	}
 

@@ -13,14 +13,13 @@ public static class InputCommands
 	/// <summary>Steps between press and release of a `drag`, one frame each.</summary>
 	const int DragSteps = 6;
 
-	static readonly Func<IEnumerable<string>> showUi = ShowUi;
-
-	public static void Register()
+	/// <summary>Called by Commands at start.</summary>
+	public static void RegisterCommands()
 	{
 		Commands.Register("click", Click);
 		Commands.Register("type", Type);
 		Commands.Register("drag", Drag);
-		if (!Commands.ShowProviders.Contains(showUi)) Commands.ShowProviders.Add(showUi);
+		Commands.ShowProviders.Add(ShowUi);
 	}
 
 	static void Click(string[] args)

@@ -12,7 +12,6 @@ public static class Program
 	{
 		Engine.Reset();
 		Scenes.RegisterAll();
-		InputCommands.Register();
 		if (Engine.SceneNames.Count > 0)
 			UnityEngine.SceneManagement.SceneManager.LoadScene(0);
 		Engine.RunFrames(StartFrames);

@@ -7,15 +7,9 @@ using UnityEngine.UI;
 using Xunit;
 
 [Collection("Engine")]
-public class UiTests : IDisposable
+public class UiTests
 {
-    public UiTests()
-    {
-        Engine.Reset();
-        InputCommands.Register();
-    }
-
-    public void Dispose() { Commands.ShowProviders.Clear(); }
+    public UiTests() { Engine.Reset(); }
 
     static RectTransform Canvas()
     {
