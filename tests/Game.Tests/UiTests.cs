@@ -7,15 +7,9 @@ using UnityEngine.UI;
 using Xunit;
 
 [Collection("Engine")]
-public class UiTests : IDisposable
+public class UiTests
 {
-    public UiTests()
-    {
-        Engine.Reset();
-        InputCommands.Register();
-    }
-
-    public void Dispose() { Commands.ShowProviders.Clear(); }
+    public UiTests() { Engine.Reset(); }
 
     static RectTransform Canvas()
     {
@@ -110,7 +104,7 @@ public class UiTests : IDisposable
 
         toggle.Initialise(false);
         group.interactable = false;
-        Assert.Contains("button Canvas/Menu/ShowIcon (not interactable)", Run("show"));
+        Assert.Contains("button Canvas/Menu/ShowIcon [not interactable]", Run("show"));
         Run("click ShowIcon");
         Assert.False(on.activeSelf);
     }
