@@ -109,10 +109,10 @@ public class CoreTests
         var manager = Make<CoroutineManager>("Coroutines");
         var log = new List<string>();
         bool open = false;
-        IEnumerator Inner()
+        IEnumerator Inner(string tag)
         {
             yield return new WaitUntil(() => open);
-            log.Add("opened@" + Time.frameCount);
+            log.Add(tag + "@" + Time.frameCount);
         }
         IEnumerator Outer()
         {
@@ -121,9 +121,10 @@ public class CoreTests
             log.Add("next@" + Time.frameCount);
             yield return new WaitForSeconds(0.45f);
             log.Add("waited@" + Time.frameCount);
-            yield return Inner();
-            yield return CoroutineManager.Instance.RunCoroutine(Inner());
-            log.Add("end");
+            yield return Inner("nested");
+            open = false;
+            yield return CoroutineManager.Instance.RunCoroutine(Inner("started"));
+            log.Add("end@" + Time.frameCount);
         }
 
         manager.RunCoroutine(Outer());
@@ -131,8 +132,10 @@ public class CoreTests
         Engine.RunFrames(20);
         Assert.Equal(new[] { "start@0", "next@1", "waited@15" }, log);
         open = true;
-        Engine.RunFrames(2);
-        Assert.Equal(new[] { "start@0", "next@1", "waited@15", "opened@21", "opened@21", "end" }, log);
+        Engine.Frame();
+        open = true;
+        Engine.Frame();
+        Assert.Equal(new[] { "start@0", "next@1", "waited@15", "nested@21", "started@22", "end@22" }, log);
     }
 
     [Fact]

@@ -258,8 +258,10 @@ namespace UnityEngine
                 if (!more)
                 {
                     co.stack.Pop();
-                    if (co.stack.Count == 0) co.done = true;
-                    continue;
+                    if (co.stack.Count > 0) continue;
+                    co.done = true;
+                    foreach (var waiting in coroutines.Where(c => !c.done && c.wait == co).ToList()) Step(waiting);
+                    return;
                 }
                 object current = top.Current;
                 if (current is IEnumerator nested) { co.stack.Push(nested); continue; }
