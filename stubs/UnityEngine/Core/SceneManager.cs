@@ -69,6 +69,7 @@ namespace UnityEngine
         internal static AsyncOperation QueueUnload(Scene scene)
         {
             if (!scene.isLoaded) { Debug.LogError("Scene to unload is invalid"); return null; }
+            if (loadedScenes.Count == 1) { Debug.LogError("Unloading the last loaded scene " + scene.name + " is not supported."); return null; }
             var op = new AsyncOperation();
             sceneOps.Add(() => { UnloadNow(scenes[scene.handle]); op.Complete(); return true; });
             return op;
