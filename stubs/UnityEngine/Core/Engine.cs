@@ -11,8 +11,8 @@
 //                                   WaitForEndOfFrame, then Destroy.
 //   Engine.FixedStep, FrameStep     0.02 s and 1/30 s by default.
 //   events BeforeFixedUpdate, AfterFixedUpdate, BeforeUpdate, AfterLateUpdate, OnReset.
-//   Engine.RegisterScene(name, builder)   build index = order of registration; the builder runs with the life cycle
-//                                   held back (like a scene's deserialisation), then Awake/OnEnable run.
+//   Engine.RegisterScene(name, builder)   build index = order of registration (Engine.SceneNames); the builder runs
+//                                   with the life cycle held back (like a scene's deserialisation), then Awake/OnEnable run.
 //   Engine.RegisterPrefab(path, builder)  for Resources.Load(path); built once, kept inactive outside any scene.
 //   Engine.DataRoot                 folder for Resources text assets and AssetBundles (default: data/ found upwards).
 //   Engine.PersistentDataPath       Application.persistentDataPath (default: env UNITY_PERSISTENT_DATA_PATH, else a
