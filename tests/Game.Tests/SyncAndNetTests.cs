@@ -69,4 +69,123 @@ public class SyncAndNetTests
         var relay = Make<TriggerableTSColliderRelay>("Relay", 0f, 0f);
         Assert.Throws<Exception>(() => relay.OnSyncedTriggerEnter(new GameObject("Plain")));
     }
+
+    [Fact]
+    public void PlayerMessageSentAsSyncedInputReachesTheLevelOnce()
+    {
+        GameManager.IsSinglePlayer = true;
+        new GameObject("Net").AddComponent<NetLauncher>();
+        new GameObject("Game").AddComponent<GameManager>();
+        new GameObject("Randomizer").AddComponent<SeededRandomizer>();
+        var idleInput = new GameObject("Input");
+        idleInput.SetActive(false);
+        InputHandler._instance = idleInput.AddComponent<InputHandler>();
+        var level = new GameObject("Level").AddComponent<Level>();
+        var handler = new GameObject("PlayerInput").AddComponent<PlayerGlobalInputHandler>();
+        var messages = new List<string>();
+        level.OnPlayerMessage += (slot, id) => messages.Add(slot + ":" + id);
+
+        Engine.Frame();
+        Assert.Same(handler, level.LocalPlayerInputHandler);
+        handler.SyncMessage(7);
+        Engine.RunFrames(3);
+
+        Assert.Equal(new[] { "Player1:7" }, messages);
+    }
+
+    static GameManager StartNetwork(MatchmakingType matchmaking)
+    {
+        GameManager.IsSinglePlayer = true;
+        var appData = new GameObject("GlobalAppData").AddComponent<GlobalAppData>();
+        appData.playerProfile = new ProfileData { trophies = 1200 };
+        new GameObject("Net").AddComponent<NetLauncher>();
+        var game = new GameObject("Game").AddComponent<GameManager>();
+        game.MatchmakingType = matchmaking;
+        Engine.Frame();
+        return game;
+    }
+
+    class RandomJoinFailures : MonoBehaviour
+    {
+        public int Count;
+        void OnPhotonRandomJoinFailed(object[] codeAndMsg) { Count++; }
+    }
+
+    [Fact]
+    public void RandomMatchmakingFindsNoRoomAndHostsItsOwnAsMaster()
+    {
+        GameManager game = StartNetwork(MatchmakingType.Random);
+        int lobbies = 0, playersInRoom = 0;
+        NetLauncher.Instance.OnLobbyJoined += () => lobbies++;
+        game.OnPlayerConnected += count => playersInRoom = count;
+        var failures = new GameObject("Listener").AddComponent<RandomJoinFailures>();
+
+        NetLauncher.Instance.StartPhotonMatch();
+        Engine.RunFrames(6);
+
+        Assert.Equal(1, lobbies);
+        Assert.Equal(1, failures.Count);
+        Assert.True(PhotonNetwork.inRoom);
+        Assert.True(PhotonNetwork.isMasterClient);
+        Assert.Equal(1, playersInRoom);
+        Assert.Equal(PlayerSlot.Player1, game.PlayerFaction);
+        Assert.False(GameManager.IsSinglePlayer);
+    }
+
+    [Fact]
+    public void RankedMatchmakingWidensElevenTimesThenHostsTheRoom()
+    {
+        StartNetwork(MatchmakingType.ByTrophyRanking);
+        var failures = new GameObject("Listener").AddComponent<RandomJoinFailures>();
+
+        NetLauncher.Instance.StartPhotonMatch();
+        Engine.RunFrames(10);
+        Assert.False(PhotonNetwork.inRoom);
+        Engine.RunFrames(10);
+
+        Assert.Equal(1 + NetLauncher.Instance.MaxMatchAttempts, failures.Count);
+        Assert.True(PhotonNetwork.inRoom);
+        Assert.Equal("Host", PhotonNetwork.playerName);
+    }
+
+    [Fact]
+    public void LeavingTheRoomDisconnectsFromPhoton()
+    {
+        GameManager game = StartNetwork(MatchmakingType.Random);
+        int disconnects = 0;
+        NetLauncher.Instance.OnPhotonDisconnected += () => disconnects++;
+        NetLauncher.Instance.StartPhotonMatch();
+        Engine.RunFrames(6);
+        game.PhotonConnectStatus = PhotonConnectionStatus.Connected;
+
+        NetLauncher.Instance.LeaveRoom();
+        Engine.RunFrames(3);
+
+        Assert.False(PhotonNetwork.inRoom);
+        Assert.False(PhotonNetwork.connected);
+        Assert.Equal(1, disconnects);
+        Assert.Equal(PhotonConnectionStatus.Disconnected, game.PhotonConnectStatus);
+    }
+
+    [Fact]
+    public void OnlyTheMasterClientPicksTheSeedAndSendsItByRpc()
+    {
+        GameManager.IsSinglePlayer = false;
+        var go = new GameObject("Randomizer");
+        go.AddComponent<PhotonView>();
+        var randomizer = go.AddComponent<SeededRandomizer>();
+        PhotonNetwork.ConnectUsingSettings("1");
+        Engine.RunFrames(2);
+
+        randomizer.CreateAndSyncSeed();
+        Assert.Equal(0, randomizer.Seed);
+
+        PhotonNetwork.CreateRoom("match", new RoomOptions { MaxPlayers = 2 }, null);
+        Engine.Frame();
+        randomizer.CreateAndSyncSeed();
+
+        Assert.NotEqual(0, randomizer.Seed);
+        var expected = new System.Random(randomizer.Seed);
+        Assert.Equal(expected.Next(2, 10000), randomizer.GetInt(2, 10000));
+    }
 }
