@@ -188,4 +188,38 @@ public class SyncAndNetTests
         var expected = new System.Random(randomizer.Seed);
         Assert.Equal(expected.Next(2, 10000), randomizer.GetInt(2, 10000));
     }
+
+    static EntityControlBehaviour_LooseHealth DrainingUnit(int maxHealth, FP lifeTime, out EntityModel model)
+    {
+        GameManager.IsSinglePlayer = true;
+        var go = new GameObject("Unit");
+        var entity = go.AddComponent<Entity>();
+        model = entity.Model = go.AddComponent<EntityModel>();
+        model.RootObject = go;
+        model.IsGhost = false;
+        model.GenericData = new SerializableDataCollection { SerializedDataFields = new List<SerializableDataCollection.SerializableDataFieldEntry>() };
+        model.Setup(new EntityConfig { MaxHealth = maxHealth, LifeTime = lifeTime, UnitType = UnitType.Ground }, null);
+        var drain = go.AddComponent<EntityControlBehaviour_LooseHealth>();
+        drain.Initialize(model, go.AddComponent<EntityController>());
+        Engine.Frame();
+        return drain;
+    }
+
+    [Fact]
+    public void LooseHealthDrainsMaxHealthOverTheLifeTimeInFixedPoint()
+    {
+        EntityModel model;
+        var drain = DrainingUnit(100, 20, out model);
+        // 100 health over 20 s: 5 per second, over 50 updates of 0.02 s.
+        for (int i = 0; i < 50; i++) drain.HandleUpdate();
+        Assert.Equal(95f, model.CurrentHealth.AsFloat(), 3);
+
+        model.CurrentActionState = EntityActionState.HeldByPlayer;
+        drain.HandleUpdate();
+        Assert.Equal(95f, model.CurrentHealth.AsFloat(), 3);
+
+        var endless = DrainingUnit(100, 0, out model);
+        endless.HandleUpdate();
+        Assert.Equal(100f, model.CurrentHealth.AsFloat());
+    }
 }
