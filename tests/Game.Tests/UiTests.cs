@@ -133,19 +133,25 @@ public class UiTests
     }
 
     [Fact]
-    public void ButtonInAClonedPrefabCallsTheClonesHandler()
+    public void TapOnTheCloseButtonOfAClonedPrefabCallsTheClonesHandler()
     {
         var canvas = Canvas();
         Engine.RegisterPrefab("UI/Blocker", () =>
         {
             var blocker = Ui<RaycastBlockerHandler>("Blocker", null, Vector2.zero, new Vector2(1080f, 1920f));
-            var close = Ui<Button>("Close", blocker.transform, Vector2.zero, new Vector2(100f, 100f));
+            var rect = (RectTransform)blocker.transform;
+            rect.anchorMin = rect.anchorMax = Vector2.zero;
+            rect.anchoredPosition = new Vector2(540f, 960f);
+            var close = Ui<Button>("Close", blocker.transform, new Vector2(-50f, -50f), new Vector2(100f, 100f));
+            var closeRect = (RectTransform)close.transform;
+            closeRect.anchorMin = closeRect.anchorMax = Vector2.one;
             close.onClick.AddListener(blocker.Hide);
             return blocker.gameObject;
         });
         var copy = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UI/Blocker"), canvas, false);
 
-        Run("click Blocker(Clone)/Close");
+        // A tap on the top-right corner of the screen, where the copy's close button sits.
+        Run("drag 1030 1870 1030 1870");
 
         Assert.False(copy.activeSelf);
     }

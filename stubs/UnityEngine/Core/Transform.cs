@@ -96,6 +96,7 @@ namespace UnityEngine
             if (p != null && p.IsChildOf(this)) { Debug.LogError("SetParent: the new parent is a child of " + name); return; }
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
+            Transform oldParent = parentTransform;
             parentTransform?.children.Remove(this);
             parentTransform = p;
             if (p != null)
@@ -109,8 +110,11 @@ namespace UnityEngine
                 rotation = rot;
                 localScl = p == null ? scale : Divide(scale, p.lossyScale);
             }
+            else OnParentChangedKeepingLocal(oldParent);
             Engine.SyncHierarchy(gameObject);
         }
+        /// <summary>A RectTransform keeps its anchored position instead of its local position.</summary>
+        internal virtual void OnParentChangedKeepingLocal(Transform oldParent) { }
         public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
 
         public int GetSiblingIndex() { return parentTransform == null ? Engine.Roots(gameObject.sceneHandle).IndexOf(gameObject) : parentTransform.children.IndexOf(this); }

@@ -47,6 +47,8 @@ namespace UnityEngine
             }
         }
 
+        private void Awake() { FitScreen(); }
+
         // Sizes and places a root screen-space canvas over the Screen.
         internal void FitScreen()
         {

@@ -24,16 +24,21 @@ namespace UnityEngine
         }
 
         // Where anchoredPosition is measured from, in the parent's local space.
-        private Vector2 AnchorReference
+        private Vector2 AnchorReference { get { return ReferenceIn(parent as RectTransform); } }
+
+        private Vector2 ReferenceIn(RectTransform p)
         {
-            get
-            {
-                var p = parent as RectTransform;
-                if (p == null) return Vector2.zero;
-                Rect r = p.rect;
-                return new Vector2(r.x + Mathf.Lerp(m_AnchorMin.x, m_AnchorMax.x, m_Pivot.x) * r.width,
-                                   r.y + Mathf.Lerp(m_AnchorMin.y, m_AnchorMax.y, m_Pivot.y) * r.height);
-            }
+            if (p == null) return Vector2.zero;
+            Rect r = p.rect;
+            return new Vector2(r.x + Mathf.Lerp(m_AnchorMin.x, m_AnchorMax.x, m_Pivot.x) * r.width,
+                               r.y + Mathf.Lerp(m_AnchorMin.y, m_AnchorMax.y, m_Pivot.y) * r.height);
+        }
+
+        // SetParent(parent, false) keeps the anchored position, as in Unity.
+        internal override void OnParentChangedKeepingLocal(Transform oldParent)
+        {
+            Vector2 shift = AnchorReference - ReferenceIn(oldParent as RectTransform);
+            localPosition += new Vector3(shift.x, shift.y, 0f);
         }
 
         public Rect rect
