@@ -158,6 +158,7 @@ namespace UnityEngine.EventSystems
 
         internal static void Press(PointerEventData p, GameObject hit)
         {
+            InputField.PointerPressed(hit);
             p.eligibleForClick = true;
             p.delta = Vector2.zero;
             p.dragging = false;

@@ -40,12 +40,29 @@ namespace UnityEngine.UI
 
         private void Show() { if (m_TextComponent != null) m_TextComponent.text = m_Text; }
 
-        public void ActivateInputField() { if (IsActive() && IsInteractable()) m_Focused = true; }
+        private static InputField s_Focused;
+
+        public void ActivateInputField()
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            if (s_Focused != null && s_Focused != this) s_Focused.DeactivateInputField();
+            m_Focused = true;
+            s_Focused = this;
+        }
+
         public void DeactivateInputField()
         {
             if (!m_Focused) return;
             m_Focused = false;
+            if (s_Focused == this) s_Focused = null;
             m_OnEndEdit.Invoke(m_Text);
+        }
+
+        // A press anywhere else ends the edit, as the EventSystem's change of selection does.
+        internal static void PointerPressed(GameObject pressed)
+        {
+            if (s_Focused != null && (pressed == null || !pressed.transform.IsChildOf(s_Focused.transform)))
+                s_Focused.DeactivateInputField();
         }
 
         // A user's edit (InputSimulator.Type): focus, the new text, then the end of the edit.
@@ -60,6 +77,6 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData) { ActivateInputField(); }
 
-        protected override void OnDisable() { base.OnDisable(); m_Focused = false; }
+        protected override void OnDisable() { base.OnDisable(); m_Focused = false; if (s_Focused == this) s_Focused = null; }
     }
 }
