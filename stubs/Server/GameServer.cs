@@ -37,8 +37,8 @@ public partial class GameServer
     public GameServer(string storePath, string dataFolder)
     {
         this.storePath = storePath;
-        Tables = new GameTables(dataFolder);
         state = Load(storePath);
+        Tables = new GameTables(dataFolder, Json.Obj(state, "uploadedTables"));
         RegisterPlayerHandlers();
         RegisterStoreHandlers();
         RegisterBoxHandlers();
@@ -121,6 +121,11 @@ public partial class GameServer
             catch (ApiError e)
             {
                 return new JsonObject { ["code"] = e.Code, ["status"] = e.Message };
+            }
+            catch (Exception e) when (e is InvalidOperationException || e is FormatException || e is ArgumentException || e is NullReferenceException)
+            {
+                Console.Error.WriteLine($"{endpoint}: {e}");
+                return new JsonObject { ["code"] = 500, ["status"] = endpoint + " failed: " + e.Message };
             }
         }
     }
