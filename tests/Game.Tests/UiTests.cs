@@ -180,4 +180,26 @@ public class UiTests
         Engine.Frame();
         Assert.Equal(100f, rect.rect.height, 3);
     }
+
+    [Fact]
+    public void NameEntryRefusesANameWithSymbolsAndEmptiesTheField()
+    {
+        var canvas = Canvas();
+        var popup = Ui<EnterNamePopup>("EnterName", canvas, Vector2.zero, new Vector2(800f, 600f));
+        var input = Ui<InputField>("NameInput", popup.transform, new Vector2(0f, 100f), new Vector2(600f, 80f));
+        input.textComponent = Ui<Text>("Text", input.transform, Vector2.zero, new Vector2(600f, 80f));
+        var confirm = Ui<Button>("Confirm", popup.transform, new Vector2(0f, -100f), new Vector2(300f, 80f));
+        Set(popup, "input", input);
+        Set(popup, "nameConfirmButton", confirm);
+        input.onEndEdit.AddListener(text => popup.OnEditComplete());
+        confirm.onClick.AddListener(popup.SetPlayerName);
+
+        Run("type NameInput Bad-Name!");
+        Assert.Contains("text Canvas/EnterName/NameInput/Text: \"Bad-Name!\"", Run("show"));
+        Run("click Confirm");
+
+        Assert.Equal("", input.text);
+        Assert.Equal("", input.textComponent.text);
+        Assert.True(confirm.interactable);
+    }
 }
