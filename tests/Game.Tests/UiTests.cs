@@ -202,4 +202,58 @@ public class UiTests
         Assert.Equal("", input.textComponent.text);
         Assert.True(confirm.interactable);
     }
+
+    // The menu: five screens 1000 units apart in a container that a swipe slides (nav index -2..2).
+    static MenuScreenScrollManager Menu(out CanvasGroup[] groups)
+    {
+        var canvas = Canvas();
+        var uiObject = new GameObject("UIManager");
+        uiObject.SetActive(false);
+        var ui = uiObject.AddComponent<UIManager>();
+        Set(ui, "loadingOverlay", new GameObject("Overlay"));
+        ui.enabled = false;
+        uiObject.SetActive(true);
+
+        var container = Ui<MenuScreenScrollManager>("Screens", canvas, Vector2.zero, new Vector2(1080f, 1920f));
+        var screens = new ScreenHandlerBase[5];
+        groups = new CanvasGroup[5];
+        for (int i = 0; i < 5; i++)
+        {
+            screens[i] = Ui<ScreenHandlerBase>("Screen" + (i - 2), container.transform, new Vector2((i - 2) * 1000f, 0f), new Vector2(1080f, 1920f));
+            Set(screens[i], "index", i - 2);
+            groups[i] = screens[i].gameObject.AddComponent<CanvasGroup>();
+            screens[i].gameObject.AddComponent<Image>();
+        }
+        Set(ui, "screens", screens);
+        Set(container, "screens", screens);
+        Set(container, "footerButtons", new FooterButtonHandler[0]);
+        Set(container, "screenAnimCurve", new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f)));
+        container.Setup();
+        Engine.Frame();
+        return container;
+    }
+
+    [Fact]
+    public void LongSwipeSlidesTheMenuToTheNeighbourScreenAndShortOneSnapsBack()
+    {
+        CanvasGroup[] groups;
+        var menu = Menu(out groups);
+
+        Run("drag 900 960 300 960");
+        Engine.RunFrames(20);
+        Assert.Equal(1, UIManager.instance.currentActiveScreen);
+        Assert.Equal(-1000f, menu.transform.localPosition.x, 2);
+        Assert.Equal(new[] { 0f, 0f, 0f, 1f, 0f }, Array.ConvertAll(groups, g => g.alpha));
+
+        // Under 30% of the 1080-px width: back to where it was.
+        Run("drag 300 960 500 960");
+        Engine.RunFrames(20);
+        Assert.Equal(1, UIManager.instance.currentActiveScreen);
+        Assert.Equal(-1000f, menu.transform.localPosition.x, 2);
+
+        Run("drag 200 960 800 960");
+        Engine.RunFrames(20);
+        Assert.Equal(0, UIManager.instance.currentActiveScreen);
+        Assert.Equal(0f, menu.transform.localPosition.x, 2);
+    }
 }
