@@ -256,4 +256,30 @@ public class UiTests
         Assert.Equal(0, UIManager.instance.currentActiveScreen);
         Assert.Equal(0f, menu.transform.localPosition.x, 2);
     }
+
+    [Fact]
+    public void FriendlyBattleModeIsPickedFromTheDropdownList()
+    {
+        var appData = new GameObject("GlobalAppData").AddComponent<GlobalAppData>();
+        foreach (var mode in new[] { "siege", "domination", "conquest" })
+            appData.stringDictionary[mode] = new StringTable { uniqueID = mode, en = char.ToUpper(mode[0]) + mode.Substring(1) };
+        var canvas = Canvas();
+        var popup = Ui<FriendlyBattlePopupHandler>("FriendlyBattle", canvas, Vector2.zero, new Vector2(800f, 1000f));
+        foreach (var field in new[] { "headerTF", "selectionTF", "infoTF", "fightButtonTF" })
+            Set(popup, field, Ui<Text>(field, popup.transform, Vector2.zero, new Vector2(400f, 60f)));
+        var modes = Ui<Dropdown>("MapSelection", popup.transform, new Vector2(0f, 300f), new Vector2(400f, 60f));
+        modes.captionText = Ui<Text>("Label", modes.transform, Vector2.zero, new Vector2(400f, 60f));
+        Set(popup, "mapSelection", modes);
+
+        popup.Initialise();
+        Assert.Equal("Siege", modes.captionText.text);
+
+        Run("click MapSelection");
+        Assert.Contains("button Canvas/FriendlyBattle/MapSelection/Dropdown List/Item 2: Conquest [interactable]", Run("show"));
+        Run("click Item 2: Conquest");
+
+        Assert.Equal("Conquest", modes.captionText.text);
+        Assert.Equal(2, modes.value);
+        Assert.DoesNotContain("Dropdown List", Run("show"));
+    }
 }

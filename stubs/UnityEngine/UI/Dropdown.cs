@@ -1,12 +1,14 @@
 // Stand-in for Unity's UnityEngine.UI.Dropdown: its options, the chosen value and the caption that
-// shows it; no list is drawn.
+// shows it. A click opens the list as a child "Dropdown List" of buttons "Item N: text" below it;
+// a click on one chooses it and closes the list.
 using System;
 using System.Collections.Generic;
+using UnityEngine.EventSystems;
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
-    public class Dropdown : Selectable
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class OptionData
@@ -57,5 +59,42 @@ namespace UnityEngine.UI
         }
 
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
+
+        private GameObject m_List;
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable()) Show();
+        }
+
+        public void Show()
+        {
+            if (m_List != null) return;
+            Rect r = ((RectTransform)transform).rect;
+            m_List = new GameObject("Dropdown List", typeof(RectTransform));
+            m_List.transform.SetParent(transform, false);
+            for (int i = 0; i < m_Options.Count; i++)
+            {
+                var item = new GameObject("Item " + i + ": " + m_Options[i].text, typeof(RectTransform));
+                var rt = (RectTransform)item.transform;
+                rt.SetParent(m_List.transform, false);
+                rt.sizeDelta = new Vector2(r.width, r.height);
+                rt.anchoredPosition = new Vector2(0f, -(i + 1) * r.height);
+                item.AddComponent<Image>();
+                int index = i;
+                item.AddComponent<Button>().onClick.AddListener(() => { value = index; Hide(); });
+                var label = new GameObject("Item Label", typeof(RectTransform));
+                label.transform.SetParent(item.transform, false);
+                label.AddComponent<Text>().text = m_Options[i].text;
+            }
+        }
+
+        public void Hide()
+        {
+            if (m_List == null) return;
+            m_List.SetActive(false);
+            Destroy(m_List);
+            m_List = null;
+        }
     }
 }
