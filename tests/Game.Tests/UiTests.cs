@@ -282,4 +282,29 @@ public class UiTests
         Assert.Equal(2, modes.value);
         Assert.DoesNotContain("Dropdown List", Run("show"));
     }
+
+    [Fact]
+    public void TutorialStageLocksTheCardListScrollUntilItEnds()
+    {
+        var canvas = Canvas();
+        var scroller = Ui<ScrollRectEx>("CardList", canvas, Vector2.zero, new Vector2(1080f, 1000f));
+        scroller.gameObject.AddComponent<Image>();
+        scroller.content = Ui<Image>("Content", scroller.transform, Vector2.zero, new Vector2(1080f, 3000f)).rectTransform;
+        scroller.horizontal = false;
+        scroller.verticalNormalizedPosition = 1f;
+        var stageObject = new GameObject("Stage");
+        stageObject.SetActive(false);
+        var stage = stageObject.AddComponent<TutorialStageHandler>();
+        Set(stage, "scrollerToBlock", scroller);
+        stageObject.SetActive(true);
+
+        Run("drag 540 700 540 1300");
+        Assert.Equal(1f, scroller.verticalNormalizedPosition, 3);
+
+        stageObject.SetActive(false);
+        // The list follows the finger from where the drag began (after the first 100-px step):
+        // 500 of the 2000 units the content overhangs.
+        Run("drag 540 700 540 1300");
+        Assert.Equal(0.75f, scroller.verticalNormalizedPosition, 3);
+    }
 }
