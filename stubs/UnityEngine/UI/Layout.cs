@@ -36,11 +36,11 @@ namespace UnityEngine.UI
     }
 
     public interface ILayoutSelfController : ILayoutController { }
-    public interface ILayoutGroup : ILayoutController { }
 
     public static class LayoutUtility
     {
-        private static float Get(RectTransform rect, int axis, bool preferred)
+        // The largest preferred size of the enabled layout elements, never below their minimum.
+        public static float GetPreferredSize(RectTransform rect, int axis)
         {
             float v = 0f;
             if (rect == null) return v;
@@ -49,13 +49,10 @@ namespace UnityEngine.UI
                 var b = e as Behaviour;
                 if (b != null && !b.isActiveAndEnabled) continue;
                 float min = axis == 0 ? e.minWidth : e.minHeight;
-                v = Mathf.Max(v, preferred ? Mathf.Max(min, axis == 0 ? e.preferredWidth : e.preferredHeight) : min);
+                v = Mathf.Max(v, Mathf.Max(min, axis == 0 ? e.preferredWidth : e.preferredHeight));
             }
             return v;
         }
-
-        public static float GetMinSize(RectTransform rect, int axis) { return Get(rect, axis, false); }
-        public static float GetPreferredSize(RectTransform rect, int axis) { return Get(rect, axis, true); }
     }
 
     public static class LayoutRebuilder
@@ -109,7 +106,7 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public abstract class LayoutGroup : UIBehaviour, ILayoutElement, ILayoutGroup
+    public abstract class LayoutGroup : UIBehaviour, ILayoutElement, ILayoutController
     {
         public RectOffset padding = new RectOffset();
         public TextAnchor childAlignment = TextAnchor.UpperLeft;

@@ -1,23 +1,16 @@
 // Stand-in for Unity's UnityEngine.UI.ScrollRect: the content's place inside the viewport as a
 // normalized position (0 = left/bottom, 1 = right/top), moved by code or by pointer drags and kept
 // inside the viewport (clamped movement, no inertia).
-using System;
 using UnityEngine.EventSystems;
-using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
-    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler
     {
-        [Serializable]
-        public class ScrollRectEvent : UnityEvent<Vector2> { }
-
         public RectTransform content;
         public RectTransform viewport;
         public bool horizontal = true;
         public bool vertical = true;
-        [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
-        public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         private Vector2 dragStartContent, dragStartPointer;
 
@@ -54,10 +47,8 @@ namespace UnityEngine.UI
             Vector3 world = View.TransformPoint(inView) - View.TransformPoint(Vector3.zero);
             Vector3 local = content.parent != null ? content.parent.InverseTransformPoint(world + content.parent.position) : world;
             content.anchoredPosition += new Vector2(local.x, local.y);
-            m_OnValueChanged.Invoke(normalizedPosition);
         }
 
-        public float horizontalNormalizedPosition { get { return Get(0); } set { Set(0, value); } }
         public float verticalNormalizedPosition { get { return Get(1); } set { Set(1, value); } }
         public Vector2 normalizedPosition
         {
@@ -88,9 +79,6 @@ namespace UnityEngine.UI
             content.anchoredPosition = new Vector2(horizontal ? start.x + d.x : start.x, vertical ? start.y + d.y : start.y);
             if (horizontal) Set(0, Mathf.Clamp01(Get(0)));
             if (vertical) Set(1, Mathf.Clamp01(Get(1)));
-            m_OnValueChanged.Invoke(normalizedPosition);
         }
-
-        public virtual void OnEndDrag(PointerEventData eventData) { }
     }
 }
