@@ -307,4 +307,37 @@ public class UiTests
         Run("drag 540 700 540 1300");
         Assert.Equal(0.75f, scroller.verticalNormalizedPosition, 3);
     }
+
+    [Fact]
+    public void TapOnTheMapGivesItsWorldPointAndADragPansTheMap()
+    {
+        var cam = new GameObject("Main Camera").AddComponent<Camera>();
+        cam.tag = "MainCamera";
+        cam.orthographic = true;
+        cam.orthographicSize = 10f;
+        cam.transform.position = new Vector3(0f, 0f, -10f);
+        var ground = new GameObject("Map");
+        ground.layer = LayerMask.NameToLayer("Ground");
+        ground.AddComponent<BoxCollider>().size = new Vector3(40f, 40f, 1f);
+        new GameObject("CardDrag").AddComponent<CardDragHandler>();
+        var inputObject = new GameObject("Input");
+        inputObject.SetActive(false);
+        var input = inputObject.AddComponent<InputHandler>();
+        input.UnitDropHandle = new GameObject("DropHandle");
+        input.LayerMask = 1 << ground.layer;
+        inputObject.SetActive(true);
+        var clicks = new System.Collections.Generic.List<Vector2>();
+        input.OnClicked += p => clicks.Add(new Vector2(p.x.AsFloat(), p.y.AsFloat()));
+        Engine.Frame();
+
+        // Three quarters across and up the screen is x 2.8125, y 5 of the 11.25 x 20 view.
+        Run("drag 810 1440 810 1740");
+
+        Assert.Single(clicks);
+        Assert.Equal(2.8125f, clicks[0].x, 3);
+        Assert.Equal(5f, clicks[0].y, 3);
+        // Each of the 6 steps moved the pointer 50 px up; the last held frame's pan is the reverse.
+        Assert.Equal(-50f, input.DeltaDrag.y, 3);
+        Assert.False(input.IsMapDragging);
+    }
 }
