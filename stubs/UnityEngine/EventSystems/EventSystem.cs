@@ -2,7 +2,6 @@
 // state of Input is turned into pointer events (down, up, click, drag, drop) for the UI object under
 // the pointer, found by a raycast over the RectTransforms of the canvases, top-most first, else
 // by the 2D and 3D physics stand-ins through the main camera.
-using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
 
@@ -13,24 +12,16 @@ namespace UnityEngine.EventSystems
         private static EventSystem s_Current;
         public static EventSystem current { get { return s_Current != null && s_Current.isActiveAndEnabled ? s_Current : null; } set { s_Current = value; } }
 
-        public int pixelDragThreshold = 10;
+        // Pixels the pointer moves before a press becomes a drag (Unity's default).
+        private const float DragThreshold = 10f;
 
         protected override void OnEnable() { base.OnEnable(); s_Current = this; }
 
         private static PointerEventData pointer;
 
-        public bool IsPointerOverGameObject()
-        {
-            var hits = new List<RaycastResult>();
-            Raycast(Input.mousePosition, hits);
-            return hits.Count > 0;
-        }
-
         // Every UI object under the pointer, the top-most first: later canvases by sortingOrder,
         // then later in the hierarchy (last sibling, deeper first). An object counts when it has
         // an enabled Graphic with raycastTarget, or an enabled event handler.
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) { Raycast(eventData.position, raycastResults); }
-
         internal static void Raycast(Vector2 position, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
@@ -133,7 +124,7 @@ namespace UnityEngine.EventSystems
             if (pressed) Press(pointer, hit);
             if (pointer.pointerDrag != null && Input.GetMouseButton(0) && !pressed)
             {
-                if (!pointer.dragging && (pos - pointer.pressPosition).sqrMagnitude >= Sq(current != null ? current.pixelDragThreshold : 10))
+                if (!pointer.dragging && (pos - pointer.pressPosition).sqrMagnitude >= DragThreshold * DragThreshold)
                 {
                     ExecuteEvents.Execute(pointer.pointerDrag, pointer, ExecuteEvents.beginDragHandler);
                     pointer.dragging = true;
@@ -153,8 +144,6 @@ namespace UnityEngine.EventSystems
                 pointer = null;
             }
         }
-
-        private static float Sq(float v) { return v * v; }
 
         internal static void Press(PointerEventData p, GameObject hit)
         {
