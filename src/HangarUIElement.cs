@@ -64,9 +64,7 @@ public class HangarUIElement : MonoBehaviour
 
   private void HandleMinionAmountChanged(int newAmount)
   {
-    // Sets "HangarFill", while the initial setup above sets "FillSlots"; the amount passed in is
-    // not used.
-    HangarSlotAnimator.SetInteger("HangarFill", TargetEntity.Model.MinionsInHangar);
+    HangarSlotAnimator.SetInteger("FilledSlots", TargetEntity.Model.MinionsInHangar);
   }
 
   void Update()
