@@ -1,6 +1,6 @@
-// Not Unity API: how the host's typed lines and the tests set the state that Input and Screen
-// report. A change is seen by the game from the next frame on (Engine.BeforeUpdate), when the
-// EventSystem stand-in also turns the mouse state into pointer events.
+// Not Unity API: how the host's typed lines and the tests set the state that Input reports. A
+// change is seen by the game from the next frame on (Engine.BeforeUpdate), when the EventSystem
+// stand-in also turns the mouse state into pointer events.
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -11,7 +11,6 @@ namespace UnityEngine
         public static void SetMousePosition(Vector2 position) { Input.mouse = new Vector3(position.x, position.y, 0f); }
         public static void SetMouseButton(int button, bool held) { SetKey(KeyCode.Mouse0 + button, held); }
         public static void SetKey(KeyCode key, bool held) { if (held) Input.held.Add(key); else Input.held.Remove(key); }
-        public static void SetScreenSize(int width, int height) { Screen.w = width; Screen.h = height; }
 
         // A tap on the object: pointer down, up and click go to its handlers (or its parents'), as the
         // EventSystem would send them, without a raycast. The pointer stands at the object's centre.

@@ -1,5 +1,5 @@
-// Stand-in for Unity's Screen and Resolution: a phone screen whose size the host (or a test) sets
-// through InputSimulator.SetScreenSize; the game may change it with SetResolution.
+// Stand-in for Unity's Screen and Resolution: a 1080 x 1920 phone screen (again after Engine.Reset);
+// the game may change it with SetResolution.
 namespace UnityEngine
 {
     public struct Resolution
