@@ -189,18 +189,25 @@ public class SyncAndNetTests
         Assert.Equal(expected.Next(2, 10000), randomizer.GetInt(2, 10000));
     }
 
-    static EntityControlBehaviour_LooseHealth DrainingUnit(int maxHealth, FP lifeTime, out EntityModel model)
+    static EntityModel Unit(int maxHealth, FP lifeTime)
     {
         GameManager.IsSinglePlayer = true;
         var go = new GameObject("Unit");
+        go.AddComponent<PhotonView>();
         var entity = go.AddComponent<Entity>();
-        model = entity.Model = go.AddComponent<EntityModel>();
+        EntityModel model = entity.Model = go.AddComponent<EntityModel>();
         model.RootObject = go;
         model.IsGhost = false;
         model.GenericData = new SerializableDataCollection { SerializedDataFields = new List<SerializableDataCollection.SerializableDataFieldEntry>() };
         model.Setup(new EntityConfig { MaxHealth = maxHealth, LifeTime = lifeTime, UnitType = UnitType.Ground }, null);
-        var drain = go.AddComponent<EntityControlBehaviour_LooseHealth>();
-        drain.Initialize(model, go.AddComponent<EntityController>());
+        return model;
+    }
+
+    static EntityControlBehaviour_LooseHealth DrainingUnit(int maxHealth, FP lifeTime, out EntityModel model)
+    {
+        model = Unit(maxHealth, lifeTime);
+        var drain = model.gameObject.AddComponent<EntityControlBehaviour_LooseHealth>();
+        drain.Initialize(model, model.gameObject.AddComponent<EntityController>());
         Engine.Frame();
         return drain;
     }
@@ -221,5 +228,28 @@ public class SyncAndNetTests
         var endless = DrainingUnit(100, 0, out model);
         endless.HandleUpdate();
         Assert.Equal(100f, model.CurrentHealth.AsFloat());
+    }
+
+    [Fact]
+    public void ViewIdsComeFromTheSharedSeedWithoutRepeatsAndAreFreedOnKill()
+    {
+        GameManager.IsSinglePlayer = true;
+        new GameObject("Randomizer").AddComponent<SeededRandomizer>().CreateAndSyncSeed();
+        PhotonViewIdGenerator.Setup(2, 5);
+        var units = new List<Entity>();
+        for (int i = 0; i < 3; i++)
+        {
+            units.Add(Unit(10, 0).OwnEntity);
+            units[i].AssignID();
+        }
+        var ids = units.ConvertAll(u => u.photonView.viewID);
+        ids.Sort();
+        Assert.Equal(new[] { 2, 3, 4 }, ids);
+
+        int freed = units[1].photonView.viewID;
+        units[1].Model.Kill();
+        Entity next = Unit(10, 0).OwnEntity;
+        next.AssignID();
+        Assert.Equal(freed, next.photonView.viewID);
     }
 }
