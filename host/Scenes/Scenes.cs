@@ -1,11 +1,17 @@
-// The scene and prefab builders: the Unity player's scenes, built in code (filled by a later task).
+// The scene and prefab builders: the Unity player's scenes, built in code, in the order of the build.
 using UnityEngine;
 
 public static class Scenes
 {
+	/// <summary>The tutorial missions' match scene (missionData scene); the match's objects come with the match job.</summary>
+	public const string TutorialMatch = "TutorialMatch";
+
 	/// <summary>Registers every scene builder (Engine.RegisterScene, first the splash scene) and prefab builder
 	/// (Engine.RegisterPrefab) with the engine.</summary>
 	public static void RegisterAll()
 	{
+		Engine.RegisterScene(SplashScene.Name, SplashScene.Build);
+		Engine.RegisterScene(IntroScene.Name, IntroScene.Build);
+		Engine.RegisterScene(TutorialMatch, () => { });
 	}
 }

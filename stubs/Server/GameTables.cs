@@ -1,4 +1,4 @@
-// Part of the game's server stand-in: the game's data tables (data/<table>.json) that the server
+// Part of the game's server stand-in: the game's data tables (data/gamedata/<table>.json) that the server
 // reads, with the built-in values used when a table or field is missing, all in this file.
 using System.Text.Json.Nodes;
 
@@ -39,21 +39,22 @@ public class GameTables
         tables.Remove(name);
     }
 
-    /// <summary>The data/ folder found upwards from the current and the program's directory.</summary>
+    /// <summary>The game data bundle's folder (data/gamedata, where the client's GameDataLoader reads the tables),
+    /// found upwards from the current and the program's directory.</summary>
     public static string FindDataFolder()
     {
         foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
         {
             for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
             {
-                string candidate = Path.Combine(dir.FullName, "data");
+                string candidate = Path.Combine(dir.FullName, "data", "gamedata");
                 if (Directory.Exists(candidate)) return candidate;
             }
         }
         return null;
     }
 
-    /// <summary>The rows of data/&lt;name&gt;.json: a JSON array of objects, or the first array in a JSON object.</summary>
+    /// <summary>The rows of /// <summary>The rows of data/&lt;name&gt;.jsonlt;name/// <summary>The rows of data/&lt;name&gt;.jsongt;.json in the tables folder: a JSON array of objects, or the first array in a JSON object.</summary>
     public List<JsonObject> Rows(string name)
     {
         if (tables.TryGetValue(name, out var rows)) return rows;

@@ -1,6 +1,6 @@
 // The game's server stand-in (not the real game server): `dotnet run --project stubs/Server [-- --port N]`.
 // Settings: --port / ALMELIA_SERVER_PORT (default 5080), --store / ALMELIA_SERVER_STORE (the players'
-// JSON file), --data / ALMELIA_SERVER_DATA (the game's data tables, default the data/ folder found upwards).
+// JSON file), --data / ALMELIA_SERVER_DATA (the game's data tables, default the data/gamedata folder found upwards).
 namespace AlmeliaServer;
 
 public static class Program

@@ -1,0 +1,121 @@
+// IntroScene, the main menu: UIManager with its screens (store, deck, fight, clan, replay) in the scrolling
+// container, the header, the footer's navigation buttons, the popups and overlays; the name entry popup and the
+// closing tutorial line for a player without a name. Fields that only later jobs read are filled by Wire.
+using UnityEngine;
+using UnityEngine.UI;
+using static SceneBuilder;
+
+public static class IntroScene
+{
+	public const string Name = "IntroScene";
+
+	/// <summary>Navigation index of each screen, in the canvas group order (index + 2) the scroll manager uses.</summary>
+	static readonly string[] ScreenNames = { "Store", "Deck", "Fight", "Clan", "Replay" };
+
+	public static void Build()
+	{
+		Camera backgroundCamera = Add<Camera>("BackgroundCamera");
+		Camera mainCamera = Add<Camera>("Main Camera");
+		mainCamera.tag = "MainCamera";
+
+		RectTransform canvas = Canvas("MenuCanvas");
+		UIManager ui = canvas.gameObject.AddComponent<UIManager>();
+		Set(ui, "BackgroundCamera", backgroundCamera);
+		Set(ui, "MainCamera", mainCamera);
+		Set(ui, "RectMast", canvas.gameObject.AddComponent<RectMask2D>());
+
+		MenuScreenScrollManager navigation = Add<MenuScreenScrollManager>("Screens", canvas, false);
+		ScreenHandlerBase[] screens =
+		{
+			Screen<StoreScreenHandler>(navigation, -2),
+			Screen<DeckScreenHandler>(navigation, -1),
+			Screen<FightScreenHandler>(navigation, 0),
+			Screen<ClanScreenHandler>(navigation, 1),
+			Screen<ReplayScreenHandler>(navigation, 2),
+		};
+		Set(navigation, "screens", screens);
+		Set(ui, "screens", screens);
+		Set(ui, "screenNavigationManager", navigation);
+
+		ProfileInfoHandler profile = Add<ProfileInfoHandler>("Profile", screens[2].transform);
+		Set(profile, "nameTF", Text("Name", profile.transform));
+		Set(profile, "trophiesCountTF", Text("Trophies", profile.transform));
+		Set(profile, "clanNameTF", Text("Clan", profile.transform));
+		Set(profile, "clanEmblemHolder", Add<Image>("ClanEmblem", profile.transform));
+		Set(screens[2], "profileDisplay", profile);
+		Set(screens[2], "arenaNameTF", Text("Arena", screens[2].transform));
+
+		HeaderHandler header = Add<HeaderHandler>("Header", canvas, false);
+		XPDisplayHandler xp = Add<XPDisplayHandler>("XP", header.transform);
+		Set(xp, "lvlTF", Text("Level", xp.transform));
+		Set(xp, "xpTF", Text("Points", xp.transform));
+		Set(xp, "xpFillBar", Add<Image>("Bar", xp.transform));
+		Set(header, "xpDisplay", xp);
+		Set(header, "scDisplay", Stat("Coins", header.transform));
+		Set(header, "hcDisplay", Stat("Gems", header.transform));
+		Set(header, "canvas", canvas);
+		Set(ui, "headerInstance", header);
+
+		GameObject footer = Object("Footer", canvas, false);
+		FooterButtonHandler[] footerButtons = new FooterButtonHandler[ScreenNames.Length];
+		for (int i = 0; i < ScreenNames.Length; i++)
+		{
+			int index = i - 2;
+			footerButtons[i] = Button(ScreenNames[i] + "Button", footer.transform, () => ui.OnButtonPressed(index), ScreenNames[i])
+				.gameObject.AddComponent<FooterButtonHandler>();
+			Set(footerButtons[i], "animations", new Animator[0]);
+		}
+		Set(navigation, "footerButtons", footerButtons);
+		Set(ui, "footer", footer);
+		Set(ui, "FooterBlocker", Object("FooterBlocker", canvas, false));
+
+		PopupManager popups = Add<PopupManager>("Popups", canvas);
+		Set(popups, "overlay", Object("Overlay", popups.transform, false));
+		PopupMessageHandler message = Add<PopupMessageHandler>("MessagePopup", popups.transform, false);
+		Set(message, "headerTF", Text("Header", message.transform));
+		Set(message, "bodyTF", Text("Body", message.transform));
+		Button("OK", message.transform, () => message.OnClick(true), "OK");
+		Set(message, "cancelButton", Button("Cancel", message.transform, () => message.OnClick(false), "Cancel"));
+		Set(popups, "messagePopup", message);
+		Set(ui, "popupManager", popups);
+
+		EnterNamePopup namePopup = Add<EnterNamePopup>("EnterNamePopup", canvas, false);
+		InputField input = Add<InputField>("NameInput", namePopup.transform);
+		input.textComponent = Text("Text", input.transform);
+		input.onEndEdit.AddListener(text => namePopup.OnEditComplete());
+		Set(namePopup, "input", input);
+		Set(namePopup, "nameConfirmButton", Button("Confirm", namePopup.transform, namePopup.SetPlayerName, "OK"));
+		Set(ui, "usernameEntryPopup", namePopup);
+
+		TalkingHeadUIPopupHandler talkingHead = Add<TalkingHeadUIPopupHandler>("TalkingHead", canvas, false);
+		TutorialDialogueBoxHandler dialogueBox = Add<TutorialDialogueBoxHandler>("DialogueBox", talkingHead.transform);
+		Set(dialogueBox, "messageTF", Text("Message", dialogueBox.transform));
+		Set(talkingHead, "dialogueBox", dialogueBox);
+		Set(talkingHead, "closeVolume", Button("Continue", talkingHead.transform, () => talkingHead.ClosePopup()).gameObject);
+		Set(ui, "endOfNUFTalkingHead", talkingHead);
+
+		RaycastBlockerHandler blocker = Add<RaycastBlockerHandler>("RaycastBlocker", canvas, false);
+		blocker.LoadingSpinner = Object("Spinner", blocker.transform);
+		Set(ui, "RaycastBlocker", blocker);
+		Set(ui, "loadingOverlay", Object("LoadingOverlay", canvas));
+
+		Wire(ui, 2);
+		Wire(header, 1);
+		foreach (ScreenHandlerBase screen in screens) Wire(screen, 2);
+	}
+
+	static T Screen<T>(MenuScreenScrollManager navigation, int index) where T : ScreenHandlerBase
+	{
+		T screen = Add<T>(ScreenNames[index + 2] + "Screen", navigation.transform);
+		screen.gameObject.AddComponent<CanvasGroup>();
+		Set(screen, "index", index);
+		return screen;
+	}
+
+	static StatHandler Stat(string name, Transform parent)
+	{
+		StatHandler stat = Add<StatHandler>(name, parent);
+		Set(stat, "textField", Text("Amount", stat.transform));
+		return stat;
+	}
+}

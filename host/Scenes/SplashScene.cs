@@ -1,0 +1,37 @@
+// The splash scene, the first of the build: the objects that stay across scenes (GlobalAppData with its
+// GameDataLoader, BackendManager and GameManager, NetLauncher, SoundManager, LuckyBoxProvider, the achievement
+// data collector) and the splash UI, whose SplashScreenHandler loads the data, logs in and picks the next scene.
+using UnityEngine;
+using UnityEngine.UI;
+using static SceneBuilder;
+
+public static class SplashScene
+{
+	public const string Name = "SplashScene";
+
+	public static void Build()
+	{
+		GlobalAppData appData = Add<GlobalAppData>("GlobalAppData");
+		Set(appData, "dataLoader", appData.gameObject.AddComponent<GameDataLoader>());
+		// Switched on by GlobalAppData once the tables are ready.
+		Set(appData, "onlineServices", Add<BackendManager>("BackendManager", null, false));
+		Add<GameManager>("GameManager", appData.transform);
+		Add<NetLauncher>("NetLauncher");
+		SoundManager sound = Add<SoundManager>("SoundManager");
+		Set(sound, "MenuBackgroundMusic", sound.gameObject.AddComponent<AudioSource>());
+		Add<LuckyBoxProvider>("LuckyBoxProvider");
+		Add<AchievementDataCollectorHandler>("AchievementDataCollector");
+
+		RectTransform canvas = Canvas("SplashCanvas");
+		SplashScreenHandler splash = canvas.gameObject.AddComponent<SplashScreenHandler>();
+		Set(splash, "gameVersionTF", Text("Version", canvas));
+		Set(splash, "playerIDTF", Text("PlayerID", canvas));
+
+		SystemPopup popup = Add<SystemPopup>("ErrorPopup", canvas, false);
+		Set(popup, "headerTF", Text("Header", popup.transform));
+		Set(popup, "bodyTF", Text("Body", popup.transform));
+		Set(popup, "confirmBtn", Button("OK", popup.transform, popup.OnOK, "OK"));
+		Set(popup, "cancelBtn", Button("Cancel", popup.transform, null, "Cancel"));
+		Set(splash, "popupWindow", popup);
+	}
+}
