@@ -51,7 +51,7 @@ public static class InputCommands
 
 	static IEnumerable<string> ShowUi()
 	{
-		foreach (var t in ActiveTransforms())
+		foreach (var t in ActiveTransforms().Where(Visible))
 		{
 			var text = t.GetComponent<Text>();
 			if (text != null && text.isActiveAndEnabled) yield return "text " + PathOf(t) + ": \"" + text.text + "\"";
@@ -59,6 +59,17 @@ public static class InputCommands
 			if (button != null && button.isActiveAndEnabled)
 				yield return "button " + PathOf(t) + (button.IsInteractable() ? " [interactable]" : " [not interactable]");
 		}
+	}
+
+	/// <summary>False under a canvas group that is faded out (alpha 0), as the menu hides its screens off view.</summary>
+	static bool Visible(Transform t)
+	{
+		for (; t != null; t = t.parent)
+		{
+			var group = t.GetComponent<CanvasGroup>();
+			if (group != null && group.alpha <= 0f) return false;
+		}
+		return true;
 	}
 
 	/// <summary>The active object whose path is PATH or ends with it; prints why when there is none or more than one.</summary>

@@ -18,6 +18,11 @@ public static class IntroScene
 		Camera mainCamera = Add<Camera>("Main Camera");
 		mainCamera.tag = "MainCamera";
 
+		GlobalColors colors = Add<GlobalColors>("GlobalColors");
+		colors.blockedColor = Color.red;
+		colors.heroUnitColor = new Color(1f, 0.5f, 0f);
+		colors.rarityColors = new[] { Color.white, new Color(0f, 0.4f, 1f), new Color(0.6f, 0f, 0.8f), new Color(1f, 0.8f, 0f) };
+
 		RectTransform canvas = Canvas("MenuCanvas");
 		UIManager ui = canvas.gameObject.AddComponent<UIManager>();
 		Set(ui, "BackgroundCamera", backgroundCamera);
@@ -44,6 +49,25 @@ public static class IntroScene
 		Set(profile, "clanEmblemHolder", Add<Image>("ClanEmblem", profile.transform));
 		Set(screens[2], "profileDisplay", profile);
 		Set(screens[2], "arenaNameTF", Text("Arena", screens[2].transform));
+		// The fight screen's four box slots.
+		LootboxInventoryHandler boxes = Add<LootboxInventoryHandler>("LootBoxes", screens[2].transform);
+		LootBoxUnlockDisplay[] slots = new LootBoxUnlockDisplay[4];
+		for (int i = 0; i < slots.Length; i++)
+		{
+			slots[i] = Add<LootBoxUnlockDisplay>("Slot" + (i + 1), boxes.transform);
+			Wire(slots[i], 2);
+		}
+		Set(boxes, "inventory", slots);
+		Set(screens[2], "lootBoxInventory", boxes);
+		// The store's card: its currency icons stand in the order of CurrencyType.
+		Engine.RegisterPrefab("Scene/StoreCard", () =>
+		{
+			StoreCardHandler card = Object("StoreCard", null, true, true).AddComponent<StoreCardHandler>();
+			Set(card, "currencyIcons", new[] { Add<Image>("Coin", card.transform), Add<Image>("Gem", card.transform) });
+			Wire(card, 2);
+			return card.gameObject;
+		});
+		Set(screens[0], "UnitCardPrefab", Resources.Load<StoreCardHandler>("Scene/StoreCard"));
 
 		HeaderHandler header = Add<HeaderHandler>("Header", canvas, false);
 		XPDisplayHandler xp = Add<XPDisplayHandler>("XP", header.transform);
@@ -101,7 +125,7 @@ public static class IntroScene
 
 		Wire(ui, 2);
 		Wire(header, 1);
-		foreach (ScreenHandlerBase screen in screens) Wire(screen, 2);
+		foreach (ScreenHandlerBase screen in screens) Wire(screen, 4);
 	}
 
 	static T Screen<T>(MenuScreenScrollManager navigation, int index) where T : ScreenHandlerBase

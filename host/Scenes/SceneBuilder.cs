@@ -1,6 +1,5 @@
 // The scene builders' tools: objects, UI elements and the inspector's part (setting serialized fields).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -23,9 +22,9 @@ public static class SceneBuilder
 	}
 
 	/// <summary>A new object under parent (a root when parent is null), with a RectTransform under a UI parent.</summary>
-	public static GameObject Object(string name, Transform parent = null, bool active = true)
+	public static GameObject Object(string name, Transform parent = null, bool active = true, bool ui = false)
 	{
-		GameObject go = parent is RectTransform ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+		GameObject go = ui || parent is RectTransform ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
 		if (parent != null) go.transform.SetParent(parent, false);
 		go.SetActive(active);
 		return go;
@@ -61,10 +60,10 @@ public static class SceneBuilder
 		return button;
 	}
 
-	/// <summary>Fills the unset reference fields of one of the game's components as its inspector holds them: a
-	/// field of a GameObject or component type gets a child object named after the field (inactive for popups),
-	/// whose game components are filled the same way down to depth more levels; lists and arrays of objects start
-	/// empty. Fields set before are kept.</summary>
+	/// <summary>Fills the unset fields of one of the game's components as its inspector holds them: a field of a
+	/// GameObject or component type gets a child object named after the field (inactive for popups; for a prefab, an
+	/// object outside the scene, registered as a prefab), whose game components are filled the same way down to depth
+	/// more levels; an asset field gets a blank asset; lists and arrays start empty. Fields set before are kept.</summary>
 	public static void Wire(Component component, int depth)
 	{
 		for (Type type = component.GetType(); type != null && type.Assembly == typeof(GlobalAppData).Assembly; type = type.BaseType)
@@ -75,23 +74,40 @@ public static class SceneBuilder
 				Type fieldType = field.FieldType;
 				object value = field.GetValue(component);
 				if (value is UnityEngine.Object unityObject ? unityObject != null : value != null) continue;
-				if (fieldType.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(fieldType.GetElementType()))
+				if (fieldType.IsArray)
 					field.SetValue(component, Array.CreateInstance(fieldType.GetElementType(), 0));
 				else if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>))
 					field.SetValue(component, Activator.CreateInstance(fieldType));
-				else if (fieldType == typeof(GameObject) || fieldType == typeof(Transform) || fieldType == typeof(RectTransform))
-				{
-					GameObject child = Object(field.Name, component.transform, !IsPopup(field));
-					field.SetValue(component, fieldType == typeof(GameObject) ? (object)child : child.transform);
-				}
-				else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract)
-				{
-					Component child = Object(field.Name, component.transform, !IsPopup(field)).AddComponent(fieldType);
-					field.SetValue(component, child);
-					if (depth > 0 && fieldType.Assembly == typeof(GlobalAppData).Assembly) Wire(child, depth - 1);
-				}
+				else if (fieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract)
+					field.SetValue(component, Reference(component, field, depth));
+				else if (typeof(ScriptableObject).IsAssignableFrom(fieldType) && !fieldType.IsAbstract)
+					field.SetValue(component, ScriptableObject.CreateInstance(fieldType));
 			}
 		}
+	}
+
+	static int prefabCount;
+
+	static object Reference(Component owner, FieldInfo field, int depth)
+	{
+		Type fieldType = field.FieldType;
+		Func<Transform, GameObject> make = parent =>
+		{
+			GameObject go = Object(field.Name, parent, !IsPopup(field), fieldType == typeof(RectTransform));
+			if (typeof(Transform).IsAssignableFrom(fieldType) || fieldType == typeof(GameObject)) return go;
+			Component child = go.AddComponent(fieldType);
+			if (depth > 0 && fieldType.Assembly == typeof(GlobalAppData).Assembly) Wire(child, depth - 1);
+			return go;
+		};
+		GameObject made;
+		if (field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+		{
+			string path = "Scene/" + owner.GetType().Name + "/" + field.Name + "/" + ++prefabCount;
+			Engine.RegisterPrefab(path, () => make(null));
+			made = Resources.Load<GameObject>(path);
+		}
+		else made = make(owner.transform);
+		return fieldType == typeof(GameObject) ? (object)made : made.GetComponent(fieldType);
 	}
 
 	static bool IsPopup(FieldInfo field)

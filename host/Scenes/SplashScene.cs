@@ -1,6 +1,6 @@
 // The splash scene, the first of the build: the objects that stay across scenes (GlobalAppData with its
 // GameDataLoader, BackendManager and GameManager, NetLauncher, SoundManager, LuckyBoxProvider, the achievement
-// data collector) and the splash UI, whose SplashScreenHandler loads the data, logs in and picks the next scene.
+// and player data collectors) and the splash UI, whose SplashScreenHandler loads the data, logs in and picks the next scene.
 using UnityEngine;
 using UnityEngine.UI;
 using static SceneBuilder;
@@ -21,6 +21,7 @@ public static class SplashScene
 		Set(sound, "MenuBackgroundMusic", sound.gameObject.AddComponent<AudioSource>());
 		Add<LuckyBoxProvider>("LuckyBoxProvider");
 		Add<AchievementDataCollectorHandler>("AchievementDataCollector");
+		Add<PlayerDataCollectorHandler>("PlayerDataCollector");
 
 		RectTransform canvas = Canvas("SplashCanvas");
 		SplashScreenHandler splash = canvas.gameObject.AddComponent<SplashScreenHandler>();

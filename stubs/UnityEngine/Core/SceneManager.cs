@@ -26,6 +26,7 @@ namespace UnityEngine
         {
             SceneManager.ClearHandlers();
             scenes.Clear(); loadedScenes.Clear(); sceneBuilders.Clear(); sceneOps.Clear();
+            foreach (var bundle in bundles.ToArray()) bundle.Unload(false);
             prefabBuilders.Clear(); prefabs.Clear(); bundles.Clear();
             buildingScene = null;
             dontDestroyScene = NewScene("DontDestroyOnLoad", -1).handle;
