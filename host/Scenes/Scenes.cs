@@ -13,5 +13,9 @@ public static class Scenes
 		Engine.RegisterScene(SplashScene.Name, SplashScene.Build);
 		Engine.RegisterScene(IntroScene.Name, IntroScene.Build);
 		Engine.RegisterScene(TutorialMatch, () => { });
+		Engine.RegisterScene(LoadToMatchScene.Name, LoadToMatchScene.Build);
+		Engine.RegisterScene(ReturnFromMatchScene.Name, ReturnFromMatchScene.Build);
+		Engine.RegisterScene(MissionMapScene.Name, MissionMapScene.Build);
+		Engine.RegisterScene(LuckyBoxScene.Name, LuckyBoxScene.Build);
 	}
 }

@@ -136,6 +136,7 @@ public partial class GameServer
         if (bundle == null) throw new ApiError(404, "Unknown bundle " + id);
         int amount = Json.Int(bundle, "cashBase");
         AddCurrency(player, "hardCurrency", amount);
+        if (Json.Str(bundle, "userSegment") == "ftb") AddCurrency(player, "firstTimeBuyerToken", 1);   // its box, opened after the purchase
         foreach (string reward in (Json.Str(bundle, "rewardIDs") ?? "").Split(':', '|', ',').Where(s => s.Length > 0)) GiveReward(player, reward);
         return new JsonObject { ["transactionID"] = NewId(), ["currencyConsumed"] = amount };
     }

@@ -1,0 +1,244 @@
+// Tests of the jobs around the match: matchmaking through the Photon stand-in with the NPC fallback and the
+// load-to-match screen, the return from a match (posted result, trophies, the match's box), the campaign map and
+// its mission rewards, and the loot box reveal. The host's scenes from the splash scene on, through the frame loop,
+// against the game's server stand-in started in-process with the tables of data/.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using AlmeliaServer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Zaltavik;
+
+[Collection("Engine")]
+public class FlowTests : IDisposable
+{
+    readonly string root;
+    readonly List<string> loadedScenes = new List<string>();
+    readonly GameServer server;
+
+    public FlowTests()
+    {
+        root = Path.Combine(Path.GetTempPath(), "flow-tests-" + Guid.NewGuid().ToString("N"));
+        Engine.Reset();
+        Engine.DataRoot = null;
+        Engine.PersistentDataPath = Path.Combine(root, "device");
+        server = new GameServer(Path.Combine(root, "players.json"), GameTables.FindDataFolder());
+        server.Start(0);
+        AlmeliaAPISettings.BaseUrl = server.BaseUrl;
+    }
+
+    public void Dispose()
+    {
+        server.Stop();
+        try { Directory.Delete(root, true); } catch (IOException) { }
+    }
+
+    /// <summary>Starts the program as Program does: the scenes registered (the match scene, until its builder is
+    /// there, an empty one), the first one (the splash) loaded.</summary>
+    void StartProgram()
+    {
+        Engine.Reset();
+        loadedScenes.Clear();
+        Scenes.RegisterAll();
+        if (!Engine.SceneNames.Contains(GameManager.c_sceneGamePlay)) Engine.RegisterScene(GameManager.c_sceneGamePlay, () => { });
+        SceneManager.sceneLoaded += (scene, mode) => loadedScenes.Add(scene.name);
+        SceneManager.LoadScene(0);
+    }
+
+    /// <summary>A new player, given on the server a name and the finished tutorial, starts again and reaches the menu.</summary>
+    GameManager StartAtTheMenu()
+    {
+        StartProgram();
+        Assert.True(RunUntil(() => loadedScenes.Count == 2));
+        ProfileData profile = GlobalAppData.instance.playerProfile;
+        profile.campaignMissionStats = new Dictionary<string, int> { { "tut_03", 3 } };
+        profile.username = "Tester";
+        bool? saved = null;
+        GlobalAppData.instance.SaveProfileToServer(ok => saved = ok);
+        Assert.True(RunUntil(() => saved.HasValue) && saved.Value);
+
+        StartProgram();
+        Assert.True(RunUntil(() => TextAt("Profile/Name") == "Tester" && GlobalAppData.instance.luckyBoxStatus != null));
+        loadedScenes.Clear();
+        return GameManager.Instance;
+    }
+
+    /// <summary>Runs frames (in real time, so that the server's answers arrive) until done or 20 s have passed.</summary>
+    static bool RunUntil(Func<bool> done)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(20);
+        while (!done() && DateTime.UtcNow < end)
+        {
+            Engine.Frame();
+            Thread.Sleep(1);
+        }
+        return done();
+    }
+
+    static void RunFrames(int count)
+    {
+        for (int i = 0; i < count; i++) { Engine.Frame(); Thread.Sleep(1); }
+    }
+
+    static GameObject Find(string path)
+    {
+        return Engine.Objects().FirstOrDefault(g => g.activeInHierarchy && PathOf(g.transform).EndsWith(path));
+    }
+
+    static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
+
+    static string TextAt(string path) { return Find(path)?.GetComponent<Text>().text; }
+
+    static void Click(string path)
+    {
+        GameObject target = Find(path);
+        Assert.True(target != null, "no active " + path);
+        InputSimulator.Click(target);
+    }
+
+    bool Loaded(string scene) { return loadedScenes.Count > 0 && loadedScenes[loadedScenes.Count - 1] == scene; }
+
+    ProfileData ServerProfile()
+    {
+        ProfileData profile = null;
+        BackendManager.Instance.GetUserData((ok, p) => profile = p);
+        Assert.True(RunUntil(() => profile != null));
+        return profile;
+    }
+
+    [Fact]
+    public void MultiplayerRequestFindsNoOpponentOnPhotonAndFallsBackToAnNpcMatch()
+    {
+        GameManager game = StartAtTheMenu();
+        // Past the first matches, matchmaking goes to Photon at once.
+        PlayerDataCollectorHandler.Instance.SetValueForElement("numMultiplayerMatchesPlayed", 4);
+
+        float asked = Time.time;
+        UnityEngine.Object.FindObjectOfType<FightScreenHandler>().OnJoinGame();
+        Assert.True(RunUntil(() => PhotonNetwork.inRoom));
+        Assert.True(Loaded(LoadToMatchScene.Name));
+        Assert.Equal("Searching for an opponent...", TextAt("LoadToMatchCanvas/LoadingText"));
+        Assert.Single(PhotonNetwork.playerList);
+        Assert.False(GameManager.IsSinglePlayer);
+
+        Assert.True(RunUntil(() => Loaded(GameManager.c_sceneGamePlay)));
+        Assert.Equal(new[] { LoadToMatchScene.Name, GameManager.c_sceneGamePlay }, loadedScenes);
+        // The fallback waits the table's time (10 s) give or take 2 s, then leaves Photon for the server's NPC.
+        Assert.InRange(Time.time - asked, 8f, 12.5f);
+        Assert.False(PhotonNetwork.connected);
+        Assert.True(GameManager.IsSinglePlayer);
+        Assert.Equal(MatchType.MultiplayerVsNPC, game.CurrentMatchConfig.MatchType);
+        Assert.Contains(game.MatchedNPC.NPCId, new[] { "bot_1", "bot_2" });
+    }
+
+    [Fact]
+    public void ReturnFromAWonMatchPostsTheResultShowsTheTrophiesAndAddsTheMatchBox()
+    {
+        GameManager game = StartAtTheMenu();
+        GameManager.IsSinglePlayer = false;
+        game.CurrentMatchConfig = MatchConfig.GetMatchConfig(1, MatchType.MultiPlayer);
+        game.CurrentMatchConfig.EnemyInfo.Trophies = 40;
+        // The match's end as Level reports it, with its match-over screen.
+        game.LastMatchResult = new MatchResult { PlayerWon = true, Result = MatchResultType.Win, LocalPlayerBattlePoints = 2, OtherPlayerBattlePoints = 1 };
+        MatchOverUIHandler matchOver = new GameObject("MatchOver").AddComponent<MatchOverUIHandler>();
+        matchOver.TxtEarnedMedals = new GameObject("EarnedMedals").AddComponent<Text>();
+        matchOver.GrpEarnedTrophies = new GameObject("EarnedTrophies");
+        game.OnPlayerTrophiesAdjusted += matchOver.ShowTrophyChange;
+        game.ListMatchReward();
+        game.AdjustPlayerTrophiesIfNecessary();
+        Assert.True(RunUntil(() => game.LastMatchResult.CalculatedPlayerTrophyChange));
+
+        int earned = game.LastMatchResult.AdjustedPlayerTrophies;
+        Assert.True(earned > 0);
+        Assert.Equal("+" + earned, matchOver.TxtEarnedMedals.text);
+        Assert.Equal(earned, GlobalAppData.instance.playerProfile.trophies);
+
+        matchOver.ReturnToMenu();
+        Assert.True(RunUntil(() => Loaded(IntroScene.Name)));
+        Assert.Equal(new[] { ReturnFromMatchScene.Name, IntroScene.Name }, loadedScenes);
+        Assert.Null(game.CurrentMatchConfig);
+        Assert.Equal(1, PlayerDataCollectorHandler.Instance.GetValueForEntry<int>("numMultiplayerMatchesPlayed"));
+        ProfileData profile = ServerProfile();
+        Assert.Equal(earned, profile.trophies);
+        Assert.Equal("lbi_07_1", profile.luckyBoxInventory[0].luckyBoxID);
+        Assert.False(profile.luckyBoxInventory[0].bUnlockStarted);
+        Assert.Equal("lbi_07_1", GlobalAppData.instance.playerProfile.luckyBoxInventory[0].luckyBoxID);
+    }
+
+    [Fact]
+    public void CampaignMissionWonIsRecordedItsRewardGrantedAndTheMapShowsTheNextMission()
+    {
+        GameManager game = StartAtTheMenu();
+        int coins = (int)GlobalAppData.instance.playerProfile.softCurrency;
+        game.GoToCampaignMenu();
+        Assert.True(RunUntil(() => Loaded(MissionMapScene.Name)));
+        RunFrames(2);
+        Assert.Equal("Mission 1-1", TextAt("MissionInfo/Info/Name"));
+        Assert.NotNull(Find("Target1/CurrentTarget"));
+        Assert.NotNull(Find("Target2/Hidden"));
+
+        Click("MissionInfo/Info/Start");
+        Assert.True(RunUntil(() => Loaded(LoadToMatchScene.Name)));
+        RunFrames(2);
+        Assert.Equal("Starting the match...", TextAt("LoadToMatchCanvas/LoadingText"));
+        Assert.Null(Find("LoadToMatchCanvas/Cancel"));
+        Assert.True(RunUntil(() => Loaded(GameManager.c_sceneGamePlay)));
+        Assert.Equal("mis_1_1", game.CurrentMatchConfig.MissionId);
+
+        // Won with one point: the mission's first reward, 100 coins, shown in a box.
+        game.LastMatchResult = new MatchResult { PlayerWon = true, Result = MatchResultType.Win, LocalPlayerBattlePoints = 1 };
+        game.GoToReturnFromMatchScene();
+        Assert.True(RunUntil(() => Find("LuckyBox/UIOverlay/Tap") != null), string.Join(",", loadedScenes));
+        RunFrames(2);
+        Assert.Equal("Reward box", TextAt("LuckyBox/BoxName"));
+        Click("UIOverlay/Tap");
+        RunFrames(2);
+        Assert.Equal("Coins", TextAt("UIOverlay/Item/Name"));
+        Assert.Equal("+100", TextAt("UIOverlay/Item/Amount"));
+        Click("UIOverlay/Tap");
+
+        Assert.True(RunUntil(() => Loaded(MissionMapScene.Name) && Find("MissionInfo/Info/Name") != null));
+        Assert.Equal("Mission 1-3", TextAt("MissionInfo/Info/Name"));
+        Assert.NotNull(Find("Target1/Finished"));
+        Assert.NotNull(Find("Target2/CurrentTarget"));
+        ProfileData profile = ServerProfile();
+        Assert.Equal(1, profile.campaignMissionStats["mis_1_1"]);
+        Assert.Equal(coins + 100, (int)profile.softCurrency);
+    }
+
+    [Fact]
+    public void OpeningALootBoxRevealsItsCardsAndCoinsAsTheServerAnswered()
+    {
+        StartAtTheMenu();
+        luckyBoxInfo box = null;
+        LuckyBoxProvider.Instance.OpenLuckyBox(BackendManager.Instance, LuckyBox.SlotType.Free, "lbi_01_1", 0, 0, info => box = info);
+        Assert.True(RunUntil(() => box != null));
+        bool closed = false;
+        LuckyBoxProvider.Instance.ShowLuckyBoxAsync(box, () => closed = true);
+        Assert.True(RunUntil(() => Find("LuckyBox/UIOverlay/Tap") != null));
+        RunFrames(2);
+        Assert.Equal("Free box", TextAt("LuckyBox/BoxName"));
+
+        var shown = new List<string>();
+        while (Find("Overview") == null && shown.Count < 20)
+        {
+            Click("UIOverlay/Tap");
+            RunFrames(20);
+            if (Find("UIOverlay/Item") != null) shown.Add(TextAt("Item/Name") + " " + TextAt("Item/Amount"));
+        }
+        var expected = new List<string> { "Coins +" + box.sc };
+        expected.AddRange(box.cards.Select(c => GlobalAppData.instance.stringDictionary[c.id + "_name"].en + " +" + c.amount));
+        Assert.Equal(expected, shown);
+        Assert.Equal("+" + box.sc, TextAt("Overview/Coins/Amount"));
+        Assert.Equal(box.cards.Select(c => "+" + c.amount), box.cards.Select((c, i) => TextAt("Overview/Card" + (i + 1) + "/Amount")));
+
+        Click("UIOverlay/Tap");
+        Assert.True(RunUntil(() => closed && SceneManager.sceneCount == 1));
+        Assert.Equal(3, box.cards.Sum(c => c.amount));
+    }
+}
