@@ -136,15 +136,14 @@ public class FlowTests : IDisposable
         Assert.Contains(game.MatchedNPC.NPCId, new[] { "bot_1", "bot_2" });
     }
 
-    [Fact]
-    public void ReturnFromAWonMatchPostsTheResultShowsTheTrophiesAndAddsTheMatchBox()
+    /// <summary>A multiplayer match against a player with 40 trophies ends as Level ends it, with its match-over
+    /// screen showing the trophy change; the screen's button goes on.</summary>
+    MatchOverUIHandler EndMultiplayerMatch(GameManager game, bool won)
     {
-        GameManager game = StartAtTheMenu();
         GameManager.IsSinglePlayer = false;
         game.CurrentMatchConfig = MatchConfig.GetMatchConfig(1, MatchType.MultiPlayer);
         game.CurrentMatchConfig.EnemyInfo.Trophies = 40;
-        // The match's end as Level reports it, with its match-over screen.
-        game.LastMatchResult = new MatchResult { PlayerWon = true, Result = MatchResultType.Win, LocalPlayerBattlePoints = 2, OtherPlayerBattlePoints = 1 };
+        game.LastMatchResult = new MatchResult { PlayerWon = won, Result = won ? MatchResultType.Win : MatchResultType.Lose, LocalPlayerBattlePoints = won ? 2 : 0, OtherPlayerBattlePoints = 1 };
         MatchOverUIHandler matchOver = new GameObject("MatchOver").AddComponent<MatchOverUIHandler>();
         matchOver.TxtEarnedMedals = new GameObject("EarnedMedals").AddComponent<Text>();
         matchOver.GrpEarnedTrophies = new GameObject("EarnedTrophies");
@@ -152,7 +151,37 @@ public class FlowTests : IDisposable
         game.ListMatchReward();
         game.AdjustPlayerTrophiesIfNecessary();
         Assert.True(RunUntil(() => game.LastMatchResult.CalculatedPlayerTrophyChange));
+        return matchOver;
+    }
 
+    void SaveProfile()
+    {
+        bool? saved = null;
+        GlobalAppData.instance.SaveProfileToServer(ok => saved = ok);
+        Assert.True(RunUntil(() => saved.HasValue) && saved.Value);
+    }
+
+    [Fact]
+    public void CancelledMatchmakingLeavesPhotonAndTheMenuStaysWithoutAnNpcMatch()
+    {
+        GameManager game = StartAtTheMenu();
+        PlayerDataCollectorHandler.Instance.SetValueForElement("numMultiplayerMatchesPlayed", 4);
+        UnityEngine.Object.FindObjectOfType<FightScreenHandler>().OnJoinGame();
+        Assert.True(RunUntil(() => PhotonNetwork.inRoom));
+
+        Click("LoadToMatchCanvas/Cancel");
+        Assert.True(RunUntil(() => Loaded(IntroScene.Name)));
+        Assert.False(PhotonNetwork.connected);
+        Assert.Null(game.CurrentMatchConfig);
+        RunFrames(450);
+        Assert.Equal(new[] { LoadToMatchScene.Name, IntroScene.Name }, loadedScenes);
+    }
+
+    [Fact]
+    public void ReturnFromAWonMatchPostsTheResultShowsTheTrophiesAndAddsTheMatchBox()
+    {
+        GameManager game = StartAtTheMenu();
+        MatchOverUIHandler matchOver = EndMultiplayerMatch(game, true);
         int earned = game.LastMatchResult.AdjustedPlayerTrophies;
         Assert.True(earned > 0);
         Assert.Equal("+" + earned, matchOver.TxtEarnedMedals.text);
@@ -163,11 +192,55 @@ public class FlowTests : IDisposable
         Assert.Equal(new[] { ReturnFromMatchScene.Name, IntroScene.Name }, loadedScenes);
         Assert.Null(game.CurrentMatchConfig);
         Assert.Equal(1, PlayerDataCollectorHandler.Instance.GetValueForEntry<int>("numMultiplayerMatchesPlayed"));
+        Assert.Equal(1, PlayerDataCollectorHandler.Instance.GetValueForEntry<int>("numMultiplayerMatchesWon"));
         ProfileData profile = ServerProfile();
         Assert.Equal(earned, profile.trophies);
         Assert.Equal("lbi_07_1", profile.luckyBoxInventory[0].luckyBoxID);
         Assert.False(profile.luckyBoxInventory[0].bUnlockStarted);
         Assert.Equal("lbi_07_1", GlobalAppData.instance.playerProfile.luckyBoxInventory[0].luckyBoxID);
+    }
+
+    [Fact]
+    public void LostMatchCostsTrophiesAndBringsNoBox()
+    {
+        GameManager game = StartAtTheMenu();
+        GlobalAppData.instance.playerProfile.trophies = 100;
+        SaveProfile();
+        MatchOverUIHandler matchOver = EndMultiplayerMatch(game, false);
+        int lost = game.LastMatchResult.AdjustedPlayerTrophies;
+        Assert.True(lost < 0);
+        Assert.Equal(lost.ToString(), matchOver.TxtEarnedMedals.text);
+
+        matchOver.ReturnToMenu();
+        Assert.True(RunUntil(() => Loaded(IntroScene.Name)));
+        Assert.Equal(0, PlayerDataCollectorHandler.Instance.GetValueForEntry<int>("numMultiplayerMatchesWon"));
+        ProfileData profile = ServerProfile();
+        Assert.Equal(100 + lost, profile.trophies);
+        Assert.All(profile.luckyBoxInventory, slot => Assert.Null(slot));
+    }
+
+    [Fact]
+    public void WithEverySlotTakenTheWonMatchGivesACoinBoxOpenedAtOnce()
+    {
+        GameManager game = StartAtTheMenu();
+        ProfileData profile = GlobalAppData.instance.playerProfile;
+        profile.luckyBoxInventory = Enumerable.Range(0, 4).Select(i => new LuckyBoxUnlockInfo { luckyBoxID = "lbi_07_1", unlockTimeRaw = "2030-01-01T00:00:00Z" }).ToList();
+        SaveProfile();
+        int coins = (int)profile.softCurrency;
+
+        EndMultiplayerMatch(game, true).ReturnToMenu();
+        Assert.True(RunUntil(() => Find("LuckyBox/UIOverlay/Tap") != null));
+        RunFrames(2);
+        Assert.Equal("Coin box", TextAt("LuckyBox/BoxName"));
+        Click("UIOverlay/Tap");
+        RunFrames(2);
+        Assert.Equal("Coins", TextAt("UIOverlay/Item/Name"));
+        int won = int.Parse(TextAt("UIOverlay/Item/Amount").TrimStart('+'));
+        Assert.InRange(won, 10, 20);
+        Click("UIOverlay/Tap");
+
+        Assert.True(RunUntil(() => Loaded(IntroScene.Name)));
+        Assert.Equal(coins + won, (int)ServerProfile().softCurrency);
     }
 
     [Fact]
@@ -209,6 +282,42 @@ public class FlowTests : IDisposable
         ProfileData profile = ServerProfile();
         Assert.Equal(1, profile.campaignMissionStats["mis_1_1"]);
         Assert.Equal(coins + 100, (int)profile.softCurrency);
+    }
+
+    [Fact]
+    public void MissionWonAgainWithMorePointsGrantsOnlyTheNewRewardTiers()
+    {
+        GameManager game = StartAtTheMenu();
+        ProfileData start = GlobalAppData.instance.playerProfile;
+        start.campaignMissionStats["mis_1_3"] = 1;
+        SaveProfile();
+        int coins = (int)start.softCurrency, gems = (int)start.hardCurrency, medics = start.cardCollection["ud_5"].owned;
+
+        game.StartCampaignMission("mis_1_3");
+        Assert.True(RunUntil(() => Loaded(GameManager.c_sceneGamePlay)));
+        // Three points: tier 2 (10 gems) and tier 3 (2 cards ud_5, added by the server); tier 1 was had before.
+        game.LastMatchResult = new MatchResult { PlayerWon = true, Result = MatchResultType.Win, LocalPlayerBattlePoints = 3 };
+        game.GoToReturnFromMatchScene();
+        Assert.True(RunUntil(() => Find("LuckyBox/UIOverlay/Tap") != null));
+        RunFrames(2);
+        var shown = new List<string>();
+        for (int i = 0; i < 2; i++)
+        {
+            Click("UIOverlay/Tap");
+            RunFrames(2);
+            shown.Add(TextAt("Item/Name") + " " + TextAt("Item/Amount"));
+        }
+        Assert.Equal(new[] { "Gems +10", "Medic +2" }, shown);
+        Click("UIOverlay/Tap");
+        Assert.True(RunUntil(() => Find("Overview") != null));
+        Click("UIOverlay/Tap");
+
+        Assert.True(RunUntil(() => Loaded(MissionMapScene.Name)));
+        ProfileData profile = ServerProfile();
+        Assert.Equal(3, profile.campaignMissionStats["mis_1_3"]);
+        Assert.Equal(coins, (int)profile.softCurrency);
+        Assert.Equal(gems + 10, (int)profile.hardCurrency);
+        Assert.Equal(medics + 2, profile.cardCollection["ud_5"].owned);
     }
 
     [Fact]
