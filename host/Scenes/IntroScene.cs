@@ -59,6 +59,33 @@ public static class IntroScene
 		}
 		Set(boxes, "inventory", slots);
 		Set(screens[2], "lootBoxInventory", boxes);
+		// The fight screen's boxes: the free box and the battle box with its three collectable boxes.
+		LootCrateDisplayHandler crates = Add<LootCrateDisplayHandler>("Crates", screens[2].transform);
+		Set(crates, "freeChestButton", Button("FreeBox", crates.transform, crates.OnFreeChestClick));
+		Set(crates, "freeChestTimeRemainingTF", Text("Timer", crates.transform.Find("FreeBox")));
+		LocalisationEntry freeText = ScriptableObject.CreateInstance<LocalisationEntry>();
+		freeText.name = "lootbox_free";
+		Set(crates, "freeChestLocalisationEntry", freeText);
+		Set(crates, "battleChestButton", Button("BattleBox", crates.transform, crates.OnBattleChestClick));
+		Set(crates, "battleChestResetTimerTF", Text("Timer", crates.transform.Find("BattleBox")));
+		GameObject[] collectable = new GameObject[3], highlights = new GameObject[3];
+		for (int i = 0; i < 3; i++)
+		{
+			collectable[i] = Object("Box" + (i + 1), crates.transform.Find("BattleBox"));
+			highlights[i] = Object("Highlight", collectable[i].transform, false);
+		}
+		Set(crates, "battleBoxCollectable", collectable);
+		Set(crates, "battleBoxHighlights", highlights);
+		Wire(crates, 1);
+		Set(screens[2], "lootCrateDisplay", crates);
+		// The fight screen's challenge button: the current challenge's name, or locked.
+		ChallengeButtonHandler challenge = Add<ChallengeButtonHandler>("Challenge", screens[2].transform);
+		challenge.gameObject.AddComponent<Button>().onClick.AddListener(challenge.OnClick);
+		Set(challenge, "challengeNameTF", Text("Name", challenge.transform));
+		Set(challenge, "LockedDisplay", Object("Locked", challenge.transform, false));
+		Set(challenge, "lockedTF", Text("Text", challenge.transform.Find("Locked")));
+		Set(challenge, "livesDisplay", new Image[0]);
+		Set(screens[2], "challengeButton", challenge);
 		// The store's card: its currency icons stand in the order of CurrencyType.
 		Engine.RegisterPrefab("Scene/StoreCard", () =>
 		{
@@ -68,6 +95,13 @@ public static class IntroScene
 			return card.gameObject;
 		});
 		Set(screens[0], "UnitCardPrefab", Resources.Load<StoreCardHandler>("Scene/StoreCard"));
+		// The store's first-time buyer pack: coins, gems and its box.
+		FirstTimeBuyerPackHandler starterPack = Add<FirstTimeBuyerPackHandler>("StarterPack", screens[0].transform);
+		Set(starterPack, "rewardTFs", new[] { Text("Coins", starterPack.transform), Text("Gems", starterPack.transform), Text("Box", starterPack.transform) });
+		Set(starterPack, "firstTimeBuyerPackElements", new[] { starterPack.gameObject });
+		Button("Buy", starterPack.transform, ((StoreScreenHandler)screens[0]).FirstTimeBuyerButtonClicked, "Buy");
+		Wire(starterPack, 0);
+		Set(screens[0], "firstTimeBuyerPackHandler", starterPack);
 
 		HeaderHandler header = Add<HeaderHandler>("Header", canvas, false);
 		XPDisplayHandler xp = Add<XPDisplayHandler>("XP", header.transform);

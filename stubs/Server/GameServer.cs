@@ -194,7 +194,7 @@ public partial class GameServer
             ["username"] = "", ["xp"] = 0, ["trophies"] = 0,
             ["softCurrency"] = Tables.GlobalInt("StartSoftCurrency", GameTables.StartSoftCurrency),
             ["hardCurrency"] = Tables.GlobalInt("StartHardCurrency", GameTables.StartHardCurrency),
-            ["arenaLevel"] = 1, ["firstTimeBuyerToken"] = 1, ["hasBoughtFirstTimeBuyerPackage"] = false,
+            ["arenaLevel"] = 1, ["firstTimeBuyerToken"] = 0, ["hasBoughtFirstTimeBuyerPackage"] = false,
             ["achievementDataCollection"] = null, ["collectedAchievementSteps"] = null, ["playerDataCollection"] = new JsonObject(),
             ["currentHand"] = 0, ["hands"] = hands, ["cardCollection"] = cards,
             ["NewCommanderId"] = "", ["CommanderCollection"] = new JsonArray(string.IsNullOrEmpty(general) ? Array.Empty<JsonNode>() : new JsonNode[] { general }),

@@ -126,7 +126,8 @@ public partial class GameServer
     }
 
     /// <summary>A paid currency bundle (the billing stand-in decides whether it was paid): its
-    /// cashBase in hard currency and its rewardIDs.</summary>
+    /// cashBase in hard currency and its rewardIDs; for the first-time buyer pack (userSegment "ftb"), whose
+    /// rewardIDs only name what it holds, a token for its box instead, which the client opens next.</summary>
     JsonObject PurchaseCurrencyBundle(JsonObject request)
     {
         JsonObject player = Session(request);
@@ -136,7 +137,8 @@ public partial class GameServer
         if (bundle == null) throw new ApiError(404, "Unknown bundle " + id);
         int amount = Json.Int(bundle, "cashBase");
         AddCurrency(player, "hardCurrency", amount);
-        foreach (string reward in (Json.Str(bundle, "rewardIDs") ?? "").Split(':', '|', ',').Where(s => s.Length > 0)) GiveReward(player, reward);
+        if (Json.Str(bundle, "userSegment") == "ftb") Profile(player)["firstTimeBuyerToken"] = Json.Int(Profile(player), "firstTimeBuyerToken") + 1;
+        else foreach (string reward in (Json.Str(bundle, "rewardIDs") ?? "").Split(':', '|', ',').Where(s => s.Length > 0)) GiveReward(player, reward);
         return new JsonObject { ["transactionID"] = NewId(), ["currencyConsumed"] = amount };
     }
 }

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using AlmeliaServer;
 using UnityEngine;
@@ -34,6 +35,8 @@ public class StartTests : IDisposable
     public void Dispose()
     {
         server.Stop();
+        // The splash initialised the store with these tables' bundles; the next test's store starts anew.
+        typeof(IAPHelper).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         try { Directory.Delete(root, true); } catch (IOException) { }
     }
 
