@@ -39,6 +39,7 @@ public static class IntroScene
 			Screen<ReplayScreenHandler>(navigation, 2),
 		};
 		Set(navigation, "screens", screens);
+		Set(navigation, "screenAnimCurve", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f));
 		Set(ui, "screens", screens);
 		Set(ui, "screenNavigationManager", navigation);
 
