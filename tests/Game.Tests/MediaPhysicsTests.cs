@@ -3,6 +3,8 @@
 // renderers and materials, legacy animation, particles and audio listeners, as the engine runs
 // them frame by frame.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -163,5 +165,117 @@ public class MediaPhysicsTests
         intro.StartAnimation();
         Engine.RunFrames(70);
         Assert.Equal(1, finished);
+    }
+
+    /// <summary>A unit as a prefab holds it: body collider, rigid body, Entity and its model.</summary>
+    static Entity Unit(string name, Vector3 position, PlayerSlot slot, string layer = "Ground")
+    {
+        var go = new GameObject(name) { layer = LayerMask.NameToLayer(layer) };
+        go.transform.position = position;
+        go.AddComponent<Rigidbody2D>();
+        go.AddComponent<CircleCollider2D>().radius = 0.5f;
+        var entity = go.AddComponent<Entity>();
+        entity.Model = go.AddComponent<EntityModel>();
+        entity.Model.PlayerSlotBelongingTo = slot;
+        entity.Model.IsGhost = false;
+        return entity;
+    }
+
+    static Triggerable2DColliderRelay Range(string name, float radius)
+    {
+        var go = new GameObject(name);
+        var trigger = go.AddComponent<CircleCollider2D>();
+        trigger.isTrigger = true;
+        trigger.radius = radius;
+        var relay = go.AddComponent<Triggerable2DColliderRelay>();
+        relay.EntitiesInCollider = new List<Entity>();
+        return relay;
+    }
+
+    [Fact]
+    public void RangeTriggerTracksAUnitWalkingThroughIt()
+    {
+        GameManager.IsSinglePlayer = true;
+        var range = Range("TowerRange", 3f);
+        var log = new List<string>();
+        range.OnTrigger2DColliderEnter += c => log.Add("enter " + c.name);
+        range.OnTrigger2DColliderExit += c => log.Add("exit " + c.name);
+        var unit = Unit("Trooper", new Vector3(-6f, 0f, 0f), PlayerSlot.Player2);
+        unit.GetComponent<Rigidbody2D>().velocity = new Vector2(4f, 0f);
+
+        Engine.RunFrames(15);
+        Assert.Empty(range.EntitiesInCollider);
+        Engine.RunFrames(15);
+        Assert.Equal(new[] { unit }, range.EntitiesInCollider);
+        Engine.RunFrames(45);
+        Assert.Empty(range.EntitiesInCollider);
+        Assert.Equal(new[] { "enter Trooper", "exit Trooper" }, log);
+        Assert.InRange(unit.transform.position.x, 3.9f, 4.1f);
+    }
+
+    [Fact]
+    public void RangeTriggerSkipsRejectedUnitsAndDropsUnitsWhoseColliderGoesOff()
+    {
+        GameManager.IsSinglePlayer = true;
+        var range = Range("AuraRange", 2f);
+        range.EntityTrackingTestDelegate = e => e.Model.PlayerSlotBelongingTo == PlayerSlot.Player1;
+        var removed = new List<Entity>();
+        range.OnEntityRemovedFromTrackList += removed.Add;
+        var friend = Unit("Friend", new Vector3(1f, 0f, 0f), PlayerSlot.Player1);
+        var foe = Unit("Foe", new Vector3(-1f, 0f, 0f), PlayerSlot.Player2);
+        var wall = new GameObject("Wall").AddComponent<BoxCollider2D>();
+
+        Engine.Frame();
+        Assert.Equal(new[] { friend }, range.EntitiesInCollider);
+
+        friend.GetComponent<CircleCollider2D>().enabled = false;
+        foe.transform.position = new Vector3(-5f, 0f, 0f);
+        Engine.Frame();
+        Assert.Empty(range.EntitiesInCollider);
+        Assert.Equal(new[] { foe, friend }, removed.OrderBy(e => e.name));
+    }
+
+    [Fact]
+    public void AreaQueryFindsEnemiesInTheCircleButNotGhostsHeldOrHiddenOnes()
+    {
+        var near = Unit("Near", new Vector3(2f, 0f, 0f), PlayerSlot.Player2);
+        var edge = Unit("Edge", new Vector3(0f, 3.4f, 0f), PlayerSlot.Player2);
+        Unit("Far", new Vector3(0f, 3.6f, 0f), PlayerSlot.Player2);
+        Unit("Ally", new Vector3(1f, 0f, 0f), PlayerSlot.Player1);
+        Unit("Ghost", new Vector3(-1f, 0f, 0f), PlayerSlot.Player2).Model.IsGhost = true;
+        Unit("Held", new Vector3(0f, -1f, 0f), PlayerSlot.Player2).Model.CurrentActionState = EntityActionState.HeldByPlayer;
+        Unit("Hidden", new Vector3(0f, 1f, 0f), PlayerSlot.Player2, "Hidden");
+        var part = new GameObject("Turret");
+        part.transform.SetParent(near.transform, false);
+        part.AddComponent<BoxCollider2D>();
+
+        List<Entity> hit = PhysicsCastHelper.GetEnemyEntitiesForPlayerInCircularArea(Vector3.zero, 3f, PlayerSlot.Player1);
+
+        Assert.Equal(new[] { edge, near }, hit.OrderBy(e => e.name));
+    }
+
+    [Fact]
+    public void GravitonPushMovesTheTargetByForceOverMassUntilDragStopsIt()
+    {
+        GameManager.IsSinglePlayer = true;
+        var light = Unit("Light", Vector3.zero, PlayerSlot.Player2);
+        var heavy = Unit("Heavy", new Vector3(0f, 5f, 0f), PlayerSlot.Player2);
+        foreach (var body in new[] { light, heavy }.Select(e => e.GetComponent<Rigidbody2D>())) body.drag = 5f;
+        heavy.GetComponent<Rigidbody2D>().mass = 4f;
+        var graviton = Make<GravitonTest>("Graviton");
+        graviton.Direction = new Vector2(500f, 0f);
+
+        graviton.TargetEntity = light;
+        graviton.PushEntity();
+        graviton.TargetEntity = heavy;
+        graviton.PushEntity();
+        Engine.RunFrames(60);
+
+        float lightWay = light.transform.position.x, heavyWay = heavy.transform.position.x;
+        Assert.InRange(lightWay, 1.5f, 2.5f);
+        Assert.Equal(lightWay / 4f, heavyWay, 3);
+        Engine.RunFrames(30);
+        Assert.Equal(lightWay, light.transform.position.x, 2);
+        Assert.Equal(5f, heavy.transform.position.y);
     }
 }
