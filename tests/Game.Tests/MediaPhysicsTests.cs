@@ -278,4 +278,29 @@ public class MediaPhysicsTests
         Assert.Equal(lightWay, light.transform.position.x, 2);
         Assert.Equal(5f, heavy.transform.position.y);
     }
+
+    [Fact]
+    public void StoreAnswersEveryInAppPurchaseUnpaid()
+    {
+        typeof(IAPHelper).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        var appData = new GameObject("GlobalAppData").AddComponent<GlobalAppData>();
+        appData.currencyBundles.Add(new currencyBundleData { uniqueID = "cb_1", bundleID = "gems_small" });
+        var answers = new List<string>();
+        Action<bool, int, string> callback = (paid, amount, reason) => answers.Add(paid + " " + amount + " " + reason);
+
+        IAPHelper.Instance.Purchase("gems_small", callback);
+        IAPHelper.Instance.Initialize();
+        Engine.Frame();
+        Assert.True(IAPHelper.Instance.IsInitialized);
+        IAPHelper.Instance.Purchase("gems_small", callback);
+        IAPHelper.Instance.Purchase("gems_small", callback);
+        Engine.Frame();
+        IAPHelper.Instance.Purchase("gems_huge", callback);
+
+        Assert.Equal(new[] {
+            "False 0 Store not initialized",
+            "False 0 Another purchase is in progress",
+            "False 0 PaymentDeclined",
+            "False 0 Product not available: gems_huge" }, answers);
+    }
 }
