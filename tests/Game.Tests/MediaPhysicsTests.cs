@@ -4,6 +4,7 @@
 // them frame by frame.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -13,7 +14,11 @@ using Xunit;
 [Collection("Engine")]
 public class MediaPhysicsTests
 {
-    public MediaPhysicsTests() { Engine.Reset(); }
+    public MediaPhysicsTests()
+    {
+        Engine.Reset();
+        Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "media-tests-" + Guid.NewGuid().ToString("N"));
+    }
 
     static T Make<T>(string name) where T : Component { return new GameObject(name).AddComponent<T>(); }
 
@@ -302,5 +307,30 @@ public class MediaPhysicsTests
             "False 0 Another purchase is in progress",
             "False 0 PaymentDeclined",
             "False 0 Product not available: gems_huge" }, answers);
+    }
+
+    [Fact]
+    public void MutedSoundHoldsAClipUntilTheSoundIsBackOn()
+    {
+        PlayerPrefs.SetInt("MuteSound", 1);
+        var manager = Make<SoundManager>("SoundManager");
+        var reward = manager.gameObject.AddComponent<AudioSource>();
+        reward.clip = new AudioClip { length = 1f };
+        manager.Mapping = new List<SoundManager.SoundIdToAudioSourceMapping> {
+            new SoundManager.SoundIdToAudioSourceMapping { UISoundId = SoundManager.UISounds.Reward, AudioSource = reward } };
+        Engine.Frame();
+        Assert.True(AudioListener.pause);
+
+        var claim = Make<PlayUISound>("ClaimButton");
+        claim.sound = SoundManager.UISounds.Reward;
+        claim.playSound();
+        Engine.RunFrames(60);
+        Assert.True(reward.isPlaying);
+
+        AudioListener.pause = false;
+        Engine.RunFrames(20);
+        Assert.True(reward.isPlaying);
+        Engine.RunFrames(11);
+        Assert.False(reward.isPlaying);
     }
 }
