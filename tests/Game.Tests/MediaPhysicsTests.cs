@@ -333,4 +333,35 @@ public class MediaPhysicsTests
         Engine.RunFrames(11);
         Assert.False(reward.isPlaying);
     }
+
+    [Fact]
+    public void MouseWorldPositionIsWhereTheCameraRayMeetsTheGroundOfTheMaskedLayer()
+    {
+        InputSimulator.SetScreenSize(1000, 1000);
+        var camera = Make<Camera>("MainCamera");
+        camera.tag = "MainCamera";
+        camera.orthographic = true;
+        camera.transform.position = new Vector3(0f, 0f, -10f);
+        var ground = new GameObject("Ground") { layer = LayerMask.NameToLayer("Ground") }.AddComponent<BoxCollider>();
+        ground.size = new Vector3(8f, 6f, 0.2f);
+        var handlerObject = new GameObject("InputHandler");
+        handlerObject.SetActive(false);
+        var input = handlerObject.AddComponent<InputHandler>();
+        input.UnitDropHandle = new GameObject("DropHandle");
+        input.LayerMask = LayerMask.GetMask("Ground");
+        handlerObject.SetActive(true);
+
+        InputSimulator.SetMousePosition(new Vector2(750f, 600f));
+        Vector3 onGround = input.GetMouseWorldPos();
+        Assert.Equal(2.5f, onGround.x, 3);
+        Assert.Equal(1f, onGround.y, 3);
+        Assert.Equal(0.1f, onGround.z, 3);
+
+        InputSimulator.SetMousePosition(new Vector2(950f, 500f));
+        Assert.Equal(new Vector3(0f, 0f, 0.1f), input.GetMouseWorldPos());
+        ground.transform.localScale = new Vector3(3f, 1f, 1f);
+        Assert.Equal(4.5f, input.GetMouseWorldPos().x, 3);
+        input.LayerMask = LayerMask.GetMask("Air");
+        Assert.Equal(new Vector3(0f, 0f, 0.1f), input.GetMouseWorldPos());
+    }
 }
