@@ -364,4 +364,36 @@ public class MediaPhysicsTests
         input.LayerMask = LayerMask.GetMask("Air");
         Assert.Equal(new Vector3(0f, 0f, 0.1f), input.GetMouseWorldPos());
     }
+
+    [Fact]
+    public void EachCopyOfAnEnergyCostPopupEndsWithItsOwnAnimation()
+    {
+        Make<Camera>("MainCamera").tag = "MainCamera";
+        var prefab = new GameObject("EnergyCosts", typeof(RectTransform));
+        var element = prefab.AddComponent<EnergyCostsElement>();
+        element.PlayerElements = new GameObject("PlayerElements");
+        element.PlayerElements.transform.SetParent(prefab.transform, false);
+        element.TxtCostPlayer = new GameObject("Cost", typeof(RectTransform)).AddComponent<Text>();
+        element.TxtCostPlayer.transform.SetParent(prefab.transform, false);
+        element.Animator = prefab.AddComponent<Animator>();
+        element.Animator.AddState("Hidden");
+        element.Animator.AddState("PlayPlayer1", 1f, "Done");
+        element.Animator.AddState("Done");
+        element.Animator.AddBehaviour(new AnimatorFinished(), "Done");
+
+        var first = UnityEngine.Object.Instantiate(element);
+        var second = UnityEngine.Object.Instantiate(element);
+        first.Setup(Vector2.zero, 3);
+        second.Setup(Vector2.one, 5);
+        Assert.Equal("5", second.TxtCostPlayer.text);
+        first.Animator.SetTrigger("PlayPlayer1");
+        Engine.RunFrames(40);
+
+        Assert.True(first == null);
+        Assert.False(second == null);
+        Assert.False(element == null);
+        second.Animator.SetTrigger("PlayPlayer1");
+        Engine.RunFrames(40);
+        Assert.True(second == null);
+    }
 }
