@@ -25,7 +25,17 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
 
-        public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
+        /// <summary>The Rigidbody2D on this object or the nearest parent that has one.</summary>
+        public Rigidbody2D attachedRigidbody
+        {
+            get
+            {
+                for (Transform t = transform; t != null; t = t.parentTransform)
+                    foreach (Component c in t.gameObject.components)
+                        if (c is Rigidbody2D rb && !c.destroyed) return rb;
+                return null;
+            }
+        }
 
         /// <summary>As in Unity, empty while the collider is out of the simulation (disabled, say).</summary>
         public Bounds bounds

@@ -184,16 +184,24 @@ namespace UnityEngine
                 bodies.Add(c.attachedRigidbody);
             }
 
+            // Sweep along x: only colliders whose x ranges overlap are tested as a pair.
+            var order = new int[live.Count];
+            for (int i = 0; i < order.Length; i++) order[i] = i;
+            Array.Sort(order, (p, q) => shapes[p].Min.x.CompareTo(shapes[q].Min.x));
             var now = new Dictionary<KeyValuePair<Collider2D, Collider2D>, bool>(new PairComparer());
-            for (int i = 0; i < live.Count; i++)
-                for (int j = i + 1; j < live.Count; j++)
+            for (int oi = 0; oi < order.Length; oi++)
+            {
+                int i = order[oi];
+                for (int oj = oi + 1; oj < order.Length && shapes[order[oj]].Min.x <= shapes[i].Max.x; oj++)
                 {
+                    int j = order[oj];
                     Rigidbody2D a = bodies[i], b = bodies[j];
-                    if (a == null && b == null || ReferenceEquals(a, b)) continue;
+                    if (ReferenceEquals(a, b)) continue;
                     bool trigger = live[i].isTrigger || live[j].isTrigger;
                     if (!trigger && !IsDynamic(a) && !IsDynamic(b)) continue;
-                    if (shapes[i].Overlaps(shapes[j])) now[new KeyValuePair<Collider2D, Collider2D>(live[i], live[j])] = trigger;
+                    if (shapes[i].Overlaps(shapes[j])) now[Pair(live[i], live[j])] = trigger;
                 }
+            }
 
             var old = touching;
             touching = now;
@@ -203,24 +211,60 @@ namespace UnityEngine
                 if (!now.ContainsKey(pair.Key)) Notify(pair.Key.Key, pair.Key.Value, pair.Value, "Exit");
         }
 
+        /// <summary>The pair in a fixed order, so that either way round it is the same key.</summary>
+        static KeyValuePair<Collider2D, Collider2D> Pair(Collider2D a, Collider2D b)
+        {
+            return a.GetInstanceID() < b.GetInstanceID() ? new KeyValuePair<Collider2D, Collider2D>(a, b) : new KeyValuePair<Collider2D, Collider2D>(b, a);
+        }
+
         static bool IsDynamic(Rigidbody2D rb) { return rb != null && rb.bodyType == RigidbodyType2D.Dynamic; }
+
+        static readonly string[] messages =
+        {
+            "OnTriggerEnter2D", "OnTriggerStay2D", "OnTriggerExit2D",
+            "OnCollisionEnter2D", "OnCollisionStay2D", "OnCollisionExit2D"
+        };
+
+        /// <summary>Per component type, a bit for each message it has a method for (looked up once).</summary>
+        static readonly Dictionary<Type, int> receivers = new Dictionary<Type, int>();
 
         static void Notify(Collider2D a, Collider2D b, bool trigger, string phase)
         {
-            Send(a, b, trigger, phase);
-            Send(b, a, trigger, phase);
+            int message = (trigger ? 0 : 3) + (phase == "Enter" ? 0 : phase == "Stay" ? 1 : 2);
+            Send(a, b, trigger, message);
+            Send(b, a, trigger, message);
         }
 
-        static void Send(Collider2D self, Collider2D other, bool trigger, string phase)
+        static void Send(Collider2D self, Collider2D other, bool trigger, int message)
         {
             // A destroyed side gets nothing, and is not handed on either.
             if (self == null || other == null) return;
-            object arg = trigger ? (object)other : new Collision2D { collider = other, otherCollider = self };
-            string message = (trigger ? "OnTrigger" : "OnCollision") + phase + "2D";
-            self.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+            object arg = null;
+            GameObject own = self.gameObject;
             Rigidbody2D rb = self.attachedRigidbody;
-            if (rb != null && rb.gameObject != self.gameObject)
-                rb.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+            GameObject body = rb != null && rb.gameObject != own ? rb.gameObject : null;
+            foreach (GameObject target in new[] { own, body })
+            {
+                if (target == null || !Receives(target, message)) continue;
+                arg = arg ?? (trigger ? (object)other : new Collision2D { collider = other, otherCollider = self });
+                target.SendMessage(messages[message], arg, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+
+        static bool Receives(GameObject go, int message)
+        {
+            foreach (Component c in go.components)
+            {
+                Type type = c.GetType();
+                if (!receivers.TryGetValue(type, out int mask))
+                {
+                    for (int i = 0; i < messages.Length; i++)
+                        if (Engine.FindMethod(type, messages[i]) != null) mask |= 1 << i;
+                    receivers[type] = mask;
+                }
+                if ((mask & (1 << message)) != 0) return true;
+            }
+            return false;
         }
     }
 }
