@@ -396,4 +396,33 @@ public class MediaPhysicsTests
         Engine.RunFrames(40);
         Assert.True(second == null);
     }
+
+    [Fact]
+    public void LootBoxClipEventsSwitchItsEffectsOnAndOff()
+    {
+        var box = Make<triggerFXinAnimation>("LuckyBox");
+        var fx = new GameObject[5];
+        for (int i = 0; i < fx.Length; i++)
+        {
+            fx[i] = new GameObject("fx0" + (i + 1));
+            fx[i].SetActive(false);
+        }
+        box.fx01 = fx[0]; box.fx02 = fx[1]; box.fx03 = fx[2]; box.fx04 = fx[3]; box.fx05 = fx[4];
+        var animator = box.gameObject.AddComponent<Animator>();
+        animator.AddState("closed");
+        animator.AddState("lucky_box_ani_01", 2f, "closed");
+        animator.AddEvent("lucky_box_ani_01", 0.5f, "activateFX01");
+        animator.AddEvent("lucky_box_ani_01", 1f, "activateAllFX");
+        animator.AddEvent("closed", 0f, "switchOffAllFX");
+
+        Engine.Frame();
+        animator.SetTrigger("lucky_box_ani_01");
+        Engine.RunFrames(18);
+        Assert.Equal(new[] { true, false, false, false, false }, fx.Select(f => f.activeSelf));
+        Engine.RunFrames(15);
+        Assert.All(fx, f => Assert.True(f.activeSelf));
+        Engine.RunFrames(30);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("closed"));
+        Assert.All(fx, f => Assert.False(f.activeSelf));
+    }
 }

@@ -5,8 +5,9 @@
 // they consume) or on a condition; a trigger that names a state and no transition goes there from
 // any state. Entering and leaving a state calls OnStateEnter/OnStateExit of its
 // StateMachineBehaviours (and of those added for every state), staying calls OnStateUpdate.
-// The controller's content is set up by scene and prefab builders through the non-Unity methods
-// AddState, AddTransition and AddBehaviour; the first state added is the default state.
+// A state's clip events send their message to the animator's object when the state's time passes
+// theirs. The controller's content is set up by scene and prefab builders through the non-Unity
+// methods AddState, AddTransition, AddBehaviour and AddEvent; the first state added is the default.
 using System;
 using System.Collections.Generic;
 
@@ -36,6 +37,7 @@ namespace UnityEngine
             public string Name, Next;
             public float Length;
             public readonly List<StateMachineBehaviour> Behaviours = new List<StateMachineBehaviour>();
+            public readonly List<KeyValuePair<float, KeyValuePair<string, object>>> Events = new List<KeyValuePair<float, KeyValuePair<string, object>>>();
         }
 
         sealed class Transition
@@ -65,6 +67,7 @@ namespace UnityEngine
                 foreach (State s in states)
                 {
                     var copy = new State { Name = s.Name, Length = s.Length, Next = s.Next };
+                    copy.Events.AddRange(s.Events);
                     foreach (StateMachineBehaviour b in s.Behaviours) copy.Behaviours.Add(Instantiate(b));
                     m.states.Add(copy);
                 }
@@ -165,6 +168,15 @@ namespace UnityEngine
             machine.transitions.Add(new Transition { From = from, To = to, When = when });
         }
 
+        /// <summary>
+        /// An animation event of the state's clip: `time` seconds into the state the animator's
+        /// object gets the message functionName(parameter), as Unity sends clip events.
+        /// </summary>
+        public void AddEvent(string stateName, float time, string functionName, object parameter = null)
+        {
+            Find(stateName).Events.Add(new KeyValuePair<float, KeyValuePair<string, object>>(time, new KeyValuePair<string, object>(functionName, parameter)));
+        }
+
         /// <summary>Attaches a behaviour to the named state, or to every state when stateName is null.</summary>
         public void AddBehaviour(StateMachineBehaviour behaviour, string stateName = null)
         {
@@ -211,7 +223,11 @@ namespace UnityEngine
                 }
             }
             if (machine.current == null) return;
+            State state = machine.current;
+            float from = machine.stateTime;
             machine.stateTime += dt;
+            FireEvents(state, from, machine.stateTime);
+            if (machine.current != state) return;
             if (machine.current.Next != null && machine.current.Length > 0f && machine.stateTime >= machine.current.Length)
             {
                 Enter(Find(machine.current.Next));
@@ -231,6 +247,15 @@ namespace UnityEngine
             machine.stateTime = 0f;
             AnimatorStateInfo info = GetCurrentAnimatorStateInfo(0);
             foreach (StateMachineBehaviour b in Behaviours(next)) b.OnStateEnter(this, info, 0);
+            if (machine.current == next) FireEvents(next, float.NegativeInfinity, 0f);
+        }
+
+        /// <summary>Sends the state's events whose time lies in (from, to].</summary>
+        void FireEvents(State state, float from, float to)
+        {
+            foreach (var e in state.Events.ToArray())
+                if (e.Key > from && e.Key <= to && machine.current == state && isActiveAndEnabled)
+                    gameObject.SendMessage(e.Value.Key, e.Value.Value, SendMessageOptions.RequireReceiver);
         }
 
         List<StateMachineBehaviour> Behaviours(State s)
