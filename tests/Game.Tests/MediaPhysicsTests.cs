@@ -337,7 +337,7 @@ public class MediaPhysicsTests
     [Fact]
     public void MouseWorldPositionIsWhereTheCameraRayMeetsTheGroundOfTheMaskedLayer()
     {
-        InputSimulator.SetScreenSize(1000, 1000);
+        Screen.SetResolution(1000, 1000, true);
         var camera = Make<Camera>("MainCamera");
         camera.tag = "MainCamera";
         camera.orthographic = true;
