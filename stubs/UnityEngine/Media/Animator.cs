@@ -101,8 +101,11 @@ namespace UnityEngine
             hooked = true;
             Engine.AfterLateUpdate += () =>
             {
+                // As in Unity, a behaviour's or receiver's exception is logged and the frame goes on.
                 foreach (Animator a in FindObjectsOfType<Animator>())
-                    if (a.isActiveAndEnabled) a.Advance(Time.deltaTime * a.speed);
+                    if (a.isActiveAndEnabled)
+                        try { a.Advance(Time.deltaTime * a.speed); }
+                        catch (Exception e) { Debug.LogException(e); }
             };
         }
 

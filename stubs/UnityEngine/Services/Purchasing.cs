@@ -147,7 +147,9 @@ namespace UnityEngine.Purchasing
                 {
                     Action[] due = answers.ToArray();
                     answers.Clear();
-                    foreach (Action a in due) a();
+                    foreach (Action a in due)
+                        try { a(); }
+                        catch (Exception e) { Debug.LogException(e); }
                 };
             }
             answers.Add(action);

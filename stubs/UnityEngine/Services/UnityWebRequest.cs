@@ -160,7 +160,8 @@ namespace UnityEngine.Networking
                 UnityWebRequest r = op.webRequest;
                 if (r.downloadHandler != null) r.downloadHandler.data = r.answer;
                 r.isDone = true;
-                op.Complete();
+                try { op.Complete(); }
+                catch (Exception e) { Debug.LogException(e); }
             }
         }
 
