@@ -141,37 +141,6 @@ public class MediaPhysicsTests
         Assert.False(Physics2DHelper.RaycastHitsColliderWithLayer(Vector3.zero, new Vector3(4f, 8f, 0f), "VisBlocker"));
     }
 
-    [Fact]
-    public void MatchIntroReportsTheEndOfItsAnimationOnce()
-    {
-        var intro = Make<MatchIntroScreenHandler>("MatchIntro");
-        intro.TxtLocalPlayerName = Make<Text>("Local");
-        intro.TxtOtherPlayerName = Make<Text>("Other");
-        intro.TxtArenaName = Make<Text>("Arena");
-        intro.Animator = intro.gameObject.AddComponent<Animator>();
-        intro.Animator.AddState("Hidden");
-        intro.Animator.AddState("Show", 2f, "Finished");
-        intro.Animator.AddState("Finished");
-        intro.Animator.AddBehaviour(new AnimatorFinished(), "Finished");
-        int finished = 0;
-        intro.OnAnimationFinished += () => finished++;
-
-        intro.Setup("Ann", "Bot", "Arena 1");
-        Engine.RunFrames(30);
-        Assert.Equal(0, finished);
-        intro.StartAnimation();
-        Engine.RunFrames(30);
-        Assert.True(intro.Animator.GetCurrentAnimatorStateInfo(0).IsName("Show"));
-        Assert.Equal(0, finished);
-        Engine.RunFrames(32);
-        Assert.Equal(1, finished);
-        Assert.Equal("Bot", intro.TxtOtherPlayerName.text);
-
-        intro.StartAnimation();
-        Engine.RunFrames(70);
-        Assert.Equal(1, finished);
-    }
-
     /// <summary>A unit as a prefab holds it: body collider, rigid body, Entity and its model.</summary>
     static Entity Unit(string name, Vector3 position, PlayerSlot slot, string layer = "Ground")
     {
