@@ -79,7 +79,7 @@ namespace UnityEngine
         int ownerId;
         static bool hooked;
 
-        /// <summary>Object.Instantiate copies the fields, so a clone first finds the original's </summary>
+        /// <summary>Object.Instantiate copies the fields, so a clone first finds the original's machine and makes its own copy.</summary>
         Machine machine
         {
             get
