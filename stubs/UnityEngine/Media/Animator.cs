@@ -1,6 +1,6 @@
 // Stand-in for Unity's Animator and its controller (UnityEngine.AnimationModule). No poses are
 // computed: an Animator keeps its parameters and runs a plain state machine of named states,
-// advanced once a frame after LateUpdate by the scaled frame time times speed. A state may have a
+// advanced once a frame after LateUpdate by the scaled frame time. A state may have a
 // length and a state that follows when that length has run; transitions fire on a trigger (which
 // they consume) or on a condition; a trigger that names a state and no transition goes there from
 // any state. Entering and leaving a state calls OnStateEnter/OnStateExit of its
@@ -93,8 +93,6 @@ namespace UnityEngine
             }
         }
 
-        public float speed { get; set; } = 1f;
-
         public Animator()
         {
             if (hooked) return;
@@ -104,7 +102,7 @@ namespace UnityEngine
                 // As in Unity, a behaviour's or receiver's exception is logged and the frame goes on.
                 foreach (Animator a in FindObjectsOfType<Animator>())
                     if (a.isActiveAndEnabled)
-                        try { a.Advance(Time.deltaTime * a.speed); }
+                        try { a.Advance(Time.deltaTime); }
                         catch (Exception e) { Debug.LogException(e); }
             };
         }

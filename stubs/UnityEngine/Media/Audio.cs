@@ -14,8 +14,6 @@ namespace UnityEngine
         static bool paused;
         static float pausedTotal, pausedSince;
 
-        public static float volume { get; set; } = 1f;
-
         /// <summary>Pausing stops every source's clock; unpausing lets them run on.</summary>
         public static bool pause
         {
@@ -32,7 +30,7 @@ namespace UnityEngine
         /// <summary>The sources' clock: unscaled game time, less the spans that pause was on.</summary>
         internal static float Clock { get { return (paused ? pausedSince : Time.unscaledTime) - pausedTotal; } }
 
-        static AudioListener() { Engine.OnReset += () => { paused = false; volume = 1f; pausedTotal = pausedSince = 0f; }; }
+        static AudioListener() { Engine.OnReset += () => { paused = false; pausedTotal = pausedSince = 0f; }; }
     }
 
     public class AudioSource : Behaviour
@@ -41,7 +39,6 @@ namespace UnityEngine
         float since;
 
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
 

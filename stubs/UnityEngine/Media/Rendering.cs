@@ -60,8 +60,6 @@ namespace UnityEngine
         }
 
         public bool enabled { get; set; } = true;
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
 
         public Material[] sharedMaterials
         {
@@ -108,10 +106,7 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
-    public class SpriteRenderer : Renderer
-    {
-        public Sprite sprite { get; set; }
-    }
+    public class SpriteRenderer : Renderer { }
 
     public class LineRenderer : Renderer
     {
@@ -120,14 +115,7 @@ namespace UnityEngine
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
 
-        public int positionCount
-        {
-            get { return positions.Length; }
-            set { System.Array.Resize(ref positions, value); }
-        }
-
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-        public Vector3 GetPosition(int index) { return positions[index]; }
 
         public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
     }

@@ -54,16 +54,8 @@ namespace UnityEngine
         /// <summary>The shape in local coordinates (before offset), turned into world space by WorldShape.</summary>
         internal abstract Shape2D WorldShape();
 
-        /// <summary>Whether physics sees this collider: enabled, its object active, its body simulated.</summary>
-        internal bool InSimulation
-        {
-            get
-            {
-                if (this == null || !enabled || !gameObject.activeInHierarchy) return false;
-                Rigidbody2D rb = attachedRigidbody;
-                return rb == null || rb.simulated;
-            }
-        }
+        /// <summary>Whether physics sees this collider: enabled and its object active.</summary>
+        internal bool InSimulation { get { return this != null && enabled && gameObject.activeInHierarchy; } }
 
         internal Vector2 WorldPoint(Vector2 local)
         {
@@ -121,12 +113,6 @@ namespace UnityEngine
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
         public RigidbodyType2D bodyType { get; set; }
-        public bool isKinematic
-        {
-            get { return bodyType == RigidbodyType2D.Kinematic; }
-            set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        }
-        public bool simulated { get; set; } = true;
         public RigidbodyConstraints2D constraints { get; set; }
 
         public Vector2 position
@@ -142,7 +128,7 @@ namespace UnityEngine
         /// <summary>One fixed step: forces and drag change the velocity, the velocity moves the body.</summary>
         internal void Step(float dt)
         {
-            if (!simulated || bodyType == RigidbodyType2D.Static) { force = Vector2.zero; return; }
+            if (bodyType == RigidbodyType2D.Static) { force = Vector2.zero; return; }
             Vector2 v = velocity;
             if (bodyType == RigidbodyType2D.Dynamic)
             {

@@ -24,7 +24,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
         void ConfirmPendingPurchase(Product product);
     }
 
@@ -39,22 +38,18 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id { get; internal set; }
-        public ProductType type { get; internal set; }
     }
 
     public class Product
     {
         public ProductDefinition definition { get; internal set; }
         public bool availableToPurchase { get { return true; } }
-        public bool hasReceipt { get { return receipt != null; } }
         public string receipt { get; internal set; }
-        public string transactionID { get; internal set; }
     }
 
     public class ProductCollection
     {
         internal readonly List<Product> list = new List<Product>();
-        public Product[] all { get { return list.ToArray(); } }
         public Product WithID(string id) { return list.Find(p => p.definition.id == id); }
     }
 
@@ -77,7 +72,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new ProductDefinition { id = id, type = type });
+            products.Add(new ProductDefinition { id = id });
             return this;
         }
     }
@@ -113,11 +108,9 @@ namespace UnityEngine.Purchasing
 
         public ProductCollection products { get; } = new ProductCollection();
 
-        public void InitiatePurchase(Product product) { InitiatePurchase(product.definition.id); }
-
-        public void InitiatePurchase(string productId)
+        public void InitiatePurchase(Product product)
         {
-            Product product = products.WithID(productId);
+            product = products.WithID(product.definition.id);
             bool pay = PayNextPurchase && product != null;
             if (pay) PayNextPurchase = false;
             NextFrame(() =>
@@ -126,8 +119,7 @@ namespace UnityEngine.Purchasing
                 else if (!pay) listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
                 else
                 {
-                    product.transactionID = "fake-" + ++transactions;
-                    product.receipt = "{\"Store\":\"fake\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"" + productId + "\"}";
+                    product.receipt = "{\"Store\":\"fake\",\"TransactionID\":\"fake-" + ++transactions + "\",\"Payload\":\"" + product.definition.id + "\"}";
                     listener.ProcessPurchase(new PurchaseEventArgs(product));
                 }
             });

@@ -14,7 +14,6 @@ namespace UnityEngine.Networking
     public class UploadHandler : IDisposable
     {
         public byte[] data { get; protected set; }
-        public string contentType { get; set; }
         public void Dispose() { }
     }
 
@@ -39,54 +38,31 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
-
         static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
         static readonly List<UnityWebRequestAsyncOperation> pending = new List<UnityWebRequestAsyncOperation>();
         static bool hooked;
 
         readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
+        readonly CancellationTokenSource cancel = new CancellationTokenSource();
         Task task;
-        CancellationTokenSource cancel;
         byte[] answer;
 
-        public UnityWebRequest(string url, string method) : this(url, method, null, null) { }
-
-        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
+        public UnityWebRequest(string url, string method)
         {
             this.url = url;
             this.method = method;
-            this.downloadHandler = downloadHandler;
-            this.uploadHandler = uploadHandler;
-        }
-
-        public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, "GET", new DownloadHandlerBuffer(), null); }
-
-        /// <summary>A form post: postData is URL-encoded and sent as application/x-www-form-urlencoded.</summary>
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            var body = new UploadHandlerRaw(Encoding.UTF8.GetBytes(System.Net.WebUtility.UrlEncode(postData ?? ""))) { contentType = "application/x-www-form-urlencoded" };
-            return new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(), body);
-        }
-
-        public static UnityWebRequest Put(string uri, string bodyData)
-        {
-            var body = new UploadHandlerRaw(Encoding.UTF8.GetBytes(bodyData ?? "")) { contentType = "application/octet-stream" };
-            return new UnityWebRequest(uri, "PUT", new DownloadHandlerBuffer(), body);
         }
 
         public string url { get; set; }
         public string method { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
-        /// <summary>Seconds; 0 means no limit.</summary>
-        public int timeout { get; set; }
-        public long responseCode { get; private set; }
         public string error { get; private set; }
-        public Result result { get; private set; }
         public bool isDone { get; private set; }
-        public bool isNetworkError { get { return result == Result.ConnectionError; } }
-        public bool isHttpError { get { return result == Result.ProtocolError; } }
+        /// <summary>No answer came: the server could not be reached, or the request was disposed of.</summary>
+        public bool isNetworkError { get; private set; }
+        /// <summary>The server answered with an HTTP error status (400 or above).</summary>
+        public bool isHttpError { get; private set; }
 
         public void SetRequestHeader(string name, string value) { headers.Add(new KeyValuePair<string, string>(name, value)); }
 
@@ -99,7 +75,6 @@ namespace UnityEngine.Networking
                 Engine.BeforeUpdate += Finish;
             }
             var op = new UnityWebRequestAsyncOperation { webRequest = this };
-            cancel = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource();
             task = Run(cancel.Token);
             lock (pending) pending.Add(op);
             return op;
@@ -110,38 +85,28 @@ namespace UnityEngine.Networking
             try
             {
                 var message = new HttpRequestMessage(new HttpMethod(method), url);
-                if (uploadHandler != null)
-                {
-                    message.Content = new ByteArrayContent(uploadHandler.data ?? new byte[0]);
-                    if (uploadHandler.contentType != null)
-                        message.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType);
-                }
+                if (uploadHandler != null) message.Content = new ByteArrayContent(uploadHandler.data ?? new byte[0]);
                 foreach (var h in headers)
                     if (!message.Headers.TryAddWithoutValidation(h.Key, h.Value) && message.Content != null)
-                    {
-                        message.Content.Headers.Remove(h.Key);
                         message.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                    }
                 using (HttpResponseMessage response = await client.SendAsync(message, token).ConfigureAwait(false))
                 {
                     answer = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                    responseCode = (long)response.StatusCode;
                     if ((int)response.StatusCode >= 400)
                     {
-                        result = Result.ProtocolError;
-                        error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
+                        isHttpError = true;
+                        error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
                     }
-                    else result = Result.Success;
                 }
             }
             catch (OperationCanceledException)
             {
-                result = Result.ConnectionError;
-                error = cancel.IsCancellationRequested && timeout > 0 ? "Request timeout" : "Request aborted";
+                isNetworkError = true;
+                error = "Request aborted";
             }
             catch (Exception e)
             {
-                result = Result.ConnectionError;
+                isNetworkError = true;
                 error = e.InnerException?.Message ?? e.Message;
             }
         }
@@ -165,8 +130,7 @@ namespace UnityEngine.Networking
             }
         }
 
-        public void Abort() { cancel?.Cancel(); }
-
-        public void Dispose() { cancel?.Dispose(); }
+        /// <summary>A request still under way is aborted.</summary>
+        public void Dispose() { cancel.Cancel(); }
     }
 }
