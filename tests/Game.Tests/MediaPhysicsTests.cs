@@ -210,6 +210,27 @@ public class MediaPhysicsTests
     }
 
     [Fact]
+    public void BodiesRunningIntoEachOtherReportTheCollisionButTriggersDoNot()
+    {
+        GameManager.IsSinglePlayer = true;
+        var walker = Unit("Walker", new Vector3(-3.3f, 0f, 0f), PlayerSlot.Player1);
+        walker.GetComponent<Rigidbody2D>().velocity = new Vector2(3f, 0f);
+        var relay = walker.gameObject.AddComponent<Triggerable2DColliderRelay>();
+        relay.EntitiesInCollider = new List<Entity>();
+        var hits = new List<string>();
+        relay.OnCollided2D += c => hits.Add(c.name);
+        var tower = new GameObject("Tower");
+        tower.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+        Range("Beacon", 0.5f).transform.position = new Vector3(-1.5f, 0f, 0f);
+
+        Engine.RunFrames(15);
+        Assert.Empty(hits);
+        Engine.RunFrames(15);
+        Assert.Equal(new[] { "Tower" }, hits);
+        Assert.Empty(relay.EntitiesInCollider);
+    }
+
+    [Fact]
     public void AreaQueryFindsEnemiesInTheCircleButNotGhostsHeldOrHiddenOnes()
     {
         var near = Unit("Near", new Vector3(2f, 0f, 0f), PlayerSlot.Player2);
