@@ -1,12 +1,13 @@
 // Stand-in for Unity's Animator and its controller (UnityEngine.AnimationModule). No poses are
 // computed: an Animator keeps its parameters and runs a plain state machine of named states,
-// advanced once a frame after LateUpdate by the scaled frame time times speed. A state may have a
+// advanced once a frame after LateUpdate by the scaled frame time. A state may have a
 // length and a state that follows when that length has run; transitions fire on a trigger (which
 // they consume) or on a condition; a trigger that names a state and no transition goes there from
 // any state. Entering and leaving a state calls OnStateEnter/OnStateExit of its
 // StateMachineBehaviours (and of those added for every state), staying calls OnStateUpdate.
-// The controller's content is set up by scene and prefab builders through the non-Unity methods
-// AddState, AddTransition and AddBehaviour; the first state added is the default state.
+// A state's clip events send their message to the animator's object when the state's time passes
+// theirs. The controller's content is set up by scene and prefab builders through the non-Unity
+// methods AddState, AddTransition, AddBehaviour and AddEvent; the first state added is the default.
 using System;
 using System.Collections.Generic;
 
@@ -36,6 +37,7 @@ namespace UnityEngine
             public string Name, Next;
             public float Length;
             public readonly List<StateMachineBehaviour> Behaviours = new List<StateMachineBehaviour>();
+            public readonly List<KeyValuePair<float, KeyValuePair<string, object>>> Events = new List<KeyValuePair<float, KeyValuePair<string, object>>>();
         }
 
         sealed class Transition
@@ -65,6 +67,7 @@ namespace UnityEngine
                 foreach (State s in states)
                 {
                     var copy = new State { Name = s.Name, Length = s.Length, Next = s.Next };
+                    copy.Events.AddRange(s.Events);
                     foreach (StateMachineBehaviour b in s.Behaviours) copy.Behaviours.Add(Instantiate(b));
                     m.states.Add(copy);
                 }
@@ -76,7 +79,7 @@ namespace UnityEngine
         int ownerId;
         static bool hooked;
 
-        /// <summary>Object.Instantiate copies the fields, so a clone first finds the original's </summary>
+        /// <summary>Object.Instantiate copies the fields, so a clone first finds the original's machine and makes its own copy.</summary>
         Machine machine
         {
             get
@@ -90,16 +93,17 @@ namespace UnityEngine
             }
         }
 
-        public float speed { get; set; } = 1f;
-
         public Animator()
         {
             if (hooked) return;
             hooked = true;
             Engine.AfterLateUpdate += () =>
             {
+                // As in Unity, a behaviour's or receiver's exception is logged and the frame goes on.
                 foreach (Animator a in FindObjectsOfType<Animator>())
-                    if (a.isActiveAndEnabled) a.Advance(Time.deltaTime * a.speed);
+                    if (a.isActiveAndEnabled)
+                        try { a.Advance(Time.deltaTime); }
+                        catch (Exception e) { Debug.LogException(e); }
             };
         }
 
@@ -165,6 +169,15 @@ namespace UnityEngine
             machine.transitions.Add(new Transition { From = from, To = to, When = when });
         }
 
+        /// <summary>
+        /// An animation event of the state's clip: `time` seconds into the state the animator's
+        /// object gets the message functionName(parameter), as Unity sends clip events.
+        /// </summary>
+        public void AddEvent(string stateName, float time, string functionName, object parameter = null)
+        {
+            Find(stateName).Events.Add(new KeyValuePair<float, KeyValuePair<string, object>>(time, new KeyValuePair<string, object>(functionName, parameter)));
+        }
+
         /// <summary>Attaches a behaviour to the named state, or to every state when stateName is null.</summary>
         public void AddBehaviour(StateMachineBehaviour behaviour, string stateName = null)
         {
@@ -211,7 +224,11 @@ namespace UnityEngine
                 }
             }
             if (machine.current == null) return;
+            State state = machine.current;
+            float from = machine.stateTime;
             machine.stateTime += dt;
+            FireEvents(state, from, machine.stateTime);
+            if (machine.current != state) return;
             if (machine.current.Next != null && machine.current.Length > 0f && machine.stateTime >= machine.current.Length)
             {
                 Enter(Find(machine.current.Next));
@@ -231,6 +248,15 @@ namespace UnityEngine
             machine.stateTime = 0f;
             AnimatorStateInfo info = GetCurrentAnimatorStateInfo(0);
             foreach (StateMachineBehaviour b in Behaviours(next)) b.OnStateEnter(this, info, 0);
+            if (machine.current == next) FireEvents(next, float.NegativeInfinity, 0f);
+        }
+
+        /// <summary>Sends the state's events whose time lies in (from, to].</summary>
+        void FireEvents(State state, float from, float to)
+        {
+            foreach (var e in state.Events.ToArray())
+                if (e.Key > from && e.Key <= to && machine.current == state && isActiveAndEnabled)
+                    gameObject.SendMessage(e.Value.Key, e.Value.Value, SendMessageOptions.RequireReceiver);
         }
 
         List<StateMachineBehaviour> Behaviours(State s)
