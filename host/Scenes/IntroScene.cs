@@ -43,12 +43,24 @@ public static class IntroScene
 		Set(ui, "screens", screens);
 		Set(ui, "screenNavigationManager", navigation);
 
-		ProfileInfoHandler profile = Add<ProfileInfoHandler>("Profile", screens[2].transform);
+		HeaderHandler header = Add<HeaderHandler>("Header", canvas, false);
+		XPDisplayHandler xp = Add<XPDisplayHandler>("XP", header.transform);
+		Set(xp, "lvlTF", Text("Level", xp.transform));
+		Set(xp, "xpTF", Text("Points", xp.transform));
+		Set(xp, "xpFillBar", Add<Image>("Bar", xp.transform));
+		Set(header, "xpDisplay", xp);
+		Set(header, "scDisplay", Stat("Coins", header.transform));
+		Set(header, "hcDisplay", Stat("Gems", header.transform));
+		Set(header, "canvas", canvas);
+		Set(ui, "headerInstance", header);
+		// The header's profile summary, which the fight screen fills.
+		ProfileInfoHandler profile = Add<ProfileInfoHandler>("Profile", header.transform);
 		Set(profile, "nameTF", Text("Name", profile.transform));
 		Set(profile, "trophiesCountTF", Text("Trophies", profile.transform));
 		Set(profile, "clanNameTF", Text("Clan", profile.transform));
 		Set(profile, "clanEmblemHolder", Add<Image>("ClanEmblem", profile.transform));
 		Set(screens[2], "profileDisplay", profile);
+
 		Set(screens[2], "arenaNameTF", Text("Arena", screens[2].transform));
 		// The fight screen's four box slots.
 		LootboxInventoryHandler boxes = Add<LootboxInventoryHandler>("LootBoxes", screens[2].transform);
@@ -103,17 +115,6 @@ public static class IntroScene
 		Button("Buy", starterPack.transform, ((StoreScreenHandler)screens[0]).FirstTimeBuyerButtonClicked, "Buy");
 		Wire(starterPack, 0);
 		Set(screens[0], "firstTimeBuyerPackHandler", starterPack);
-
-		HeaderHandler header = Add<HeaderHandler>("Header", canvas, false);
-		XPDisplayHandler xp = Add<XPDisplayHandler>("XP", header.transform);
-		Set(xp, "lvlTF", Text("Level", xp.transform));
-		Set(xp, "xpTF", Text("Points", xp.transform));
-		Set(xp, "xpFillBar", Add<Image>("Bar", xp.transform));
-		Set(header, "xpDisplay", xp);
-		Set(header, "scDisplay", Stat("Coins", header.transform));
-		Set(header, "hcDisplay", Stat("Gems", header.transform));
-		Set(header, "canvas", canvas);
-		Set(ui, "headerInstance", header);
 
 		GameObject footer = Object("Footer", canvas, false);
 		FooterButtonHandler[] footerButtons = new FooterButtonHandler[ScreenNames.Length];

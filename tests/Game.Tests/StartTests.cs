@@ -116,7 +116,7 @@ public class StartTests : IDisposable
         MakePlayer(new Dictionary<string, int> { { "tut_03", 3 } }, "Hero42");
 
         StartProgram();
-        Assert.True(RunUntil(() => TextAt("Profile/Name") == "Hero42"));
+        Assert.True(RunUntil(() => TextAt("Header/Profile/Name") == "Hero42"));
         Assert.Equal(new[] { "SplashScene", "IntroScene" }, loadedScenes);
         RunFrames(40);
         Assert.Equal("1", TextAt("Header/XP/Level"));
@@ -150,10 +150,10 @@ public class StartTests : IDisposable
         // The closing tutorial line: a first tap shows all its text, the next closes it and opens the menu.
         Click("TalkingHead/Continue");
         Click("TalkingHead/Continue");
-        Assert.True(RunUntil(() => TextAt("Profile/Name") == "Hero42"));
+        Assert.True(RunUntil(() => TextAt("Header/Profile/Name") == "Hero42"));
 
         StartProgram();
-        Assert.True(RunUntil(() => TextAt("Profile/Name") == "Hero42"));
+        Assert.True(RunUntil(() => TextAt("Header/Profile/Name") == "Hero42"));
     }
 
     [Fact]
