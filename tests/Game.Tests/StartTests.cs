@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using AlmeliaServer;
 using UnityEngine;
@@ -34,6 +35,8 @@ public class StartTests : IDisposable
     public void Dispose()
     {
         server.Stop();
+        // The splash initialised the store with these tables' bundles; the next test's store starts anew.
+        typeof(IAPHelper).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         try { Directory.Delete(root, true); } catch (IOException) { }
     }
 
@@ -113,7 +116,7 @@ public class StartTests : IDisposable
         MakePlayer(new Dictionary<string, int> { { "tut_03", 3 } }, "Hero42");
 
         StartProgram();
-        Assert.True(RunUntil(() => TextAt("Profile/Name") == "Hero42"));
+        Assert.True(RunUntil(() => TextAt("Header/Profile/Name") == "Hero42"));
         Assert.Equal(new[] { "SplashScene", "IntroScene" }, loadedScenes);
         RunFrames(40);
         Assert.Equal("1", TextAt("Header/XP/Level"));
@@ -147,10 +150,10 @@ public class StartTests : IDisposable
         // The closing tutorial line: a first tap shows all its text, the next closes it and opens the menu.
         Click("TalkingHead/Continue");
         Click("TalkingHead/Continue");
-        Assert.True(RunUntil(() => TextAt("Profile/Name") == "Hero42"));
+        Assert.True(RunUntil(() => TextAt("Header/Profile/Name") == "Hero42"));
 
         StartProgram();
-        Assert.True(RunUntil(() => TextAt("Profile/Name") == "Hero42"));
+        Assert.True(RunUntil(() => TextAt("Header/Profile/Name") == "Hero42"));
     }
 
     [Fact]
