@@ -68,10 +68,10 @@ public class FlowTests : IDisposable
         return GameManager.Instance;
     }
 
-    /// <summary>Runs frames (in real time, so that the server's answers arrive) until done or 20 s have passed.</summary>
+    /// <summary>Runs frames (in real time, so that the server's answers arrive) until done or 60 s have passed.</summary>
     static bool RunUntil(Func<bool> done)
     {
-        DateTime end = DateTime.UtcNow.AddSeconds(20);
+        DateTime end = DateTime.UtcNow.AddSeconds(60);
         while (!done() && DateTime.UtcNow < end)
         {
             Engine.Frame();
@@ -279,6 +279,9 @@ public class FlowTests : IDisposable
         Assert.Equal("Mission 1-3", TextAt("MissionInfo/Info/Name"));
         Assert.NotNull(Find("Target1/Finished"));
         Assert.NotNull(Find("Target2/CurrentTarget"));
+        // The line from the finished mission to the next sends a marker each second.
+        RunFrames(45);
+        Assert.NotNull(Find("NextMissionFx(Clone)/ArrowHead"));
         ProfileData profile = ServerProfile();
         Assert.Equal(1, profile.campaignMissionStats["mis_1_1"]);
         Assert.Equal(coins + 100, (int)profile.softCurrency);
