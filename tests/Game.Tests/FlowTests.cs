@@ -125,6 +125,10 @@ public class FlowTests : IDisposable
         Assert.Equal("Searching for an opponent...", TextAt("LoadToMatchCanvas/LoadingText"));
         Assert.Single(PhotonNetwork.playerList);
         Assert.False(GameManager.IsSinglePlayer);
+        int estimate = int.Parse(TextAt("LoadToMatchCanvas/EstimatedTimeValue").Replace("sec", ""));
+        Assert.InRange(estimate, 8, 11);
+        RunFrames(90);
+        Assert.Matches("^0:0[34]$", TextAt("LoadToMatchCanvas/WaitTime"));
 
         Assert.True(RunUntil(() => Loaded(GameManager.c_sceneGamePlay)));
         Assert.Equal(new[] { LoadToMatchScene.Name, GameManager.c_sceneGamePlay }, loadedScenes);
