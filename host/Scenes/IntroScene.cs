@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using static SceneBuilder;
 
-public static class IntroScene
+public static partial class IntroScene
 {
 	public const string Name = "IntroScene";
 
@@ -159,10 +159,21 @@ public static class IntroScene
 		Set(ui, "RaycastBlocker", blocker);
 		Set(ui, "loadingOverlay", Object("LoadingOverlay", canvas));
 
+		// Each job's part of the menu, in its own file (IntroScene.<Part>.cs), before the rest is wired.
+		StoreAndBoxes(ui, canvas, (StoreScreenHandler)screens[0], (FightScreenHandler)screens[2]);
+		DeckAndCards(ui, canvas, (DeckScreenHandler)screens[1]);
+		Clans(ui, canvas, (ClanScreenHandler)screens[3]);
+		MenuServices(ui, canvas, header, (FightScreenHandler)screens[2]);
+
 		Wire(ui, 2);
 		Wire(header, 1);
 		foreach (ScreenHandlerBase screen in screens) Wire(screen, 4);
 	}
+
+	static partial void StoreAndBoxes(UIManager ui, RectTransform canvas, StoreScreenHandler store, FightScreenHandler fight);
+	static partial void DeckAndCards(UIManager ui, RectTransform canvas, DeckScreenHandler deck);
+	static partial void Clans(UIManager ui, RectTransform canvas, ClanScreenHandler clan);
+	static partial void MenuServices(UIManager ui, RectTransform canvas, HeaderHandler header, FightScreenHandler fight);
 
 	static T Screen<T>(MenuScreenScrollManager navigation, int index) where T : ScreenHandlerBase
 	{
