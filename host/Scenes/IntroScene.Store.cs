@@ -1,0 +1,108 @@
+// IntroScene's store and loot boxes: the store's item lists, its purchase confirmation popup and error texts, the
+// store card's button; the fight screen's box slots (each its own slot number and button, its state objects) and the
+// box info and unlock popup they share.
+using UnityEngine;
+using UnityEngine.UI;
+using static SceneBuilder;
+
+public static partial class IntroScene
+{
+	static partial void StoreAndBoxes(UIManager ui, RectTransform canvas, StoreScreenHandler store, FightScreenHandler fight)
+	{
+		// The store's lists, one content object each.
+		Set(store, "cardStoreContent", Object("Cards", store.transform).transform);
+		Set(store, "chestStoreContent", Object("Crates", store.transform).transform);
+		Set(store, "IAPStoreContent", Object("GemBundles", store.transform).transform);
+		Set(store, "softCurrencyStoreContent", Object("CoinBundles", store.transform).transform);
+		Set(store, "cardOffersContent", Object("Offers", store.transform).transform);
+		Set(store, "cardOfferObjects", new[] { Text("OffersTitle", store.transform, "Special offers").gameObject });
+		Set(store, "remainingCardOffersTimeTF", Text("OffersTime", store.transform));
+		Set(store, "remainingTimeTF", Text("ResetTime", store.transform));
+		Set(store, "messagePopup", canvas.Find("Popups/MessagePopup").GetComponent<PopupMessageHandler>());
+		Set(store, "errorMessageHeader", Entry("Err_header"));
+		Set(store, "errorMessageStoreLoad", Entry("store_loadFailed"));
+		Set(store, "errorMessagePurchaseFail", Entry("store_purchaseFailed"));
+		Set(store, "errorMessageNotEnoughCurrency", Entry("store_notEnoughCurrency"));
+
+		// A store card is tapped on its button.
+		StoreCardHandler card = Resources.Load<StoreCardHandler>("Scene/StoreCard");
+		card.transform.Find("button").GetComponent<Button>().onClick.AddListener(card.OnClick);
+
+		// The purchase confirmation: the item, its description and contents, one card or all the remaining cards.
+		PurchaseConfirmationHandler confirm = Add<PurchaseConfirmationHandler>("PurchasePopup", canvas, false);
+		PurchasePopupCardInfoHandler info = Add<PurchasePopupCardInfoHandler>("Item", confirm.transform);
+		Set(info, "currencyIcons", new[] { Add<Image>("Coin", info.transform), Add<Image>("Gem", info.transform) });
+		Set(info, "priceTF", Text("Price", info.transform));
+		Set(info, "itemNameTF", Text("Name", info.transform));
+		GameObject cardButtons = Object("CardButtons", info.transform);
+		Button("BuyOne", cardButtons.transform, () => confirm.OnConfirm(false), "Buy");
+		Set(info, "firstPrizeTF", Text("Price", cardButtons.transform.Find("BuyOne")));
+		Button("BuyAll", cardButtons.transform, () => confirm.OnConfirm(true), "Buy all");
+		Set(info, "secondPrizeTF", Text("Price", cardButtons.transform.Find("BuyAll")));
+		Set(info, "cardAmountTF", Text("Amount", cardButtons.transform.Find("BuyAll")));
+		Set(info, "cardBuyingButtons", cardButtons);
+		Set(info, "singleBuyingButton", Button("Buy", info.transform, () => confirm.OnConfirm(false), "Buy").gameObject);
+		Wire(info, 1);
+		Set(confirm, "cardInfoDisplay", info);
+		Set(confirm, "descriptionText", Text("Description", confirm.transform));
+		CrateContentInfoHandler crateInfo = Contents(confirm.transform);
+		Set(confirm, "crateInfo", crateInfo);
+		CurrencyInfoHandler coins = Add<CurrencyInfoHandler>("CoinAmount", confirm.transform);
+		Set(coins, "softCurrencyAmountTF", Text("Amount", coins.transform));
+		Set(confirm, "currencyInfo", coins);
+		Button("Close", confirm.transform, confirm.ClosePopup, "Close");
+		Set(store, "purchaseConfirmPopup", confirm);
+
+		// The box slots' popup: start the unlock, or rush (or open) a box that is unlocking.
+		LootBoxInfoAndUnlockPopupHandler boxPopup = Add<LootBoxInfoAndUnlockPopupHandler>("BoxPopup", canvas, false);
+		Set(boxPopup, "luckyBoxNameTF", Text("Name", boxPopup.transform));
+		GameObject startRoot = Object("Start", boxPopup.transform);
+		Button("Unlock", startRoot.transform, boxPopup.OnButtonPressed, "Unlock");
+		Set(boxPopup, "startOpenRoot", startRoot);
+		GameObject rushRoot = Object("Rush", boxPopup.transform);
+		Set(boxPopup, "timeRemainingTF", Text("Time", rushRoot.transform));
+		Set(boxPopup, "costTF", Text("Cost", Button("Open", rushRoot.transform, boxPopup.OnButtonPressed).transform));
+		Set(boxPopup, "rushRoot", rushRoot);
+		Set(boxPopup, "crateContentDisplay", Contents(boxPopup.transform));
+		Button("Close", boxPopup.transform, boxPopup.Close, "Close");
+		Wire(boxPopup, 0);
+
+		Transform slots = fight.transform.Find("LootBoxes");
+		for (int i = 0; i < slots.childCount; i++)
+		{
+			LootBoxUnlockDisplay slot = slots.GetChild(i).GetComponent<LootBoxUnlockDisplay>();
+			Set(slot, "slot", i);
+			slot.transform.Find("button").GetComponent<Button>().onClick.AddListener(slot.OnClick);
+			Set(slot, "startUnlockPopup", boxPopup);
+			Set(slot, "emptyStateObjects", new[] { State("Empty", slot.transform) });
+			Set(slot, "requestStateObjects", new[] { State("TapToUnlock", slot.transform) });
+			Set(slot, "progressStateObjects", new[] { State("Unlocking", slot.transform) });
+			Set(slot, "readyStateObjects", new[] { State("Ready", slot.transform) });
+			Set(slot, "blockedStateObjects", new[] { State("Waiting", slot.transform) });
+		}
+	}
+
+	static LocalisationEntry Entry(string key)
+	{
+		LocalisationEntry entry = ScriptableObject.CreateInstance<LocalisationEntry>();
+		entry.name = key;
+		return entry;
+	}
+
+	static GameObject State(string name, Transform parent)
+	{
+		return Object(name, parent, false);
+	}
+
+	static CrateContentInfoHandler Contents(Transform parent)
+	{
+		CrateContentInfoHandler contents = Add<CrateContentInfoHandler>("Contents", parent);
+		Set(contents, "softCurrencyAmountTF", Text("Coins", contents.transform));
+		Set(contents, "cardAmountTF", Text("Cards", contents.transform));
+		Set(contents, "guaranteedRarityDisplay", Object("Guaranteed", contents.transform));
+		Set(contents, "rareCardsAmountTF", Text("Amount", Object("Rare", contents.transform).transform));
+		Set(contents, "epicCardsAmountTF", Text("Amount", Object("Epic", contents.transform).transform));
+		Set(contents, "legendaryCardsAmountTF", Text("Amount", Object("Legendary", contents.transform).transform));
+		return contents;
+	}
+}
