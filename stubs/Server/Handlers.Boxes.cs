@@ -156,17 +156,18 @@ public partial class GameServer
         int slot = Json.Int(request, "openedLBSlot", -1);
         string slotType = request["slotType"] is JsonValue v && v.GetValueKind() == System.Text.Json.JsonValueKind.String
             ? v.GetValue<string>() : SlotTypes.ElementAtOrDefault(Json.Int(request, "slotType")) ?? "None";
+        JsonArray inventory = Inventory(player);
+        JsonObject slotBox = slot >= 0 && slot < inventory.Count ? inventory[slot] as JsonObject : null;
+        if (slot >= 0 && (slotBox == null || Json.Str(slotBox, "luckyBoxID") != boxId)) throw new ApiError(404, "No such box in slot " + slot);
+        if (slotBox != null && costHC <= 0 && (!Json.Bool(slotBox, "bUnlockStarted") || UnlockTime(slotBox) > Clock()))
+        {
+            if (!Json.Bool(slotBox, "bUnlockStarted")) throw new ApiError(403, "The box is still locked");
+            // A box still unlocking opens for the rush price of its time left (the client asks without a price).
+            costHC = RushCost((int)(UnlockTime(slotBox) - Clock()).TotalSeconds);
+        }
         if (Currency(player, "softCurrency") < costSC || Currency(player, "hardCurrency") < costHC) throw new ApiError(402, "Not enough currency");
 
-        if (slot >= 0)
-        {
-            JsonArray inventory = Inventory(player);
-            if (slot >= inventory.Count || inventory[slot] is not JsonObject box || Json.Str(box, "luckyBoxID") != boxId)
-                throw new ApiError(404, "No such box in slot " + slot);
-            bool unlocked = Json.Bool(box, "bUnlockStarted") && UnlockTime(box) <= Clock();
-            if (!unlocked && costHC <= 0) throw new ApiError(403, "The box is still locked");
-            inventory[slot] = null;
-        }
+        if (slot >= 0) inventory[slot] = null;
         else if (slotType == "Free")
         {
             RefillFreeBoxes(player);
@@ -202,6 +203,23 @@ public partial class GameServer
         JsonObject data = BoxContents(player, boxId);
         return new JsonObject { ["rawResult"] = data.ToJsonString(), ["resultData"] = data };
     }
+
+    /// <summary>The hard currency that opens a box with secondsLeft to unlock, as the client counts it: the
+    /// boxUnlockCredBorders cost up to the second boxUnlockTimeBorders time, then linear between the borders.</summary>
+    int RushCost(int secondsLeft)
+    {
+        int[] times = Borders("boxUnlockTimeBorders"), costs = Borders("boxUnlockCredBorders");
+        secondsLeft = Math.Max(0, secondsLeft);
+        if (secondsLeft <= times[0]) return costs[0];
+        if (secondsLeft <= times[1]) return costs[1];
+        int i = 2;
+        while (i < times.Length - 1 && secondsLeft > times[i]) i++;
+        double cost = costs[i - 1] + (double)(costs[i] - costs[i - 1]) / (times[i] - times[i - 1]) * (secondsLeft - times[i - 1]);
+        return (int)(Math.Min(cost, costs[i]) + 0.5);
+    }
+
+    int[] Borders(string key) =>
+        (Tables.Global(key)?.ToString() ?? "").Split(':', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
 
     /// <summary>Draws a box's contents from its luckyBoxData row and gives them: soft currency between
     /// scLootMin and scLootMax, cardLootAmount cards with the guaranteed rare, epic and legendary ones.</summary>

@@ -47,9 +47,10 @@ public class MenuStoreTests : IDisposable
         SceneManager.LoadScene(0);
     }
 
-    /// <summary>A new player, given on the server a name, the finished tutorial and the currencies, starts again
-    /// and reaches the menu with its store loaded.</summary>
-    ProfileData StartAtTheMenu(int coins = 500, int gems = 50)
+    /// <summary>A new player, given on the server a name, the finished tutorial and the currencies, and boxes won in
+    /// matches (each with towersDestroyed for the battle box gauge), starts again and reaches the menu with its store
+    /// and boxes loaded.</summary>
+    ProfileData StartAtTheMenu(int coins = 500, int gems = 50, int boxesWon = 0, int towersDestroyed = 0)
     {
         StartProgram();
         Assert.True(RunUntil(() => GlobalAppData.instance != null && GlobalAppData.instance.playerProfile != null));
@@ -61,6 +62,12 @@ public class MenuStoreTests : IDisposable
         bool? saved = null;
         GlobalAppData.instance.SaveProfileToServer(ok => saved = ok);
         Assert.True(RunUntil(() => saved.HasValue) && saved.Value);
+        for (int i = 0; i < boxesWon; i++)
+        {
+            bool collected = false;
+            BackendManager.Instance.CollectLuckyBox(MatchType.MultiPlayer, towersDestroyed, 1, result => collected = result != null);
+            Assert.True(RunUntil(() => collected));
+        }
 
         StartProgram();
         Assert.True(RunUntil(() => TextAt("Profile/Name") == "Tester" && Find("StoreScreen/Cards/StoreCard(Clone)") != null
@@ -142,5 +149,178 @@ public class MenuStoreTests : IDisposable
         Assert.Equal(480, (int)profile.softCurrency);
         Assert.Equal(owned + 1, profile.cardCollection["ud_1"].owned);
         Assert.Equal("50", Tile("Cards", 0).Find("priceTF").GetComponent<Text>().text);
+    }
+
+    [Fact]
+    public void CrateBoughtWithGemsIsOpenedAndRevealed()
+    {
+        StartAtTheMenu(gems: 100);
+        ClickTile("Crates", 0);
+        Assert.Equal("15 - 30", TextAt("PurchasePopup/Contents/Coins"));
+        Assert.Equal("x3", TextAt("PurchasePopup/Contents/Cards"));
+        Assert.Null(Find("PurchasePopup/Contents/Guaranteed"));
+        Click("PurchasePopup/Item/Buy");
+        Assert.True(RunUntil(() => Revealing("wood_box")));
+        ProfileData profile = ServerProfile();
+        Assert.Equal(40, (int)profile.hardCurrency);
+        Assert.InRange((int)profile.softCurrency, 515, 530);
+    }
+
+    [Fact]
+    public void CoinBundleBoughtWithGems()
+    {
+        StartAtTheMenu();
+        ClickTile("CoinBundles", 0);
+        Assert.Equal("200", TextAt("PurchasePopup/CoinAmount/Amount"));
+        Click("PurchasePopup/Item/Buy");
+        Assert.True(RunUntil(() => Revealing("coin_box")));
+        ProfileData profile = ServerProfile();
+        Assert.Equal(30, (int)profile.hardCurrency);
+        Assert.Equal(700, (int)profile.softCurrency);
+    }
+
+    [Fact]
+    public void GemBundleIsAnsweredUnpaidByTheBillingStandInAndChangesNothing()
+    {
+        StartAtTheMenu();
+        ClickTile("GemBundles", 0);
+        RunFrames(30);
+        Assert.Null(Find("LuckyBox"));
+        Assert.Equal(50, (int)ServerProfile().hardCurrency);
+        Assert.Equal("50", TextAt("Header/Gems/Amount"));
+        // The declined purchase let go of the store: the next one is asked again, and declined too.
+        ClickTile("GemBundles", 1);
+        RunFrames(30);
+        Assert.Equal(50, (int)ServerProfile().hardCurrency);
+    }
+
+    [Fact]
+    public void FirstTimeBuyerPackPaidGivesItsGemsAndOpensItsBoxOnce()
+    {
+        StartAtTheMenu();
+        Assert.Equal("x500", TextAt("StarterPack/Coins"));
+        Assert.Equal("x200", TextAt("StarterPack/Gems"));
+        FakeStore.PayNextPurchase = true;
+        Click("StarterPack/Buy");
+        Assert.True(RunUntil(() => TextAt("LuckyBox/BoxName") == "Starter box"));
+        ProfileData profile = ServerProfile();
+        Assert.True(profile.hasBoughtFirstTimeBuyerPackage);
+        Assert.Equal(0, profile.firstTimeBuyerToken);
+        Assert.Equal(250, (int)profile.hardCurrency);
+        Assert.Equal(1000, (int)profile.softCurrency);
+    }
+
+    [Fact]
+    public void SpecialOfferBoughtOnceLeavesTheStore()
+    {
+        StartAtTheMenu();
+        // Only the offer for arena 1 is listed: ud_5 x5 for 300 coins.
+        Assert.Equal(1, Find("StoreScreen/Offers").transform.childCount);
+        int owned = GlobalAppData.instance.playerProfile.cardCollection.TryGetValue("ud_5", out var card) ? card.owned : 0;
+        ClickTile("Offers", 0);
+        Click("PurchasePopup/Item/Buy");
+        Assert.True(RunUntil(() => Find("PurchasePopup") == null && Find("StoreScreen/Offers").transform.childCount == 0));
+        ProfileData profile = ServerProfile();
+        Assert.Equal(200, (int)profile.softCurrency);
+        Assert.Equal(owned + 5, profile.cardCollection["ud_5"].owned);
+    }
+
+    [Fact]
+    public void NotEnoughCurrencyShowsTheErrorPopupAndBuysNothing()
+    {
+        DateTime now = DateTime.UtcNow;
+        server.Clock = () => now;
+        StartAtTheMenu(coins: 100, gems: 10, boxesWon: 1);
+        // A card for 1000 coins.
+        ClickTile("Cards", 3);
+        Click("PurchasePopup/Item/CardButtons/BuyOne");
+        Assert.True(RunUntil(() => TextAt("MessagePopup/Body") == "Not enough currency."));
+        Click("MessagePopup/OK");
+        Click("PurchasePopup/Close");
+        // A coin bundle for 20 gems.
+        ClickTile("CoinBundles", 0);
+        Click("PurchasePopup/Item/Buy");
+        Assert.Equal("Not enough currency.", TextAt("MessagePopup/Body"));
+        Click("MessagePopup/OK");
+        // Rushing a box for 20 gems.
+        Click("LootBoxes/Slot1/button");
+        Click("BoxPopup/Start/Unlock");
+        Assert.True(RunUntil(() => Find("LootBoxes/Slot1/Unlocking") != null));
+        Click("LootBoxes/Slot1/button");
+        Click("BoxPopup/Rush/Open");
+        Assert.True(RunUntil(() => TextAt("MessagePopup/Body") == "Not enough gems."));
+        ProfileData profile = ServerProfile();
+        Assert.Equal(100, (int)profile.softCurrency);
+        Assert.Equal(10, (int)profile.hardCurrency);
+        Assert.NotNull(profile.luckyBoxInventory[0]);
+    }
+
+    [Fact]
+    public void WonBoxInASlotUnlocksByTheTimerWhileTheOthersWaitThenOpens()
+    {
+        DateTime now = DateTime.UtcNow;
+        server.Clock = () => now;
+        StartAtTheMenu(boxesWon: 2);
+        Assert.NotNull(Find("LootBoxes/Slot1/TapToUnlock"));
+        Assert.NotNull(Find("LootBoxes/Slot3/Empty"));
+        Click("LootBoxes/Slot1/button");
+        Click("BoxPopup/Start/Unlock");
+        Assert.True(RunUntil(() => Find("LootBoxes/Slot1/Unlocking") != null));
+        Assert.Null(Find("BoxPopup"));
+        Assert.NotNull(Find("LootBoxes/Slot2/Waiting"));
+        Assert.False(Find("LootBoxes/Slot2/button").GetComponent<Button>().interactable);
+
+        // The wood box's 15 minutes pass; the game learns the server's time again.
+        now = now.AddSeconds(901);
+        GlobalAppData.instance.DownloadServerTime();
+        Assert.True(RunUntil(() => Find("LootBoxes/Slot1/Ready") != null));
+        Click("LootBoxes/Slot1/button");
+        Assert.True(RunUntil(() => Revealing("wood_box")));
+        ProfileData profile = ServerProfile();
+        Assert.Null(profile.luckyBoxInventory[0]);
+        Assert.Equal(50, (int)profile.hardCurrency);
+        Assert.InRange((int)profile.softCurrency, 515, 530);
+    }
+
+    [Fact]
+    public void BoxStillUnlockingIsRushedForTheGemsItsTimeLeftCosts()
+    {
+        DateTime now = DateTime.UtcNow;
+        server.Clock = () => now;
+        StartAtTheMenu(boxesWon: 1);
+        Click("LootBoxes/Slot1/button");
+        Click("BoxPopup/Start/Unlock");
+        Assert.True(RunUntil(() => Find("LootBoxes/Slot1/Unlocking") != null));
+        Click("LootBoxes/Slot1/button");
+        // 15 minutes left: 20 gems, between 1 (30 s) and 80 (an hour).
+        Assert.Equal("20", TextAt("BoxPopup/Rush/Open/Cost"));
+        Click("BoxPopup/Rush/Open");
+        Assert.True(RunUntil(() => Revealing("wood_box")));
+        ProfileData profile = ServerProfile();
+        Assert.Null(profile.luckyBoxInventory[0]);
+        Assert.Equal(30, (int)profile.hardCurrency);
+    }
+
+    [Fact]
+    public void FreeBoxAndBattleBoxOpenFromTheFightScreen()
+    {
+        StartAtTheMenu(boxesWon: 1, towersDestroyed: 5);
+        Assert.Equal("Free box", TextAt("Crates/FreeBox/Timer"));
+        Click("Crates/FreeBox");
+        Assert.True(RunUntil(() => Revealing("free_box")));
+        LuckyBox.LuckyBoxStatus status = null;
+        BackendManager.Instance.GetLuckyBoxStatus(s => status = s);
+        Assert.True(RunUntil(() => status != null));
+        Assert.Equal(1, status.freeBoxCount);
+
+        Engine.Reset();
+        StartAtTheMenu(boxesWon: 1, towersDestroyed: 5);
+        Assert.True(Find("Crates/BattleBox").GetComponent<Button>().interactable);
+        Click("Crates/BattleBox");
+        Assert.True(RunUntil(() => Revealing("battle_box")));
+        status = null;
+        BackendManager.Instance.GetLuckyBoxStatus(s => status = s);
+        Assert.True(RunUntil(() => status != null));
+        Assert.Equal(1, status.battleBoxOpenCount);
     }
 }
