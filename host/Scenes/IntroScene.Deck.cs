@@ -91,7 +91,7 @@ public static partial class IntroScene
 		PlayerProfilePopup profile = Add<PlayerProfilePopup>("ProfilePopup", canvas, false);
 		Transform p = profile.transform;
 		foreach (string field in new[] { "playerNameTF", "playerIDTF", "clanNameTF", "clanRankTF", "medalsAmountTF", "arenaTF", "campaignTF", "campaignProgressTF" })
-			Set(profile, field, Text(field.Substring(0, field.Length - 2), p));
+			Set(profile, field, Text(Label(field), p));
 		Set(profile, "clanEmblemHolder", Add<Image>("ClanEmblem", p));
 		Text[] stats = new Text[4];
 		for (int i = 0; i < stats.Length; i++) stats[i] = Text("Stat" + (i + 1), p);
@@ -106,7 +106,7 @@ public static partial class IntroScene
 
 		PlayerLevelUpPopupHandler levelUp = Add<PlayerLevelUpPopupHandler>("LevelUpPopup", canvas, false);
 		foreach (string field in new[] { "levelTF", "heroUnitLevelTF", "lootChestsPerDayTF", "messageTF" })
-			Set(levelUp, field, Text(field.Substring(0, field.Length - 2), levelUp.transform));
+			Set(levelUp, field, Text(Label(field), levelUp.transform));
 		Button("Close", levelUp.transform, () => levelUp.gameObject.SetActive(false), "OK");
 		Set(ui, "playerLevelUpPopup", levelUp.gameObject);
 
@@ -114,7 +114,7 @@ public static partial class IntroScene
 		Transform a = arenaUp.transform;
 		foreach (string field in new[] { "arenaTF", "arenaLevelTF", "towerLevelTF", "commonRequestAmountTF", "rareRequestAmountTF",
 			"commonDonateAmountTF", "rareDonateAmountTF", "perviousArenaTF", "nextArenaTF" })
-			Set(arenaUp, field, Text(field.Substring(0, field.Length - 2), a));
+			Set(arenaUp, field, Text(Label(field), a));
 		Set(arenaUp, "nextArenaMedalIcon", Object("NextArenaMedal", a));
 		CardHandler[] newCards = new CardHandler[4];
 		for (int i = 0; i < newCards.Length; i++) newCards[i] = Card("NewCard" + (i + 1), a, false);
@@ -128,7 +128,7 @@ public static partial class IntroScene
 		{
 			ArenaListElementsHandler row = Object("Arena", null, true, true).AddComponent<ArenaListElementsHandler>();
 			foreach (string field in new[] { "arenaTF", "medalsRequiredTF", "requestCommonTF", "requestRareTF", "donateCommonTF", "donateRareTF" })
-				Set(row, field, Text(field.Substring(0, field.Length - 2), row.transform));
+				Set(row, field, Text(Label(field), row.transform));
 			Text[] modes = new Text[3];
 			for (int i = 0; i < modes.Length; i++) (modes[i] = Text("Mode" + (i + 1), row.transform)).gameObject.SetActive(false);
 			Set(row, "gameModesTF", modes);
@@ -162,6 +162,12 @@ public static partial class IntroScene
 		Set(card, "levelLocalisation", Entry("level"));
 		Set(card, "unlockArenaLocalisation", Entry("arena"));
 		return card;
+	}
+
+	/// <summary>A text's object name from its field: "playerNameTF" is PlayerName.</summary>
+	static string Label(string field)
+	{
+		return char.ToUpperInvariant(field[0]) + field.Substring(1, field.Length - 3);
 	}
 
 	static LocalisationEntry Entry(string key)
@@ -227,6 +233,9 @@ public static partial class IntroScene
 		return weapons;
 	}
 
+	/// <summary>Stats shown with their decimals; the others (health, damage, counts) as whole numbers.</summary>
+	const string DecimalStats = "deployTimeStat lifeTimeStat speedStat rangeStat fireRateStat areaDamageRadiusStat";
+
 	/// <summary>A stat row named after its field without "Stat" (Health, Damage...), with its value and difference.</summary>
 	static StatDisplayElement StatElement(string field, Transform parent)
 	{
@@ -234,7 +243,7 @@ public static partial class IntroScene
 		StatDisplayElement stat = Add<StatDisplayElement>(name, parent);
 		Set(stat, "valueTF", Text("Value", stat.transform));
 		Set(stat, "diffTF", Text("Diff", stat.transform));
-		Set(stat, "showNoDecimal", true);
+		Set(stat, "showNoDecimal", !DecimalStats.Contains(field));
 		return stat;
 	}
 }
