@@ -13,6 +13,7 @@ public static class SplashScene
 	{
 		GlobalAppData appData = Add<GlobalAppData>("GlobalAppData");
 		Set(appData, "dataLoader", appData.gameObject.AddComponent<GameDataLoader>());
+		Set(appData, "clanBadges", new System.Collections.Generic.List<Sprite> { new Sprite(), new Sprite(), new Sprite(), new Sprite() });
 		// Switched on by GlobalAppData once the tables are ready.
 		Set(appData, "onlineServices", Add<BackendManager>("BackendManager", null, false));
 		Add<GameManager>("GameManager", appData.transform);
