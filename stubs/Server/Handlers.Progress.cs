@@ -301,7 +301,7 @@ public partial class GameServer
         Json.Arr(player, "inbox").Add(new JsonObject
         {
             ["_id"] = new JsonObject { ["$oid"] = NewId() }, ["registerTime"] = Json.EpochMs(now), ["expireTime"] = Json.EpochMs(now.AddDays(30)),
-            ["title"] = title, ["message"] = message, ["status"] = "new", ["mailType"] = rewardId == null ? "message" : "reward",
+            ["title"] = title, ["message"] = message, ["status"] = "new", ["mailType"] = rewardId == null ? "message" : "item",
             ["read"] = false, ["claimed"] = false, ["deleted"] = false, ["rewardID"] = rewardId, ["arenaLevel"] = Currency(player, "arenaLevel").ToString(),
         });
     }

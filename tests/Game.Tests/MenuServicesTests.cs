@@ -1,0 +1,336 @@
+// Tests of the menu services (news and inbox, ladder, achievements, challenges, options, navigation): the host's
+// scenes from the splash on, through the frame loop, clicks on the built buttons, against the game's server
+// stand-in started in-process (as StartTests does) on a clock the test sets.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using AlmeliaServer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Zaltavik;
+
+[Collection("Engine")]
+public class MenuServicesTests : IDisposable
+{
+    readonly string root;
+    readonly List<string> loadedScenes = new List<string>();
+    readonly GameServer server;
+    DateTime now = new DateTime(2026, 12, 9, 12, 0, 0, DateTimeKind.Utc);
+
+    public MenuServicesTests()
+    {
+        root = Path.Combine(Path.GetTempPath(), "menu-services-tests-" + Guid.NewGuid().ToString("N"));
+        Engine.Reset();
+        Engine.DataRoot = null;
+        Engine.PersistentDataPath = Path.Combine(root, "device");
+        server = new GameServer(Path.Combine(root, "players.json"), GameTables.FindDataFolder()) { Clock = () => now };
+        server.Start(0);
+        AlmeliaAPISettings.BaseUrl = server.BaseUrl;
+        ChallengeManager.ChallengeEnded = false;
+    }
+
+    public void Dispose()
+    {
+        server.Stop();
+        typeof(IAPHelper).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        AudioListener.pause = false;
+        try { Directory.Delete(root, true); } catch (IOException) { }
+    }
+
+    /// <summary>Starts the program as a new process would: no profile loaded yet.</summary>
+    void StartProgram()
+    {
+        Engine.Reset();
+        typeof(BackendManager).GetProperty("ProfileIsReady").SetValue(null, false);
+        loadedScenes.Clear();
+        Scenes.RegisterAll();
+        SceneManager.sceneLoaded += (scene, mode) => loadedScenes.Add(scene.name);
+        SceneManager.LoadScene(0);
+    }
+
+    static bool RunUntil(Func<bool> done)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(20);
+        while (!done() && DateTime.UtcNow < end)
+        {
+            Engine.Frame();
+            Thread.Sleep(1);
+        }
+        return done();
+    }
+
+    static void RunFrames(int count)
+    {
+        for (int i = 0; i < count; i++) { Engine.Frame(); Thread.Sleep(1); }
+    }
+
+    static GameObject Find(string path)
+    {
+        return Engine.Objects().FirstOrDefault(g => g.activeInHierarchy && PathOf(g.transform).EndsWith(path));
+    }
+
+    static List<GameObject> FindAll(string path)
+    {
+        return Engine.Objects().Where(g => g.activeInHierarchy && PathOf(g.transform).EndsWith(path)).ToList();
+    }
+
+    static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
+
+    static string TextAt(string path) { return Find(path)?.GetComponent<Text>().text; }
+
+    static void Click(string path)
+    {
+        GameObject target = Find(path);
+        Assert.True(target != null, "no active " + path);
+        InputSimulator.Click(target);
+    }
+
+    /// <summary>A player who finished the tutorial, named, with the given xp, at the menu.</summary>
+    void ReachMenu(int xp = 0)
+    {
+        StartProgram();
+        Assert.True(RunUntil(() => GlobalAppData.instance != null && GlobalAppData.instance.playerProfile != null));
+        ProfileData profile = GlobalAppData.instance.playerProfile;
+        profile.campaignMissionStats = new Dictionary<string, int> { { "tut_03", 3 } };
+        profile.username = "Hero42";
+        profile.xp = xp;
+        bool? saved = null;
+        GlobalAppData.instance.SaveProfileToServer(ok => saved = ok);
+        Assert.True(RunUntil(() => saved.HasValue) && saved.Value);
+        Restart();
+    }
+
+    void Restart()
+    {
+        StartProgram();
+        Assert.True(RunUntil(() => TextAt("Header/Profile/Name") == "Hero42"));
+        RunFrames(40);
+    }
+
+    int WinsOnServer()
+    {
+        int wins = -1;
+        BackendManager.Instance.GetMyChallenge((challenge, free) => wins = challenge.matchesWon);
+        RunFrames(5);
+        return wins;
+    }
+
+    [Fact]
+    public void LadderShowsRanksAndTheSeasonPrizes()
+    {
+        ReachMenu();
+        Click("FightScreen/LadderButton");
+        Assert.True(RunUntil(() => TextAt("LadderPopup/Name") == "Ladder"));
+        Assert.Equal("1", TextAt("LadderPopup/GlobalList/LadderEntry(Clone)/Rank"));
+        Assert.Equal("Hero42", TextAt("LadderPopup/GlobalList/LadderEntry(Clone)/Name"));
+        Assert.Equal("Coins", TextAt("LadderPopup/Prize1/Name"));
+        Assert.Equal("1 x Wins Needed", TextAt("LadderPopup/Prize1/Rank"));
+        Assert.Equal("100 x Wins Needed", TextAt("LadderPopup/Prize3/Rank"));
+        Assert.NotEqual("Season ended", TextAt("LadderPopup/TimeRemaining"));
+    }
+
+    [Fact]
+    public void NewsIsReadAndTheSeasonPrizeInTheInboxIsClaimedOnceThenDeleted()
+    {
+        ReachMenu();
+        Click("FightScreen/LadderButton");
+        Assert.True(RunUntil(() => TextAt("LadderPopup/Name") == "Ladder"));
+        // The season ends; the next ladder request closes it and the prize for rank 1 goes to the inbox.
+        now = now.AddDays(8);
+        Restart();
+        Click("FightScreen/LadderButton");
+        Assert.True(RunUntil(() => TextAt("LadderPopup/Name") == "Ladder"));
+        Click("LadderPopup/Close");
+
+        Click("FightScreen/NewsButton");
+        Assert.True(RunUntil(() => Find("NewsPopup/Content/MailEntry(Clone)") != null));
+        Assert.Equal("Welcome", TextAt("NewsPopup/Content/NewsEntry(Clone)/Header"));
+        Assert.Equal("season_reward_title", TextAt("MailEntry(Clone)/Header"));
+        Assert.Equal("500", TextAt("MailEntry(Clone)/RewardAmount"));
+        Assert.False(Find("MailEntry(Clone)/Delete").GetComponent<Button>().interactable);
+
+        Click("MailEntry(Clone)/Claim");
+        Assert.True(RunUntil(() => Find("MailEntry(Clone)/Claimed") != null));
+        Assert.Equal(1000, (int)GlobalAppData.instance.playerProfile.softCurrency);
+        Assert.Null(Find("MailEntry(Clone)/Claim"));
+        // A second claim of the same mail is refused by the server.
+        string mailId = null;
+        GlobalAppData.instance.GetBackendManager().GetInbox((ok, mails) => mailId = mails[0].GetID());
+        Assert.True(RunUntil(() => mailId != null));
+        bool? failed = null;
+        BackendManager.Instance.ClaimInboxItem(mailId, (type, id) => failed = false, () => failed = true);
+        Assert.True(RunUntil(() => failed.HasValue) && failed.Value);
+
+        Click("MailEntry(Clone)/Delete");
+        Assert.Null(Find("MailEntry(Clone)"));
+        int? left = null;
+        RunFrames(10);
+        BackendManager.Instance.GetInboxStatus(status => left = status.totalCount);
+        Assert.True(RunUntil(() => left.HasValue));
+        Assert.Equal(0, left.Value);
+    }
+
+    [Fact]
+    public void AnAchievementReachedByTheCardsCollectedIsClaimedForItsReward()
+    {
+        ReachMenu();
+        Restart();   // the second start reads the tracked data the first one stored
+        Assert.Equal("1", TextAt("AchievementsButton/Badge/Count"));
+        Click("FightScreen/AchievementsButton");
+        Assert.True(RunUntil(() => FindAll("AchievementPopup/Content/Achievement(Clone)").Count == 5));
+        GameObject collector = FindAll("Achievement(Clone)").First(a => a.transform.Find("Name").GetComponent<Text>().text == "Collector");
+        Assert.Equal("7 / 5", collector.transform.Find("Progress/Status").GetComponent<Text>().text);
+
+        InputSimulator.Click(collector.transform.Find("Claim").gameObject);
+        Assert.True(RunUntil(() => collector.transform.Find("Progress").gameObject.activeSelf));
+        Assert.Equal(60, (int)GlobalAppData.instance.playerProfile.hardCurrency);
+        Assert.Equal(5, GlobalAppData.instance.playerProfile.xp);
+        Assert.Equal("7 / 10", collector.transform.Find("Progress/Status").GetComponent<Text>().text);
+        Assert.Equal("Collect 10 cards", collector.transform.Find("Description").GetComponent<Text>().text);
+        Assert.False(Find("AchievementsButton/Badge") != null);
+    }
+
+    [Fact]
+    public void AChallengeIsJoinedFreeFoughtAndItsProgressAndEndShown()
+    {
+        ReachMenu(20);
+        Click("FightScreen/Challenge");
+        Assert.True(RunUntil(() => Find("ChallengesPopup/List/Scroller/Content/ChallengeEntry(Clone)") != null));
+        Assert.Equal("Free", TextAt("ChallengeEntry(Clone)/Price/Text"));
+        Click("ChallengeEntry(Clone)");
+        Assert.Equal("Free", TextAt("ChallengesPopup/Details/Join/Cost"));
+        Assert.Null(Find("ChallengesPopup/Details/Fight"));
+
+        Click("ChallengesPopup/Details/Join");
+        Assert.True(RunUntil(() => Find("ChallengesPopup/Details/Fight") != null));
+        Assert.Equal("0", TextAt("Details/Info/InProgress/Wins"));
+        Assert.Equal(50, (int)GlobalAppData.instance.playerProfile.hardCurrency);
+        string instance = BackendManager.Instance.MyChallengeManager.GetCurrentChallenge().challengeInstanceID;
+
+        Click("ChallengesPopup/Details/Fight");
+        Assert.Equal(MatchType.Challenge, GameManager.Instance.CurrentMatchConfig.MatchType);
+        // The match's end posts its result as Level does: one win, then three losses end the challenge.
+        GameManager.Instance.LastMatchResult = new MatchResult { Result = MatchResultType.Win };
+        GameManager.Instance.AdjustChallengeStatus(instance);
+        Assert.True(RunUntil(() => WinsOnServer() == 1));
+        Restart();
+        Click("FightScreen/Challenge");
+        Assert.True(RunUntil(() => TextAt("Details/Info/InProgress/Wins") == "1"));
+        Assert.Equal("1 / 2", TextAt("Details/Info/InProgress/ProgressBar/Text"));
+
+        for (int i = 0; i < 3; i++)
+        {
+            bool? posted = null;
+            BackendManager.Instance.PostChallengeMatchResult(MatchResultType.Lose, instance, r => { ChallengeManager.ChallengeEnded = r.ended; posted = true; });
+            Assert.True(RunUntil(() => posted.HasValue));
+        }
+        Assert.True(ChallengeManager.ChallengeEnded);
+        GameManager.Instance.GoToChallengeMenu();
+        Assert.True(RunUntil(() => Find("ChallengeEnded/ChallengeEndedPopup") != null));
+        Click("ChallengeEndedPopup/Close");
+        Assert.False(ChallengeManager.ChallengeEnded);
+
+        // The second entry is not free: it costs the event's gems.
+        RunFrames(40);
+        Click("FightScreen/Challenge");
+        Assert.True(RunUntil(() => Find("ChallengeEntry(Clone)") != null));
+        Assert.Equal("10", TextAt("ChallengeEntry(Clone)/Price/Text"));
+        Click("ChallengeEntry(Clone)");
+        Click("ChallengesPopup/Details/Join");
+        Assert.True(RunUntil(() => Find("ChallengesPopup/Details/Fight") != null));
+        Assert.True(RunUntil(() => (int)GlobalAppData.instance.playerProfile.hardCurrency == 40));
+    }
+
+    [Fact]
+    public void ChallengesAreLockedBelowTheirLevel()
+    {
+        ReachMenu();
+        Assert.NotNull(Find("FightScreen/Challenge/Locked"));
+        Click("FightScreen/Challenge");
+        RunFrames(10);
+        Assert.Null(Find("ChallengesPopup"));
+    }
+
+    [Fact]
+    public void AChallengeThatIsNoLongerFreeNeedsItsGemsElseTheStoreIsOffered()
+    {
+        ReachMenu(20);
+        // The free entry used up and ended.
+        bool joined = false;
+        BackendManager.Instance.JoinChallenge(GlobalAppData.instance.challengeEventDataDictionary["ch_1"], ok => joined = ok);
+        Assert.True(RunUntil(() => joined));
+        string instance = null;
+        BackendManager.Instance.GetMyChallenge((challenge, free) => instance = challenge.challengeInstanceID);
+        Assert.True(RunUntil(() => instance != null));
+        for (int i = 0; i < 3; i++)
+        {
+            bool posted = false;
+            BackendManager.Instance.PostChallengeMatchResult(MatchResultType.Lose, instance, r => posted = true);
+            Assert.True(RunUntil(() => posted));
+        }
+        Restart();
+
+        GlobalAppData.instance.playerProfile.hardCurrency = 5;
+        Click("FightScreen/Challenge");
+        Assert.True(RunUntil(() => Find("ChallengeEntry(Clone)") != null));
+        Assert.Equal("10", TextAt("ChallengeEntry(Clone)/Price/Text"));
+        Click("ChallengeEntry(Clone)");
+        Click("ChallengesPopup/Details/Join");
+        Assert.Equal("Not enough gems.", TextAt("MessagePopup/Body"));
+        Click("MessagePopup/OK");
+        Assert.Null(Find("ChallengesPopup"));
+        Assert.Equal(-2, UIManager.instance.currentActiveScreen);
+    }
+
+    [Fact]
+    public void OptionsToggleSoundSwitchLanguageAnswerNotSignedInAndOpenLinks()
+    {
+        ReachMenu();
+        Click("FightScreen/OptionsButton");
+        Assert.Equal("Turn on", TextAt("OptionsPopup/Sound/Text"));
+        Click("OptionsPopup/Sound");
+        Assert.Equal("Turn off", TextAt("OptionsPopup/Sound/Text"));
+        Assert.Equal(1, PlayerPrefs.GetInt("MuteSound"));
+        Assert.True(AudioListener.pause);
+
+        Click("OptionsPopup/GooglePlay/Button");
+        Assert.True(RunUntil(() => Find("OptionsPopup/GooglePlay/Button").GetComponent<Button>().interactable));
+        Assert.Equal("Connect", TextAt("OptionsPopup/GooglePlay/Button/Text"));
+        Assert.False(GlobalAppData.instance.playerProfile.isSocialAccount);
+        Click("OptionsPopup/Facebook");
+        Assert.True(RunUntil(() => Find("OptionsPopup/Facebook").GetComponent<Button>().interactable));
+        Assert.Equal("Connect", TextAt("OptionsPopup/Facebook/Text"));
+        Assert.False(GlobalAppData.instance.playerProfile.isFacebookConnected);
+
+        Click("OptionsPopup/Terms");
+        Assert.Contains("http://www.game-studio.example/terms-of-service/", Engine.OpenedUrls);
+
+        Click("OptionsPopup/Language");
+        Click("Item 1: Deutsch");
+        Assert.True(RunUntil(() => Find("FightScreen/OptionsButton") != null));
+        Assert.Equal(LanguageCode.DE, (LanguageCode)PlayerPrefs.GetInt("LocalisationID"));
+        RunFrames(20);
+        Click("FightScreen/OptionsButton");
+        Assert.Equal("Anzeigen", TextAt("OptionsPopup/Credits/Text"));
+        Assert.Equal("Ausschalten", TextAt("OptionsPopup/Sound/Text"));
+    }
+
+    [Fact]
+    public void FooterButtonsSlideTheScreensAndTheHeaderFollowsTheProfile()
+    {
+        ReachMenu();
+        Click("Footer/StoreButton");
+        RunFrames(60);
+        Assert.Equal(-2, UIManager.instance.currentActiveScreen);
+        Assert.Equal(2000f, Find("MenuCanvas/Screens").transform.localPosition.x, 1);
+        Click("Footer/FightButton");
+        RunFrames(60);
+        Assert.Equal(0, UIManager.instance.currentActiveScreen);
+        Assert.Equal(0f, Find("MenuCanvas/Screens").transform.localPosition.x, 1);
+    }
+}
