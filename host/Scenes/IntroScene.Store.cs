@@ -82,13 +82,6 @@ public static partial class IntroScene
 		}
 	}
 
-	static LocalisationEntry Entry(string key)
-	{
-		LocalisationEntry entry = ScriptableObject.CreateInstance<LocalisationEntry>();
-		entry.name = key;
-		return entry;
-	}
-
 	static GameObject State(string name, Transform parent)
 	{
 		return Object(name, parent, false);

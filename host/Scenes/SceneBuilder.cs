@@ -60,6 +60,14 @@ public static class SceneBuilder
 		return button;
 	}
 
+	/// <summary>A localisation entry for the key, as the inspector's asset reference would hold it.</summary>
+	public static LocalisationEntry Entry(string key)
+	{
+		LocalisationEntry entry = ScriptableObject.CreateInstance<LocalisationEntry>();
+		entry.name = key;
+		return entry;
+	}
+
 	/// <summary>Fills the unset fields of one of the game's components as its inspector holds them: a field of a
 	/// GameObject or component type gets a child object named after the field (inactive for popups; for a prefab, an
 	/// object outside the scene, registered as a prefab), whose game components are filled the same way down to depth
