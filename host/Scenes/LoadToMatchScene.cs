@@ -31,12 +31,4 @@ public static class LoadToMatchScene
 		background.AddBehaviour(ScriptableObject.CreateInstance<AnimatorFinished>(), "Done");
 		handler.BG_Animator = background;
 	}
-
-	/// <summary>A localisation asset: its name is the string table key.</summary>
-	public static LocalisationEntry Entry(string key)
-	{
-		LocalisationEntry entry = ScriptableObject.CreateInstance<LocalisationEntry>();
-		entry.name = key;
-		return entry;
-	}
 }

@@ -66,7 +66,7 @@ public static class LuckyBoxScene
 		Set(handler, "upgradeData", upgrade);
 		Set(handler, "UIItemField", item);
 		Set(handler, "UIOverlay", overlay);
-		Set(handler, "bonus", LoadToMatchScene.Entry("ui_box_bonus"));
+		Set(handler, "bonus", Entry("ui_box_bonus"));
 
 		GameObject overview = Object("Overview", overlay.transform, false);
 		LootBoxCardHandler[] overviewCards = new LootBoxCardHandler[OverviewSlots];
