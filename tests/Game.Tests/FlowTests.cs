@@ -54,7 +54,7 @@ public class FlowTests : IDisposable
     GameManager StartAtTheMenu()
     {
         StartProgram();
-        Assert.True(RunUntil(() => loadedScenes.Count == 2));
+        Assert.True(RunUntil(() => loadedScenes.Contains(Scenes.TutorialMatch)));
         ProfileData profile = GlobalAppData.instance.playerProfile;
         profile.campaignMissionStats = new Dictionary<string, int> { { "tut_03", 3 } };
         profile.username = "Tester";
