@@ -12,6 +12,7 @@ public static class Scenes
 	{
 		Engine.RegisterScene(SplashScene.Name, SplashScene.Build);
 		Engine.RegisterScene(IntroScene.Name, IntroScene.Build);
-		Engine.RegisterScene(TutorialMatch, () => { });
+		Engine.RegisterScene(TutorialMatch, () => MatchScene.Build(GameMode.Siege));
+		MatchScene.RegisterAll();
 	}
 }
