@@ -108,6 +108,7 @@ public static class EntityPrefabs
 		root.AddComponent<Triggerable2DColliderRelay>().EntitiesInCollider = new List<Entity>();
 
 		root.AddComponent<EntityControlBehaviour_DeployTime>();
+		root.AddComponent<EntityControlBehaviour_KillEffectHandler>().Type = DestroyBehaviourType.DestroyUnit;
 		root.AddComponent<EntityControlBehaviour_BehaviourTree>().BehaviourTreeId = building ? "DummyBuilding" : "DummyUnit";
 		var attacking = root.AddComponent<EntityControlBehaviour_Attacking>();
 		attacking.ActivationTypePerGameMode = new List<GameModeToActivationTypeMapping>();

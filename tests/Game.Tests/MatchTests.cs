@@ -67,6 +67,37 @@ public class MatchTests
         return Level.Instance;
     }
 
+    [Fact]
+    public void SinglePlayerMissionAgainstTheAIEndsOnTheMatchOverScreenWithAWinner()
+    {
+        GameManager game = StartGame();
+        Level level = StartMission(game);
+        Assert.Equal(3, level.Player1.BaseEntitites.Count);
+        Assert.Equal(3, level.Player2.BaseEntitites.Count);
+        Assert.IsType<EntireAI>(level.Player2.AI);
+
+        // The player fires a missile at the enemy headquarters every third of a second until it falls (the debug
+        // energy flag keeps him paid).
+        level.LocalPlayer.UnlimitedEnergy = true;
+        Vector3 headquarters = level.Player2.MainBase.transform.position;
+        for (int i = 0; i < 1200 && level.CurrentGameState != GameState.Over; i++)
+        {
+            if (i % 10 == 0 && !level.LocalPlayerInputHandler.IsSyncing)
+                level.LocalPlayerInputHandler.SetupNewUnitForPlayer("ud_6", headquarters, 1);
+            Engine.Frame();
+        }
+        Engine.RunFrames(60);
+
+        Assert.Equal(GameState.Over, level.CurrentGameState);
+        Assert.True(level.Player2.BaseDestroyed);
+        Assert.Equal(MatchResultType.Win, game.LastMatchResult.Result);
+        Assert.Equal(3, game.LastMatchResult.LocalPlayerBattlePoints);
+        MatchOverUIHandler matchOver = UnityEngine.Object.FindObjectOfType<MatchOverUIHandler>();
+        Assert.True(matchOver.gameObject.activeInHierarchy);
+        Assert.Equal(StringUtility.GetLocalizedString("ingame_victory"), matchOver.GameOverHeaderTF.text);
+        Assert.Equal("Tester", matchOver.LocalPlayerNameTF.text);
+    }
+
     /// <summary>A card of the local player's deployed as the drop commits it: through the synced input.</summary>
     static Entity Deploy(Level level, string unitId, float x, float y)
     {
