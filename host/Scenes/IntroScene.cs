@@ -18,6 +18,11 @@ public static class IntroScene
 		Camera mainCamera = Add<Camera>("Main Camera");
 		mainCamera.tag = "MainCamera";
 
+		GlobalColors colors = Add<GlobalColors>("GlobalColors");
+		colors.blockedColor = Color.red;
+		colors.heroUnitColor = new Color(1f, 0.5f, 0f);
+		colors.rarityColors = new[] { Color.white, new Color(0f, 0.4f, 1f), new Color(0.6f, 0f, 0.8f), new Color(1f, 0.8f, 0f) };
+
 		RectTransform canvas = Canvas("MenuCanvas");
 		UIManager ui = canvas.gameObject.AddComponent<UIManager>();
 		Set(ui, "BackgroundCamera", backgroundCamera);
@@ -34,16 +39,9 @@ public static class IntroScene
 			Screen<ReplayScreenHandler>(navigation, 2),
 		};
 		Set(navigation, "screens", screens);
+		Set(navigation, "screenAnimCurve", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f));
 		Set(ui, "screens", screens);
 		Set(ui, "screenNavigationManager", navigation);
-
-		ProfileInfoHandler profile = Add<ProfileInfoHandler>("Profile", screens[2].transform);
-		Set(profile, "nameTF", Text("Name", profile.transform));
-		Set(profile, "trophiesCountTF", Text("Trophies", profile.transform));
-		Set(profile, "clanNameTF", Text("Clan", profile.transform));
-		Set(profile, "clanEmblemHolder", Add<Image>("ClanEmblem", profile.transform));
-		Set(screens[2], "profileDisplay", profile);
-		Set(screens[2], "arenaNameTF", Text("Arena", screens[2].transform));
 
 		HeaderHandler header = Add<HeaderHandler>("Header", canvas, false);
 		XPDisplayHandler xp = Add<XPDisplayHandler>("XP", header.transform);
@@ -55,6 +53,68 @@ public static class IntroScene
 		Set(header, "hcDisplay", Stat("Gems", header.transform));
 		Set(header, "canvas", canvas);
 		Set(ui, "headerInstance", header);
+		// The header's profile summary, which the fight screen fills.
+		ProfileInfoHandler profile = Add<ProfileInfoHandler>("Profile", header.transform);
+		Set(profile, "nameTF", Text("Name", profile.transform));
+		Set(profile, "trophiesCountTF", Text("Trophies", profile.transform));
+		Set(profile, "clanNameTF", Text("Clan", profile.transform));
+		Set(profile, "clanEmblemHolder", Add<Image>("ClanEmblem", profile.transform));
+		Set(screens[2], "profileDisplay", profile);
+
+		Set(screens[2], "arenaNameTF", Text("Arena", screens[2].transform));
+		// The fight screen's four box slots.
+		LootboxInventoryHandler boxes = Add<LootboxInventoryHandler>("LootBoxes", screens[2].transform);
+		LootBoxUnlockDisplay[] slots = new LootBoxUnlockDisplay[4];
+		for (int i = 0; i < slots.Length; i++)
+		{
+			slots[i] = Add<LootBoxUnlockDisplay>("Slot" + (i + 1), boxes.transform);
+			Wire(slots[i], 2);
+		}
+		Set(boxes, "inventory", slots);
+		Set(screens[2], "lootBoxInventory", boxes);
+		// The fight screen's boxes: the free box and the battle box with its three collectable boxes.
+		LootCrateDisplayHandler crates = Add<LootCrateDisplayHandler>("Crates", screens[2].transform);
+		Set(crates, "freeChestButton", Button("FreeBox", crates.transform, crates.OnFreeChestClick));
+		Set(crates, "freeChestTimeRemainingTF", Text("Timer", crates.transform.Find("FreeBox")));
+		LocalisationEntry freeText = ScriptableObject.CreateInstance<LocalisationEntry>();
+		freeText.name = "lootbox_free";
+		Set(crates, "freeChestLocalisationEntry", freeText);
+		Set(crates, "battleChestButton", Button("BattleBox", crates.transform, crates.OnBattleChestClick));
+		Set(crates, "battleChestResetTimerTF", Text("Timer", crates.transform.Find("BattleBox")));
+		GameObject[] collectable = new GameObject[3], highlights = new GameObject[3];
+		for (int i = 0; i < 3; i++)
+		{
+			collectable[i] = Object("Box" + (i + 1), crates.transform.Find("BattleBox"));
+			highlights[i] = Object("Highlight", collectable[i].transform, false);
+		}
+		Set(crates, "battleBoxCollectable", collectable);
+		Set(crates, "battleBoxHighlights", highlights);
+		Wire(crates, 1);
+		Set(screens[2], "lootCrateDisplay", crates);
+		// The fight screen's challenge button: the current challenge's name, or locked.
+		ChallengeButtonHandler challenge = Add<ChallengeButtonHandler>("Challenge", screens[2].transform);
+		challenge.gameObject.AddComponent<Button>().onClick.AddListener(challenge.OnClick);
+		Set(challenge, "challengeNameTF", Text("Name", challenge.transform));
+		Set(challenge, "LockedDisplay", Object("Locked", challenge.transform, false));
+		Set(challenge, "lockedTF", Text("Text", challenge.transform.Find("Locked")));
+		Set(challenge, "livesDisplay", new Image[0]);
+		Set(screens[2], "challengeButton", challenge);
+		// The store's card: its currency icons stand in the order of CurrencyType.
+		Engine.RegisterPrefab("Scene/StoreCard", () =>
+		{
+			StoreCardHandler card = Object("StoreCard", null, true, true).AddComponent<StoreCardHandler>();
+			Set(card, "currencyIcons", new[] { Add<Image>("Coin", card.transform), Add<Image>("Gem", card.transform) });
+			Wire(card, 2);
+			return card.gameObject;
+		});
+		Set(screens[0], "UnitCardPrefab", Resources.Load<StoreCardHandler>("Scene/StoreCard"));
+		// The store's first-time buyer pack: coins, gems and its box.
+		FirstTimeBuyerPackHandler starterPack = Add<FirstTimeBuyerPackHandler>("StarterPack", screens[0].transform);
+		Set(starterPack, "rewardTFs", new[] { Text("Coins", starterPack.transform), Text("Gems", starterPack.transform), Text("Box", starterPack.transform) });
+		Set(starterPack, "firstTimeBuyerPackElements", new[] { starterPack.gameObject });
+		Button("Buy", starterPack.transform, ((StoreScreenHandler)screens[0]).FirstTimeBuyerButtonClicked, "Buy");
+		Wire(starterPack, 0);
+		Set(screens[0], "firstTimeBuyerPackHandler", starterPack);
 
 		GameObject footer = Object("Footer", canvas, false);
 		FooterButtonHandler[] footerButtons = new FooterButtonHandler[ScreenNames.Length];
@@ -101,7 +161,7 @@ public static class IntroScene
 
 		Wire(ui, 2);
 		Wire(header, 1);
-		foreach (ScreenHandlerBase screen in screens) Wire(screen, 2);
+		foreach (ScreenHandlerBase screen in screens) Wire(screen, 4);
 	}
 
 	static T Screen<T>(MenuScreenScrollManager navigation, int index) where T : ScreenHandlerBase
