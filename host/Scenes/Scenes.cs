@@ -14,5 +14,9 @@ public static class Scenes
 		Engine.RegisterScene(IntroScene.Name, IntroScene.Build);
 		Engine.RegisterScene(TutorialMatch, () => MatchScene.Build(GameMode.Siege));
 		MatchScene.RegisterAll();
+		Engine.RegisterScene(LoadToMatchScene.Name, LoadToMatchScene.Build);
+		Engine.RegisterScene(ReturnFromMatchScene.Name, ReturnFromMatchScene.Build);
+		Engine.RegisterScene(MissionMapScene.Name, MissionMapScene.Build);
+		Engine.RegisterScene(LuckyBoxScene.Name, LuckyBoxScene.Build);
 	}
 }
