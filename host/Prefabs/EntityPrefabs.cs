@@ -108,7 +108,21 @@ public static class EntityPrefabs
 		root.AddComponent<Triggerable2DColliderRelay>().EntitiesInCollider = new List<Entity>();
 
 		root.AddComponent<EntityControlBehaviour_DeployTime>();
-		root.AddComponent<EntityControlBehaviour_KillEffectHandler>().Type = DestroyBehaviourType.DestroyUnit;
+		bool conquerable = id == "ud_7_04";
+		root.AddComponent<EntityControlBehaviour_KillEffectHandler>().Type = conquerable ? DestroyBehaviourType.SwitchSide : DestroyBehaviourType.DestroyUnit;
+		if (conquerable)
+		{
+			// The conquer area is a trigger on the tower's own body, so the tower never counts as its own occupant.
+			GameObject area = Object("ConquerArea", root.transform);
+			CircleCollider2D circle = area.AddComponent<CircleCollider2D>();
+			circle.isTrigger = true;
+			circle.radius = 2.5f;
+			var conquer = root.AddComponent<EntityControlBehaviour_Conquerable>();
+			conquer.ConquerAreaColliderRelay = area.AddComponent<Triggerable2DColliderRelay>();
+			conquer.ConquerAreaColliderRelay.EntitiesInCollider = new List<Entity>();
+			conquer.GainSpeed = 0.5f;
+			conquer.LooseSpeed = 0.5f;
+		}
 		root.AddComponent<EntityControlBehaviour_BehaviourTree>().BehaviourTreeId = building ? "DummyBuilding" : "DummyUnit";
 		var attacking = root.AddComponent<EntityControlBehaviour_Attacking>();
 		attacking.ActivationTypePerGameMode = new List<GameModeToActivationTypeMapping>();
@@ -125,6 +139,7 @@ public static class EntityPrefabs
 			path.waypointPrefab = Resources.Load<GameObject>(TemporaryWaypoint);
 			root.AddComponent<EntityControlBehaviour_Aggroable>().AggroRangeCollider = Sensor("Aggro", root.transform);
 			root.AddComponent<EntityViewBehaviour_Moving>();
+			root.AddComponent<EntityControlBehaviour_CanConquer>();
 		}
 
 		string[] attacks = data == null || string.IsNullOrEmpty(data.attacks) ? new string[0] : data.attacks.Split(':');

@@ -45,7 +45,14 @@ public static class HudPrefabs
 		Engine.RegisterPrefab(Elements[DynamicUIElementType.ConquerBar], () => Wired<ConquerBarElement>("ConquerBar"));
 		Engine.RegisterPrefab(Elements[DynamicUIElementType.Indicator], () => Wired<IndicatorUIElement>("Indicator"));
 		Engine.RegisterPrefab(Elements[DynamicUIElementType.Hangar], () => Wired<HangarUIElement>("Hangar"));
-		Engine.RegisterPrefab(Elements[DynamicUIElementType.UnitInfo], () => Wired<UnitInfoElementHandler>("UnitInfo"));
+		Engine.RegisterPrefab(Elements[DynamicUIElementType.UnitInfo], () =>
+		{
+			// The energy icon for enough energy and the one for too little.
+			UnitInfoElementHandler info = Element<UnitInfoElementHandler>("UnitInfo");
+			info.EnergyIcons = new List<GameObject> { Object("EnergyIcon", info.transform), Object("NoEnergyIcon", info.transform, false) };
+			Wire(info, 1);
+			return info.gameObject;
+		});
 	}
 
 	static T Element<T>(string name) where T : Component

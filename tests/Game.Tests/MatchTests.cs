@@ -122,4 +122,105 @@ public class MatchTests
         Assert.True(tank.transform.position.y > 0f);
         Assert.True(bunker.Model.CurrentHealth < bunker.Model.MaxHealth);
     }
+
+    [Fact]
+    public void MissileDamagesEveryEnemyInItsRadiusAndNoneOutside()
+    {
+        Level level = StartMission(StartGame());
+        level.Player2.AI.Enabled = false;
+        level.AddEntitiesForPlayerAtPos("ud_1", PlayerSlot.Player2, new Vector3(-4.5f, 3f, 0f), 1);
+        level.AddEntitiesForPlayerAtPos("ud_1", PlayerSlot.Player2, new Vector3(4.5f, 3f, 0f), 1);
+        List<Entity> near = level.Player2.OwnedEntities.FindAll(e => e.EntityId == "ud_1" && e.transform.position.x < 0);
+        List<Entity> far = level.Player2.OwnedEntities.FindAll(e => e.EntityId == "ud_1" && e.transform.position.x > 0);
+        Assert.Equal(3, near.Count);
+
+        Deploy(level, "ud_6", -4.5f, 3f);
+        Engine.RunFrames(45);
+
+        Assert.All(near, e => Assert.True(e == null || e.Model.IsDestroyed));
+        Assert.All(far, e => Assert.Equal(120f, e.Model.CurrentHealth.AsFloat()));
+    }
+
+    [Fact]
+    public void EnergyRegeneratesAndADraggedCardIsRefusedWithoutEnoughEnergy()
+    {
+        Level level = StartMission(StartGame());
+        level.Player2.AI.Enabled = false;
+        Player player = level.LocalPlayer;
+        player.SetEnergyPoints(1f);
+        Engine.RunFrames(60);
+        Assert.InRange(player.CurrentEnergyPoints, 2.8f, 3.2f);
+
+        int notEnough = 0;
+        level.OnNotEnoughEnegry += () => notEnough++;
+        int entities = level.EntitiesInPlay.Count;
+        level.AddEntityForPlayerInHand("ud_2", PlayerSlot.Player1);
+        level.DropEntitiesHeldByPlayer();
+        Engine.RunFrames(3);
+        Assert.Equal(1, notEnough);
+        Assert.Equal(entities, level.EntitiesInPlay.Count);
+        Assert.Empty(level.EntitiesHeldByLocalPlayer);
+
+        player.SetEnergyPoints(5f);
+        level.AddEntityForPlayerInHand("ud_2", PlayerSlot.Player1);
+        level.DropEntitiesHeldByPlayer();
+        Engine.RunFrames(3);
+        Assert.Equal(entities + 1, level.EntitiesInPlay.Count);
+        Assert.InRange(player.CurrentEnergyPoints, 1f, 1.5f);
+
+        player.SetEnergyPoints(9.9f);
+        Engine.RunFrames(30);
+        Assert.Equal(10f, player.CurrentEnergyPoints);
+    }
+
+    [Fact]
+    public void ConquerableTowerSwitchesToThePlayerWhoseUnitsHoldItsArea()
+    {
+        GameManager game = StartGame();
+        game.CurrentMatchConfig = MatchConfig.GetMatchConfig(MatchScene.Domination, GameMode.Domination, MatchType.SinglePlayer);
+        game.StartSinglePlayerGame(0f, false);
+        Engine.RunFrames(30);
+        Level level = Level.Instance;
+        Assert.Equal(GameState.Running, level.CurrentGameState);
+        level.Player2.AI.Enabled = false;
+        Entity tower = level.EntitiesInPlay.Find(e => e.EntityId == "ud_7_04");
+        Assert.Equal(PlayerSlot.Neutral, tower.Model.PlayerSlotBelongingTo);
+
+        Deploy(level, "ud_2", 0f, -1.2f);
+        Engine.RunFrames(120);
+
+        Assert.Equal(PlayerSlot.Player1, tower.Model.PlayerSlotBelongingTo);
+        Assert.Equal(1, level.Player1.OwnedNeutralBuildingsCnt);
+    }
+
+    [Fact]
+    public void ClockBoostsEnergyInTheLastMinuteAndGoesToOvertimeWhichTheNextBunkerDecides()
+    {
+        GameManager game = StartGame();
+        Level level = StartMission(game);
+        level.Player2.AI.Enabled = false;
+        Text clock = UnityEngine.Object.FindObjectOfType<GameTimer>().TimeText;
+        int boosts = 0;
+        level.OnEnergyIncrease += () => boosts++;
+
+        level.SetGameTime(MatchScene.GameTime - 61f);
+        Engine.RunFrames(60);
+        Assert.Equal(1, boosts);
+        level.LocalPlayer.SetEnergyPoints(0f);
+        Engine.RunFrames(30);
+        Assert.InRange(level.LocalPlayer.CurrentEnergyPoints, 1.4f, 1.6f);
+
+        level.SetGameTime(MatchScene.GameTime - 0.05f);
+        Engine.RunFrames(5);
+        Assert.Equal(GameState.Overtime, level.CurrentGameState);
+        Assert.InRange(level.GameTimeLeft, 59f, 60f);
+        Assert.Equal(Color.red, clock.color);
+
+        Entity bunker = level.Player2.TowerEntities[0];
+        bunker.Model.AdjustHealth(-bunker.Model.CurrentHealth.AsFloat());
+        Engine.RunFrames(5);
+        Assert.Equal(GameState.Over, level.CurrentGameState);
+        Assert.Equal(MatchResultType.Win, game.LastMatchResult.Result);
+        Assert.Equal(1, boosts);
+    }
 }
