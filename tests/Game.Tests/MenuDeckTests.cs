@@ -274,5 +274,6 @@ public class MenuDeckTests : IDisposable
         Assert.Equal("120", TextAt("ProfilePopup/MedalsAmount"));
         Assert.Null(Find("ProfilePopup/PlayerID"));
         Assert.Equal("Level 3", TextAt("ProfilePopup/Hand/Card1/Level/Text"));
+        Assert.Equal("NO CLAN", TextAt("ProfilePopup/ClanName"));
     }
 }
