@@ -50,7 +50,8 @@ public class MenuDeckTests : IDisposable
     static ProfileData StartAtTheMenu(Action<ProfileData> setup = null, string name = "Tester")
     {
         StartProgram();
-        Assert.True(RunUntil(() => GlobalAppData.instance != null && GlobalAppData.instance.playerProfile != null));
+        // Once the splash is done (the new player is sent to the first tutorial mission), no other save is running.
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == Scenes.TutorialMatch));
         ProfileData profile = GlobalAppData.instance.playerProfile;
         profile.campaignMissionStats = new Dictionary<string, int> { { "tut_03", 3 } };
         profile.username = name;
@@ -162,6 +163,18 @@ public class MenuDeckTests : IDisposable
     }
 
     [Fact]
+    public void NewlyUnlockedCommanderIsShownOnceWhenTheMenuOpens()
+    {
+        StartAtTheMenu(p => { p.CommanderCollection.Add("cd_2"); p.NewCommanderId = "cd_2"; });
+        Assert.Equal(StringUtility.GetLocalizedString("cd_2_name"), TextAt("NewCommanderPopup/Name"));
+        Assert.True(UIManager.instance.bShowingCommanderPopup);
+        Click("NewCommanderPopup/Change");
+        Assert.Null(Find("NewCommanderPopup"));
+        Assert.False(UIManager.instance.bShowingCommanderPopup);
+        Assert.True(RunUntil(() => ServerProfile().NewCommanderId == ""));
+    }
+
+    [Fact]
     public void CardInfoShowsTheCardsStatsAndItsUpgradeCost()
     {
         StartAtTheMenu();
@@ -170,6 +183,7 @@ public class MenuDeckTests : IDisposable
         Assert.Equal("Common", TextAt("CardInfoPopup/Rarity/Text"));
         Assert.Equal("600", TextAt("CardInfoPopup/Stats/Health/Value"));
         Assert.Equal("0.8", TextAt("CardInfoPopup/Stats/Speed/Value"));
+        Assert.Equal("Tank gun", TextAt("CardInfoPopup/Weapon1/Name"));
         Assert.Equal("80", TextAt("CardInfoPopup/Weapon1/Damage/Value"));
         Assert.Null(Find("CardInfoPopup/Weapon2"));
         Assert.Equal("3", TextAt("CardInfoPopup/Upgrade/Cost/Cards"));
