@@ -170,13 +170,6 @@ public static partial class IntroScene
 		return char.ToUpperInvariant(field[0]) + field.Substring(1, field.Length - 3);
 	}
 
-	static LocalisationEntry Entry(string key)
-	{
-		LocalisationEntry entry = ScriptableObject.CreateInstance<LocalisationEntry>();
-		entry.name = key;
-		return entry;
-	}
-
 	/// <summary>A hand: the commander, its hero and special unit, and the eight cards, which pass their slot's index.</summary>
 	static HandDisplayHandler Hand(string name, Transform parent)
 	{
