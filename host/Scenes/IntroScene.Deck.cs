@@ -137,6 +137,9 @@ public static partial class IntroScene
 		Set(overview, "arenaListPrefab", Resources.Load<ArenaListElementsHandler>("Scene/ArenaListElement"));
 		Button("Close", overview.transform, () => overview.gameObject.SetActive(false), "Close");
 		fight.transform.Find("Arena").gameObject.AddComponent<Button>().onClick.AddListener(() => overview.gameObject.SetActive(true));
+		// The card info opens over the commander popups, the upgrade result over the card info.
+		cardInfo.transform.SetAsLastSibling();
+		upgradePopup.transform.SetAsLastSibling();
 	}
 
 	/// <summary>A card tile; a clickable one is a button that calls CardHandler.OnClick.</summary>
