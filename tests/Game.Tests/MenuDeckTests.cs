@@ -134,6 +134,24 @@ public class MenuDeckTests : IDisposable
     }
 
     [Fact]
+    public void OnlyTheSlotAfterTheLastHandCreatesANewHandCopiedFromTheChosenOne()
+    {
+        StartAtTheMenu(p => p.hands[2].unitIDs[0] = "ud_9");
+        Click("DeckScreen/Decks");
+        Assert.Null(Find("DeckSelectPopup/NewDeck3"));
+        Assert.True(Find("DeckSelectPopup/NewDeck4").GetComponent<Button>().interactable);
+        Assert.False(Find("DeckSelectPopup/NewDeck5").GetComponent<Button>().interactable);
+        Click("DeckSelectPopup/Deck3");
+        Click("DeckSelectPopup/NewDeck4");
+        Assert.Equal("04", TextAt("DeckSelectPopup/DeckNumber"));
+        Click("DeckSelectPopup/Select");
+        Assert.Equal("04", TextAt("DeckScreen/Decks/DeckNumber"));
+        Assert.True(RunUntil(() => ServerProfile().hands.Count == 4));
+        Assert.Equal("ud_9", ServerProfile().hands[3].unitIDs[0]);
+        Assert.Equal(3, ServerProfile().currentHand);
+    }
+
+    [Fact]
     public void CommanderSelectGivesTheHandAnotherCommanderAndItsSpecialUnit()
     {
         StartAtTheMenu(p => p.CommanderCollection.Add("cd_2"));
