@@ -22,6 +22,19 @@ public static partial class IntroScene
 		Set(fight, "challengesPopup", ChallengesPopup(canvas));
 		Set(fight, "optionsPopup", OptionsPopup(canvas).gameObject);
 
+		// The fight screen's conditional tutorial line (ConditionalTutorialData from the server), and the box
+		// slot's highlight while the ct_002 tutorial asks to unlock a box.
+		TalkingHeadUIPopupHandler talkingHead = Add<TalkingHeadUIPopupHandler>("TutorialTalkingHead", canvas, false);
+		TutorialDialogueBoxHandler dialogueBox = Add<TutorialDialogueBoxHandler>("DialogueBox", talkingHead.transform);
+		Set(dialogueBox, "messageTF", Text("Message", dialogueBox.transform));
+		Set(talkingHead, "dialogueBox", dialogueBox);
+		Set(talkingHead, "closeVolume", Button("Continue", talkingHead.transform, () => talkingHead.ClosePopup()).gameObject);
+		Set(fight, "talkingHeadPopup", talkingHead);
+		Set(ui, "conditionalTutorialAnims", new System.Collections.Generic.List<ConditionalTutorialAnimHandler>
+		{
+			new ConditionalTutorialAnimHandler { id = "ct_002", anim = Object("TutorialHighlight", fight.transform.Find("LootBoxes/Slot1"), false) },
+		});
+
 		ChallengeEndedPopupHandler ended = Object("ChallengeEnded", canvas, false).AddComponent<ChallengeEndedPopupHandler>();
 		GameObject endedPopup = Object("ChallengeEndedPopup", ended.transform, false);
 		Text("Text", endedPopup.transform, "Challenge over");

@@ -13,5 +13,6 @@ public static class Scenes
 		Engine.RegisterScene(SplashScene.Name, SplashScene.Build);
 		Engine.RegisterScene(IntroScene.Name, IntroScene.Build);
 		Engine.RegisterScene(TutorialMatch, () => { });
+		Engine.RegisterScene(TutorialScene.Name, TutorialScene.Build);
 	}
 }

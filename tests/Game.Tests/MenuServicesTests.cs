@@ -333,4 +333,62 @@ public class MenuServicesTests : IDisposable
         Assert.Equal(0, UIManager.instance.currentActiveScreen);
         Assert.Equal(0f, Find("MenuCanvas/Screens").transform.localPosition.x, 1);
     }
+
+    [Fact]
+    public void AfterTheFirstTutorialMissionItsMenuPhaseShowsEachStepAndAdvancesOnItsButton()
+    {
+        StartProgram();
+        Assert.True(RunUntil(() => loadedScenes.Contains(Scenes.TutorialMatch)));
+        // The first mission won, the match is cleaned up and ReturnFromMatch sends the player to the tutorial menu.
+        GlobalAppData.instance.playerProfile.campaignMissionStats["tut_01"] = 3;
+        GameManager.Instance.AfterMatchCleanup();
+        GameManager.Instance.GoToTutorialMenu();
+        Assert.True(RunUntil(() => Find("Phase1/Stage1/DialogueBox") != null));
+        Assert.True(TutorialUIManager.bTutorialPhaseActive());
+        Assert.Equal(0.2f, Find("MissionInfo/Info/Start").GetComponent<CanvasGroup>().alpha);
+        Click("CampaignMap/Deck");
+        Assert.NotNull(Find("MenuScreens/DeckScreen"));
+        Assert.Null(Find("Phase1/Stage1"));
+        RunFrames(90);
+        Assert.Equal("Back to the map: your next mission is ready.", TextAt("Phase1/Stage2/DialogueBox/Message"));
+
+        Click("MenuScreens/Back");
+        Assert.False(TutorialUIManager.bTutorialPhaseActive());
+        Assert.Null(Find("Phase1"));
+        Assert.Equal(1f, Find("MissionInfo/Info/Start").GetComponent<CanvasGroup>().alpha);
+        RunFrames(20);
+        Assert.NotNull(Find("Info/Start/Highlight"));
+        Click("MissionInfo/Info/Start");
+        Assert.True(RunUntil(() => loadedScenes.Count(n => n == Scenes.TutorialMatch) == 2));
+        Assert.Equal("tut_02", GameManager.Instance.CurrentMatchConfig.MissionId);
+    }
+
+    [Fact]
+    public void TheFirstBoxInASlotBringsItsConditionalTutorialOnceUntilTheBoxIsTapped()
+    {
+        ReachMenu();
+        Assert.Null(Find("TutorialTalkingHead"));
+        GlobalAppData.instance.playerProfile.luckyBoxInventory[0] = new LuckyBoxUnlockInfo { luckyBoxID = "lbi_07_1", unlockTimeRaw = "" };
+        bool? saved = null;
+        GlobalAppData.instance.SaveProfileToServer(ok => saved = ok);
+        Assert.True(RunUntil(() => saved.HasValue));
+        Restart();
+
+        Assert.NotNull(Find("TutorialTalkingHead"));
+        RunFrames(120);
+        Assert.Equal("You won a box! Tap it to start unlocking it.", TextAt("TutorialTalkingHead/DialogueBox/Message"));
+        Assert.NotNull(Find("LootBoxes/Slot1/TutorialHighlight"));
+        Assert.NotNull(Find("MenuCanvas/FooterBlocker"));
+        // Only the tutorial's button counts while it runs.
+        Click("FightScreen/LadderButton");
+        Assert.Null(Find("LadderPopup"));
+
+        Find("LootBoxes/Slot1").GetComponent<LootBoxUnlockDisplay>().OnClick();
+        Assert.Null(Find("TutorialTalkingHead"));
+        Assert.Null(Find("LootBoxes/Slot1/TutorialHighlight"));
+        Assert.Null(Find("MenuCanvas/FooterBlocker"));
+        RunFrames(20);
+        Restart();
+        Assert.Null(Find("TutorialTalkingHead"));
+    }
 }
