@@ -301,10 +301,13 @@ public partial class GameServer
         Json.Arr(player, "inbox").Add(new JsonObject
         {
             ["_id"] = new JsonObject { ["$oid"] = NewId() }, ["registerTime"] = Json.EpochMs(now), ["expireTime"] = Json.EpochMs(now.AddDays(30)),
-            ["title"] = title, ["message"] = message, ["status"] = "new", ["mailType"] = rewardId == null ? "message" : "item",
+            ["title"] = Text(title), ["message"] = Text(message), ["status"] = "new", ["mailType"] = rewardId == null ? "message" : "item",
             ["read"] = false, ["claimed"] = false, ["deleted"] = false, ["rewardID"] = rewardId, ["arenaLevel"] = Currency(player, "arenaLevel").ToString(),
         });
     }
+
+    /// <summary>A mail's text: the StringTable's English line for a key, else the key.</summary>
+    string Text(string key) => Json.Str(Tables.Row("StringTable", key), "en") ?? key;
 
     IEnumerable<JsonObject> Mails(JsonObject player)
     {

@@ -150,7 +150,7 @@ public class MenuServicesTests : IDisposable
         Click("FightScreen/NewsButton");
         Assert.True(RunUntil(() => Find("NewsPopup/Content/MailEntry(Clone)") != null));
         Assert.Equal("Welcome", TextAt("NewsPopup/Content/NewsEntry(Clone)/Header"));
-        Assert.Equal("season_reward_title", TextAt("MailEntry(Clone)/Header"));
+        Assert.Equal("Season prize", TextAt("MailEntry(Clone)/Header"));
         Assert.Equal("500", TextAt("MailEntry(Clone)/RewardAmount"));
         Assert.False(Find("MailEntry(Clone)/Delete").GetComponent<Button>().interactable);
 
