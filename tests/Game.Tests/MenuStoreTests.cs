@@ -188,10 +188,11 @@ public class MenuStoreTests : IDisposable
         Assert.Null(Find("LuckyBox"));
         Assert.Equal(50, (int)ServerProfile().hardCurrency);
         Assert.Equal("50", TextAt("Header/Gems/Amount"));
-        // The declined purchase let go of the store: the next one is asked again, and declined too.
+        // The declined purchase let go of the store: the next one, which the test pays, is credited.
+        FakeStore.PayNextPurchase = true;
         ClickTile("GemBundles", 1);
-        RunFrames(30);
-        Assert.Equal(50, (int)ServerProfile().hardCurrency);
+        Assert.True(RunUntil(() => Revealing("credit_box")));
+        Assert.Equal(550, (int)ServerProfile().hardCurrency);
     }
 
     [Fact]
