@@ -42,6 +42,9 @@ public static partial class IntroScene
 		Set(info, "cardAmountTF", Text("Amount", cardButtons.transform.Find("BuyAll")));
 		Set(info, "cardBuyingButtons", cardButtons);
 		Set(info, "singleBuyingButton", Button("Buy", info.transform, () => confirm.OnConfirm(false), "Buy").gameObject);
+		GameObject soldOut = Object("SoldOut", info.transform, false);
+		Set(info, "noMoreCardsTF", Text("Text", soldOut.transform));
+		Set(info, "noMoreCardsDisplay", soldOut);
 		Wire(info, 1);
 		Set(confirm, "cardInfoDisplay", info);
 		Set(confirm, "descriptionText", Text("Description", confirm.transform));

@@ -134,10 +134,10 @@ public class MenuStoreTests : IDisposable
     }
 
     [Fact]
-    public void CardBoughtInTheStoreAtItsPriceAndTheNextCostsMore()
+    public void CardBoughtInTheStoreAtItsPriceAndTheNextCostsMoreUntilSoldOut()
     {
-        StartAtTheMenu();
-        // The first card: ud_1 at 20 coins, each bought today adding 1.5 times that.
+        StartAtTheMenu(coins: 10000);
+        // The first card: ud_1 at 20 coins, each bought today adding 1.5 times that, 20 a day.
         Assert.Equal("20", Tile("Cards", 0).Find("priceTF").GetComponent<Text>().text);
         ClickTile("Cards", 0);
         Assert.Equal("20", TextAt("PurchasePopup/Item/CardButtons/BuyOne/Price"));
@@ -146,9 +146,20 @@ public class MenuStoreTests : IDisposable
         Click("PurchasePopup/Item/CardButtons/BuyOne");
         Assert.True(RunUntil(() => TextAt("PurchasePopup/Item/CardButtons/BuyOne/Price") == "50"));
         ProfileData profile = ServerProfile();
-        Assert.Equal(480, (int)profile.softCurrency);
+        Assert.Equal(9980, (int)profile.softCurrency);
         Assert.Equal(owned + 1, profile.cardCollection["ud_1"].owned);
         Assert.Equal("50", Tile("Cards", 0).Find("priceTF").GetComponent<Text>().text);
+
+        // The other 19 at once: 50 + 80 + ... + 590 coins.
+        Assert.Equal("19", TextAt("PurchasePopup/Item/CardButtons/BuyAll/Amount"));
+        Assert.Equal("6080", TextAt("PurchasePopup/Item/CardButtons/BuyAll/Price"));
+        Click("PurchasePopup/Item/CardButtons/BuyAll");
+        Assert.True(RunUntil(() => Find("PurchasePopup/Item/CardButtons") == null));
+        Assert.Equal("Maximum bought", TextAt("PurchasePopup/Item/SoldOut/Text"));
+        Assert.Equal("Sold out", Tile("Cards", 0).Find("priceTF").GetComponent<Text>().text);
+        profile = ServerProfile();
+        Assert.Equal(3900, (int)profile.softCurrency);
+        Assert.Equal(owned + 20, profile.cardCollection["ud_1"].owned);
     }
 
     [Fact]
