@@ -161,9 +161,9 @@ public partial class GameServer
         if (slot >= 0 && (slotBox == null || Json.Str(slotBox, "luckyBoxID") != boxId)) throw new ApiError(404, "No such box in slot " + slot);
         if (slotBox != null && costHC <= 0 && (!Json.Bool(slotBox, "bUnlockStarted") || UnlockTime(slotBox) > Clock()))
         {
-            if (!Json.Bool(slotBox, "bUnlockStarted")) throw new ApiError(403, "The box is still locked");
             // A box still unlocking opens for the rush price of its time left (the client asks without a price).
-            costHC = RushCost((int)(UnlockTime(slotBox) - Clock()).TotalSeconds);
+            costHC = Json.Bool(slotBox, "bUnlockStarted") ? RushCost((int)(UnlockTime(slotBox) - Clock()).TotalSeconds) : -1;
+            if (costHC < 0) throw new ApiError(403, "The box is still locked");
         }
         if (Currency(player, "softCurrency") < costSC || Currency(player, "hardCurrency") < costHC) throw new ApiError(402, "Not enough currency");
 
@@ -205,10 +205,12 @@ public partial class GameServer
     }
 
     /// <summary>The hard currency that opens a box with secondsLeft to unlock, as the client counts it: the
-    /// boxUnlockCredBorders cost up to the second boxUnlockTimeBorders time, then linear between the borders.</summary>
+    /// boxUnlockCredBorders cost up to the second boxUnlockTimeBorders time, then linear between the borders;
+    /// -1 (no rush) without those tables.</summary>
     int RushCost(int secondsLeft)
     {
         int[] times = Borders("boxUnlockTimeBorders"), costs = Borders("boxUnlockCredBorders");
+        if (times.Length < 3 || costs.Length < times.Length) return -1;
         secondsLeft = Math.Max(0, secondsLeft);
         if (secondsLeft <= times[0]) return costs[0];
         if (secondsLeft <= times[1]) return costs[1];

@@ -254,7 +254,7 @@ public class MenuStoreTests : IDisposable
         Click("PurchasePopup/Item/Buy");
         Assert.Equal("Not enough currency.", TextAt("MessagePopup/Body"));
         Click("MessagePopup/OK");
-        // Rushing a box for 20 gems.
+        // Rushing a box for 80 gems.
         Click("LootBoxes/Slot1/button");
         Click("BoxPopup/Start/Unlock");
         Assert.True(RunUntil(() => Find("LootBoxes/Slot1/Unlocking") != null));
@@ -274,6 +274,7 @@ public class MenuStoreTests : IDisposable
         server.Clock = () => now;
         StartAtTheMenu(boxesWon: 2);
         Assert.NotNull(Find("LootBoxes/Slot1/TapToUnlock"));
+        Assert.Equal("1H", TextAt("LootBoxes/Slot1/timeRemainingTF"));
         Assert.NotNull(Find("LootBoxes/Slot3/Empty"));
         Click("LootBoxes/Slot1/button");
         Click("BoxPopup/Start/Unlock");
@@ -282,8 +283,8 @@ public class MenuStoreTests : IDisposable
         Assert.NotNull(Find("LootBoxes/Slot2/Waiting"));
         Assert.False(Find("LootBoxes/Slot2/button").GetComponent<Button>().interactable);
 
-        // The wood box's 15 minutes pass; the game learns the server's time again.
-        now = now.AddSeconds(901);
+        // The wood box's hour passes; the game learns the server's time again.
+        now = now.AddSeconds(3601);
         GlobalAppData.instance.DownloadServerTime();
         Assert.True(RunUntil(() => Find("LootBoxes/Slot1/Ready") != null));
         Click("LootBoxes/Slot1/button");
@@ -299,18 +300,18 @@ public class MenuStoreTests : IDisposable
     {
         DateTime now = DateTime.UtcNow;
         server.Clock = () => now;
-        StartAtTheMenu(boxesWon: 1);
+        StartAtTheMenu(gems: 100, boxesWon: 1);
         Click("LootBoxes/Slot1/button");
         Click("BoxPopup/Start/Unlock");
         Assert.True(RunUntil(() => Find("LootBoxes/Slot1/Unlocking") != null));
         Click("LootBoxes/Slot1/button");
-        // 15 minutes left: 20 gems, between 1 (30 s) and 80 (an hour).
-        Assert.Equal("20", TextAt("BoxPopup/Rush/Open/Cost"));
+        // An hour left: 80 gems.
+        Assert.Equal("80", TextAt("BoxPopup/Rush/Open/Cost"));
         Click("BoxPopup/Rush/Open");
         Assert.True(RunUntil(() => Revealing("wood_box")));
         ProfileData profile = ServerProfile();
         Assert.Null(profile.luckyBoxInventory[0]);
-        Assert.Equal(30, (int)profile.hardCurrency);
+        Assert.Equal(20, (int)profile.hardCurrency);
     }
 
     [Fact]
