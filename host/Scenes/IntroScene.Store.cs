@@ -77,17 +77,32 @@ public static partial class IntroScene
 			Set(slot, "slot", i);
 			slot.transform.Find("button").GetComponent<Button>().onClick.AddListener(slot.OnClick);
 			Set(slot, "startUnlockPopup", boxPopup);
-			Set(slot, "emptyStateObjects", new[] { State("Empty", slot.transform) });
-			Set(slot, "requestStateObjects", new[] { State("TapToUnlock", slot.transform) });
-			Set(slot, "progressStateObjects", new[] { State("Unlocking", slot.transform) });
-			Set(slot, "readyStateObjects", new[] { State("Ready", slot.transform) });
-			Set(slot, "blockedStateObjects", new[] { State("Waiting", slot.transform) });
+			// The box's icon and arena, its unlock time, its rush price: each in its root, as the slot shows them.
+			Under(slot.transform, "boxDisplayRoot", "iconHolder", "luckyBoxArenaTF");
+			Under(slot.transform, "timeRemainingRoot", "timeRemainingTF");
+			GameObject rush = Under(slot.transform, "rushDisplayRoot", "currencyIcon", "unlockAmountTF");
+			rush.SetActive(false);
+			Set(slot, "emptyStateObjects", new[] { State("Empty", slot.transform, "Empty") });
+			Set(slot, "requestStateObjects", new[] { State("TapToUnlock", slot.transform, "Tap to unlock") });
+			Set(slot, "progressStateObjects", new[] { State("Unlocking", slot.transform, "Unlocking"), rush });
+			Set(slot, "readyStateObjects", new[] { State("Ready", slot.transform, "Open"), rush });
+			Set(slot, "blockedStateObjects", new[] { State("Waiting", slot.transform, "Waiting") });
 		}
 	}
 
-	static GameObject State(string name, Transform parent)
+	static GameObject State(string name, Transform parent, string label)
 	{
-		return Object(name, parent, false);
+		GameObject state = Text(name, parent, label).gameObject;
+		state.SetActive(false);
+		return state;
+	}
+
+	/// <summary>Moves the named children of parent under its child root; returns the root.</summary>
+	static GameObject Under(Transform parent, string root, params string[] children)
+	{
+		Transform rootTransform = parent.Find(root);
+		foreach (string child in children) parent.Find(child).SetParent(rootTransform, false);
+		return rootTransform.gameObject;
 	}
 
 	static CrateContentInfoHandler Contents(Transform parent)

@@ -274,7 +274,7 @@ public class MenuStoreTests : IDisposable
         server.Clock = () => now;
         StartAtTheMenu(boxesWon: 2);
         Assert.NotNull(Find("LootBoxes/Slot1/TapToUnlock"));
-        Assert.Equal("1H", TextAt("LootBoxes/Slot1/timeRemainingTF"));
+        Assert.Equal("1H", TextAt("LootBoxes/Slot1/timeRemainingRoot/timeRemainingTF"));
         Assert.NotNull(Find("LootBoxes/Slot3/Empty"));
         Click("LootBoxes/Slot1/button");
         Click("BoxPopup/Start/Unlock");
@@ -287,6 +287,7 @@ public class MenuStoreTests : IDisposable
         now = now.AddSeconds(3601);
         GlobalAppData.instance.DownloadServerTime();
         Assert.True(RunUntil(() => Find("LootBoxes/Slot1/Ready") != null));
+        Assert.Equal("Free", TextAt("LootBoxes/Slot1/rushDisplayRoot/unlockAmountTF"));
         Click("LootBoxes/Slot1/button");
         Assert.True(RunUntil(() => Revealing("wood_box")));
         ProfileData profile = ServerProfile();
