@@ -134,10 +134,10 @@ public class MenuStoreTests : IDisposable
     }
 
     [Fact]
-    public void CardBoughtInTheStoreAtItsPriceAndTheNextCostsMore()
+    public void CardBoughtInTheStoreAtItsPriceAndTheNextCostsMoreUntilSoldOut()
     {
-        StartAtTheMenu();
-        // The first card: ud_1 at 20 coins, each bought today adding 1.5 times that.
+        StartAtTheMenu(coins: 10000);
+        // The first card: ud_1 at 20 coins, each bought today adding 1.5 times that, 20 a day.
         Assert.Equal("20", Tile("Cards", 0).Find("priceTF").GetComponent<Text>().text);
         ClickTile("Cards", 0);
         Assert.Equal("20", TextAt("PurchasePopup/Item/CardButtons/BuyOne/Price"));
@@ -146,9 +146,20 @@ public class MenuStoreTests : IDisposable
         Click("PurchasePopup/Item/CardButtons/BuyOne");
         Assert.True(RunUntil(() => TextAt("PurchasePopup/Item/CardButtons/BuyOne/Price") == "50"));
         ProfileData profile = ServerProfile();
-        Assert.Equal(480, (int)profile.softCurrency);
+        Assert.Equal(9980, (int)profile.softCurrency);
         Assert.Equal(owned + 1, profile.cardCollection["ud_1"].owned);
         Assert.Equal("50", Tile("Cards", 0).Find("priceTF").GetComponent<Text>().text);
+
+        // The other 19 at once: 50 + 80 + ... + 590 coins.
+        Assert.Equal("19", TextAt("PurchasePopup/Item/CardButtons/BuyAll/Amount"));
+        Assert.Equal("6080", TextAt("PurchasePopup/Item/CardButtons/BuyAll/Price"));
+        Click("PurchasePopup/Item/CardButtons/BuyAll");
+        Assert.True(RunUntil(() => Find("PurchasePopup/Item/CardButtons") == null));
+        Assert.Equal("Maximum bought", TextAt("PurchasePopup/Item/SoldOut/Text"));
+        Assert.Equal("Sold out", Tile("Cards", 0).Find("priceTF").GetComponent<Text>().text);
+        profile = ServerProfile();
+        Assert.Equal(3900, (int)profile.softCurrency);
+        Assert.Equal(owned + 20, profile.cardCollection["ud_1"].owned);
     }
 
     [Fact]
@@ -188,10 +199,11 @@ public class MenuStoreTests : IDisposable
         Assert.Null(Find("LuckyBox"));
         Assert.Equal(50, (int)ServerProfile().hardCurrency);
         Assert.Equal("50", TextAt("Header/Gems/Amount"));
-        // The declined purchase let go of the store: the next one is asked again, and declined too.
+        // The declined purchase let go of the store: the next one, which the test pays, is credited.
+        FakeStore.PayNextPurchase = true;
         ClickTile("GemBundles", 1);
-        RunFrames(30);
-        Assert.Equal(50, (int)ServerProfile().hardCurrency);
+        Assert.True(RunUntil(() => Revealing("credit_box")));
+        Assert.Equal(550, (int)ServerProfile().hardCurrency);
     }
 
     [Fact]
@@ -242,7 +254,7 @@ public class MenuStoreTests : IDisposable
         Click("PurchasePopup/Item/Buy");
         Assert.Equal("Not enough currency.", TextAt("MessagePopup/Body"));
         Click("MessagePopup/OK");
-        // Rushing a box for 20 gems.
+        // Rushing a box for 80 gems.
         Click("LootBoxes/Slot1/button");
         Click("BoxPopup/Start/Unlock");
         Assert.True(RunUntil(() => Find("LootBoxes/Slot1/Unlocking") != null));
@@ -262,6 +274,7 @@ public class MenuStoreTests : IDisposable
         server.Clock = () => now;
         StartAtTheMenu(boxesWon: 2);
         Assert.NotNull(Find("LootBoxes/Slot1/TapToUnlock"));
+        Assert.Equal("1H", TextAt("LootBoxes/Slot1/timeRemainingRoot/timeRemainingTF"));
         Assert.NotNull(Find("LootBoxes/Slot3/Empty"));
         Click("LootBoxes/Slot1/button");
         Click("BoxPopup/Start/Unlock");
@@ -270,10 +283,11 @@ public class MenuStoreTests : IDisposable
         Assert.NotNull(Find("LootBoxes/Slot2/Waiting"));
         Assert.False(Find("LootBoxes/Slot2/button").GetComponent<Button>().interactable);
 
-        // The wood box's 15 minutes pass; the game learns the server's time again.
-        now = now.AddSeconds(901);
+        // The wood box's hour passes; the game learns the server's time again.
+        now = now.AddSeconds(3601);
         GlobalAppData.instance.DownloadServerTime();
         Assert.True(RunUntil(() => Find("LootBoxes/Slot1/Ready") != null));
+        Assert.Equal("Free", TextAt("LootBoxes/Slot1/rushDisplayRoot/unlockAmountTF"));
         Click("LootBoxes/Slot1/button");
         Assert.True(RunUntil(() => Revealing("wood_box")));
         ProfileData profile = ServerProfile();
@@ -287,18 +301,18 @@ public class MenuStoreTests : IDisposable
     {
         DateTime now = DateTime.UtcNow;
         server.Clock = () => now;
-        StartAtTheMenu(boxesWon: 1);
+        StartAtTheMenu(gems: 100, boxesWon: 1);
         Click("LootBoxes/Slot1/button");
         Click("BoxPopup/Start/Unlock");
         Assert.True(RunUntil(() => Find("LootBoxes/Slot1/Unlocking") != null));
         Click("LootBoxes/Slot1/button");
-        // 15 minutes left: 20 gems, between 1 (30 s) and 80 (an hour).
-        Assert.Equal("20", TextAt("BoxPopup/Rush/Open/Cost"));
+        // An hour left: 80 gems.
+        Assert.Equal("80", TextAt("BoxPopup/Rush/Open/Cost"));
         Click("BoxPopup/Rush/Open");
         Assert.True(RunUntil(() => Revealing("wood_box")));
         ProfileData profile = ServerProfile();
         Assert.Null(profile.luckyBoxInventory[0]);
-        Assert.Equal(30, (int)profile.hardCurrency);
+        Assert.Equal(20, (int)profile.hardCurrency);
     }
 
     [Fact]
