@@ -233,17 +233,18 @@ public partial class GameServer
         JsonObject profile = Profile(player);
         string itemId = P(param, "itemID");
         if (string.IsNullOrEmpty(itemId)) throw new ApiError(400, "itemID missing");
-        int cooldown = Tables.GlobalInt("cardRequestCooldown", GameTables.ClanGiftCooldownHours);
+        // In minutes, as the client reads it.
+        int cooldown = Tables.GlobalInt("cardRequestCooldown", GameTables.ClanGiftCooldownHours * 60);
         DateTime now = Clock();
         if (DateTime.TryParse(Json.Str(profile, "lastClanGiftRequestTime"), null, System.Globalization.DateTimeStyles.AdjustToUniversal, out DateTime last)
-            && last.AddHours(cooldown) > now) throw new ApiError(429, "Gift request cooling down");
+            && last.AddMinutes(cooldown) > now) throw new ApiError(429, "Gift request cooling down");
         bool rare = Tables.Rarity(itemId) == 1;
         JsonObject arena = Tables.Rows("arenaData").FirstOrDefault(r => Json.Int(r, "Arena") == Currency(player, "arenaLevel"));
         int max = Json.Int(arena, rare ? "requestAmountRare" : "requestAmountCommon", rare ? 1 : 10);
         AddNews(clan, player, "gift", null, new JsonObject
         {
             ["type"] = "ClanCardGift", ["itemID"] = itemId, ["maxAmount"] = max, ["currentAmount"] = 0,
-            ["giftTimer"] = Json.Iso(now.AddHours(cooldown)), ["senders"] = new JsonArray(),
+            ["giftTimer"] = Json.Iso(now.AddMinutes(cooldown)), ["senders"] = new JsonArray(),
         });
         profile["lastClanGiftRequestTime"] = Json.Iso(now);
         return new JsonObject();

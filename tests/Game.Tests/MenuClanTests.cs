@@ -44,6 +44,9 @@ public class MenuClanTests : IDisposable
 
     static void StartProgram()
     {
+        // Engine.Reset destroys GlobalAppData before the clan news display, which then cannot unregister its
+        // listener from the news poll (static, as the program's run is).
+        ((List<Action<NewsItem>>)typeof(BackendAPIWrapper).GetField("clanNewsListeners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         Engine.Reset();
         Scenes.RegisterAll();
         SceneManager.LoadScene(0);
@@ -93,6 +96,7 @@ public class MenuClanTests : IDisposable
         profile.username = "Hero42";
         profile.xp = 30;
         profile.trophies = trophies;
+        profile.cardCollection["ud_1"].owned = 3;
         bool? saved = null;
         GlobalAppData.instance.SaveProfileToServer(ok => saved = ok);
         Assert.True(RunUntil(() => saved == true));
@@ -104,6 +108,8 @@ public class MenuClanTests : IDisposable
         StartProgram();
         Assert.True(RunUntil(() => TextAt("Header/Profile/Name") == "Hero42"));
         Click("Footer/ClanButton");
+        // The screen slides in (0.5 s) and is set up again when it stands.
+        for (int i = 0; i < 20; i++) Engine.Frame();
         Assert.True(RunUntil(() => Find("ClanScreen/JoinCreate") != null || Find("ClanScreen/ClanMain") != null));
     }
 
@@ -123,7 +129,11 @@ public class MenuClanTests : IDisposable
         Handle("UpdateUserData", new JsonObject
         {
             ["sessionTicket"] = ticket,
-            ["userData"] = new JsonObject { ["username"] = name, ["trophies"] = trophies, ["xp"] = 30 },
+            ["userData"] = new JsonObject
+            {
+                ["username"] = name, ["trophies"] = trophies, ["xp"] = 30,
+                ["cardCollection"] = new JsonObject { ["ud_1"] = new JsonObject { ["uniqueID"] = "ud_1", ["level"] = 1, ["owned"] = 2 } },
+            },
         });
         return ticket;
     }
@@ -174,5 +184,128 @@ public class MenuClanTests : IDisposable
         Assert.True(RunUntil(() => Find("ClanCreatePopup") == null && Find("ClanMain/Info") != null));
         Click("ClanMain/Info");
         Assert.True(RunUntil(() => TextAt("ClanInfoPopup/clanDescriptionTF") == "We bite hard"));
+    }
+
+    [Fact]
+    public void JoinAnotherPlayersClanSeeItsMemberLadderAndLeave()
+    {
+        string rival = OtherPlayer("Rival", 500);
+        CreateClan(rival, "Rivals");
+        // A clan whose trophy limit is above the player's is not offered.
+        Handle("UpsertClan", new JsonObject { ["sessionTicket"] = OtherPlayer("Elite", 900), ["clanName"] = "Elites", ["commandType"] = "cr", ["minimumTrophies"] = 800 });
+        StartOnClanScreen(300);
+
+        Click("JoinCreate/Join");
+        Assert.True(RunUntil(() => FindAll("ClanSelectPopup/Content/ClanRow(Clone)").Count == 1));
+        Assert.Equal("Rivals", TextAt("ClanRow(Clone)/clanNameTF"));
+        Assert.Equal("1 / 100", TextAt("ClanRow(Clone)/clanMemberTF"));
+        Click("ClanRow(Clone)");
+        Assert.True(RunUntil(() => TextAt("ClanInfoPopup/Members/MemberRow(Clone)/usernameTF") == "Rival"));
+        Assert.Null(Find("ClanInfoPopup/Leave"));
+        Click("ClanInfoPopup/Join");
+        Assert.True(RunUntil(() => TextAt("ClanMain/ClanHeader/Name") == "Rivals"));
+        Assert.Equal("800", TextAt("ClanMain/ClanHeader/Trophies"));
+
+        // The members' ladder: by trophies, numbered from 1; only the owner may edit.
+        Click("ClanMain/Info");
+        Assert.True(RunUntil(() => FindAll("ClanInfoPopup/Members/MemberRow(Clone)").Count == 2));
+        var rows = FindAll("ClanInfoPopup/Members/MemberRow(Clone)");
+        Assert.Equal(new[] { "1 Rival 500", "2 Hero42 300" }, rows.Select(r => string.Join(" ",
+            new[] { "positionTF", "usernameTF", "trophyTF" }.Select(f => r.transform.Find(f).GetComponent<Text>().text))));
+        Assert.Null(Find("ClanInfoPopup/Edit"));
+
+        Click("ClanInfoPopup/Leave");
+        Click("MessagePopup/OK");
+        Assert.True(RunUntil(() => Find("ClanScreen/JoinCreate") != null));
+        Assert.Null(Find("ClanInfoPopup"));
+        Assert.Equal("", GlobalAppData.instance.playerProfile.clanID);
+        Assert.Equal(1, (int)Call(rival, "CC_GetClanInfo")["playerCount"]);
+    }
+
+    /// <summary>The local player in the clan of another player, who is its owner.</summary>
+    string StartInRivalsClan()
+    {
+        string rival = OtherPlayer("Rival", 500);
+        string clanId = CreateClan(rival, "Rivals");
+        StartOnClanScreen(300);
+        bool? joined = null;
+        GlobalAppData.instance.JoinClan(clanId, ok => joined = ok);
+        Assert.True(RunUntil(() => joined == true));
+        OpenMenuOnClanScreen();
+        Assert.True(RunUntil(() => Find("ClanScreen/ClanMain") != null));
+        return rival;
+    }
+
+    static List<string> NewsBodies(string entry)
+    {
+        return FindAll("News/Content/" + entry + "(Clone)").Select(e => e.transform.Find("Body").GetComponent<Text>().text).ToList();
+    }
+
+    [Fact]
+    public void ChatMessagesOfTheClanReachTheNewsFeed()
+    {
+        string rival = StartInRivalsClan();
+        Call(rival, "CC_PostChatMessage", new JsonObject { ["msg"] = "Welcome!" });
+        Type("ClanMain/MessageInput", "Hello clan");
+        Click("ClanMain/Send");
+        Assert.True(RunUntil(() => Find("ClanMain/MessageInput").GetComponent<InputField>().text == ""));
+
+        // The feed polls the server every 5 s and adds what is new, oldest first.
+        Assert.True(RunUntil(() => NewsBodies("ChatEntry").Count == 2));
+        Assert.Equal(new[] { "Welcome!", "Hello clan" }, NewsBodies("ChatEntry"));
+        Assert.Equal("Hero42", FindAll("News/Content/ChatEntry(Clone)")[1].transform.Find("Header").GetComponent<Text>().text);
+
+        // Shorter than 3 signs: refused before the server, the text stays for another try.
+        Type("ClanMain/MessageInput", "hi");
+        Click("ClanMain/Send");
+        Assert.NotNull(Find("MessagePopup"));
+        Assert.Equal("hi", Find("ClanMain/MessageInput").GetComponent<InputField>().text);
+    }
+
+    int Owned(string ticket, string card)
+    {
+        JsonObject profile = Handle("GetUserData", new JsonObject { ["sessionTicket"] = ticket })["userData"] as JsonObject;
+        return (int)profile["cardCollection"][card]["owned"];
+    }
+
+    static string GiftProgress() { return TextAt("News/Content/GiftEntry(Clone)/Progress"); }
+
+    [Fact]
+    public void RequestACardWhichAnotherMemberSends()
+    {
+        string rival = StartInRivalsClan();
+        Click("ClanMain/RequestCards");
+        // The owned cards of common and rare rarity; ud_1 comes first in the unit table.
+        Assert.True(FindAll("GiftCardPopup/Content/Card(Clone)").Count > 1);
+        InputSimulator.Click(FindAll("GiftCardPopup/Content/Card(Clone)")[0]);
+        Assert.Null(Find("GiftCardPopup"));
+        // Arena 2 (300 trophies): 16 common cards.
+        Assert.True(RunUntil(() => GiftProgress() == "0 / 16"));
+        Assert.Null(Find("GiftEntry(Clone)/Gift"));
+        // One request per cooldown.
+        Assert.False(Find("ClanMain/RequestCards").GetComponent<Button>().interactable);
+        Assert.Equal("Next request in 7h 59m", TextAt("ClanMain/Cooldown"));
+
+        string me = GlobalAppData.instance.playerProfile.userID;
+        Call(rival, "CC_SendClanGift", new JsonObject { ["receiverID"] = me, ["itemID"] = "ud_1" });
+        Assert.True(RunUntil(() => GiftProgress() == "1 / 16"));
+        Assert.True(RunUntil(() => GlobalAppData.instance.playerProfile.cardCollection["ud_1"].owned == 4));
+        Assert.Equal(1, Owned(rival, "ud_1"));
+    }
+
+    [Fact]
+    public void SendACardToAnotherMembersRequest()
+    {
+        string rival = StartInRivalsClan();
+        Call(rival, "CC_PostClanGiftRequest", new JsonObject { ["itemID"] = "ud_1" });
+        Assert.True(RunUntil(() => GiftProgress() == "0 / 8"));
+        int coins = GlobalAppData.instance.playerProfile.softCurrency;
+
+        Click("GiftEntry(Clone)/Gift");
+        Assert.Equal("1 / 8", GiftProgress());
+        Assert.True(RunUntil(() => Owned(rival, "ud_1") == 3));
+        // The giver's card goes, and the reward (ClanGiftRewards) comes with the profile's reload.
+        Assert.True(RunUntil(() => GlobalAppData.instance.playerProfile.cardCollection["ud_1"].owned == 2));
+        Assert.True(RunUntil(() => GlobalAppData.instance.playerProfile.softCurrency > coins));
     }
 }
