@@ -17,7 +17,7 @@ public static class SplashScene
 		// Switched on by GlobalAppData once the tables are ready.
 		Set(appData, "onlineServices", Add<BackendManager>("BackendManager", null, false));
 		Add<GameManager>("GameManager", appData.transform);
-		Add<NetLauncher>("NetLauncher");
+		Add<NetLauncher>("NetLauncher").WaitTimeBeforeCancellingAcceptedFriendlyBattle = 30;
 		SoundManager sound = Add<SoundManager>("SoundManager");
 		Set(sound, "MenuBackgroundMusic", sound.gameObject.AddComponent<AudioSource>());
 		Add<LuckyBoxProvider>("LuckyBoxProvider");

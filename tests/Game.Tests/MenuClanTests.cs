@@ -35,6 +35,7 @@ public class MenuClanTests : IDisposable
 
     public void Dispose()
     {
+        ClearClanNewsListeners();
         server.Stop();
         typeof(IAPHelper).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         try { Directory.Delete(root, true); } catch (IOException) { }
@@ -42,11 +43,16 @@ public class MenuClanTests : IDisposable
 
     // ---- the program, as StartTests starts it ----
 
+    /// <summary>Engine.Reset destroys GlobalAppData before the clan news display, which then cannot unregister
+    /// its listener from the news poll (static, as the program's run is).</summary>
+    static void ClearClanNewsListeners()
+    {
+        ((List<Action<NewsItem>>)typeof(BackendAPIWrapper).GetField("clanNewsListeners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+    }
+
     static void StartProgram()
     {
-        // Engine.Reset destroys GlobalAppData before the clan news display, which then cannot unregister its
-        // listener from the news poll (static, as the program's run is).
-        ((List<Action<NewsItem>>)typeof(BackendAPIWrapper).GetField("clanNewsListeners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        ClearClanNewsListeners();
         Engine.Reset();
         Scenes.RegisterAll();
         SceneManager.LoadScene(0);
@@ -152,6 +158,7 @@ public class MenuClanTests : IDisposable
     [Fact]
     public void CreateAClanWithAValidNameThenEditItsDescription()
     {
+        CreateClan(OtherPlayer("Rival", 500), "Rivals");
         StartOnClanScreen();
         Click("JoinCreate/Create");
         Assert.Equal("CREATE", TextAt("ClanCreatePopup/Header"));
@@ -165,6 +172,14 @@ public class MenuClanTests : IDisposable
         Click("ClanCreatePopup/Create");
         Assert.NotNull(Find("MessagePopup"));
         Click("MessagePopup/OK");
+
+        // A name another clan holds: the server refuses it.
+        Type("ClanCreatePopup/NameInput", "rivals");
+        Click("ClanCreatePopup/Create");
+        Assert.True(RunUntil(() => Find("MessagePopup") != null));
+        Assert.Null(Find("ClanCreatePopup"));
+        Click("MessagePopup/OK");
+        Click("JoinCreate/Create");
 
         Type("ClanCreatePopup/NameInput", "IronWolves");
         Type("ClanCreatePopup/DescriptionInput", "We bite");
@@ -197,6 +212,10 @@ public class MenuClanTests : IDisposable
 
         Click("JoinCreate/Join");
         Assert.True(RunUntil(() => FindAll("ClanSelectPopup/Content/ClanRow(Clone)").Count == 1));
+        Type("ClanSelectPopup/SearchInput", "Riv als");
+        Click("ClanSelectPopup/Search");
+        Assert.Equal("Illegal characters in the clan search field, please try again", TextAt("MessagePopup/Body"));
+        Click("MessagePopup/OK");
         Assert.Equal("Rivals", TextAt("ClanRow(Clone)/clanNameTF"));
         Assert.Equal("1 / 100", TextAt("ClanRow(Clone)/clanMemberTF"));
         Click("ClanRow(Clone)");
@@ -307,5 +326,91 @@ public class MenuClanTests : IDisposable
         // The giver's card goes, and the reward (ClanGiftRewards) comes with the profile's reload.
         Assert.True(RunUntil(() => GlobalAppData.instance.playerProfile.cardCollection["ud_1"].owned == 2));
         Assert.True(RunUntil(() => GlobalAppData.instance.playerProfile.softCurrency > coins));
+    }
+
+    [Fact]
+    public void TheGlobalClanLadderListsClansByTheirMembersTrophies()
+    {
+        CreateClan(OtherPlayer("Low", 100), "Lows");
+        string high = CreateClan(OtherPlayer("High", 400), "Highs");
+        Call(OtherPlayer("Mid", 250), "CC_JoinClan", new JsonObject { ["clanID"] = high });
+        CreateClan(OtherPlayer("Solo", 600), "Solos");
+        StartOnClanScreen();
+
+        Click("JoinCreate/Ladder");
+        Assert.True(RunUntil(() => FindAll("ClanLadderPopup/Content/ClanRow(Clone)").Count == 3));
+        Assert.Equal(new[] { "1 Highs 650", "2 Solos 600", "3 Lows 100" }, FindAll("ClanLadderPopup/Content/ClanRow(Clone)").Select(r => string.Join(" ",
+            new[] { "clanRankTF", "clanNameTF", "clanTrophiesTF" }.Select(f => r.transform.Find(f).GetComponent<Text>().text))));
+        // A row opens the clan's info, without a join button from the ladder.
+        InputSimulator.Click(FindAll("ClanLadderPopup/Content/ClanRow(Clone)")[0]);
+        Assert.True(RunUntil(() => FindAll("ClanInfoPopup/Members/MemberRow(Clone)").Count == 2));
+        Assert.Equal("Highs", TextAt("ClanInfoPopup/clanNameTF"));
+        Assert.Null(Find("ClanInfoPopup/Join"));
+    }
+
+    JsonObject Battle(string ticket)
+    {
+        string body = Call(ticket, "CC_GetClanNews")["news"].AsArray().Select(n => n["body"].ToString()).Last(b => b.Contains("ClanFriendlyBattleRequest"));
+        return JsonNode.Parse(body) as JsonObject;
+    }
+
+    [Fact]
+    public void RequestAFriendlyBattleAndCancelIt()
+    {
+        string rival = StartInRivalsClan();
+        Click("ClanMain/FriendlyBattle");
+        Assert.Equal("Siege", TextAt("FriendlyBattlePopup/Map/Caption"));
+        Click("FriendlyBattlePopup/Fight");
+
+        // The host's room is opened under the battle's id; the clan screen is held until the battle ends.
+        Assert.True(RunUntil(() => PhotonNetwork.inRoom));
+        JsonObject battle = Battle(rival);
+        Assert.Equal("Siege", battle["selectedMap"].ToString());
+        Assert.Equal(battle["uniqueId"].ToString(), GameManager.Instance.CurrentFriendlyBattleConfig.RoomId);
+        Assert.True(GameManager.Instance.CurrentFriendlyBattleConfig.IsHost);
+        Assert.Null(Find("FriendlyBattlePopup"));
+        Assert.False(Find("ClanMain/FriendlyBattle").GetComponent<Button>().interactable);
+        Assert.NotNull(Find("FooterBlocker"));
+
+        // Its news entry offers the requester the cancel button.
+        Assert.True(RunUntil(() => Find("BattleEntry(Clone)/WaitingForPlayer/Cancel") != null));
+        Assert.Null(Find("BattleEntry(Clone)/WaitingForPlayer/Accept"));
+        Click("BattleEntry(Clone)/WaitingForPlayer/Cancel");
+        Assert.Null(GameManager.Instance.CurrentFriendlyBattleConfig);
+        Assert.True(Find("ClanMain/FriendlyBattle").GetComponent<Button>().interactable);
+        Assert.True(RunUntil(() => Find("BattleEntry(Clone)/Cancelled") != null));
+        Assert.Equal(3, (int)Battle(rival)["friendlyBattleStatus"]);
+    }
+
+    [Fact]
+    public void AcceptAnotherMembersFriendlyBattle()
+    {
+        string rival = StartInRivalsClan();
+        string battleId = Call(rival, "CC_RequestClanFriendlyBattle", new JsonObject { ["selectedMap"] = "Domination" })["battleId"].ToString();
+        Assert.True(RunUntil(() => Find("BattleEntry(Clone)/WaitingForPlayer/Accept") != null));
+        Assert.Equal("Rival", TextAt("BattleEntry(Clone)/WaitingForPlayer/Challenger"));
+        Assert.Null(Find("BattleEntry(Clone)/WaitingForPlayer/Cancel"));
+
+        Click("BattleEntry(Clone)/WaitingForPlayer/Accept");
+        // The guest starts the friendly battle: it looks for the host's room, in the battle's game mode.
+        Assert.True(RunUntil(() => GameManager.Instance.CurrentFriendlyBattleConfig != null));
+        FriendlyBattleConfig config = GameManager.Instance.CurrentFriendlyBattleConfig;
+        Assert.Equal(battleId, config.RoomId);
+        Assert.False(config.IsHost);
+        Assert.Equal(GameMode.Domination, config.GameMode);
+        Assert.Equal(MatchmakingType.MatchWithFriend, GameManager.Instance.MatchmakingType);
+        JsonObject battle = Battle(rival);
+        Assert.Equal(1, (int)battle["friendlyBattleStatus"]);
+        Assert.Equal("Hero42", battle["otherPlayerName"].ToString());
+        Assert.True(RunUntil(() => TextAt("BattleEntry(Clone)/CurrentlyPlaying/Opponent") == "Hero42"));
+
+        // The host's room never opens: after 30 s the guest gives up and cancels the battle.
+        for (int i = 0; i < 25 * 30; i++) Engine.Frame();
+        Assert.NotNull(GameManager.Instance.CurrentFriendlyBattleConfig);
+        Assert.True(RunUntil(() => GameManager.Instance.CurrentFriendlyBattleConfig == null));
+        Assert.True(RunUntil(() => (int)Battle(rival)["friendlyBattleStatus"] == 3));
+
+        // A battle that is no longer open cannot be accepted twice.
+        Assert.Equal("BATTLE_NOT_OPEN", Call(rival, "CC_AcceptFriendlyBattleRequest", new JsonObject { ["battleId"] = battleId })["ERROR_MSG"]?.ToString());
     }
 }
