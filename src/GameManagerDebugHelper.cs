@@ -41,5 +41,11 @@ public class GameManagerDebugHelper : MonoBehaviour
 
   void Update()
   {
+    if (HitResetTimer.IsRunning) HitResetTimer.UpdateTime();
+    if (!Input.GetKeyDown(KeyCode.Escape)) return;
+    HitResetTimer.Start(TimeUntilBackButtonHitsReset);
+    if (++TimesBackButtonHit < BackButtonHitAmountToOpenDebugMenu || MenuRoot == null) return;
+    TimesBackButtonHit = 0;
+    DebugGUI.Instance.Open();
   }
 }

@@ -41,6 +41,7 @@ public class GameSparksDataUpdater : MonoBehaviour {
 	
     public void UpdateAll () {
        
+        BackendAPIWrapper.Initialize();
         LoginWithCustomIDRequest login = new LoginWithCustomIDRequest();
         BackendAPIWrapper.LoginWithCustomID(login,(result) => {
             StartCoroutine(UpdateAllDataTable());

@@ -13,5 +13,10 @@ public static class Scenes
 		Engine.RegisterScene(SplashScene.Name, SplashScene.Build);
 		Engine.RegisterScene(IntroScene.Name, IntroScene.Build);
 		Engine.RegisterScene(TutorialMatch, () => { });
+		Engine.RegisterScene(ToolsScenes.DataTableUpdater, ToolsScenes.BuildDataTableUpdater);
+		Engine.RegisterScene(ToolsScenes.SheetImport, ToolsScenes.BuildSheetImport);
+		Engine.RegisterScene(ToolsScenes.EntityIntegrationTest, ToolsScenes.BuildEntityIntegrationTest);
+		Engine.RegisterScene(ToolsScenes.DroneSwarm, ToolsScenes.BuildDroneSwarm);
+		Engine.RegisterScene(ToolsScenes.MechanicsTest, ToolsScenes.BuildMechanicsTest);
 	}
 }

@@ -1,0 +1,189 @@
+// The tool scenes: the game's own test and editor tools, each in a scene of its own (the code names none, so the
+// names are ours): DataTableUpdater (GameSparksDataUpdater), SheetImport (useData), EntityIntegrationTest,
+// DroneSwarm (welvavel_swarm_manager with its slider) and MechanicsTest (GravitonTest, TransformMoveTest).
+// The debug menu is a part of IntroScene (DebugMenu below); its back-button gesture is the typed line `back`.
+using System.Collections.Generic;
+using TrueSync;
+using UnityEngine;
+using UnityEngine.UI;
+using static SceneBuilder;
+
+public static class ToolsScenes
+{
+	public const string DataTableUpdater = "DataTableUpdater", SheetImport = "SheetImport",
+		EntityIntegrationTest = "EntityIntegrationTest", DroneSwarm = "DroneSwarm", MechanicsTest = "MechanicsTest";
+
+	/// <summary>The uploader: the UpdateAll button and the tables it sends from data/DataTable.</summary>
+	public static void BuildDataTableUpdater()
+	{
+		RectTransform canvas = Canvas("UpdaterCanvas");
+		GameSparksDataUpdater updater = Add<GameSparksDataUpdater>("GameSparksDataUpdater");
+		updater.gameObject.AddComponent<GameSparksUnity>().settings = ScriptableObject.CreateInstance<GameSparksSettings>();
+		Set(updater, "tableList", new List<string> { "GlobalVariables", "unitData", "luckyBoxData", "specialOfferData", "rewardData" });
+		Button("UpdateAll", canvas, updater.UpdateAll, "Update all");
+	}
+
+	/// <summary>The sheet import's receiver, to which the sheet plug-in hands the rows it reads.</summary>
+	public static void BuildSheetImport()
+	{
+		Add<useData>("SheetData");
+	}
+
+	/// <summary>The entity test bench: the app data, the seed, the tester with its move target, and its UI.</summary>
+	public static void BuildEntityIntegrationTest()
+	{
+		GlobalAppData appData = Add<GlobalAppData>("GlobalAppData");
+		Set(appData, "dataLoader", appData.gameObject.AddComponent<GameDataLoader>());
+		// Switched on by GlobalAppData once the tables are ready.
+		Set(appData, "onlineServices", Add<BackendManager>("BackendManager", null, false));
+		Add<SeededRandomizer>("SeededRandomizer");
+		EntityIntegrationTest tester = Add<EntityIntegrationTest>("EntityIntegrationTest");
+		tester.MoveTarget = Object("MoveTarget");
+		tester.MoveTarget.transform.position = new Vector3(0f, 10f, 0f);
+
+		RectTransform canvas = Canvas("TestCanvas");
+		EntityIntegrationTestUI ui = canvas.gameObject.AddComponent<EntityIntegrationTestUI>();
+		ui.DropDownEntity = Dropdown("Entity", canvas, TestUnits);
+		ui.DropDowmBehaviour = Dropdown("Behaviour", canvas, "MoveAlongPath", "MoveDirect", "BehaviourTree", "Attacking", "Aggroable");
+		ui.DropDownPlayerToSpawnFor = Dropdown("Player", canvas, "Player1", "Player2");
+		ui.PosX = Input("PosX", canvas);
+		ui.PosY = Input("PosY", canvas);
+		ui.PosZ = Input("PosZ", canvas);
+		Button("Spawn", canvas, ui.HandleSpawnUnitClicked, "Spawn");
+		Button("Destroy", canvas, ui.HandleDestroyUnitClicked, "Destroy");
+		Button("Activate", canvas, ui.HandleActivateBehaviourClicked, "Activate");
+		Button("Deactivate", canvas, ui.HandleDeactivateBehaviourClicked, "Deactivate");
+		foreach (string id in TestUnits)
+			Engine.RegisterPrefab("Tests/" + id, () => TestUnit(id));
+	}
+
+	/// <summary>The test prefabs that EntityIntegrationTest has configs for.</summary>
+	static readonly string[] TestUnits = { "TestTank", "TestBase", "TestFlying", "TestConquerPlatform" };
+
+	/// <summary>A bare entity: model, controller and view on one body, with no behaviours or art.</summary>
+	static GameObject TestUnit(string id)
+	{
+		GameObject go = Object(id);
+		go.AddComponent<Rigidbody2D>();
+		go.AddComponent<CircleCollider2D>().radius = 0.5f;
+		Entity entity = go.AddComponent<Entity>();
+		entity.Model = go.AddComponent<EntityModel>();
+		entity.Controller = go.AddComponent<EntityController>();
+		entity.View = go.AddComponent<EntityView>();
+		entity.Controller.Model = entity.View.Model = entity.Model;
+		entity.Model.RootObject = go;
+		entity.Model.GenericData = new SerializableDataCollection { SerializedDataFields = new List<SerializableDataCollection.SerializableDataFieldEntry>() };
+		Wire(entity.Model, 0);
+		Wire(entity.View, 0);
+		return go;
+	}
+
+	/// <summary>The drone swarm: its attack points around the enemy ship, the drone and explosion prefabs, the scale slider.</summary>
+	public static void BuildDroneSwarm()
+	{
+		GameObject ship = Object("EnemyShip");
+		ship.transform.position = new Vector3(0f, 8f, 0f);
+		Transform swarmRoot = Object("Swarm", ship.transform).transform;
+		Transform[] points = new Transform[4];
+		for (int i = 0; i < points.Length; i++)
+		{
+			points[i] = Object("AttackPoint" + (i + 1), swarmRoot).transform;
+			points[i].localPosition = Quaternion.Euler(0f, 0f, 90f * i) * new Vector3(2f, 0f, 0f);
+		}
+		Engine.RegisterPrefab("Scene/DroneSwarm/Drone", () => Add<welvavel_swarm_drone_behaviour>("Drone").gameObject);
+		Engine.RegisterPrefab("Scene/DroneSwarm/Explosion", () => Object("Explosion"));
+		GameObject drone = Resources.Load<GameObject>("Scene/DroneSwarm/Drone");
+		drone.GetComponent<welvavel_swarm_drone_behaviour>().speed = 4f;
+
+		welvavel_swarm_manager swarm = Add<welvavel_swarm_manager>("SwarmManager");
+		Set(swarm, "dronePrefab", drone);
+		Set(swarm, "explosionPrefab", Resources.Load<GameObject>("Scene/DroneSwarm/Explosion"));
+		Set(swarm, "timeBetweenSpawns", 1f);
+		Set(swarm, "tgtTransforms", points);
+		Set(swarm, "enemy", ship.transform);
+		Set(swarm, "swarmRoot", swarmRoot);
+
+		RectTransform canvas = Canvas("SwarmCanvas");
+		slider scale = canvas.gameObject.AddComponent<slider>();
+		scale.sm = swarm;
+		scale.theSlider = Add<Slider>("ScaleSlider", canvas);
+		scale.theSlider.minValue = 0.5f;
+		scale.theSlider.maxValue = 1.5f;
+		scale.theSlider.value = 1f;
+		Button("DestroyEnemy", canvas, swarm.DestroyEnemy, "Destroy enemy");
+		Button("DestroyRandomDrone", canvas, swarm.DestroyRandomDrone, "Destroy drone");
+	}
+
+	/// <summary>The physics and synced-transform bench: a unit that the graviton pushes, and a synced mover.</summary>
+	public static void BuildMechanicsTest()
+	{
+		GravitonTest graviton = Add<GravitonTest>("GravitonTest");
+		graviton.TargetEntity = TestUnit("Target").GetComponent<Entity>();
+		graviton.Direction = new Vector2(500f, 0f);
+
+		TransformMoveTest mover = Add<TransformMoveTest>("TransformMoveTest");
+		mover.Direction = new TSVector2(1, 0);
+		mover.rotation = 45;
+		mover.gameObject.AddComponent<TSCircleCollider2D>().radius = FP.One / 2;
+
+		Button("Push", Canvas("MechanicsCanvas"), graviton.PushEntity, "Push");
+	}
+
+	/// <summary>The main menu's debug menu (IntroScene): its root, tagged MainMenuDebugUI, holds the DebugGUI entry and the
+	/// back-button gesture (five presses within two seconds open it); the menu's panel sets currencies, XP and medals
+	/// on the server, and restarts, opens the maintenance popup or the campaign map.</summary>
+	public static void DebugMenu(Transform canvas)
+	{
+		GameObject root = Object("DebugMenu", canvas);
+		root.tag = "MainMenuDebugUI";
+		GameManagerDebugHelper gesture = root.AddComponent<GameManagerDebugHelper>();
+		gesture.BackButtonHitAmountToOpenDebugMenu = 5;
+		gesture.TimeUntilBackButtonHitsReset = 2f;
+		GameManagerDebugUIHandler menu = Add<GameManagerDebugUIHandler>("DebugUI", root.transform);
+		Set(root.AddComponent<DebugGUI>(), "debugMenu", menu);
+		menu.UIRoot = Object("Panel", menu.transform);
+		Transform panel = menu.UIRoot.transform;
+		menu.gameVersionTF = Text("Version", panel);
+		menu.SceneNamesDropDown = Dropdown("Scenes", panel);
+		Set(menu, "inputCurrency", Input("Amount", panel));
+		Set(menu, "inputXP", Input("XP", panel));
+		Set(menu, "inputMedals", Input("Medals", panel));
+		Set(menu, "campaignDifficulty", Add<Toggle>("CampaignDifficulty", panel));
+		Button("AddCoins", panel, () => menu.AddCurrency((int)CurrencyType.SoftCurrency), "Add coins");
+		Button("AddGems", panel, () => menu.AddCurrency((int)CurrencyType.HardCurrency), "Add gems");
+		Button("SetXP", panel, () => menu.AddCurrency((int)CurrencyType.XP), "Set XP");
+		Button("SetMedals", panel, () => menu.AddCurrency((int)CurrencyType.Medals), "Set medals");
+		Button("Maintenance", panel, menu.TestMaintenance, "Maintenance");
+		Button("Campaign", panel, menu.GotoCampaignScene, "Campaign");
+		Button("Restart", panel, menu.OnRestartApp, "Restart");
+		Button("Close", panel, () => DebugGUI.Instance.Close(), "Close");
+	}
+
+	/// <summary>The device's back button (Escape) as the typed line `back`: pressed for one frame.</summary>
+	public static void RegisterCommands()
+	{
+		Commands.Register("back", args =>
+		{
+			InputSimulator.SetKey(KeyCode.Escape, true);
+			Engine.Frame();
+			InputSimulator.SetKey(KeyCode.Escape, false);
+			Engine.Frame();
+		});
+	}
+
+	static Dropdown Dropdown(string name, Transform parent, params string[] options)
+	{
+		Dropdown dropdown = Add<Dropdown>(name, parent);
+		dropdown.captionText = Text("Label", dropdown.transform);
+		dropdown.AddOptions(new List<string>(options));
+		return dropdown;
+	}
+
+	static InputField Input(string name, Transform parent)
+	{
+		InputField field = Add<InputField>(name, parent);
+		field.textComponent = Text("Text", field.transform);
+		field.text = "0";
+		return field;
+	}
+}
