@@ -1,10 +1,12 @@
 // The tool scenes: the game's own test and editor tools, each in a scene of its own (the code names none, so the
 // names are ours): DataTableUpdater (GameSparksDataUpdater), SheetImport (useData), EntityIntegrationTest,
 // DroneSwarm (welvavel_swarm_manager with its slider) and MechanicsTest (GravitonTest, TransformMoveTest).
-// The debug menu is a part of IntroScene (DebugMenu below); its back-button gesture is the typed line `back`.
+// The debug menu is a part of IntroScene (DebugMenu below), the cluster finder a part of a match scene (ClusterTest);
+// the debug menu's back-button gesture is the typed line `back`; `open SCENE` opens a tool scene as the editor would.
 using System.Collections.Generic;
 using TrueSync;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using static SceneBuilder;
 
@@ -129,6 +131,17 @@ public static class ToolsScenes
 		Button("Push", Canvas("MechanicsCanvas"), graviton.PushEntity, "Push");
 	}
 
+	/// <summary>The cluster finder, a part of a match scene (it reads the match's Level): the FindClusters button outlines
+	/// the clusters of more than two units that the AI player's units form within 2 units of each other.</summary>
+	public static void ClusterTest(Transform canvas)
+	{
+		ClusterSystemTest clusters = Add<ClusterSystemTest>("ClusterSystemTest");
+		clusters.SlotToTest = PlayerSlot.Player2;
+		clusters.TestRadius = 2f;
+		clusters.ClusterSize = 2f;
+		Button("FindClusters", canvas, clusters.FindClustersForAllEntitiesOfPlayer, "Find clusters");
+	}
+
 	/// <summary>The main menu's debug menu (IntroScene): its root, tagged MainMenuDebugUI, holds the DebugGUI entry and the
 	/// back-button gesture (five presses within two seconds open it); the menu's panel sets currencies, XP and medals
 	/// on the server, and restarts, opens the maintenance popup or the campaign map.</summary>
@@ -159,9 +172,18 @@ public static class ToolsScenes
 		Button("Close", panel, () => DebugGUI.Instance.Close(), "Close");
 	}
 
-	/// <summary>The device's back button (Escape) as the typed line `back`: pressed for one frame.</summary>
+	/// <summary>The device's back button (Escape) as the typed line `back`, pressed for one frame; and `open SCENE`, the
+	/// editor's opening of a scene to play it (the tool scenes): the engine anew, with that scene loaded first.</summary>
 	public static void RegisterCommands()
 	{
+		Commands.Register("open", args =>
+		{
+			Engine.Reset();
+			Scenes.RegisterAll();
+			SceneManager.sceneLoaded += (scene, mode) => System.Console.WriteLine("scene: " + scene.name);
+			SceneManager.LoadScene(string.Join(" ", args));
+			Engine.Frame();
+		});
 		Commands.Register("back", args =>
 		{
 			InputSimulator.SetKey(KeyCode.Escape, true);

@@ -161,6 +161,29 @@ public class ToolsTests : IDisposable
     }
 
     [Fact]
+    public void ClustersAreTheLargestGroupsOfUnitsAllWithinTwiceTheRadiusOfEachOther()
+    {
+        var units = new Dictionary<string, Vector3>
+        {
+            { "A", new Vector3(0f, 0f, 0f) }, { "B", new Vector3(3f, 0f, 0f) }, { "C", new Vector3(1.5f, 2f, 0f) },
+            { "E", new Vector3(6.5f, 0f, 0f) }, { "D", new Vector3(20f, 0f, 0f) },
+        };
+        var entities = units.Select(u =>
+        {
+            var go = new GameObject(u.Key);
+            go.transform.position = u.Value;
+            return go.AddComponent<Entity>();
+        }).ToList();
+        entities.Insert(2, null);
+
+        List<Cluster> clusters = ClusterSystem.CalculateClustersForEntities(entities, 2f);
+
+        var found = clusters.Select(c => string.Concat(c.EntitiesInCluster.Select(e => e.name).OrderBy(n => n))).OrderBy(n => n);
+        Assert.Equal(new[] { "ABC", "BE", "D" }, found);
+        Assert.Equal(new Vector3(1.5f, 2f / 3f, 0f), clusters.Single(c => c.Elements.Count == 3).Centre);
+    }
+
+    [Fact]
     public void FiveBackPressesOpenTheDebugMenuWhichGrantsCoinsThroughTheServer()
     {
         StartServer(GameTables.FindDataFolder());
