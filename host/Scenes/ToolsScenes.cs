@@ -158,9 +158,9 @@ public static class ToolsScenes
 		Transform panel = menu.UIRoot.transform;
 		menu.gameVersionTF = Text("Version", panel);
 		menu.SceneNamesDropDown = Dropdown("Scenes", panel);
-		Set(menu, "inputCurrency", Input("Amount", panel));
-		Set(menu, "inputXP", Input("XP", panel));
-		Set(menu, "inputMedals", Input("Medals", panel));
+		Set(menu, "inputCurrency", Input("CurrencyInput", panel));
+		Set(menu, "inputXP", Input("XPInput", panel));
+		Set(menu, "inputMedals", Input("MedalsInput", panel));
 		Set(menu, "campaignDifficulty", Add<Toggle>("CampaignDifficulty", panel));
 		Button("AddCoins", panel, () => menu.AddCurrency((int)CurrencyType.SoftCurrency), "Add coins");
 		Button("AddGems", panel, () => menu.AddCurrency((int)CurrencyType.HardCurrency), "Add gems");

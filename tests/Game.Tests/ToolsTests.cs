@@ -205,7 +205,7 @@ public class ToolsTests : IDisposable
         for (int i = 0; i < 5; i++) Commands.Run("back");
         Assert.True(menu.UIRoot.activeInHierarchy);
 
-        Assert.True(Commands.Run("type Amount 250"));
+        Assert.True(Commands.Run("type CurrencyInput 250"));
         Click("AddCoins");
         WaitFor(() => appData.playerProfile.softCurrency == coins + 250);
     }
