@@ -37,7 +37,8 @@ public class DebugGUI : MonoBehaviour
 
     private void Awake()
     {
-        if (instance == null)
+        // A scene's entry with a menu takes over from one made on first use (by a match's analytics, say).
+        if (instance == null || debugMenu != null)
         {
             instance = this;
         }

@@ -194,8 +194,12 @@ public class ToolsTests : IDisposable
         backend.StartLogin(ok => loggedIn = ok);
         WaitFor(() => loggedIn.HasValue);
         int coins = appData.playerProfile.softCurrency;
-        ToolsScenes.DebugMenu(SceneBuilder.Canvas("MenuCanvas"));
-        Engine.Frame();
+        // A match's analytics made the menu-less entry before the menu came.
+        Assert.NotNull(DebugGUI.Instance);
+        // The menu's part, as IntroScene builds it.
+        Engine.RegisterScene("Menu", () => ToolsScenes.DebugMenu(SceneBuilder.Canvas("MenuCanvas")));
+        SceneManager.LoadScene("Menu", LoadSceneMode.Additive);
+        Engine.RunFrames(2);
         var menu = Engine.Objects().Select(g => g.GetComponent<GameManagerDebugUIHandler>()).Single(h => h != null);
         Assert.False(menu.gameObject.activeSelf);
 
