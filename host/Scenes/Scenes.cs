@@ -19,5 +19,10 @@ public static class Scenes
 		Engine.RegisterScene(MissionMapScene.Name, MissionMapScene.Build);
 		Engine.RegisterScene(LuckyBoxScene.Name, LuckyBoxScene.Build);
 		Engine.RegisterScene(TutorialScene.Name, TutorialScene.Build);
+		Engine.RegisterScene(ToolsScenes.DataTableUpdater, ToolsScenes.BuildDataTableUpdater);
+		Engine.RegisterScene(ToolsScenes.SheetImport, ToolsScenes.BuildSheetImport);
+		Engine.RegisterScene(ToolsScenes.EntityIntegrationTest, ToolsScenes.BuildEntityIntegrationTest);
+		Engine.RegisterScene(ToolsScenes.DroneSwarm, ToolsScenes.BuildDroneSwarm);
+		Engine.RegisterScene(ToolsScenes.MechanicsTest, ToolsScenes.BuildMechanicsTest);
 	}
 }
