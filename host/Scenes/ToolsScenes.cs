@@ -143,8 +143,8 @@ public static class ToolsScenes
 	}
 
 	/// <summary>The main menu's debug menu (IntroScene): its root, tagged MainMenuDebugUI, holds the DebugGUI entry and the
-	/// back-button gesture (five presses within two seconds open it); the menu's panel sets currencies, XP and medals
-	/// on the server, and restarts, opens the maintenance popup or the campaign map.</summary>
+	/// back-button gesture (five presses within two seconds open it); the menu's panel loads a match scene, sets
+	/// currencies, XP and medals on the server, and restarts, opens the maintenance popup or the campaign map.</summary>
 	public static void DebugMenu(Transform canvas)
 	{
 		GameObject root = Object("DebugMenu", canvas);
@@ -157,7 +157,8 @@ public static class ToolsScenes
 		menu.UIRoot = Object("Panel", menu.transform);
 		Transform panel = menu.UIRoot.transform;
 		menu.gameVersionTF = Text("Version", panel);
-		menu.SceneNamesDropDown = Dropdown("Scenes", panel);
+		menu.SceneNamesDropDown = Dropdown("Scenes", panel, MatchScene.Siege, MatchScene.Domination, MatchScene.Conquest);
+		Button("LoadScene", panel, menu.OnLoadSelectedScene, "Load scene");
 		Set(menu, "inputCurrency", Input("CurrencyInput", panel));
 		Set(menu, "inputXP", Input("XPInput", panel));
 		Set(menu, "inputMedals", Input("MedalsInput", panel));
