@@ -50,7 +50,7 @@ public class MenuStoreTests : IDisposable
     /// <summary>A new player, given on the server a name, the finished tutorial and the currencies, and boxes won in
     /// matches (each with towersDestroyed for the battle box gauge), starts again and reaches the menu with its store
     /// and boxes loaded.</summary>
-    ProfileData StartAtTheMenu(int coins = 500, int gems = 50, int boxesWon = 0, int towersDestroyed = 0)
+    ProfileData StartAtTheMenu(int coins = 500, int gems = 50, int boxesWon = 0, int towersDestroyed = 0, int firstTimeBuyerToken = 0)
     {
         StartProgram();
         Assert.True(RunUntil(() => GlobalAppData.instance != null && GlobalAppData.instance.playerProfile != null));
@@ -59,6 +59,7 @@ public class MenuStoreTests : IDisposable
         profile.username = "Tester";
         profile.softCurrency = coins;
         profile.hardCurrency = gems;
+        profile.firstTimeBuyerToken = firstTimeBuyerToken;
         bool? saved = null;
         GlobalAppData.instance.SaveProfileToServer(ok => saved = ok);
         Assert.True(RunUntil(() => saved.HasValue) && saved.Value);
@@ -69,11 +70,16 @@ public class MenuStoreTests : IDisposable
             Assert.True(RunUntil(() => collected));
         }
 
+        StartStoreAgain();
+        return GlobalAppData.instance.playerProfile;
+    }
+
+    void StartStoreAgain()
+    {
         StartProgram();
         Assert.True(RunUntil(() => TextAt("Profile/Name") == "Tester" && Find("StoreScreen/Cards/StoreCard(Clone)") != null
             && GlobalAppData.instance.luckyBoxStatus != null));
         RunFrames(20);
-        return GlobalAppData.instance.playerProfile;
     }
 
     static bool RunUntil(Func<bool> done)
@@ -220,6 +226,19 @@ public class MenuStoreTests : IDisposable
         Assert.Equal(0, profile.firstTimeBuyerToken);
         Assert.Equal(250, (int)profile.hardCurrency);
         Assert.Equal(1000, (int)profile.softCurrency);
+    }
+
+    [Fact]
+    public void StarterPackPaidButNotOpenedOpensWhenTheStoreLoadsThenTheBoughtPackIsHidden()
+    {
+        StartAtTheMenu(firstTimeBuyerToken: 1);
+        Assert.True(RunUntil(() => TextAt("LuckyBox/BoxName") == "Starter box"));
+        ProfileData profile = ServerProfile();
+        Assert.Equal(0, profile.firstTimeBuyerToken);
+        Assert.True(profile.hasBoughtFirstTimeBuyerPackage);
+
+        StartStoreAgain();
+        Assert.Null(Find("StarterPack"));
     }
 
     [Fact]
