@@ -70,6 +70,8 @@ public static partial class IntroScene
 		Button("Close", boxPopup.transform, boxPopup.Close, "Close");
 		Wire(boxPopup, 0);
 
+		BattleBoxGauge(fight.transform.Find("Crates/BattleBox"), fight.transform.Find("Crates").GetComponent<LootCrateDisplayHandler>());
+
 		Transform slots = fight.transform.Find("LootBoxes");
 		for (int i = 0; i < slots.childCount; i++)
 		{
@@ -88,6 +90,29 @@ public static partial class IntroScene
 			Set(slot, "readyStateObjects", new[] { State("Ready", slot.transform, "Open"), rush });
 			Set(slot, "blockedStateObjects", new[] { State("Waiting", slot.transform, "Waiting") });
 		}
+	}
+
+	/// <summary>The battle box gauge (a point a tower destroyed today, 5 a box), and each box's ready and taken icons.</summary>
+	static void BattleBoxGauge(Transform battleBox, LootCrateDisplayHandler crates)
+	{
+		GameObject gauge = Object("Gauge", battleBox);
+		ToggleGameObject[] points = new ToggleGameObject[3 * LuckyBox.LuckyBoxStatus.BattleBoxGaugePerBox];
+		for (int i = 0; i < points.Length; i++)
+		{
+			points[i] = Add<ToggleGameObject>("Point" + (i + 1), gauge.transform);
+			Set(points[i], "activeIcon", Object("On", points[i].transform, false));
+			Set(points[i], "inactiveIcon", Object("Off", points[i].transform));
+		}
+		Set(crates, "battleChestCounters", points);
+		Image[] ready = new Image[3], taken = new Image[3];
+		for (int i = 0; i < 3; i++)
+		{
+			Transform box = battleBox.Find("Box" + (i + 1));
+			ready[i] = Add<Image>("Ready", box, false);
+			taken[i] = Add<Image>("Taken", box, false);
+		}
+		Set(crates, "battleBoxReadyIcons", ready);
+		Set(crates, "battleBoxTakenIcons", taken);
 	}
 
 	static GameObject State(string name, Transform parent, string label)

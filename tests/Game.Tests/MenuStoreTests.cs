@@ -346,9 +346,12 @@ public class MenuStoreTests : IDisposable
         Assert.True(RunUntil(() => status != null));
         Assert.Equal(1, status.freeBoxCount);
 
-        Engine.Reset();
-        StartAtTheMenu(boxesWon: 1, towersDestroyed: 5);
+        // The battle box, its gauge full with the match's 5 towers.
+        StartStoreAgain();
         Assert.True(Find("Crates/BattleBox").GetComponent<Button>().interactable);
+        Assert.NotNull(Find("BattleBox/Gauge/Point5/On"));
+        Assert.NotNull(Find("BattleBox/Gauge/Point6/Off"));
+        Assert.NotNull(Find("BattleBox/Box1/Ready"));
         Click("Crates/BattleBox");
         Assert.True(RunUntil(() => Revealing("battle_box")));
         status = null;
