@@ -1,6 +1,6 @@
 // IntroScene's store and loot boxes: the store's item lists, its purchase confirmation popup and error texts, the
-// store card's button; the fight screen's box slots (each its own slot number and button, its state objects) and the
-// box info and unlock popup they share.
+// store card's button; the fight screen's battle box gauge, its box slots (each its own slot number and button, its
+// state objects) and the box info and unlock popup they share.
 using UnityEngine;
 using UnityEngine.UI;
 using static SceneBuilder;
@@ -78,6 +78,7 @@ public static partial class IntroScene
 			LootBoxUnlockDisplay slot = slots.GetChild(i).GetComponent<LootBoxUnlockDisplay>();
 			Set(slot, "slot", i);
 			slot.transform.Find("button").GetComponent<Button>().onClick.AddListener(slot.OnClick);
+			UnityEngine.Object.Destroy(slot.transform.Find("startUnlockPopup").gameObject);
 			Set(slot, "startUnlockPopup", boxPopup);
 			// The box's icon and arena, its unlock time, its rush price: each in its root, as the slot shows them.
 			Under(slot.transform, "boxDisplayRoot", "iconHolder", "luckyBoxArenaTF");
