@@ -17,5 +17,6 @@ public static class Scenes
 		Engine.RegisterScene(ReturnFromMatchScene.Name, ReturnFromMatchScene.Build);
 		Engine.RegisterScene(MissionMapScene.Name, MissionMapScene.Build);
 		Engine.RegisterScene(LuckyBoxScene.Name, LuckyBoxScene.Build);
+		Engine.RegisterScene(TutorialScene.Name, TutorialScene.Build);
 	}
 }
