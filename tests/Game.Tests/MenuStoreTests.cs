@@ -36,7 +36,9 @@ public class MenuStoreTests : IDisposable
     public void Dispose()
     {
         server.Stop();
+        // The store (its products and a purchase in progress) starts anew in the next test.
         typeof(IAPHelper).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(StoreScreenHandler).GetField("isRunningIAP", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         try { Directory.Delete(root, true); } catch (IOException) { }
     }
 
