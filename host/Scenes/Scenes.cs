@@ -12,11 +12,17 @@ public static class Scenes
 	{
 		Engine.RegisterScene(SplashScene.Name, SplashScene.Build);
 		Engine.RegisterScene(IntroScene.Name, IntroScene.Build);
-		Engine.RegisterScene(TutorialMatch, () => { });
+		Engine.RegisterScene(TutorialMatch, () => MatchScene.Build(GameMode.Siege));
+		MatchScene.RegisterAll();
 		Engine.RegisterScene(LoadToMatchScene.Name, LoadToMatchScene.Build);
 		Engine.RegisterScene(ReturnFromMatchScene.Name, ReturnFromMatchScene.Build);
 		Engine.RegisterScene(MissionMapScene.Name, MissionMapScene.Build);
 		Engine.RegisterScene(LuckyBoxScene.Name, LuckyBoxScene.Build);
 		Engine.RegisterScene(TutorialScene.Name, TutorialScene.Build);
+		Engine.RegisterScene(ToolsScenes.DataTableUpdater, ToolsScenes.BuildDataTableUpdater);
+		Engine.RegisterScene(ToolsScenes.SheetImport, ToolsScenes.BuildSheetImport);
+		Engine.RegisterScene(ToolsScenes.EntityIntegrationTest, ToolsScenes.BuildEntityIntegrationTest);
+		Engine.RegisterScene(ToolsScenes.DroneSwarm, ToolsScenes.BuildDroneSwarm);
+		Engine.RegisterScene(ToolsScenes.MechanicsTest, ToolsScenes.BuildMechanicsTest);
 	}
 }
