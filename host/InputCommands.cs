@@ -72,10 +72,14 @@ public static class InputCommands
 		return true;
 	}
 
-	/// <summary>The active object whose path is PATH or ends with it; prints why when there is none or more than one.</summary>
+	/// <summary>The active object whose path is PATH or ends with it (PATH#N: the Nth of several, in hierarchy
+	/// order); prints why when there is none or more than one.</summary>
 	public static GameObject Find(string path)
 	{
+		int hash = path.LastIndexOf('#'), nth;
+		if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth)) path = path.Substring(0, hash); else nth = 0;
 		var matches = ActiveTransforms().Where(t => PathOf(t) == path || PathOf(t).EndsWith("/" + path)).ToList();
+		if (nth > 0 && nth <= matches.Count) return matches[nth - 1].gameObject;
 		if (matches.Count == 1) return matches[0].gameObject;
 		var exact = matches.Where(t => PathOf(t) == path).ToList();
 		if (exact.Count == 1) return exact[0].gameObject;
