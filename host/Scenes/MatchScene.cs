@@ -6,6 +6,7 @@
 // health bars) and the match-over screen. Domination and Conquest add conquerable towers between the lanes.
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static SceneBuilder;
 
@@ -190,7 +191,7 @@ public static class MatchScene
 		cameraController.MainAnimator.AddBehaviour(new AnimatorEnteredState { StateId = "ZoomInFinished" }, "ZoomInFinished");
 		cameraController.MainAnimator.AddBehaviour(new AnimatorEnteredState { StateId = "ZoomOutFinished" }, "ZoomOutFinished");
 
-		BuildHud();
+		BuildHud(mainCamera);
 	}
 
 	static MatchDefinition Definition(GameMode mode)
@@ -226,11 +227,14 @@ public static class MatchScene
 
 	/// <summary>The HUD canvas: intro, cards in hand, energy bar, clock, hero displays, battle points, the
 	/// dynamic elements' roots (health bars...), the overlay with the match-over screen.</summary>
-	static void BuildHud()
+	static void BuildHud(Camera mainCamera)
 	{
+		Add<EventSystem>("EventSystem");
 		RectTransform canvas = Canvas("IngameCanvas");
 		IngameUI ui = canvas.gameObject.AddComponent<IngameUI>();
 		ui.Canvas = canvas.GetComponent<Canvas>();
+		ui.Canvas.renderMode = RenderMode.ScreenSpaceCamera;
+		ui.Canvas.worldCamera = mainCamera;
 		DialogUIHandler dialog = Add<DialogUIHandler>("Dialogs", canvas);
 		Wire(dialog, 0);
 
@@ -249,11 +253,23 @@ public static class MatchScene
 		foreach (var element in HudPrefabs.Elements)
 			ui.UIElementConfigs.Add(new UIElementConfig { Type = element.Key, Prefab = Resources.Load<GameObject>(element.Value), RootPos = dynamicRoot });
 
+		// The hand along the bottom of the screen; a card is tapped to select it or dragged onto the map.
 		PlayerCardsHandler cards = Add<PlayerCardsHandler>("Cards", canvas);
+		RectTransform hand = (RectTransform)cards.transform;
+		hand.anchorMin = Vector2.zero;
+		hand.anchorMax = Vector2.one;
+		hand.sizeDelta = Vector2.zero;
 		cards.CardHandlers = new List<IngameCardHandler>();
 		for (int i = 0; i < 4; i++)
-			cards.CardHandlers.Add(Card("Card" + i, cards.transform));
-		cards.PreviewCardHandler = Card("NextCard", cards.transform);
+		{
+			IngameCardHandler card = Card("Card" + i, cards.transform, 0.3f + 0.175f * i);
+			int pos = i;
+			EventTrigger trigger = card.gameObject.AddComponent<EventTrigger>();
+			trigger.triggers.Add(Entry(EventTriggerType.PointerClick, () => cards.CardClicked(pos)));
+			trigger.triggers.Add(Entry(EventTriggerType.BeginDrag, () => cards.CardDragged(pos)));
+			cards.CardHandlers.Add(card);
+		}
+		cards.PreviewCardHandler = Card("NextCard", cards.transform, 0.1f);
 		Set(cards, "nextCardTF", Text("NextLabel", cards.transform));
 		Wire(cards, 0);
 		ui.PlayerCardsHandler = cards;
@@ -287,9 +303,20 @@ public static class MatchScene
 		Wire(overlay, 0);
 	}
 
-	static IngameCardHandler Card(string name, Transform parent)
+	static EventTrigger.Entry Entry(EventTriggerType type, System.Action action)
+	{
+		var entry = new EventTrigger.Entry { eventID = type };
+		entry.callback.AddListener(data => action());
+		return entry;
+	}
+
+	static IngameCardHandler Card(string name, Transform parent, float x)
 	{
 		IngameCardHandler card = Add<IngameCardHandler>(name, parent);
+		RectTransform rect = (RectTransform)card.transform;
+		rect.anchorMin = rect.anchorMax = new Vector2(x, 0f);
+		rect.sizeDelta = new Vector2(160f, 220f);
+		rect.anchoredPosition = new Vector2(0f, 130f);
 		Wire(card, 1);
 		return card;
 	}

@@ -223,4 +223,31 @@ public class MatchTests
         Assert.Equal(MatchResultType.Win, game.LastMatchResult.Result);
         Assert.Equal(1, boosts);
     }
+
+    [Fact]
+    public void CardDraggedOntoTheOwnHalfDeploysItsUnitsThereAndTheHandCycles()
+    {
+        Level level = StartMission(StartGame());
+        level.Player2.AI.Enabled = false;
+        level.LocalPlayer.SetEnergyPoints(10f);
+        PlayerCardsHandler hand = PlayerCardsHandler.Instance;
+        GameObject card = hand.CardHandlers[0].gameObject;
+        var deck = (PlayerDeckHandler)typeof(PlayerCardsHandler).GetField("PlayerDeckHandler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(hand);
+        string cardId = deck.PlayerHand[0], next = deck.PreviewedCard;
+        int before = level.EntitiesInPlay.Count;
+
+        Vector2 from = InputSimulator.ScreenPointOf(card);
+        Vector2 to = Camera.main.WorldToScreenPoint(new Vector3(-3f, -6f, 0f));
+        InputSimulator.Drag(from, to, 6);
+        Engine.RunFrames(3);
+
+        Assert.True(level.EntitiesInPlay.Count > before);
+        Entity deployed = level.EntitiesInPlay[level.EntitiesInPlay.Count - 1];
+        Assert.Equal(PlayerSlot.Player1, deployed.Model.PlayerSlotBelongingTo);
+        Assert.InRange(deployed.transform.position.y, -7.5f, -4.5f);
+        Assert.Equal(cardId, deployed.EntityId);
+        Assert.InRange(level.LocalPlayer.CurrentEnergyPoints, 10f - deployed.Model.EntityConfig.CPCost, 10.3f - deployed.Model.EntityConfig.CPCost);
+        Assert.Equal(next, deck.PlayerHand[0]);
+        Assert.DoesNotContain(cardId, deck.PlayerHand);
+    }
 }
