@@ -250,4 +250,37 @@ public class MatchTests
         Assert.Equal(next, deck.PlayerHand[0]);
         Assert.DoesNotContain(cardId, deck.PlayerHand);
     }
+
+    [Fact]
+    public void HeroEnergyFillsFromDamageToOwnBuildingsAndPlayingTheHeroUnitSpendsIt()
+    {
+        GameManager game = StartGame("cd_0_001");
+        // A commander whose id names the mechanic "own units receive damage", two stages of one hero unit.
+        GlobalAppData.instance.commanderDataDictionary["cd_0_001"] = new CommanderData
+        {
+            uniqueID = "cd_0_001", heroPercentageFillupSpeed = 1, heroPercentageLevelMultiplikator = 1.1f,
+            heroEnergyCharges = "0.5:1", heroUnitIdsPerStage = "ud_9:ud_9",
+        };
+        Level level = StartMission(game);
+        level.Player2.AI.Enabled = false;
+        Player player = level.LocalPlayer;
+        Assert.IsType<HeroMechanicUnitsReceiveDamage>(player.HeroMechanic);
+        Entity bunker = player.TowerEntities[0];
+
+        bunker.Model.AdjustHealth(-10f);
+        Engine.Frame();
+        Assert.Equal(20f, player.HeroEnergy, 3);
+        Assert.False(player.CanPlayHeroUnit);
+        Assert.Equal("20.0 %", IngameUI.Instance.PlayerCommanderDisplayHandler.heroPercentageTF.text);
+
+        bunker.Model.AdjustHealth(-20f);
+        Assert.Equal(1, player.HeroUnitStage);
+        Assert.True(player.CanPlayHeroUnit);
+
+        Entity hero = Deploy(level, player.HeroMechanic.HeroUnitForCurrentStage, -3f, -6f);
+        Assert.Equal("ud_9", hero.EntityId);
+        Assert.Equal(0f, player.HeroEnergy);
+        Assert.True(player.HasHeroUnitOnField);
+        Assert.False(player.CanPlayHeroUnit);
+    }
 }
