@@ -283,4 +283,26 @@ public class MatchTests
         Assert.True(player.HasHeroUnitOnField);
         Assert.False(player.CanPlayHeroUnit);
     }
+
+    [Fact]
+    public void StunFieldHoldsTheEnemyUnitsInItsAreaForTheStunsDuration()
+    {
+        Level level = StartMission(StartGame());
+        level.Player2.AI.Enabled = false;
+        level.AddEntitiesForPlayerAtPos("ud_2", PlayerSlot.Player2, new Vector3(4.5f, 6f, 0f), 1);
+        Entity tank = level.Player2.OwnedEntities.Find(e => e.EntityId == "ud_2");
+        Engine.RunFrames(60);
+        Assert.Equal(EntityActionState.Moving, tank.Model.CurrentActionState);
+
+        Deploy(level, "ud_7", tank.transform.position.x, tank.transform.position.y);
+        for (int i = 0; i < 60 && !tank.Model.IsStunned; i++) Engine.Frame();
+        Assert.True(tank.Model.IsStunned);
+        Vector3 held = tank.transform.position;
+        Engine.RunFrames(45);
+        Assert.Equal(held, tank.transform.position);
+
+        Engine.RunFrames(30);
+        Assert.False(tank.Model.IsStunned);
+        Assert.True(tank.transform.position.y < held.y);
+    }
 }
