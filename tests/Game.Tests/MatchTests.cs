@@ -96,6 +96,10 @@ public class MatchTests
         Assert.True(matchOver.gameObject.activeInHierarchy);
         Assert.Equal(StringUtility.GetLocalizedString("ingame_victory"), matchOver.GameOverHeaderTF.text);
         Assert.Equal("Tester", matchOver.LocalPlayerNameTF.text);
+
+        InputSimulator.Click(GameObject.Find("OK"));
+        Engine.RunFrames(3);
+        Assert.Equal(GameManager.c_ReturnFromMatch, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
     /// <summary>A card of the local player's deployed as the drop commits it: through the synced input.</summary>
