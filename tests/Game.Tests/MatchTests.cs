@@ -33,7 +33,7 @@ public class MatchTests
         Assert.True(ready);
         appData.playerProfile = new ProfileData
         {
-            userID = "u1", username = "Tester", trophies = 0, xp = 0, currentHand = 0,
+            userID = "u1", username = "Tester", trophies = 0, arenaLevel = 1, xp = 0, currentHand = 0,
             hands = new List<HandData> { new HandData { generalID = heroId, unitIDs = new List<string> { "ud_1", "ud_2", "ud_3", "ud_4", "ud_5", "ud_6", "ud_7", "ud_8" } } },
             cardCollection = new Dictionary<string, CardCollectionInfo>(),
             campaignMissionStats = new Dictionary<string, int>(),
@@ -177,16 +177,23 @@ public class MatchTests
         Assert.Equal(10f, player.CurrentEnergyPoints);
     }
 
-    [Fact]
-    public void ConquerableTowerSwitchesToThePlayerWhoseUnitsHoldItsArea()
+    /// <summary>A match of the game mode in its scene, as a friendly battle picks it (no trophies at stake), the AI idle.</summary>
+    static Level StartMode(GameManager game, string scene, GameMode mode)
     {
-        GameManager game = StartGame();
-        game.CurrentMatchConfig = MatchConfig.GetMatchConfig(MatchScene.Domination, GameMode.Domination, MatchType.SinglePlayer);
+        game.CurrentMatchConfig = MatchConfig.GetMatchConfig(scene, mode, MatchType.SinglePlayer);
+        game.CurrentMatchConfig.UseTournamentSettings = true;
         game.StartSinglePlayerGame(0f, false);
         Engine.RunFrames(30);
         Level level = Level.Instance;
         Assert.Equal(GameState.Running, level.CurrentGameState);
         level.Player2.AI.Enabled = false;
+        return level;
+    }
+
+    [Fact]
+    public void ConquerableTowerSwitchesToThePlayerWhoseUnitsHoldItsArea()
+    {
+        Level level = StartMode(StartGame(), MatchScene.Domination, GameMode.Domination);
         Entity tower = level.EntitiesInPlay.Find(e => e.EntityId == "ud_7_04");
         Assert.Equal(PlayerSlot.Neutral, tower.Model.PlayerSlotBelongingTo);
 
@@ -308,5 +315,25 @@ public class MatchTests
         Engine.RunFrames(30);
         Assert.False(tank.Model.IsStunned);
         Assert.True(tank.transform.position.y < held.y);
+    }
+
+    [Fact]
+    public void ConquestIsWonAtOnceByThePlayerHoldingAllThreeTowers()
+    {
+        GameManager game = StartGame();
+        Level level = StartMode(game, MatchScene.Conquest, GameMode.Conquest);
+        List<Entity> towers = level.EntitiesInPlay.FindAll(e => e.EntityId == "ud_7_04");
+        Assert.Equal(3, towers.Count);
+
+        towers[0].Model.SwitchPlayer(PlayerSlot.Player1);
+        towers[1].Model.SwitchPlayer(PlayerSlot.Player1);
+        Engine.Frame();
+        Assert.Equal(GameState.Running, level.CurrentGameState);
+        towers[2].Model.SwitchPlayer(PlayerSlot.Player1);
+        Engine.Frame();
+
+        Assert.Equal(GameState.Over, level.CurrentGameState);
+        Assert.Equal(MatchResultType.Win, game.LastMatchResult.Result);
+        Assert.Equal(3, game.LastMatchResult.LocalPlayerBattlePoints);
     }
 }
