@@ -36,7 +36,9 @@ public class MenuStoreTests : IDisposable
     public void Dispose()
     {
         server.Stop();
+        // The store (its products and a purchase in progress) starts anew in the next test.
         typeof(IAPHelper).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(StoreScreenHandler).GetField("isRunningIAP", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         try { Directory.Delete(root, true); } catch (IOException) { }
     }
 
@@ -50,7 +52,7 @@ public class MenuStoreTests : IDisposable
     /// <summary>A new player, given on the server a name, the finished tutorial and the currencies, and boxes won in
     /// matches (each with towersDestroyed for the battle box gauge), starts again and reaches the menu with its store
     /// and boxes loaded.</summary>
-    ProfileData StartAtTheMenu(int coins = 500, int gems = 50, int boxesWon = 0, int towersDestroyed = 0)
+    ProfileData StartAtTheMenu(int coins = 500, int gems = 50, int boxesWon = 0, int towersDestroyed = 0, int firstTimeBuyerToken = 0)
     {
         StartProgram();
         Assert.True(RunUntil(() => GlobalAppData.instance != null && GlobalAppData.instance.playerProfile != null));
@@ -59,6 +61,7 @@ public class MenuStoreTests : IDisposable
         profile.username = "Tester";
         profile.softCurrency = coins;
         profile.hardCurrency = gems;
+        profile.firstTimeBuyerToken = firstTimeBuyerToken;
         bool? saved = null;
         GlobalAppData.instance.SaveProfileToServer(ok => saved = ok);
         Assert.True(RunUntil(() => saved.HasValue) && saved.Value);
@@ -69,11 +72,16 @@ public class MenuStoreTests : IDisposable
             Assert.True(RunUntil(() => collected));
         }
 
+        StartStoreAgain();
+        return GlobalAppData.instance.playerProfile;
+    }
+
+    void StartStoreAgain()
+    {
         StartProgram();
         Assert.True(RunUntil(() => TextAt("Profile/Name") == "Tester" && Find("StoreScreen/Cards/StoreCard(Clone)") != null
             && GlobalAppData.instance.luckyBoxStatus != null));
         RunFrames(20);
-        return GlobalAppData.instance.playerProfile;
     }
 
     static bool RunUntil(Func<bool> done)
@@ -223,6 +231,19 @@ public class MenuStoreTests : IDisposable
     }
 
     [Fact]
+    public void StarterPackPaidButNotOpenedOpensWhenTheStoreLoadsThenTheBoughtPackIsHidden()
+    {
+        StartAtTheMenu(firstTimeBuyerToken: 1);
+        Assert.True(RunUntil(() => TextAt("LuckyBox/BoxName") == "Starter box"));
+        ProfileData profile = ServerProfile();
+        Assert.Equal(0, profile.firstTimeBuyerToken);
+        Assert.True(profile.hasBoughtFirstTimeBuyerPackage);
+
+        StartStoreAgain();
+        Assert.Null(Find("StarterPack"));
+    }
+
+    [Fact]
     public void SpecialOfferBoughtOnceLeavesTheStore()
     {
         StartAtTheMenu();
@@ -327,9 +348,12 @@ public class MenuStoreTests : IDisposable
         Assert.True(RunUntil(() => status != null));
         Assert.Equal(1, status.freeBoxCount);
 
-        Engine.Reset();
-        StartAtTheMenu(boxesWon: 1, towersDestroyed: 5);
+        // The battle box, its gauge full with the match's 5 towers.
+        StartStoreAgain();
         Assert.True(Find("Crates/BattleBox").GetComponent<Button>().interactable);
+        Assert.NotNull(Find("BattleBox/Gauge/Point5/On"));
+        Assert.NotNull(Find("BattleBox/Gauge/Point6/Off"));
+        Assert.NotNull(Find("BattleBox/Box1/Ready"));
         Click("Crates/BattleBox");
         Assert.True(RunUntil(() => Revealing("battle_box")));
         status = null;
