@@ -99,7 +99,7 @@ public static partial class IntroScene
 		Set(create, "trophiesRequiredTF", Text("Trophies", create.transform));
 		Add<Slider>("TrophiesSlider", create.transform).onValueChanged.AddListener(create.UpdateTrophiesNeeded);
 		Button("Create", create.transform, () => create.OnButtonPress("create"), "OK");
-		Button("Emblem", create.transform, () => create.OnButtonPress("emblem"), "Emblem");
+		Button("ChooseEmblem", create.transform, () => create.OnButtonPress("emblem"), "Emblem");
 		Button("Close", create.transform, () => create.OnButtonPress("close"), "Close");
 		ClanIconSelectPopup emblems = Add<ClanIconSelectPopup>("EmblemPopup", canvas, false);
 		Set(emblems, "scrollerContent", Object("Content", emblems.transform).transform);

@@ -183,10 +183,14 @@ public class MenuClanTests : IDisposable
 
         Type("ClanCreatePopup/NameInput", "IronWolves");
         Type("ClanCreatePopup/DescriptionInput", "We bite");
+        Click("ClanCreatePopup/ChooseEmblem");
+        Assert.Equal(4, FindAll("EmblemPopup/Content/Emblem(Clone)").Count);
+        InputSimulator.Click(FindAll("EmblemPopup/Content/Emblem(Clone)")[2]);
+        Assert.Null(Find("EmblemPopup"));
         Click("ClanCreatePopup/Create");
         Assert.True(RunUntil(() => TextAt("ClanMain/ClanHeader/Name") == "IronWolves"));
         Assert.Null(Find("ClanCreatePopup"));
-        Assert.False(string.IsNullOrEmpty(GlobalAppData.instance.playerProfile.clanID));
+        Assert.Equal(2, GlobalAppData.instance.PlayerClanInfo.ClanEmblemId);
 
         // The owner edits the description through the info popup.
         Click("ClanMain/Info");
