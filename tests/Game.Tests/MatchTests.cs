@@ -1,0 +1,226 @@
+// Tests of the match against the AI: a whole single-player match started as GameManager starts it, through the
+// scene load and the frame loop to the match-over screen, then the rules the match rests on.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[Collection("Engine")]
+public class MatchTests
+{
+    public MatchTests()
+    {
+        Engine.Reset();
+        Scenes.RegisterAll();
+        GameManager.IsSinglePlayer = true;
+    }
+
+    /// <summary>The objects the splash scene leaves alive, the data tables loaded and a signed-in player.</summary>
+    static GameManager StartGame(string heroId = "cd_1")
+    {
+        GlobalAppData appData = new GameObject("GlobalAppData").AddComponent<GlobalAppData>();
+        Set(appData, "dataLoader", appData.gameObject.AddComponent<GameDataLoader>());
+        GameObject backend = new GameObject("Backend");
+        backend.SetActive(false);
+        Set(appData, "onlineServices", backend.AddComponent<BackendManager>());
+        UnityEngine.Object.DontDestroyOnLoad(appData.gameObject);
+        bool? ready = null;
+        appData.StartCoroutine(appData.PrepareGameData(ok => ready = ok));
+        Engine.RunFrames(5);
+        Assert.True(ready);
+        appData.playerProfile = new ProfileData
+        {
+            userID = "u1", username = "Tester", trophies = 0, xp = 0, currentHand = 0,
+            hands = new List<HandData> { new HandData { generalID = heroId, unitIDs = new List<string> { "ud_1", "ud_2", "ud_3", "ud_4", "ud_5", "ud_6", "ud_7", "ud_8" } } },
+            cardCollection = new Dictionary<string, CardCollectionInfo>(),
+            campaignMissionStats = new Dictionary<string, int>(),
+        };
+        GameObject net = new GameObject("NetLauncher");
+        net.AddComponent<NetLauncher>();
+        UnityEngine.Object.DontDestroyOnLoad(net);
+        GameManager game = new GameObject("GameManager").AddComponent<GameManager>();
+        UnityEngine.Object.DontDestroyOnLoad(game.gameObject);
+        Engine.Frame();
+        return game;
+    }
+
+    static void Set(object target, string field, object value)
+    {
+        for (Type type = target.GetType(); type != null; type = type.BaseType)
+        {
+            FieldInfo info = type.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            if (info != null) { info.SetValue(target, value); return; }
+        }
+    }
+
+    /// <summary>The campaign mission's match, loaded as GameManager loads it, run until it is under way.</summary>
+    static Level StartMission(GameManager game, string missionId = "mis_1_1")
+    {
+        game.CurrentMatchConfig = MatchConfig.GetMatchConfig(missionId, MatchType.SinglePlayer);
+        game.StartSinglePlayerGame(0f, false);
+        for (int i = 0; i < 200 && (Level.Instance == null || Level.Instance.CurrentGameState != GameState.Running); i++)
+            Engine.Frame();
+        Assert.Equal(GameState.Running, Level.Instance.CurrentGameState);
+        return Level.Instance;
+    }
+
+    [Fact]
+    public void SinglePlayerMissionAgainstTheAIEndsOnTheMatchOverScreenWithAWinner()
+    {
+        GameManager game = StartGame();
+        Level level = StartMission(game);
+        Assert.Equal(3, level.Player1.BaseEntitites.Count);
+        Assert.Equal(3, level.Player2.BaseEntitites.Count);
+        Assert.IsType<EntireAI>(level.Player2.AI);
+
+        // The player fires a missile at the enemy headquarters every third of a second until it falls (the debug
+        // energy flag keeps him paid).
+        level.LocalPlayer.UnlimitedEnergy = true;
+        Vector3 headquarters = level.Player2.MainBase.transform.position;
+        for (int i = 0; i < 1200 && level.CurrentGameState != GameState.Over; i++)
+        {
+            if (i % 10 == 0 && !level.LocalPlayerInputHandler.IsSyncing)
+                level.LocalPlayerInputHandler.SetupNewUnitForPlayer("ud_6", headquarters, 1);
+            Engine.Frame();
+        }
+        Engine.RunFrames(60);
+
+        Assert.Equal(GameState.Over, level.CurrentGameState);
+        Assert.True(level.Player2.BaseDestroyed);
+        Assert.Equal(MatchResultType.Win, game.LastMatchResult.Result);
+        Assert.Equal(3, game.LastMatchResult.LocalPlayerBattlePoints);
+        MatchOverUIHandler matchOver = UnityEngine.Object.FindObjectOfType<MatchOverUIHandler>();
+        Assert.True(matchOver.gameObject.activeInHierarchy);
+        Assert.Equal(StringUtility.GetLocalizedString("ingame_victory"), matchOver.GameOverHeaderTF.text);
+        Assert.Equal("Tester", matchOver.LocalPlayerNameTF.text);
+    }
+
+    /// <summary>A card of the local player's deployed as the drop commits it: through the synced input.</summary>
+    static Entity Deploy(Level level, string unitId, float x, float y)
+    {
+        int before = level.EntitiesInPlay.Count;
+        level.LocalPlayerInputHandler.SetupNewUnitForPlayer(unitId, new Vector3(x, y, 0f), 1);
+        Engine.RunFrames(2);
+        return level.EntitiesInPlay[level.EntitiesInPlay.Count - 1];
+    }
+
+    [Fact]
+    public void DeployedUnitWalksItsLaneAndAttacksTheEnemyBunkerInRange()
+    {
+        Level level = StartMission(StartGame());
+        level.Player2.AI.Enabled = false;
+        Entity tank = Deploy(level, "ud_2", -4.5f, -7f);
+        Entity bunker = level.Player2.BaseEntitites.Find(e => e.transform.position.x < 0 && e.EntityId == "ud_0_02");
+
+        for (int i = 0; i < 30 * 20 && bunker.Model.CurrentHealth >= bunker.Model.MaxHealth; i++)
+        {
+            Engine.Frame();
+        }
+        Assert.True(tank.transform.position.y > 0f);
+        Assert.True(bunker.Model.CurrentHealth < bunker.Model.MaxHealth);
+    }
+
+    [Fact]
+    public void MissileDamagesEveryEnemyInItsRadiusAndNoneOutside()
+    {
+        Level level = StartMission(StartGame());
+        level.Player2.AI.Enabled = false;
+        level.AddEntitiesForPlayerAtPos("ud_1", PlayerSlot.Player2, new Vector3(-4.5f, 3f, 0f), 1);
+        level.AddEntitiesForPlayerAtPos("ud_1", PlayerSlot.Player2, new Vector3(4.5f, 3f, 0f), 1);
+        List<Entity> near = level.Player2.OwnedEntities.FindAll(e => e.EntityId == "ud_1" && e.transform.position.x < 0);
+        List<Entity> far = level.Player2.OwnedEntities.FindAll(e => e.EntityId == "ud_1" && e.transform.position.x > 0);
+        Assert.Equal(3, near.Count);
+
+        Deploy(level, "ud_6", -4.5f, 3f);
+        Engine.RunFrames(45);
+
+        Assert.All(near, e => Assert.True(e == null || e.Model.IsDestroyed));
+        Assert.All(far, e => Assert.Equal(120f, e.Model.CurrentHealth.AsFloat()));
+    }
+
+    [Fact]
+    public void EnergyRegeneratesAndADraggedCardIsRefusedWithoutEnoughEnergy()
+    {
+        Level level = StartMission(StartGame());
+        level.Player2.AI.Enabled = false;
+        Player player = level.LocalPlayer;
+        player.SetEnergyPoints(1f);
+        Engine.RunFrames(60);
+        Assert.InRange(player.CurrentEnergyPoints, 2.8f, 3.2f);
+
+        int notEnough = 0;
+        level.OnNotEnoughEnegry += () => notEnough++;
+        int entities = level.EntitiesInPlay.Count;
+        level.AddEntityForPlayerInHand("ud_2", PlayerSlot.Player1);
+        level.DropEntitiesHeldByPlayer();
+        Engine.RunFrames(3);
+        Assert.Equal(1, notEnough);
+        Assert.Equal(entities, level.EntitiesInPlay.Count);
+        Assert.Empty(level.EntitiesHeldByLocalPlayer);
+
+        player.SetEnergyPoints(5f);
+        level.AddEntityForPlayerInHand("ud_2", PlayerSlot.Player1);
+        level.DropEntitiesHeldByPlayer();
+        Engine.RunFrames(3);
+        Assert.Equal(entities + 1, level.EntitiesInPlay.Count);
+        Assert.InRange(player.CurrentEnergyPoints, 1f, 1.5f);
+
+        player.SetEnergyPoints(9.9f);
+        Engine.RunFrames(30);
+        Assert.Equal(10f, player.CurrentEnergyPoints);
+    }
+
+    [Fact]
+    public void ConquerableTowerSwitchesToThePlayerWhoseUnitsHoldItsArea()
+    {
+        GameManager game = StartGame();
+        game.CurrentMatchConfig = MatchConfig.GetMatchConfig(MatchScene.Domination, GameMode.Domination, MatchType.SinglePlayer);
+        game.StartSinglePlayerGame(0f, false);
+        Engine.RunFrames(30);
+        Level level = Level.Instance;
+        Assert.Equal(GameState.Running, level.CurrentGameState);
+        level.Player2.AI.Enabled = false;
+        Entity tower = level.EntitiesInPlay.Find(e => e.EntityId == "ud_7_04");
+        Assert.Equal(PlayerSlot.Neutral, tower.Model.PlayerSlotBelongingTo);
+
+        Deploy(level, "ud_2", 0f, -1.2f);
+        Engine.RunFrames(120);
+
+        Assert.Equal(PlayerSlot.Player1, tower.Model.PlayerSlotBelongingTo);
+        Assert.Equal(1, level.Player1.OwnedNeutralBuildingsCnt);
+    }
+
+    [Fact]
+    public void ClockBoostsEnergyInTheLastMinuteAndGoesToOvertimeWhichTheNextBunkerDecides()
+    {
+        GameManager game = StartGame();
+        Level level = StartMission(game);
+        level.Player2.AI.Enabled = false;
+        Text clock = UnityEngine.Object.FindObjectOfType<GameTimer>().TimeText;
+        int boosts = 0;
+        level.OnEnergyIncrease += () => boosts++;
+
+        level.SetGameTime(MatchScene.GameTime - 61f);
+        Engine.RunFrames(60);
+        Assert.Equal(1, boosts);
+        level.LocalPlayer.SetEnergyPoints(0f);
+        Engine.RunFrames(30);
+        Assert.InRange(level.LocalPlayer.CurrentEnergyPoints, 1.4f, 1.6f);
+
+        level.SetGameTime(MatchScene.GameTime - 0.05f);
+        Engine.RunFrames(5);
+        Assert.Equal(GameState.Overtime, level.CurrentGameState);
+        Assert.InRange(level.GameTimeLeft, 59f, 60f);
+        Assert.Equal(Color.red, clock.color);
+
+        Entity bunker = level.Player2.TowerEntities[0];
+        bunker.Model.AdjustHealth(-bunker.Model.CurrentHealth.AsFloat());
+        Engine.RunFrames(5);
+        Assert.Equal(GameState.Over, level.CurrentGameState);
+        Assert.Equal(MatchResultType.Win, game.LastMatchResult.Result);
+        Assert.Equal(1, boosts);
+    }
+}
