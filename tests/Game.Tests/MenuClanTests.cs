@@ -417,4 +417,24 @@ public class MenuClanTests : IDisposable
         // A battle that is no longer open cannot be accepted twice.
         Assert.Equal("BATTLE_NOT_OPEN", Call(rival, "CC_AcceptFriendlyBattleRequest", new JsonObject { ["battleId"] = battleId })["ERROR_MSG"]?.ToString());
     }
+
+    [Fact]
+    public void ARequestWhileTheOldOneIsStillOpenCancelsItAndRequestsAnew()
+    {
+        string rival = StartInRivalsClan();
+        Click("ClanMain/FriendlyBattle");
+        Click("FriendlyBattlePopup/Fight");
+        Assert.True(RunUntil(() => GameManager.Instance.CurrentFriendlyBattleConfig != null));
+        string first = GameManager.Instance.CurrentFriendlyBattleConfig.RoomId;
+
+        // The program starts again with the request still open on the server.
+        OpenMenuOnClanScreen();
+        Assert.True(RunUntil(() => Find("ClanScreen/ClanMain") != null));
+        Click("ClanMain/FriendlyBattle");
+        Click("FriendlyBattlePopup/Fight");
+        Assert.True(RunUntil(() => GameManager.Instance.CurrentFriendlyBattleConfig != null));
+        Assert.NotEqual(first, GameManager.Instance.CurrentFriendlyBattleConfig.RoomId);
+        var statuses = Call(rival, "CC_GetClanNews")["news"].AsArray().Select(n => (int)JsonNode.Parse(n["body"].ToString())["friendlyBattleStatus"]);
+        Assert.Equal(new[] { 3, 0 }, statuses);
+    }
 }
