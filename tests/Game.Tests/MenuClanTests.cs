@@ -93,14 +93,14 @@ public class MenuClanTests : IDisposable
     static void Type(string path, string text) { InputSimulator.Type(Find(path).GetComponent<InputField>(), text); }
 
     /// <summary>The local player past the tutorial (level 2, where clans open), in the menu on the clan screen.</summary>
-    void StartOnClanScreen(int trophies = 300)
+    void StartOnClanScreen(int trophies = 300, int xp = 30)
     {
         StartProgram();
         Assert.True(RunUntil(() => GlobalAppData.instance != null && GlobalAppData.instance.playerProfile != null));
         ProfileData profile = GlobalAppData.instance.playerProfile;
         profile.campaignMissionStats = new Dictionary<string, int> { { "tut_03", 3 } };
         profile.username = "Hero42";
-        profile.xp = 30;
+        profile.xp = xp;
         profile.trophies = trophies;
         profile.cardCollection["ud_1"].owned = 3;
         bool? saved = null;
@@ -116,7 +116,7 @@ public class MenuClanTests : IDisposable
         Click("Footer/ClanButton");
         // The screen slides in (0.5 s) and is set up again when it stands.
         for (int i = 0; i < 20; i++) Engine.Frame();
-        Assert.True(RunUntil(() => Find("ClanScreen/JoinCreate") != null || Find("ClanScreen/ClanMain") != null));
+        Assert.True(RunUntil(() => Find("ClanScreen/JoinCreate") != null || Find("ClanScreen/ClanMain") != null || Find("ClanScreen/Locked") != null));
     }
 
     // ---- the other players, through the server's endpoints ----
@@ -436,5 +436,14 @@ public class MenuClanTests : IDisposable
         Assert.NotEqual(first, GameManager.Instance.CurrentFriendlyBattleConfig.RoomId);
         var statuses = Call(rival, "CC_GetClanNews")["news"].AsArray().Select(n => (int)JsonNode.Parse(n["body"].ToString())["friendlyBattleStatus"]);
         Assert.Equal(new[] { 3, 0 }, statuses);
+    }
+
+    [Fact]
+    public void BelowLevelTwoTheClanScreenIsLocked()
+    {
+        StartOnClanScreen(300, 10);
+        Assert.NotNull(Find("ClanScreen/Locked"));
+        Assert.Null(Find("ClanScreen/JoinCreate"));
+        Assert.Equal("Clans unlock at level 2.", TextAt("ClanScreen/Locked/Text"));
     }
 }
