@@ -367,7 +367,7 @@ public class MenuClanTests : IDisposable
         Click("FriendlyBattlePopup/Fight");
 
         // The host's room is opened under the battle's id; the clan screen is held until the battle ends.
-        Assert.True(RunUntil(() => PhotonNetwork.inRoom));
+        Assert.True(RunUntil(() => GameManager.Instance.CurrentFriendlyBattleConfig != null && PhotonNetwork.inRoom));
         JsonObject battle = Battle(rival);
         Assert.Equal("Siege", battle["selectedMap"].ToString());
         Assert.Equal(battle["uniqueId"].ToString(), GameManager.Instance.CurrentFriendlyBattleConfig.RoomId);
