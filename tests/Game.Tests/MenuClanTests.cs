@@ -93,14 +93,14 @@ public class MenuClanTests : IDisposable
     static void Type(string path, string text) { InputSimulator.Type(Find(path).GetComponent<InputField>(), text); }
 
     /// <summary>The local player past the tutorial (level 2, where clans open), in the menu on the clan screen.</summary>
-    void StartOnClanScreen(int trophies = 300)
+    void StartOnClanScreen(int trophies = 300, int xp = 30)
     {
         StartProgram();
         Assert.True(RunUntil(() => GlobalAppData.instance != null && GlobalAppData.instance.playerProfile != null));
         ProfileData profile = GlobalAppData.instance.playerProfile;
         profile.campaignMissionStats = new Dictionary<string, int> { { "tut_03", 3 } };
         profile.username = "Hero42";
-        profile.xp = 30;
+        profile.xp = xp;
         profile.trophies = trophies;
         profile.cardCollection["ud_1"].owned = 3;
         bool? saved = null;
@@ -116,7 +116,7 @@ public class MenuClanTests : IDisposable
         Click("Footer/ClanButton");
         // The screen slides in (0.5 s) and is set up again when it stands.
         for (int i = 0; i < 20; i++) Engine.Frame();
-        Assert.True(RunUntil(() => Find("ClanScreen/JoinCreate") != null || Find("ClanScreen/ClanMain") != null));
+        Assert.True(RunUntil(() => Find("ClanScreen/JoinCreate") != null || Find("ClanScreen/ClanMain") != null || Find("ClanScreen/Locked") != null));
     }
 
     // ---- the other players, through the server's endpoints ----
@@ -183,10 +183,14 @@ public class MenuClanTests : IDisposable
 
         Type("ClanCreatePopup/NameInput", "IronWolves");
         Type("ClanCreatePopup/DescriptionInput", "We bite");
+        Click("ClanCreatePopup/ChooseEmblem");
+        Assert.Equal(4, FindAll("EmblemPopup/Content/Emblem(Clone)").Count);
+        InputSimulator.Click(FindAll("EmblemPopup/Content/Emblem(Clone)")[2]);
+        Assert.Null(Find("EmblemPopup"));
         Click("ClanCreatePopup/Create");
         Assert.True(RunUntil(() => TextAt("ClanMain/ClanHeader/Name") == "IronWolves"));
         Assert.Null(Find("ClanCreatePopup"));
-        Assert.False(string.IsNullOrEmpty(GlobalAppData.instance.playerProfile.clanID));
+        Assert.Equal(2, GlobalAppData.instance.PlayerClanInfo.ClanEmblemId);
 
         // The owner edits the description through the info popup.
         Click("ClanMain/Info");
@@ -363,7 +367,7 @@ public class MenuClanTests : IDisposable
         Click("FriendlyBattlePopup/Fight");
 
         // The host's room is opened under the battle's id; the clan screen is held until the battle ends.
-        Assert.True(RunUntil(() => PhotonNetwork.inRoom));
+        Assert.True(RunUntil(() => GameManager.Instance.CurrentFriendlyBattleConfig != null && PhotonNetwork.inRoom));
         JsonObject battle = Battle(rival);
         Assert.Equal("Siege", battle["selectedMap"].ToString());
         Assert.Equal(battle["uniqueId"].ToString(), GameManager.Instance.CurrentFriendlyBattleConfig.RoomId);
@@ -412,5 +416,34 @@ public class MenuClanTests : IDisposable
 
         // A battle that is no longer open cannot be accepted twice.
         Assert.Equal("BATTLE_NOT_OPEN", Call(rival, "CC_AcceptFriendlyBattleRequest", new JsonObject { ["battleId"] = battleId })["ERROR_MSG"]?.ToString());
+    }
+
+    [Fact]
+    public void ARequestWhileTheOldOneIsStillOpenCancelsItAndRequestsAnew()
+    {
+        string rival = StartInRivalsClan();
+        Click("ClanMain/FriendlyBattle");
+        Click("FriendlyBattlePopup/Fight");
+        Assert.True(RunUntil(() => GameManager.Instance.CurrentFriendlyBattleConfig != null));
+        string first = GameManager.Instance.CurrentFriendlyBattleConfig.RoomId;
+
+        // The program starts again with the request still open on the server.
+        OpenMenuOnClanScreen();
+        Assert.True(RunUntil(() => Find("ClanScreen/ClanMain") != null));
+        Click("ClanMain/FriendlyBattle");
+        Click("FriendlyBattlePopup/Fight");
+        Assert.True(RunUntil(() => GameManager.Instance.CurrentFriendlyBattleConfig != null));
+        Assert.NotEqual(first, GameManager.Instance.CurrentFriendlyBattleConfig.RoomId);
+        var statuses = Call(rival, "CC_GetClanNews")["news"].AsArray().Select(n => (int)JsonNode.Parse(n["body"].ToString())["friendlyBattleStatus"]);
+        Assert.Equal(new[] { 3, 0 }, statuses);
+    }
+
+    [Fact]
+    public void BelowLevelTwoTheClanScreenIsLocked()
+    {
+        StartOnClanScreen(300, 10);
+        Assert.NotNull(Find("ClanScreen/Locked"));
+        Assert.Null(Find("ClanScreen/JoinCreate"));
+        Assert.Equal("Clans unlock at level 2.", TextAt("ClanScreen/Locked/Text"));
     }
 }
