@@ -1,6 +1,6 @@
 // IntroScene's store and loot boxes: the store's item lists, its purchase confirmation popup and error texts, the
-// store card's button; the fight screen's box slots (each its own slot number and button, its state objects) and the
-// box info and unlock popup they share.
+// store card's button; the fight screen's battle box gauge, its box slots (each its own slot number and button, its
+// state objects) and the box info and unlock popup they share.
 using UnityEngine;
 using UnityEngine.UI;
 using static SceneBuilder;
@@ -42,6 +42,9 @@ public static partial class IntroScene
 		Set(info, "cardAmountTF", Text("Amount", cardButtons.transform.Find("BuyAll")));
 		Set(info, "cardBuyingButtons", cardButtons);
 		Set(info, "singleBuyingButton", Button("Buy", info.transform, () => confirm.OnConfirm(false), "Buy").gameObject);
+		GameObject soldOut = Object("SoldOut", info.transform, false);
+		Set(info, "noMoreCardsTF", Text("Text", soldOut.transform));
+		Set(info, "noMoreCardsDisplay", soldOut);
 		Wire(info, 1);
 		Set(confirm, "cardInfoDisplay", info);
 		Set(confirm, "descriptionText", Text("Description", confirm.transform));
@@ -67,24 +70,65 @@ public static partial class IntroScene
 		Button("Close", boxPopup.transform, boxPopup.Close, "Close");
 		Wire(boxPopup, 0);
 
+		BattleBoxGauge(fight.transform.Find("Crates/BattleBox"), fight.transform.Find("Crates").GetComponent<LootCrateDisplayHandler>());
+
 		Transform slots = fight.transform.Find("LootBoxes");
 		for (int i = 0; i < slots.childCount; i++)
 		{
 			LootBoxUnlockDisplay slot = slots.GetChild(i).GetComponent<LootBoxUnlockDisplay>();
 			Set(slot, "slot", i);
 			slot.transform.Find("button").GetComponent<Button>().onClick.AddListener(slot.OnClick);
+			UnityEngine.Object.Destroy(slot.transform.Find("startUnlockPopup").gameObject);
 			Set(slot, "startUnlockPopup", boxPopup);
-			Set(slot, "emptyStateObjects", new[] { State("Empty", slot.transform) });
-			Set(slot, "requestStateObjects", new[] { State("TapToUnlock", slot.transform) });
-			Set(slot, "progressStateObjects", new[] { State("Unlocking", slot.transform) });
-			Set(slot, "readyStateObjects", new[] { State("Ready", slot.transform) });
-			Set(slot, "blockedStateObjects", new[] { State("Waiting", slot.transform) });
+			// The box's icon and arena, its unlock time, its rush price: each in its root, as the slot shows them.
+			Under(slot.transform, "boxDisplayRoot", "iconHolder", "luckyBoxArenaTF");
+			Under(slot.transform, "timeRemainingRoot", "timeRemainingTF");
+			GameObject rush = Under(slot.transform, "rushDisplayRoot", "currencyIcon", "unlockAmountTF");
+			rush.SetActive(false);
+			Set(slot, "emptyStateObjects", new[] { State("Empty", slot.transform, "Empty") });
+			Set(slot, "requestStateObjects", new[] { State("TapToUnlock", slot.transform, "Tap to unlock") });
+			Set(slot, "progressStateObjects", new[] { State("Unlocking", slot.transform, "Unlocking"), rush });
+			Set(slot, "readyStateObjects", new[] { State("Ready", slot.transform, "Open"), rush });
+			Set(slot, "blockedStateObjects", new[] { State("Waiting", slot.transform, "Waiting") });
 		}
 	}
 
-	static GameObject State(string name, Transform parent)
+	/// <summary>The battle box gauge (a point a tower destroyed today, 5 a box), and each box's ready and taken icons.</summary>
+	static void BattleBoxGauge(Transform battleBox, LootCrateDisplayHandler crates)
 	{
-		return Object(name, parent, false);
+		GameObject gauge = Object("Gauge", battleBox);
+		ToggleGameObject[] points = new ToggleGameObject[3 * LuckyBox.LuckyBoxStatus.BattleBoxGaugePerBox];
+		for (int i = 0; i < points.Length; i++)
+		{
+			points[i] = Add<ToggleGameObject>("Point" + (i + 1), gauge.transform);
+			Set(points[i], "activeIcon", Object("On", points[i].transform, false));
+			Set(points[i], "inactiveIcon", Object("Off", points[i].transform));
+		}
+		Set(crates, "battleChestCounters", points);
+		Image[] ready = new Image[3], taken = new Image[3];
+		for (int i = 0; i < 3; i++)
+		{
+			Transform box = battleBox.Find("Box" + (i + 1));
+			ready[i] = Add<Image>("Ready", box, false);
+			taken[i] = Add<Image>("Taken", box, false);
+		}
+		Set(crates, "battleBoxReadyIcons", ready);
+		Set(crates, "battleBoxTakenIcons", taken);
+	}
+
+	static GameObject State(string name, Transform parent, string label)
+	{
+		GameObject state = Text(name, parent, label).gameObject;
+		state.SetActive(false);
+		return state;
+	}
+
+	/// <summary>Moves the named children of parent under its child root; returns the root.</summary>
+	static GameObject Under(Transform parent, string root, params string[] children)
+	{
+		Transform rootTransform = parent.Find(root);
+		foreach (string child in children) parent.Find(child).SetParent(rootTransform, false);
+		return rootTransform.gameObject;
 	}
 
 	static CrateContentInfoHandler Contents(Transform parent)

@@ -36,7 +36,9 @@ public class MenuStoreTests : IDisposable
     public void Dispose()
     {
         server.Stop();
+        // The store (its products and a purchase in progress) starts anew in the next test.
         typeof(IAPHelper).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(StoreScreenHandler).GetField("isRunningIAP", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         try { Directory.Delete(root, true); } catch (IOException) { }
     }
 
@@ -50,7 +52,7 @@ public class MenuStoreTests : IDisposable
     /// <summary>A new player, given on the server a name, the finished tutorial and the currencies, and boxes won in
     /// matches (each with towersDestroyed for the battle box gauge), starts again and reaches the menu with its store
     /// and boxes loaded.</summary>
-    ProfileData StartAtTheMenu(int coins = 500, int gems = 50, int boxesWon = 0, int towersDestroyed = 0)
+    ProfileData StartAtTheMenu(int coins = 500, int gems = 50, int boxesWon = 0, int towersDestroyed = 0, int firstTimeBuyerToken = 0)
     {
         StartProgram();
         Assert.True(RunUntil(() => GlobalAppData.instance != null && GlobalAppData.instance.playerProfile != null));
@@ -59,6 +61,7 @@ public class MenuStoreTests : IDisposable
         profile.username = "Tester";
         profile.softCurrency = coins;
         profile.hardCurrency = gems;
+        profile.firstTimeBuyerToken = firstTimeBuyerToken;
         bool? saved = null;
         GlobalAppData.instance.SaveProfileToServer(ok => saved = ok);
         Assert.True(RunUntil(() => saved.HasValue) && saved.Value);
@@ -69,11 +72,16 @@ public class MenuStoreTests : IDisposable
             Assert.True(RunUntil(() => collected));
         }
 
+        StartStoreAgain();
+        return GlobalAppData.instance.playerProfile;
+    }
+
+    void StartStoreAgain()
+    {
         StartProgram();
         Assert.True(RunUntil(() => TextAt("Profile/Name") == "Tester" && Find("StoreScreen/Cards/StoreCard(Clone)") != null
             && GlobalAppData.instance.luckyBoxStatus != null));
         RunFrames(20);
-        return GlobalAppData.instance.playerProfile;
     }
 
     static bool RunUntil(Func<bool> done)
@@ -134,10 +142,10 @@ public class MenuStoreTests : IDisposable
     }
 
     [Fact]
-    public void CardBoughtInTheStoreAtItsPriceAndTheNextCostsMore()
+    public void CardBoughtInTheStoreAtItsPriceAndTheNextCostsMoreUntilSoldOut()
     {
-        StartAtTheMenu();
-        // The first card: ud_1 at 20 coins, each bought today adding 1.5 times that.
+        StartAtTheMenu(coins: 10000);
+        // The first card: ud_1 at 20 coins, each bought today adding 1.5 times that, 20 a day.
         Assert.Equal("20", Tile("Cards", 0).Find("priceTF").GetComponent<Text>().text);
         ClickTile("Cards", 0);
         Assert.Equal("20", TextAt("PurchasePopup/Item/CardButtons/BuyOne/Price"));
@@ -146,9 +154,20 @@ public class MenuStoreTests : IDisposable
         Click("PurchasePopup/Item/CardButtons/BuyOne");
         Assert.True(RunUntil(() => TextAt("PurchasePopup/Item/CardButtons/BuyOne/Price") == "50"));
         ProfileData profile = ServerProfile();
-        Assert.Equal(480, (int)profile.softCurrency);
+        Assert.Equal(9980, (int)profile.softCurrency);
         Assert.Equal(owned + 1, profile.cardCollection["ud_1"].owned);
         Assert.Equal("50", Tile("Cards", 0).Find("priceTF").GetComponent<Text>().text);
+
+        // The other 19 at once: 50 + 80 + ... + 590 coins.
+        Assert.Equal("19", TextAt("PurchasePopup/Item/CardButtons/BuyAll/Amount"));
+        Assert.Equal("6080", TextAt("PurchasePopup/Item/CardButtons/BuyAll/Price"));
+        Click("PurchasePopup/Item/CardButtons/BuyAll");
+        Assert.True(RunUntil(() => Find("PurchasePopup/Item/CardButtons") == null));
+        Assert.Equal("Maximum bought", TextAt("PurchasePopup/Item/SoldOut/Text"));
+        Assert.Equal("Sold out", Tile("Cards", 0).Find("priceTF").GetComponent<Text>().text);
+        profile = ServerProfile();
+        Assert.Equal(3900, (int)profile.softCurrency);
+        Assert.Equal(owned + 20, profile.cardCollection["ud_1"].owned);
     }
 
     [Fact]
@@ -188,10 +207,11 @@ public class MenuStoreTests : IDisposable
         Assert.Null(Find("LuckyBox"));
         Assert.Equal(50, (int)ServerProfile().hardCurrency);
         Assert.Equal("50", TextAt("Header/Gems/Amount"));
-        // The declined purchase let go of the store: the next one is asked again, and declined too.
+        // The declined purchase let go of the store: the next one, which the test pays, is credited.
+        FakeStore.PayNextPurchase = true;
         ClickTile("GemBundles", 1);
-        RunFrames(30);
-        Assert.Equal(50, (int)ServerProfile().hardCurrency);
+        Assert.True(RunUntil(() => Revealing("credit_box")));
+        Assert.Equal(550, (int)ServerProfile().hardCurrency);
     }
 
     [Fact]
@@ -208,6 +228,19 @@ public class MenuStoreTests : IDisposable
         Assert.Equal(0, profile.firstTimeBuyerToken);
         Assert.Equal(250, (int)profile.hardCurrency);
         Assert.Equal(1000, (int)profile.softCurrency);
+    }
+
+    [Fact]
+    public void StarterPackPaidButNotOpenedOpensWhenTheStoreLoadsThenTheBoughtPackIsHidden()
+    {
+        StartAtTheMenu(firstTimeBuyerToken: 1);
+        Assert.True(RunUntil(() => TextAt("LuckyBox/BoxName") == "Starter box"));
+        ProfileData profile = ServerProfile();
+        Assert.Equal(0, profile.firstTimeBuyerToken);
+        Assert.True(profile.hasBoughtFirstTimeBuyerPackage);
+
+        StartStoreAgain();
+        Assert.Null(Find("StarterPack"));
     }
 
     [Fact]
@@ -242,7 +275,7 @@ public class MenuStoreTests : IDisposable
         Click("PurchasePopup/Item/Buy");
         Assert.Equal("Not enough currency.", TextAt("MessagePopup/Body"));
         Click("MessagePopup/OK");
-        // Rushing a box for 20 gems.
+        // Rushing a box for 80 gems.
         Click("LootBoxes/Slot1/button");
         Click("BoxPopup/Start/Unlock");
         Assert.True(RunUntil(() => Find("LootBoxes/Slot1/Unlocking") != null));
@@ -262,6 +295,7 @@ public class MenuStoreTests : IDisposable
         server.Clock = () => now;
         StartAtTheMenu(boxesWon: 2);
         Assert.NotNull(Find("LootBoxes/Slot1/TapToUnlock"));
+        Assert.Equal("1H", TextAt("LootBoxes/Slot1/timeRemainingRoot/timeRemainingTF"));
         Assert.NotNull(Find("LootBoxes/Slot3/Empty"));
         Click("LootBoxes/Slot1/button");
         Click("BoxPopup/Start/Unlock");
@@ -270,10 +304,11 @@ public class MenuStoreTests : IDisposable
         Assert.NotNull(Find("LootBoxes/Slot2/Waiting"));
         Assert.False(Find("LootBoxes/Slot2/button").GetComponent<Button>().interactable);
 
-        // The wood box's 15 minutes pass; the game learns the server's time again.
-        now = now.AddSeconds(901);
+        // The wood box's hour passes; the game learns the server's time again.
+        now = now.AddSeconds(3601);
         GlobalAppData.instance.DownloadServerTime();
         Assert.True(RunUntil(() => Find("LootBoxes/Slot1/Ready") != null));
+        Assert.Equal("Free", TextAt("LootBoxes/Slot1/rushDisplayRoot/unlockAmountTF"));
         Click("LootBoxes/Slot1/button");
         Assert.True(RunUntil(() => Revealing("wood_box")));
         ProfileData profile = ServerProfile();
@@ -287,18 +322,18 @@ public class MenuStoreTests : IDisposable
     {
         DateTime now = DateTime.UtcNow;
         server.Clock = () => now;
-        StartAtTheMenu(boxesWon: 1);
+        StartAtTheMenu(gems: 100, boxesWon: 1);
         Click("LootBoxes/Slot1/button");
         Click("BoxPopup/Start/Unlock");
         Assert.True(RunUntil(() => Find("LootBoxes/Slot1/Unlocking") != null));
         Click("LootBoxes/Slot1/button");
-        // 15 minutes left: 20 gems, between 1 (30 s) and 80 (an hour).
-        Assert.Equal("20", TextAt("BoxPopup/Rush/Open/Cost"));
+        // An hour left: 80 gems.
+        Assert.Equal("80", TextAt("BoxPopup/Rush/Open/Cost"));
         Click("BoxPopup/Rush/Open");
         Assert.True(RunUntil(() => Revealing("wood_box")));
         ProfileData profile = ServerProfile();
         Assert.Null(profile.luckyBoxInventory[0]);
-        Assert.Equal(30, (int)profile.hardCurrency);
+        Assert.Equal(20, (int)profile.hardCurrency);
     }
 
     [Fact]
@@ -313,9 +348,12 @@ public class MenuStoreTests : IDisposable
         Assert.True(RunUntil(() => status != null));
         Assert.Equal(1, status.freeBoxCount);
 
-        Engine.Reset();
-        StartAtTheMenu(boxesWon: 1, towersDestroyed: 5);
+        // The battle box, its gauge full with the match's 5 towers.
+        StartStoreAgain();
         Assert.True(Find("Crates/BattleBox").GetComponent<Button>().interactable);
+        Assert.NotNull(Find("BattleBox/Gauge/Point5/On"));
+        Assert.NotNull(Find("BattleBox/Gauge/Point6/Off"));
+        Assert.NotNull(Find("BattleBox/Box1/Ready"));
         Click("Crates/BattleBox");
         Assert.True(RunUntil(() => Revealing("battle_box")));
         status = null;
