@@ -38,14 +38,12 @@ public class FlowTests : IDisposable
         try { Directory.Delete(root, true); } catch (IOException) { }
     }
 
-    /// <summary>Starts the program as Program does: the scenes registered (the match scene, until its builder is
-    /// there, an empty one), the first one (the splash) loaded.</summary>
+    /// <summary>Starts the program as Program does: the scenes registered, the first one (the splash) loaded.</summary>
     void StartProgram()
     {
         Engine.Reset();
         loadedScenes.Clear();
         Scenes.RegisterAll();
-        if (!Engine.SceneNames.Contains(GameManager.c_sceneGamePlay)) Engine.RegisterScene(GameManager.c_sceneGamePlay, () => { });
         SceneManager.sceneLoaded += (scene, mode) => loadedScenes.Add(scene.name);
         SceneManager.LoadScene(0);
     }
