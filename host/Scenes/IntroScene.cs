@@ -164,6 +164,7 @@ public static partial class IntroScene
 		DeckAndCards(ui, canvas, (DeckScreenHandler)screens[1]);
 		Clans(ui, canvas, (ClanScreenHandler)screens[3]);
 		MenuServices(ui, canvas, header, (FightScreenHandler)screens[2]);
+		MatchAndCampaign((FightScreenHandler)screens[2]);
 
 		Wire(ui, 2);
 		Wire(header, 1);
@@ -174,6 +175,7 @@ public static partial class IntroScene
 	static partial void DeckAndCards(UIManager ui, RectTransform canvas, DeckScreenHandler deck);
 	static partial void Clans(UIManager ui, RectTransform canvas, ClanScreenHandler clan);
 	static partial void MenuServices(UIManager ui, RectTransform canvas, HeaderHandler header, FightScreenHandler fight);
+	static partial void MatchAndCampaign(FightScreenHandler fight);
 
 	static T Screen<T>(MenuScreenScrollManager navigation, int index) where T : ScreenHandlerBase
 	{

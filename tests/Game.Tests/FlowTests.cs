@@ -117,7 +117,7 @@ public class FlowTests : IDisposable
         PlayerDataCollectorHandler.Instance.SetValueForElement("numMultiplayerMatchesPlayed", 4);
 
         float asked = Time.time;
-        UnityEngine.Object.FindObjectOfType<FightScreenHandler>().OnJoinGame();
+        Click("FightScreen/BattleButton");
         Assert.True(RunUntil(() => PhotonNetwork.inRoom));
         Assert.True(Loaded(LoadToMatchScene.Name));
         Assert.Equal("Searching for an opponent...", TextAt("LoadToMatchCanvas/LoadingText"));
@@ -168,7 +168,7 @@ public class FlowTests : IDisposable
     {
         GameManager game = StartAtTheMenu();
         PlayerDataCollectorHandler.Instance.SetValueForElement("numMultiplayerMatchesPlayed", 4);
-        UnityEngine.Object.FindObjectOfType<FightScreenHandler>().OnJoinGame();
+        Click("FightScreen/BattleButton");
         Assert.True(RunUntil(() => PhotonNetwork.inRoom));
 
         Click("LoadToMatchCanvas/Cancel");
@@ -250,7 +250,7 @@ public class FlowTests : IDisposable
     {
         GameManager game = StartAtTheMenu();
         int coins = (int)GlobalAppData.instance.playerProfile.softCurrency;
-        game.GoToCampaignMenu();
+        Click("FightScreen/CampaignButton");
         Assert.True(RunUntil(() => Loaded(MissionMapScene.Name)));
         RunFrames(2);
         Assert.Equal("Mission 1-1", TextAt("MissionInfo/Info/Name"));
