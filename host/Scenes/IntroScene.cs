@@ -164,6 +164,7 @@ public static partial class IntroScene
 		DeckAndCards(ui, canvas, (DeckScreenHandler)screens[1]);
 		Clans(ui, canvas, (ClanScreenHandler)screens[3]);
 		MenuServices(ui, canvas, header, (FightScreenHandler)screens[2]);
+		ToolsScenes.DebugMenu(canvas);
 
 		Wire(ui, 2);
 		Wire(header, 1);

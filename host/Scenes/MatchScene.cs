@@ -231,6 +231,7 @@ public static class MatchScene
 	{
 		Add<EventSystem>("EventSystem");
 		RectTransform canvas = Canvas("IngameCanvas");
+		ToolsScenes.ClusterTest(canvas);
 		IngameUI ui = canvas.gameObject.AddComponent<IngameUI>();
 		ui.Canvas = canvas.GetComponent<Canvas>();
 		ui.Canvas.renderMode = RenderMode.ScreenSpaceCamera;
