@@ -165,6 +165,7 @@ public static partial class IntroScene
 		Clans(ui, canvas, (ClanScreenHandler)screens[3]);
 		MenuServices(ui, canvas, header, (FightScreenHandler)screens[2]);
 		MatchAndCampaign((FightScreenHandler)screens[2]);
+		ToolsScenes.DebugMenu(canvas);
 
 		Wire(ui, 2);
 		Wire(header, 1);
