@@ -33,7 +33,7 @@ public class MatchTests
         Assert.True(ready);
         appData.playerProfile = new ProfileData
         {
-            userID = "u1", username = "Tester", trophies = 0, xp = 0, currentHand = 0,
+            userID = "u1", username = "Tester", trophies = 0, arenaLevel = 1, xp = 0, currentHand = 0,
             hands = new List<HandData> { new HandData { generalID = heroId, unitIDs = new List<string> { "ud_1", "ud_2", "ud_3", "ud_4", "ud_5", "ud_6", "ud_7", "ud_8" } } },
             cardCollection = new Dictionary<string, CardCollectionInfo>(),
             campaignMissionStats = new Dictionary<string, int>(),
@@ -96,6 +96,10 @@ public class MatchTests
         Assert.True(matchOver.gameObject.activeInHierarchy);
         Assert.Equal(StringUtility.GetLocalizedString("ingame_victory"), matchOver.GameOverHeaderTF.text);
         Assert.Equal("Tester", matchOver.LocalPlayerNameTF.text);
+
+        InputSimulator.Click(GameObject.Find("OK"));
+        Engine.RunFrames(3);
+        Assert.Equal(GameManager.c_ReturnFromMatch, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
     /// <summary>A card of the local player's deployed as the drop commits it: through the synced input.</summary>
@@ -173,16 +177,23 @@ public class MatchTests
         Assert.Equal(10f, player.CurrentEnergyPoints);
     }
 
-    [Fact]
-    public void ConquerableTowerSwitchesToThePlayerWhoseUnitsHoldItsArea()
+    /// <summary>A match of the game mode in its scene, as a friendly battle picks it (no trophies at stake), the AI idle.</summary>
+    static Level StartMode(GameManager game, string scene, GameMode mode)
     {
-        GameManager game = StartGame();
-        game.CurrentMatchConfig = MatchConfig.GetMatchConfig(MatchScene.Domination, GameMode.Domination, MatchType.SinglePlayer);
+        game.CurrentMatchConfig = MatchConfig.GetMatchConfig(scene, mode, MatchType.SinglePlayer);
+        game.CurrentMatchConfig.UseTournamentSettings = true;
         game.StartSinglePlayerGame(0f, false);
         Engine.RunFrames(30);
         Level level = Level.Instance;
         Assert.Equal(GameState.Running, level.CurrentGameState);
         level.Player2.AI.Enabled = false;
+        return level;
+    }
+
+    [Fact]
+    public void ConquerableTowerSwitchesToThePlayerWhoseUnitsHoldItsArea()
+    {
+        Level level = StartMode(StartGame(), MatchScene.Domination, GameMode.Domination);
         Entity tower = level.EntitiesInPlay.Find(e => e.EntityId == "ud_7_04");
         Assert.Equal(PlayerSlot.Neutral, tower.Model.PlayerSlotBelongingTo);
 
@@ -249,5 +260,80 @@ public class MatchTests
         Assert.InRange(level.LocalPlayer.CurrentEnergyPoints, 10f - deployed.Model.EntityConfig.CPCost, 10.3f - deployed.Model.EntityConfig.CPCost);
         Assert.Equal(next, deck.PlayerHand[0]);
         Assert.DoesNotContain(cardId, deck.PlayerHand);
+    }
+
+    [Fact]
+    public void HeroEnergyFillsFromDamageToOwnBuildingsAndPlayingTheHeroUnitSpendsIt()
+    {
+        GameManager game = StartGame("cd_0_001");
+        // A commander whose id names the mechanic "own units receive damage", two stages of one hero unit.
+        GlobalAppData.instance.commanderDataDictionary["cd_0_001"] = new CommanderData
+        {
+            uniqueID = "cd_0_001", heroPercentageFillupSpeed = 1, heroPercentageLevelMultiplikator = 1.1f,
+            heroEnergyCharges = "0.5:1", heroUnitIdsPerStage = "ud_9:ud_9",
+        };
+        Level level = StartMission(game);
+        level.Player2.AI.Enabled = false;
+        Player player = level.LocalPlayer;
+        Assert.IsType<HeroMechanicUnitsReceiveDamage>(player.HeroMechanic);
+        Entity bunker = player.TowerEntities[0];
+
+        bunker.Model.AdjustHealth(-10f);
+        Engine.Frame();
+        Assert.Equal(20f, player.HeroEnergy, 3);
+        Assert.False(player.CanPlayHeroUnit);
+        Assert.Equal("20.0 %", IngameUI.Instance.PlayerCommanderDisplayHandler.heroPercentageTF.text);
+
+        bunker.Model.AdjustHealth(-20f);
+        Assert.Equal(1, player.HeroUnitStage);
+        Assert.True(player.CanPlayHeroUnit);
+
+        Entity hero = Deploy(level, player.HeroMechanic.HeroUnitForCurrentStage, -3f, -6f);
+        Assert.Equal("ud_9", hero.EntityId);
+        Assert.Equal(0f, player.HeroEnergy);
+        Assert.True(player.HasHeroUnitOnField);
+        Assert.False(player.CanPlayHeroUnit);
+    }
+
+    [Fact]
+    public void StunFieldHoldsTheEnemyUnitsInItsAreaForTheStunsDuration()
+    {
+        Level level = StartMission(StartGame());
+        level.Player2.AI.Enabled = false;
+        level.AddEntitiesForPlayerAtPos("ud_2", PlayerSlot.Player2, new Vector3(4.5f, 6f, 0f), 1);
+        Entity tank = level.Player2.OwnedEntities.Find(e => e.EntityId == "ud_2");
+        Engine.RunFrames(60);
+        Assert.Equal(EntityActionState.Moving, tank.Model.CurrentActionState);
+
+        Deploy(level, "ud_7", tank.transform.position.x, tank.transform.position.y);
+        for (int i = 0; i < 60 && !tank.Model.IsStunned; i++) Engine.Frame();
+        Assert.True(tank.Model.IsStunned);
+        Vector3 held = tank.transform.position;
+        Engine.RunFrames(45);
+        Assert.Equal(held, tank.transform.position);
+
+        Engine.RunFrames(30);
+        Assert.False(tank.Model.IsStunned);
+        Assert.True(tank.transform.position.y < held.y);
+    }
+
+    [Fact]
+    public void ConquestIsWonAtOnceByThePlayerHoldingAllThreeTowers()
+    {
+        GameManager game = StartGame();
+        Level level = StartMode(game, MatchScene.Conquest, GameMode.Conquest);
+        List<Entity> towers = level.EntitiesInPlay.FindAll(e => e.EntityId == "ud_7_04");
+        Assert.Equal(3, towers.Count);
+
+        towers[0].Model.SwitchPlayer(PlayerSlot.Player1);
+        towers[1].Model.SwitchPlayer(PlayerSlot.Player1);
+        Engine.Frame();
+        Assert.Equal(GameState.Running, level.CurrentGameState);
+        towers[2].Model.SwitchPlayer(PlayerSlot.Player1);
+        Engine.Frame();
+
+        Assert.Equal(GameState.Over, level.CurrentGameState);
+        Assert.Equal(MatchResultType.Win, game.LastMatchResult.Result);
+        Assert.Equal(3, game.LastMatchResult.LocalPlayerBattlePoints);
     }
 }
