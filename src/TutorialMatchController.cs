@@ -5,10 +5,11 @@ using UnityEngine;
 
 /// <summary>
 /// Runs the new user flow (NUF) steps of a tutorial match. A step is a list of actions, each named
-/// by its TMA_* class and given its serialized fields. Once the match runs, the first step is
-/// queued; the actions of a step run one after the other, each once the one before has finished,
-/// and then the next queued step (see QueueNUFStep) starts. The inspector lists hold the scene
-/// objects the actions refer to by id. Without a match (no Level) the steps start at once.
+/// by its TMA_* class and given its serialized fields. Once the match runs and the intro's camera
+/// zoom-in is done, the first step is queued; the actions of a step run one after the other, each
+/// once the one before has finished, and then the next queued step (see QueueNUFStep) starts. A
+/// step may wait for an event of the match before its actions run (WaitFor). The inspector lists
+/// hold the scene objects the actions refer to by id. Without a match (no Level) the steps start at once.
 /// </summary>
 public class TutorialMatchController : MonoBehaviour
 {
@@ -45,6 +46,11 @@ public class TutorialMatchController : MonoBehaviour
     public class NUFStep
     {
         public string Id;
+        /// <summary>
+        /// What the step waits for once it is reached: empty for nothing, "CardPlayed" for a card
+        /// that the local player plays from then on, once its units stand on the map.
+        /// </summary>
+        public string WaitFor;
         public List<NUFAction> Actions = new List<NUFAction>();
     }
 
@@ -66,10 +72,27 @@ public class TutorialMatchController : MonoBehaviour
     private NUFStep currentStep;
     private int currentActionIndex;
     private TutorialMatchActionBase currentAction;
+    private int cardsPlayed;
+    private int cardsPlayedWhenStepReached;
+    private bool zoomInFinished;
 
     private IEnumerator Start()
     {
-        yield return new WaitUntil(() => Level.Instance == null || Level.Instance.CurrentGameState == GameState.Running);
+        // The tutorial takes over once the intro's camera zoom-in is done (the HUD stays hidden there
+        // in a tutorial match).
+        if (InGameCameraController.Instance != null)
+        {
+            InGameCameraController.Instance.OnZoomInAnimationFinished += HandleZoomInFinished;
+        }
+        else
+        {
+            zoomInFinished = true;
+        }
+        yield return new WaitUntil(() => Level.Instance == null || (zoomInFinished && Level.Instance.CurrentGameState == GameState.Running));
+        if (Level.Instance != null)
+        {
+            Level.Instance.OnSyncedPlayerUsedCard += HandlePlayerUsedCard;
+        }
         if (!string.IsNullOrEmpty(FirstStepId))
         {
             QueueNUFStep(FirstStepId);
@@ -106,11 +129,16 @@ public class TutorialMatchController : MonoBehaviour
             string stepId = queuedSteps.Dequeue();
             currentStep = Steps.Find(x => x.Id == stepId);
             currentActionIndex = 0;
+            cardsPlayedWhenStepReached = cardsPlayed;
             if (currentStep == null)
             {
                 Debug.LogError("TutorialMatchController: no NUF step with id " + stepId);
                 return true;
             }
+        }
+        if (currentActionIndex == 0 && !IsStepConditionMet(currentStep))
+        {
+            return false;
         }
 
         NUFAction actionDefinition = currentStep.Actions[currentActionIndex++];
@@ -122,6 +150,37 @@ public class TutorialMatchController : MonoBehaviour
         currentAction.Initialize(this, actionDefinition.Fields);
         currentAction.Activate();
         return true;
+    }
+
+    private bool IsStepConditionMet(NUFStep step)
+    {
+        if (step.WaitFor == "CardPlayed")
+        {
+            return cardsPlayed > cardsPlayedWhenStepReached;
+        }
+        return string.IsNullOrEmpty(step.WaitFor);
+    }
+
+    private void HandleZoomInFinished()
+    {
+        InGameCameraController.Instance.OnZoomInAnimationFinished -= HandleZoomInFinished;
+        zoomInFinished = true;
+    }
+
+    private void HandlePlayerUsedCard(PlayerSlot slot, string entityId, int entityLevel)
+    {
+        if (slot == Level.Instance.LocalPlayer.Slot)
+        {
+            cardsPlayed++;
+        }
+    }
+
+    private void OnDestroy()
+    {
+        if (Level.Instance != null)
+        {
+            Level.Instance.OnSyncedPlayerUsedCard -= HandlePlayerUsedCard;
+        }
     }
 
     private static TutorialMatchActionBase CreateAction(string actionType)

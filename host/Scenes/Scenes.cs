@@ -12,7 +12,7 @@ public static class Scenes
 	{
 		Engine.RegisterScene(SplashScene.Name, SplashScene.Build);
 		Engine.RegisterScene(IntroScene.Name, IntroScene.Build);
-		Engine.RegisterScene(TutorialMatch, () => MatchScene.Build(GameMode.Siege));
+		Engine.RegisterScene(TutorialMatch, () => { MatchScene.Build(GameMode.Siege); TutorialMatchScene.Build(); });
 		MatchScene.RegisterAll();
 		Engine.RegisterScene(LoadToMatchScene.Name, LoadToMatchScene.Build);
 		Engine.RegisterScene(ReturnFromMatchScene.Name, ReturnFromMatchScene.Build);

@@ -1,0 +1,197 @@
+// Tests of the tutorial match: the first tutorial mission played in the host's TutorialMatch scene through the frame
+// loop (its steps of TMA_* actions run by TutorialMatchController), then the rules the steps rest on.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+[Collection("Engine")]
+public class TutorialMatchTests
+{
+    public TutorialMatchTests()
+    {
+        Engine.Reset();
+        Engine.PersistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "tutorial-match-tests-" + Guid.NewGuid().ToString("N"));
+        Scenes.RegisterAll();
+        GameManager.IsSinglePlayer = true;
+    }
+
+    /// <summary>What the splash leaves for a new player (data loaded, a signed-in profile), then the first tutorial
+    /// mission started as GameManager starts it and run until the match is under way.</summary>
+    static Level StartFirstMission()
+    {
+        GlobalAppData appData = new GameObject("GlobalAppData").AddComponent<GlobalAppData>();
+        SceneBuilder.Set(appData, "dataLoader", appData.gameObject.AddComponent<GameDataLoader>());
+        GameObject backend = new GameObject("Backend");
+        backend.SetActive(false);
+        SceneBuilder.Set(appData, "onlineServices", backend.AddComponent<BackendManager>());
+        UnityEngine.Object.DontDestroyOnLoad(appData.gameObject);
+        bool? ready = null;
+        appData.StartCoroutine(appData.PrepareGameData(ok => ready = ok));
+        Engine.RunFrames(5);
+        Assert.True(ready);
+        appData.playerProfile = new ProfileData
+        {
+            userID = "u1", username = "Rookie", currentHand = 0,
+            hands = new List<HandData> { new HandData { generalID = "cd_1", unitIDs = new List<string> { "ud_1", "ud_2", "ud_3", "ud_4", "ud_5", "ud_6", "ud_7", "ud_8" } } },
+            cardCollection = new Dictionary<string, CardCollectionInfo>(),
+            campaignMissionStats = new Dictionary<string, int>(),
+        };
+        GameObject net = new GameObject("NetLauncher");
+        net.AddComponent<NetLauncher>();
+        UnityEngine.Object.DontDestroyOnLoad(net);
+        GameManager game = new GameObject("GameManager").AddComponent<GameManager>();
+        UnityEngine.Object.DontDestroyOnLoad(game.gameObject);
+        Engine.Frame();
+
+        game.CurrentMatchConfig = MatchConfig.GetMatchConfig("tut_01", MatchType.SinglePlayer);
+        game.StartSinglePlayerGame(0f, false);
+        Assert.True(RunUntil(() => Level.Instance != null && Level.Instance.CurrentGameState == GameState.Running));
+        Assert.Equal(Scenes.TutorialMatch, SceneManager.GetActiveScene().name);
+        return Level.Instance;
+    }
+
+    static bool RunUntil(Func<bool> done, int frames = 600)
+    {
+        for (int i = 0; i < frames && !done(); i++)
+            Engine.Frame();
+        return done();
+    }
+
+    /// <summary>The open dialog box once its message is shown in full.</summary>
+    static DialogBoxUIElementHandler ReadDialog(string key)
+    {
+        DialogBoxUIElementHandler box = null;
+        Assert.True(RunUntil(() => (box = UnityEngine.Object.FindObjectOfType<DialogBoxUIElementHandler>()) != null && box.IsFinished));
+        Assert.Equal(StringUtility.GetLocalizedString(key), box.transform.Find("Message").GetComponent<Text>().text);
+        return box;
+    }
+
+    static void Tap(Component box)
+    {
+        InputSimulator.Click(box.gameObject);
+        Engine.RunFrames(2);
+    }
+
+    [Fact]
+    public void FirstMissionGreetsPointsAtACardWaitsForItsDeployAndEndsWonOnTheWayToReturnFromMatch()
+    {
+        Level level = StartFirstMission();
+        TutorialMatchController tutorial = UnityEngine.Object.FindObjectOfType<TutorialMatchController>();
+        Assert.True(level.IsTutorialMatch);
+
+        DialogBoxUIElementHandler welcome = ReadDialog("tut_01_welcome");
+        Assert.Equal(0f, Time.timeScale);
+        Assert.False(level.Player2.AI.Enabled);
+        Tap(welcome);
+
+        DialogBoxUIElementHandler drag = ReadDialog("tut_01_drag");
+        IndicatorUIElement indicator = tutorial.GetActiveIndicatorWithId("cardIndicator");
+        GameObject card = PlayerCardsHandler.Instance.CardHandlers[0].gameObject;
+        Assert.Equal(card.transform.position, indicator.transform.position);
+        Tap(drag);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<DialogBoxUIElementHandler>());
+
+        // The step after the drag waits until the card is played.
+        Engine.RunFrames(30);
+        Assert.NotNull(tutorial.GetActiveIndicatorWithId("cardIndicator"));
+        int enemyUnits = level.Player2.OwnedEntities.Count;
+        InputSimulator.Drag(InputSimulator.ScreenPointOf(card), Camera.main.WorldToScreenPoint(new Vector3(-3f, -6f, 0f)), 6);
+
+        DialogBoxUIElementHandler enemy = ReadDialog("tut_01_enemy");
+        Assert.Contains(level.Player1.OwnedEntities, e => e.transform.position.y < -4f && !level.Player1.BaseEntitites.Contains(e));
+        Assert.Null(tutorial.GetActiveIndicatorWithId("cardIndicator"));
+        Assert.True(indicator == null);
+        Assert.True(level.Player2.OwnedEntities.Count > enemyUnits);
+        Assert.Equal(0f, Time.timeScale);
+        Tap(enemy);
+        Engine.RunFrames(2);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(level.Player2.AI.Enabled);
+        Assert.Equal(StringUtility.GetLocalizedString("tut_01_destroy"), TutorialUIHandler.Instance.OverlayMessageHandler.TxtMsgContent.text);
+
+        // The player's army reaches the enemy headquarters.
+        Entity headquarters = level.Player2.MainBase;
+        headquarters.Model.AdjustHealth(-headquarters.Model.CurrentHealth.AsFloat());
+        Assert.True(RunUntil(() => level.CurrentGameState == GameState.Over));
+        Assert.Equal(MatchResultType.Win, GameManager.Instance.LastMatchResult.Result);
+        Engine.RunFrames(60);
+        InputSimulator.Click(GameObject.Find("OK"));
+        Engine.RunFrames(2);
+        Assert.Equal("ReturnFromMatch", SceneManager.GetActiveScene().name);
+    }
+
+    /// <summary>The first mission's scene with other steps in the controller, run until the steps have begun.</summary>
+    static Level StartFirstMissionWithSteps(params TutorialMatchController.NUFStep[] steps)
+    {
+        Level level = StartFirstMission();
+        TutorialMatchController tutorial = UnityEngine.Object.FindObjectOfType<TutorialMatchController>();
+        tutorial.Steps = new List<TutorialMatchController.NUFStep>(steps);
+        Assert.True(RunUntil(() => !level.Player2.AI.Enabled));
+        return level;
+    }
+
+    static TutorialMatchController.NUFStep Step(string id, string waitFor, params TutorialMatchController.NUFAction[] actions)
+    {
+        return new TutorialMatchController.NUFStep { Id = id, WaitFor = waitFor, Actions = new List<TutorialMatchController.NUFAction>(actions) };
+    }
+
+    static TutorialMatchController.NUFAction Action(string type, params object[] fields)
+    {
+        var serialized = new NUFStepSerializedFields();
+        foreach (object field in fields)
+            serialized.Elements.Add(field is string ? new NUFStepSerializedFields.Element { String = (string)field } : new NUFStepSerializedFields.Element { Float = Convert.ToSingle(field) });
+        return new TutorialMatchController.NUFAction { ActionType = type, Fields = serialized };
+    }
+
+    static void DragCard(int pos)
+    {
+        GameObject card = PlayerCardsHandler.Instance.CardHandlers[pos].gameObject;
+        InputSimulator.Drag(InputSimulator.ScreenPointOf(card), Camera.main.WorldToScreenPoint(new Vector3(-3f, -6f, 0f)), 6);
+        Engine.RunFrames(5);
+    }
+
+    [Fact]
+    public void StepWaitingForACardPlayedIgnoresTheEnemysUnitsAndALockedCardAndGoesOnAtTheLocalPlayersDeploy()
+    {
+        Level level = StartFirstMissionWithSteps(
+            Step("intro", null, Action("TMA_SetEnemyAIActivation", 0), Action("TMA_SetEnergyForPlayer", 0, 10),
+                Action("TMA_SetLimitUsableCards", 1, 1, 0, 0, 0, 0), Action("TMA_GoToNUFStep", "deployed")),
+            Step("deployed", "CardPlayed", Action("TMA_PauseMatch")));
+        int entities = level.EntitiesInPlay.Count;
+
+        level.AddEntitiesForPlayerAtPos("ud_1", PlayerSlot.Player2, new Vector3(-4f, 6f, 0f), 1);
+        DragCard(1);
+        Assert.Equal(entities + 3, level.EntitiesInPlay.Count);
+        Assert.Equal(1f, Time.timeScale);
+
+        DragCard(0);
+        Assert.True(level.EntitiesInPlay.Count > entities + 3);
+        Assert.Equal(0f, Time.timeScale);
+    }
+
+    [Fact]
+    public void PausedMatchStopsClockAndUnitsWhileTheDialogTypesOnAndRunsAgainOnceItIsRead()
+    {
+        Level level = StartFirstMissionWithSteps(
+            Step("intro", null, Action("TMA_SetEnemyAIActivation", 0), Action("TMA_CreateUnitForPlayer", -4, 6, 1, "ud_1"),
+                Action("TMA_PauseMatch"), Action("TMA_ShowDialogBoxForNUFStep", "tut_01_welcome", 0, 0, 1), Action("TMA_ResumeMatch")));
+        Entity unit = level.Player2.OwnedEntities.Find(e => e.EntityId == "ud_1");
+        Vector3 position = unit.transform.position;
+        float timeLeft = level.GameTimeLeft;
+
+        DialogBoxUIElementHandler box = ReadDialog("tut_01_welcome");
+        Engine.RunFrames(30);
+        Assert.Equal(timeLeft, level.GameTimeLeft);
+        Assert.Equal(position, unit.transform.position);
+
+        Tap(box);
+        Engine.RunFrames(30);
+        Assert.True(level.GameTimeLeft < timeLeft - 0.9f);
+        Assert.NotEqual(position, unit.transform.position);
+    }
+}
