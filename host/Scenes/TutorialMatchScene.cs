@@ -25,8 +25,6 @@ public static class TutorialMatchScene
 
 		TutorialMatchController controller = Add<TutorialMatchController>("TutorialMatchController");
 		controller.UISpots.Add(new TutorialMatchController.UISpotReference { Id = "Card0", RectTransform = (RectTransform)ui.PlayerCardsHandler.CardHandlers[0].transform });
-		controller.Animators.Add(new TutorialMatchController.AnimatorReference { Id = "Overlay", Animator = tutorialUI.OverlayMessageHandler.Animator });
-		controller.ReferencedGameObjects.Add(new TutorialMatchController.GameObjectReference { Id = "GameOverScreen", GameObject = ui.GameOverScreen });
 		controller.FirstStepId = "intro";
 		controller.Steps = FirstMissionSteps();
 	}
