@@ -2,114 +2,33 @@
 // gifts, the global clan ladder, friendly battles): the host's scenes from the splash on, through the frame loop,
 // against the game's server stand-in started in-process; the other clan members play through the server's own
 // endpoints.
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
-using System.Threading;
-using AlmeliaServer;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using Zaltavik;
 
 [Collection("Engine")]
-public class MenuClanTests : IDisposable
+public class MenuClanTests : ProgramTestBase
 {
-    readonly string root;
-    readonly GameServer server;
-
-    public MenuClanTests()
-    {
-        root = Path.Combine(Path.GetTempPath(), "clan-tests-" + Guid.NewGuid().ToString("N"));
-        Engine.Reset();
-        Engine.DataRoot = null;
-        Engine.PersistentDataPath = Path.Combine(root, "device");
-        server = new GameServer(Path.Combine(root, "players.json"), GameTables.FindDataFolder());
-        server.Start(0);
-        AlmeliaAPISettings.BaseUrl = server.BaseUrl;
-    }
-
-    public void Dispose()
-    {
-        ClearClanNewsListeners();
-        server.Stop();
-        typeof(IAPHelper).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        try { Directory.Delete(root, true); } catch (IOException) { }
-    }
-
-    // ---- the program, as StartTests starts it ----
-
-    /// <summary>Engine.Reset destroys GlobalAppData before the clan news display, which then cannot unregister
-    /// its listener from the news poll (static, as the program's run is).</summary>
-    static void ClearClanNewsListeners()
-    {
-        ((List<Action<NewsItem>>)typeof(BackendAPIWrapper).GetField("clanNewsListeners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-    }
-
-    static void StartProgram()
-    {
-        ClearClanNewsListeners();
-        Engine.Reset();
-        Scenes.RegisterAll();
-        SceneManager.LoadScene(0);
-    }
-
-    static bool RunUntil(Func<bool> done)
-    {
-        DateTime end = DateTime.UtcNow.AddSeconds(20);
-        while (!done() && DateTime.UtcNow < end)
-        {
-            Engine.Frame();
-            Thread.Sleep(1);
-        }
-        return done();
-    }
-
-    static GameObject Find(string path)
-    {
-        return Engine.Objects().FirstOrDefault(g => g.activeInHierarchy && PathOf(g.transform).EndsWith(path));
-    }
-
-    static List<GameObject> FindAll(string path)
-    {
-        return Engine.Objects().Where(g => g.activeInHierarchy && PathOf(g.transform).EndsWith(path)).ToList();
-    }
-
-    static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
-
-    static string TextAt(string path) { return Find(path)?.GetComponent<Text>().text; }
-
-    static void Click(string path)
-    {
-        GameObject target = Find(path);
-        Assert.True(target != null, "no active " + path);
-        InputSimulator.Click(target);
-    }
+    public MenuClanTests() : base("clan-tests-") { }
 
     static void Type(string path, string text) { InputSimulator.Type(Find(path).GetComponent<InputField>(), text); }
 
     /// <summary>The local player past the tutorial (level 2, where clans open), in the menu on the clan screen.</summary>
     void StartOnClanScreen(int trophies = 300, int xp = 30)
     {
-        StartProgram();
-        Assert.True(RunUntil(() => GlobalAppData.instance != null && GlobalAppData.instance.playerProfile != null));
-        ProfileData profile = GlobalAppData.instance.playerProfile;
-        profile.campaignMissionStats = new Dictionary<string, int> { { "tut_03", 3 } };
-        profile.username = "Hero42";
-        profile.xp = xp;
-        profile.trophies = trophies;
-        profile.cardCollection["ud_1"].owned = 3;
-        bool? saved = null;
-        GlobalAppData.instance.SaveProfileToServer(ok => saved = ok);
-        Assert.True(RunUntil(() => saved == true));
+        MakePlayer("Hero42", profile =>
+        {
+            profile.xp = xp;
+            profile.trophies = trophies;
+            profile.cardCollection["ud_1"].owned = 3;
+        });
         OpenMenuOnClanScreen();
     }
 
-    static void OpenMenuOnClanScreen()
+    void OpenMenuOnClanScreen()
     {
         StartProgram();
         Assert.True(RunUntil(() => TextAt("Header/Profile/Name") == "Hero42"));

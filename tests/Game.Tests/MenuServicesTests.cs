@@ -2,106 +2,25 @@
 // scenes from the splash on, through the frame loop, clicks on the built buttons, against the game's server
 // stand-in started in-process (as StartTests does) on a clock the test sets.
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
-using AlmeliaServer;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using Zaltavik;
 
 [Collection("Engine")]
-public class MenuServicesTests : IDisposable
+public class MenuServicesTests : ProgramTestBase
 {
-    readonly string root;
-    readonly List<string> loadedScenes = new List<string>();
-    readonly GameServer server;
     DateTime now = new DateTime(2026, 12, 9, 12, 0, 0, DateTimeKind.Utc);
 
-    public MenuServicesTests()
+    public MenuServicesTests() : base("menu-services-tests-")
     {
-        root = Path.Combine(Path.GetTempPath(), "menu-services-tests-" + Guid.NewGuid().ToString("N"));
-        Engine.Reset();
-        Engine.DataRoot = null;
-        Engine.PersistentDataPath = Path.Combine(root, "device");
-        server = new GameServer(Path.Combine(root, "players.json"), GameTables.FindDataFolder()) { Clock = () => now };
-        server.Start(0);
-        AlmeliaAPISettings.BaseUrl = server.BaseUrl;
-        ChallengeManager.ChallengeEnded = false;
-    }
-
-    public void Dispose()
-    {
-        server.Stop();
-        typeof(IAPHelper).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        AudioListener.pause = false;
-        try { Directory.Delete(root, true); } catch (IOException) { }
-    }
-
-    /// <summary>Starts the program as a new process would: no profile loaded yet.</summary>
-    void StartProgram()
-    {
-        Engine.Reset();
-        typeof(BackendManager).GetProperty("ProfileIsReady").SetValue(null, false);
-        loadedScenes.Clear();
-        Scenes.RegisterAll();
-        SceneManager.sceneLoaded += (scene, mode) => loadedScenes.Add(scene.name);
-        SceneManager.LoadScene(0);
-    }
-
-    static bool RunUntil(Func<bool> done)
-    {
-        DateTime end = DateTime.UtcNow.AddSeconds(20);
-        while (!done() && DateTime.UtcNow < end)
-        {
-            Engine.Frame();
-            Thread.Sleep(1);
-        }
-        return done();
-    }
-
-    static void RunFrames(int count)
-    {
-        for (int i = 0; i < count; i++) { Engine.Frame(); Thread.Sleep(1); }
-    }
-
-    static GameObject Find(string path)
-    {
-        return Engine.Objects().FirstOrDefault(g => g.activeInHierarchy && PathOf(g.transform).EndsWith(path));
-    }
-
-    static List<GameObject> FindAll(string path)
-    {
-        return Engine.Objects().Where(g => g.activeInHierarchy && PathOf(g.transform).EndsWith(path)).ToList();
-    }
-
-    static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
-
-    static string TextAt(string path) { return Find(path)?.GetComponent<Text>().text; }
-
-    static void Click(string path)
-    {
-        GameObject target = Find(path);
-        Assert.True(target != null, "no active " + path);
-        InputSimulator.Click(target);
+        server.Clock = () => now;
     }
 
     /// <summary>A player who finished the tutorial, named, with the given xp, at the menu.</summary>
     void ReachMenu(int xp = 0)
     {
-        StartProgram();
-        Assert.True(RunUntil(() => GlobalAppData.instance != null && GlobalAppData.instance.playerProfile != null));
-        ProfileData profile = GlobalAppData.instance.playerProfile;
-        profile.campaignMissionStats = new Dictionary<string, int> { { "tut_03", 3 } };
-        profile.username = "Hero42";
-        profile.xp = xp;
-        bool? saved = null;
-        GlobalAppData.instance.SaveProfileToServer(ok => saved = ok);
-        Assert.True(RunUntil(() => saved.HasValue) && saved.Value);
+        MakePlayer("Hero42", profile => profile.xp = xp);
         Restart();
     }
 

@@ -3,68 +3,27 @@
 // the host's scenes from the splash scene on, through the frame loop, against the game's server stand-in started
 // in-process; the reveal is LuckyBoxScene's.
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using System.Reflection;
-using System.Threading;
-using AlmeliaServer;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using Zaltavik;
 
 [Collection("Engine")]
-public class MenuStoreTests : IDisposable
+public class MenuStoreTests : ProgramTestBase
 {
-    readonly string root;
-    readonly GameServer server;
-
-    public MenuStoreTests()
-    {
-        root = Path.Combine(Path.GetTempPath(), "store-tests-" + Guid.NewGuid().ToString("N"));
-        Engine.Reset();
-        Engine.DataRoot = null;
-        Engine.PersistentDataPath = Path.Combine(root, "device");
-        server = new GameServer(Path.Combine(root, "players.json"), GameTables.FindDataFolder());
-        server.Start(0);
-        AlmeliaAPISettings.BaseUrl = server.BaseUrl;
-    }
-
-    public void Dispose()
-    {
-        server.Stop();
-        // The store (its products and a purchase in progress) starts anew in the next test.
-        typeof(IAPHelper).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        typeof(StoreScreenHandler).GetField("isRunningIAP", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        try { Directory.Delete(root, true); } catch (IOException) { }
-    }
-
-    void StartProgram()
-    {
-        Engine.Reset();
-        Scenes.RegisterAll();
-        SceneManager.LoadScene(0);
-    }
+    public MenuStoreTests() : base("store-tests-") { }
 
     /// <summary>A new player, given on the server a name, the finished tutorial and the currencies, and boxes won in
     /// matches (each with towersDestroyed for the battle box gauge), starts again and reaches the menu with its store
     /// and boxes loaded.</summary>
     ProfileData StartAtTheMenu(int coins = 500, int gems = 50, int boxesWon = 0, int towersDestroyed = 0, int firstTimeBuyerToken = 0)
     {
-        StartProgram();
-        Assert.True(RunUntil(() => GlobalAppData.instance != null && GlobalAppData.instance.playerProfile != null));
-        ProfileData profile = GlobalAppData.instance.playerProfile;
-        profile.campaignMissionStats = new Dictionary<string, int> { { "tut_03", 3 } };
-        profile.username = "Tester";
-        profile.softCurrency = coins;
-        profile.hardCurrency = gems;
-        profile.firstTimeBuyerToken = firstTimeBuyerToken;
-        bool? saved = null;
-        GlobalAppData.instance.SaveProfileToServer(ok => saved = ok);
-        Assert.True(RunUntil(() => saved.HasValue) && saved.Value);
+        MakePlayer("Tester", profile =>
+        {
+            profile.softCurrency = coins;
+            profile.hardCurrency = gems;
+            profile.firstTimeBuyerToken = firstTimeBuyerToken;
+        });
         for (int i = 0; i < boxesWon; i++)
         {
             bool collected = false;
@@ -84,38 +43,6 @@ public class MenuStoreTests : IDisposable
         RunFrames(20);
     }
 
-    static bool RunUntil(Func<bool> done)
-    {
-        DateTime end = DateTime.UtcNow.AddSeconds(20);
-        while (!done() && DateTime.UtcNow < end)
-        {
-            Engine.Frame();
-            Thread.Sleep(1);
-        }
-        return done();
-    }
-
-    static void RunFrames(int count)
-    {
-        for (int i = 0; i < count; i++) { Engine.Frame(); Thread.Sleep(1); }
-    }
-
-    static GameObject Find(string path)
-    {
-        return Engine.Objects().FirstOrDefault(g => g.activeInHierarchy && PathOf(g.transform).EndsWith(path));
-    }
-
-    static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
-
-    static string TextAt(string path) { return Find(path)?.GetComponent<Text>().text; }
-
-    static void Click(string path)
-    {
-        GameObject target = Find(path);
-        Assert.True(target != null, "no active " + path);
-        InputSimulator.Click(target);
-    }
-
     /// <summary>The store tile of a list (Cards, Crates, GemBundles, CoinBundles, Offers) by its position.</summary>
     static Transform Tile(string list, int index)
     {
@@ -125,14 +52,6 @@ public class MenuStoreTests : IDisposable
     static void ClickTile(string list, int index)
     {
         InputSimulator.Click(Tile(list, index).Find("button").gameObject);
-    }
-
-    ProfileData ServerProfile()
-    {
-        ProfileData profile = null;
-        BackendManager.Instance.GetUserData((ok, p) => profile = p);
-        Assert.True(RunUntil(() => profile != null));
-        return profile;
     }
 
     /// <summary>The reveal of a box in LuckyBoxScene has begun, with the given box.</summary>

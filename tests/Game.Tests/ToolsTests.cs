@@ -5,40 +5,18 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using AlmeliaServer;
 using LitJson;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Zaltavik;
 
 [Collection("Engine")]
-public class ToolsTests : IDisposable
+public class ToolsTests : ProgramTestBase
 {
-    readonly string root = Path.Combine(Path.GetTempPath(), "tools-tests-" + Guid.NewGuid().ToString("N"));
-    GameServer server;
-
-    public ToolsTests()
+    public ToolsTests() : base("tools-tests-", startServer: false)
     {
-        Engine.Reset();
-        Engine.DataRoot = null;
-        Engine.PersistentDataPath = Path.Combine(root, "device");
         Scenes.RegisterAll();
-    }
-
-    public void Dispose()
-    {
-        server?.Stop();
-        Engine.DataRoot = null;
-        try { Directory.Delete(root, true); } catch (IOException) { }
-    }
-
-    void StartServer(string tables)
-    {
-        server = new GameServer(Path.Combine(root, "players.json"), tables);
-        server.Start(0);
-        AlmeliaAPISettings.BaseUrl = server.BaseUrl;
     }
 
     static void Load(string scene)
@@ -48,18 +26,9 @@ public class ToolsTests : IDisposable
     }
 
     /// <summary>Runs frames in real time until done, as the game does while it waits for the server.</summary>
-    static void WaitFor(Func<bool> done)
-    {
-        DateTime end = DateTime.UtcNow.AddSeconds(20);
-        while (!done() && DateTime.UtcNow < end)
-        {
-            Engine.Frame();
-            Thread.Sleep(1);
-        }
-        Assert.True(done(), "timed out");
-    }
+    void WaitFor(Func<bool> done) { Assert.True(RunUntil(done), "timed out"); }
 
-    static void Click(string path)
+    new static void Click(string path)
     {
         Assert.True(Commands.Run("click " + path));
     }
