@@ -19,7 +19,7 @@ public class MatchTests
     }
 
     /// <summary>The objects the splash scene leaves alive, the data tables loaded and a signed-in player.</summary>
-    static GameManager StartGame(string heroId = "cd_1")
+    static GameManager StartGame(string heroId = "cd_0_001")
     {
         GlobalAppData appData = new GameObject("GlobalAppData").AddComponent<GlobalAppData>();
         Set(appData, "dataLoader", appData.gameObject.AddComponent<GameDataLoader>());
@@ -265,14 +265,8 @@ public class MatchTests
     [Fact]
     public void HeroEnergyFillsFromDamageToOwnBuildingsAndPlayingTheHeroUnitSpendsIt()
     {
-        GameManager game = StartGame("cd_0_001");
-        // A commander whose id names the mechanic "own units receive damage", two stages of one hero unit.
-        GlobalAppData.instance.commanderDataDictionary["cd_0_001"] = new CommanderData
-        {
-            uniqueID = "cd_0_001", heroPercentageFillupSpeed = 1, heroPercentageLevelMultiplikator = 1.1f,
-            heroEnergyCharges = "0.5:1", heroUnitIdsPerStage = "ud_9:ud_9",
-        };
-        Level level = StartMission(game);
+        // The data's commander cd_0_001: own units receiving damage fill the hero energy; one stage at full energy.
+        Level level = StartMission(StartGame("cd_0_001"));
         level.Player2.AI.Enabled = false;
         Player player = level.LocalPlayer;
         Assert.IsType<HeroMechanicUnitsReceiveDamage>(player.HeroMechanic);
@@ -284,7 +278,7 @@ public class MatchTests
         Assert.False(player.CanPlayHeroUnit);
         Assert.Equal("20.0 %", IngameUI.Instance.PlayerCommanderDisplayHandler.heroPercentageTF.text);
 
-        bunker.Model.AdjustHealth(-20f);
+        bunker.Model.AdjustHealth(-40f);
         Assert.Equal(1, player.HeroUnitStage);
         Assert.True(player.CanPlayHeroUnit);
 

@@ -154,18 +154,18 @@ public class MenuDeckTests : IDisposable
     [Fact]
     public void CommanderSelectGivesTheHandAnotherCommanderAndItsSpecialUnit()
     {
-        StartAtTheMenu(p => p.CommanderCollection.Add("cd_2"));
+        StartAtTheMenu(p => p.CommanderCollection.Add("cd_0_002"));
         Click("DeckScreen/Hand/Commander");
-        Assert.Equal(StringUtility.GetLocalizedString("cd_1_name"), TextAt("CommanderInfoPopup/Name"));
+        Assert.Equal(StringUtility.GetLocalizedString("cd_0_001_name"), TextAt("CommanderInfoPopup/Name"));
         Click("CommanderInfoPopup/Change");
         Assert.Null(Find("CommanderInfoPopup"));
         // The hand's own commander is not offered.
         Assert.Equal(1, Find("SelectCommanderPopup/Commanders").transform.childCount);
         Click("SelectCommanderPopup/Commanders/CommanderCard(Clone)");
         Assert.Null(Find("SelectCommanderPopup"));
-        Assert.Equal(StringUtility.GetLocalizedString("cd_2_name"), TextAt("DeckScreen/Hand/CommanderName"));
+        Assert.Equal(StringUtility.GetLocalizedString("cd_0_002_name"), TextAt("DeckScreen/Hand/CommanderName"));
         Assert.True(RunUntil(() => ServerProfile().hands[0].specialUnitID == "ud_8"));
-        Assert.Equal("cd_2", ServerProfile().hands[0].generalID);
+        Assert.Equal("cd_0_002", ServerProfile().hands[0].generalID);
     }
 
     [Fact]
@@ -177,14 +177,14 @@ public class MenuDeckTests : IDisposable
         Click("SelectCommanderPopup/Commanders/CommanderCard(Clone)");
         RunFrames(10);
         Assert.NotNull(Find("SelectCommanderPopup"));
-        Assert.Equal("cd_1", ServerProfile().hands[0].generalID);
+        Assert.Equal("cd_0_001", ServerProfile().hands[0].generalID);
     }
 
     [Fact]
     public void NewlyUnlockedCommanderIsShownOnceWhenTheMenuOpens()
     {
-        StartAtTheMenu(p => { p.CommanderCollection.Add("cd_2"); p.NewCommanderId = "cd_2"; });
-        Assert.Equal(StringUtility.GetLocalizedString("cd_2_name"), TextAt("NewCommanderPopup/Name"));
+        StartAtTheMenu(p => { p.CommanderCollection.Add("cd_0_002"); p.NewCommanderId = "cd_0_002"; });
+        Assert.Equal(StringUtility.GetLocalizedString("cd_0_002_name"), TextAt("NewCommanderPopup/Name"));
         Assert.True(UIManager.instance.bShowingCommanderPopup);
         Click("NewCommanderPopup/Change");
         Assert.Null(Find("NewCommanderPopup"));
