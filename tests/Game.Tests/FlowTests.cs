@@ -4,10 +4,7 @@
 // against the game's server stand-in started in-process with the tables of data/.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Threading;
-using AlmeliaServer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -15,38 +12,12 @@ using Xunit;
 using Zaltavik;
 
 [Collection("Engine")]
-public class FlowTests : IDisposable
+public class FlowTests : ProgramTestBase
 {
-    readonly string root;
-    readonly List<string> loadedScenes = new List<string>();
-    readonly GameServer server;
+    public FlowTests() : base("flow-tests-") { }
 
-    public FlowTests()
-    {
-        root = Path.Combine(Path.GetTempPath(), "flow-tests-" + Guid.NewGuid().ToString("N"));
-        Engine.Reset();
-        Engine.DataRoot = null;
-        Engine.PersistentDataPath = Path.Combine(root, "device");
-        server = new GameServer(Path.Combine(root, "players.json"), GameTables.FindDataFolder());
-        server.Start(0);
-        AlmeliaAPISettings.BaseUrl = server.BaseUrl;
-    }
-
-    public void Dispose()
-    {
-        server.Stop();
-        try { Directory.Delete(root, true); } catch (IOException) { }
-    }
-
-    /// <summary>Starts the program as Program does: the scenes registered, the first one (the splash) loaded.</summary>
-    void StartProgram()
-    {
-        Engine.Reset();
-        loadedScenes.Clear();
-        Scenes.RegisterAll();
-        SceneManager.sceneLoaded += (scene, mode) => loadedScenes.Add(scene.name);
-        SceneManager.LoadScene(0);
-    }
+    /// <summary>A minute's wait for the server under load.</summary>
+    protected override int TimeoutSeconds { get { return 60; } }
 
     /// <summary>A new player, given on the server a name and the finished tutorial, starts again and reaches the menu.</summary>
     GameManager StartAtTheMenu()
@@ -66,48 +37,7 @@ public class FlowTests : IDisposable
         return GameManager.Instance;
     }
 
-    /// <summary>Runs frames (in real time, so that the server's answers arrive) until done or 60 s have passed.</summary>
-    static bool RunUntil(Func<bool> done)
-    {
-        DateTime end = DateTime.UtcNow.AddSeconds(60);
-        while (!done() && DateTime.UtcNow < end)
-        {
-            Engine.Frame();
-            Thread.Sleep(1);
-        }
-        return done();
-    }
-
-    static void RunFrames(int count)
-    {
-        for (int i = 0; i < count; i++) { Engine.Frame(); Thread.Sleep(1); }
-    }
-
-    static GameObject Find(string path)
-    {
-        return Engine.Objects().FirstOrDefault(g => g.activeInHierarchy && PathOf(g.transform).EndsWith(path));
-    }
-
-    static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
-
-    static string TextAt(string path) { return Find(path)?.GetComponent<Text>().text; }
-
-    static void Click(string path)
-    {
-        GameObject target = Find(path);
-        Assert.True(target != null, "no active " + path);
-        InputSimulator.Click(target);
-    }
-
     bool Loaded(string scene) { return loadedScenes.Count > 0 && loadedScenes[loadedScenes.Count - 1] == scene; }
-
-    ProfileData ServerProfile()
-    {
-        ProfileData profile = null;
-        BackendManager.Instance.GetUserData((ok, p) => profile = p);
-        Assert.True(RunUntil(() => profile != null));
-        return profile;
-    }
 
     [Fact]
     public void MultiplayerRequestFindsNoOpponentOnPhotonAndFallsBackToAnNpcMatch()
