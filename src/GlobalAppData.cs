@@ -204,7 +204,7 @@ public partial class GlobalAppData : MonoBehaviour
     }
 	private void OnDestroy () {
 		OnNewArena -= GlobalAnalyticsManager.OnNewArena;
-		instance = null;
+		if (instance == this) instance = null;
 	}
 	void SetLocalisationIndex()
 	{
