@@ -36,7 +36,7 @@ public class TutorialMatchTests
         appData.playerProfile = new ProfileData
         {
             userID = "u1", username = "Rookie", currentHand = 0,
-            hands = new List<HandData> { new HandData { generalID = "cd_1", unitIDs = new List<string> { "ud_1", "ud_2", "ud_3", "ud_4", "ud_5", "ud_6", "ud_7", "ud_8" } } },
+            hands = new List<HandData> { new HandData { generalID = "cd_0_001", unitIDs = new List<string> { "ud_1", "ud_2", "ud_3", "ud_4", "ud_5", "ud_6", "ud_7", "ud_8" } } },
             cardCollection = new Dictionary<string, CardCollectionInfo>(),
             campaignMissionStats = new Dictionary<string, int>(),
         };
