@@ -9,14 +9,7 @@ using Xunit;
 [Collection("Engine")]
 public class MaintenanceTests : ProgramTestBase
 {
-    public MaintenanceTests() : base("maintenance-tests-") { ResetServiceFlags(); }
-
-    /// <summary>The flags are static and never cleared by the program, as a new process would start them.</summary>
-    static void ResetServiceFlags()
-    {
-        typeof(BackendManager).GetProperty("IsRunningMaintenance").SetValue(null, false);
-        typeof(BackendManager).GetProperty("IsUpdateAvailable").SetValue(null, false);
-    }
+    public MaintenanceTests() : base("maintenance-tests-") { }
 
     /// <summary>The "service" entry of the server's players file, as a player of the stand-in would set it.</summary>
     void SetService(bool active, string version)

@@ -64,6 +64,8 @@ public abstract class ProgramTestBase : IDisposable
         ClearClanNewsListeners();
         Engine.Reset();
         typeof(BackendManager).GetProperty("ProfileIsReady").SetValue(null, false);
+        typeof(BackendManager).GetProperty("IsRunningMaintenance").SetValue(null, false);
+        typeof(BackendManager).GetProperty("IsUpdateAvailable").SetValue(null, false);
         loadedScenes.Clear();
         Scenes.RegisterAll();
         SceneManager.sceneLoaded += (scene, mode) => loadedScenes.Add(scene.name);
