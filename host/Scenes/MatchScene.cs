@@ -171,6 +171,7 @@ public static class MatchScene
 		Add<PhotonView>("SeededRandomizer").gameObject.AddComponent<SeededRandomizer>();
 		Add<PlayerGlobalInputHandler>("PlayerInput");
 		Add<AnalyticsDataManager>("Analytics");
+		Add<AchievementDataMatchCollector>("AchievementDataMatchCollector");
 		Add<CardDragHandler>("CardDrag");
 		InputHandler input = Add<InputHandler>("Input", null, false);
 		input.UnitDropHandle = Object("UnitDropHandle");

@@ -54,7 +54,7 @@ public class FlowTests : IDisposable
         StartProgram();
         Assert.True(RunUntil(() => loadedScenes.Contains(Scenes.TutorialMatch)));
         ProfileData profile = GlobalAppData.instance.playerProfile;
-        profile.campaignMissionStats = new Dictionary<string, int> { { "tut_03", 3 } };
+        profile.campaignMissionStats = new Dictionary<string, int> { { "m_00_003", 3 } };
         profile.username = "Tester";
         bool? saved = null;
         GlobalAppData.instance.SaveProfileToServer(ok => saved = ok);

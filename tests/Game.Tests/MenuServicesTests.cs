@@ -101,7 +101,7 @@ public class MenuServicesTests : ProgramTestBase
         Restart();   // the second start reads the tracked data the first one stored
         Assert.Equal("1", TextAt("AchievementsButton/Badge/Count"));
         Click("FightScreen/AchievementsButton");
-        Assert.True(RunUntil(() => FindAll("AchievementPopup/Content/Achievement(Clone)").Count == 5));
+        Assert.True(RunUntil(() => FindAll("AchievementPopup/Content/Achievement(Clone)").Count == 9));
         GameObject collector = FindAll("Achievement(Clone)").First(a => a.transform.Find("Name").GetComponent<Text>().text == "Collector");
         Assert.Equal("7 / 5", collector.transform.Find("Progress/Status").GetComponent<Text>().text);
 
@@ -259,7 +259,7 @@ public class MenuServicesTests : ProgramTestBase
         StartProgram();
         Assert.True(RunUntil(() => loadedScenes.Contains(Scenes.TutorialMatch)));
         // The first mission won, the match is cleaned up and ReturnFromMatch sends the player to the tutorial menu.
-        GlobalAppData.instance.playerProfile.campaignMissionStats["tut_01"] = 3;
+        GlobalAppData.instance.playerProfile.campaignMissionStats["m_00_001"] = 3;
         GameManager.Instance.AfterMatchCleanup();
         GameManager.Instance.GoToTutorialMenu();
         Assert.True(RunUntil(() => Find("Phase1/Stage1/DialogueBox") != null));
@@ -279,7 +279,7 @@ public class MenuServicesTests : ProgramTestBase
         Assert.NotNull(Find("Info/Start/Highlight"));
         Click("MissionInfo/Info/Start");
         Assert.True(RunUntil(() => loadedScenes.Count(n => n == Scenes.TutorialMatch) == 2));
-        Assert.Equal("tut_02", GameManager.Instance.CurrentMatchConfig.MissionId);
+        Assert.Equal("m_00_002", GameManager.Instance.CurrentMatchConfig.MissionId);
     }
 
     [Fact]

@@ -121,7 +121,7 @@ public abstract class ProgramTestBase : IDisposable
     /// setup changes.</summary>
     protected void MakePlayer(string username, Action<ProfileData> setup = null)
     {
-        MakePlayer(new Dictionary<string, int> { { "tut_03", 3 } }, username, setup);
+        MakePlayer(new Dictionary<string, int> { { "m_00_003", 3 } }, username, setup);
     }
 
     /// <summary>A player made by a first start, then given on the server the campaign stats, the name and what

@@ -18,7 +18,7 @@ public class StartTests : ProgramTestBase
         Assert.True(RunUntil(() => loadedScenes.Count == 2));
 
         Assert.Equal(new[] { "SplashScene", Scenes.TutorialMatch }, loadedScenes);
-        Assert.Equal("tut_01", GameManager.Instance.CurrentMatchConfig.MissionId);
+        Assert.Equal("m_00_001", GameManager.Instance.CurrentMatchConfig.MissionId);
         ProfileData profile = GlobalAppData.instance.playerProfile;
         Assert.Equal(500, (int)profile.softCurrency);
         Assert.Equal(8, profile.hands[0].unitIDs.Count);
@@ -28,7 +28,7 @@ public class StartTests : ProgramTestBase
     [Fact]
     public void PlayerWhoFinishedTheTutorialReachesTheMenuWithTheHeaderFromTheServer()
     {
-        MakePlayer(new Dictionary<string, int> { { "tut_03", 3 } }, "Hero42");
+        MakePlayer(new Dictionary<string, int> { { "m_00_003", 3 } }, "Hero42");
 
         StartProgram();
         Assert.True(RunUntil(() => TextAt("Header/Profile/Name") == "Hero42"));
@@ -45,7 +45,7 @@ public class StartTests : ProgramTestBase
     [Fact]
     public void PlayerWithoutANameMustEnterAValidOneWhichIsSavedToTheServer()
     {
-        MakePlayer(new Dictionary<string, int> { { "tut_03", 3 } }, "");
+        MakePlayer(new Dictionary<string, int> { { "m_00_003", 3 } }, "");
         StartProgram();
         Assert.True(RunUntil(() => Find("EnterNamePopup") != null));
 

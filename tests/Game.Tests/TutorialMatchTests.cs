@@ -47,7 +47,7 @@ public class TutorialMatchTests
         UnityEngine.Object.DontDestroyOnLoad(game.gameObject);
         Engine.Frame();
 
-        game.CurrentMatchConfig = MatchConfig.GetMatchConfig("tut_01", MatchType.SinglePlayer);
+        game.CurrentMatchConfig = MatchConfig.GetMatchConfig("m_00_001", MatchType.SinglePlayer);
         game.StartSinglePlayerGame(0f, false);
         Assert.True(RunUntil(() => Level.Instance != null && Level.Instance.CurrentGameState == GameState.Running));
         Assert.Equal(Scenes.TutorialMatch, SceneManager.GetActiveScene().name);
