@@ -31,6 +31,11 @@ public class MatchTests
         appData.StartCoroutine(appData.PrepareGameData(ok => ready = ok));
         Engine.RunFrames(5);
         Assert.True(ready);
+        // The splash's achievement collector, into which the match merges what it counted (no profile loaded, so no backend call).
+        typeof(BackendManager).GetProperty("ProfileIsReady").SetValue(null, false);
+        AchievementDataCollectorHandler achievements = new GameObject("AchievementDataCollector").AddComponent<AchievementDataCollectorHandler>();
+        UnityEngine.Object.DontDestroyOnLoad(achievements.gameObject);
+        achievements.Setup();
         appData.playerProfile = new ProfileData
         {
             userID = "u1", username = "Tester", trophies = 0, arenaLevel = 1, xp = 0, currentHand = 0,
