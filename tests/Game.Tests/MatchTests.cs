@@ -19,13 +19,13 @@ public class MatchTests
     }
 
     /// <summary>The objects the splash scene leaves alive, the data tables loaded and a signed-in player.</summary>
-    static GameManager StartGame(string heroId = "cd_0_001")
+    internal static GameManager StartGame(string heroId = "cd_0_001")
     {
         GlobalAppData appData = new GameObject("GlobalAppData").AddComponent<GlobalAppData>();
-        Set(appData, "dataLoader", appData.gameObject.AddComponent<GameDataLoader>());
+        SceneBuilder.Set(appData, "dataLoader", appData.gameObject.AddComponent<GameDataLoader>());
         GameObject backend = new GameObject("Backend");
         backend.SetActive(false);
-        Set(appData, "onlineServices", backend.AddComponent<BackendManager>());
+        SceneBuilder.Set(appData, "onlineServices", backend.AddComponent<BackendManager>());
         UnityEngine.Object.DontDestroyOnLoad(appData.gameObject);
         bool? ready = null;
         appData.StartCoroutine(appData.PrepareGameData(ok => ready = ok));
@@ -50,15 +50,6 @@ public class MatchTests
         UnityEngine.Object.DontDestroyOnLoad(game.gameObject);
         Engine.Frame();
         return game;
-    }
-
-    static void Set(object target, string field, object value)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-            if (info != null) { info.SetValue(target, value); return; }
-        }
     }
 
     /// <summary>The campaign mission's match, loaded as GameManager loads it, run until it is under way.</summary>

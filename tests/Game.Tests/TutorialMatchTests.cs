@@ -23,35 +23,7 @@ public class TutorialMatchTests
     /// mission started as GameManager starts it and run until the match is under way.</summary>
     static Level StartFirstMission()
     {
-        GlobalAppData appData = new GameObject("GlobalAppData").AddComponent<GlobalAppData>();
-        SceneBuilder.Set(appData, "dataLoader", appData.gameObject.AddComponent<GameDataLoader>());
-        GameObject backend = new GameObject("Backend");
-        backend.SetActive(false);
-        SceneBuilder.Set(appData, "onlineServices", backend.AddComponent<BackendManager>());
-        UnityEngine.Object.DontDestroyOnLoad(appData.gameObject);
-        bool? ready = null;
-        appData.StartCoroutine(appData.PrepareGameData(ok => ready = ok));
-        Engine.RunFrames(5);
-        Assert.True(ready);
-        // The splash's achievement collector, into which the match merges what it counted (no profile loaded, so no backend call).
-        typeof(BackendManager).GetProperty("ProfileIsReady").SetValue(null, false);
-        AchievementDataCollectorHandler achievements = new GameObject("AchievementDataCollector").AddComponent<AchievementDataCollectorHandler>();
-        UnityEngine.Object.DontDestroyOnLoad(achievements.gameObject);
-        achievements.Setup();
-        appData.playerProfile = new ProfileData
-        {
-            userID = "u1", username = "Rookie", currentHand = 0,
-            hands = new List<HandData> { new HandData { generalID = "cd_0_001", unitIDs = new List<string> { "ud_1", "ud_2", "ud_3", "ud_4", "ud_5", "ud_6", "ud_7", "ud_8" } } },
-            cardCollection = new Dictionary<string, CardCollectionInfo>(),
-            campaignMissionStats = new Dictionary<string, int>(),
-        };
-        GameObject net = new GameObject("NetLauncher");
-        net.AddComponent<NetLauncher>();
-        UnityEngine.Object.DontDestroyOnLoad(net);
-        GameManager game = new GameObject("GameManager").AddComponent<GameManager>();
-        UnityEngine.Object.DontDestroyOnLoad(game.gameObject);
-        Engine.Frame();
-
+        GameManager game = MatchTests.StartGame();
         game.CurrentMatchConfig = MatchConfig.GetMatchConfig("m_00_001", MatchType.SinglePlayer);
         game.StartSinglePlayerGame(0f, false);
         Assert.True(RunUntil(() => Level.Instance != null && Level.Instance.CurrentGameState == GameState.Running));
