@@ -64,27 +64,22 @@ public class UnitInformation
     /// </summary>
     public float Damage
     {
-        get
-        {
-            WeaponConfig weapon = MainWeapon;
-            if (weapon == null || weapon.WeaponEffectDefinition.WeaponEffectType != WeaponEffectType.Damage)
-            {
-                return 0f;
-            }
-            return weapon.WeaponEffectDefinition.EffectValue;
-        }
+        get { WeaponEffectDefinition? effect = DamageEffect; return effect.HasValue ? effect.Value.EffectValue : 0f; }
     }
 
     public float TowerDamage
     {
+        get { WeaponEffectDefinition? effect = DamageEffect; return effect.HasValue ? effect.Value.BaseBuildingEffectValue : 0f; }
+    }
+
+    /// <summary>The main weapon's effect when it deals damage, else null.</summary>
+    private WeaponEffectDefinition? DamageEffect
+    {
         get
         {
             WeaponConfig weapon = MainWeapon;
-            if (weapon == null || weapon.WeaponEffectDefinition.WeaponEffectType != WeaponEffectType.Damage)
-            {
-                return 0f;
-            }
-            return weapon.WeaponEffectDefinition.BaseBuildingEffectValue;
+            return weapon == null || weapon.WeaponEffectDefinition.WeaponEffectType != WeaponEffectType.Damage
+                ? (WeaponEffectDefinition?)null : weapon.WeaponEffectDefinition;
         }
     }
 

@@ -77,10 +77,10 @@ public static partial class IntroScene
 		Set(news, "scrollRect", scroll);
 		Set(news, "scrollerContent", content);
 		Set(news, "loadingOverlay", Object("Loading", news.transform, false));
-		Set(news, "newsPrefab", ClanPrefab("Scene/ClanChatEntry", () => ClanNewsEntry<NewsEntryHandler>("ChatEntry")));
+		Set(news, "newsPrefab", ClanPrefab("Scene/ClanChatEntry", () => NewsEntry<NewsEntryHandler>("ChatEntry")));
 		Set(news, "giftPrefab", ClanPrefab("Scene/ClanGiftEntry", () =>
 		{
-			GiftItemNewsEntry gift = ClanNewsEntry<GiftItemNewsEntry>("GiftEntry");
+			GiftItemNewsEntry gift = NewsEntry<GiftItemNewsEntry>("GiftEntry");
 			Set(gift, "fillbar", Add<Image>("Fill", gift.transform));
 			Set(gift, "giftProgressTF", Text("Progress", gift.transform));
 			Set(gift, "giftButton", Button("Gift", gift.transform, gift.OnGiftButtonPress, "Gift"));
@@ -169,19 +169,10 @@ public static partial class IntroScene
 		return field;
 	}
 
-	static T ClanNewsEntry<T>(string name) where T : NewsEntryHandler
-	{
-		T entry = Object(name, null, true, true).AddComponent<T>();
-		Set(entry, "headerTF", Text("Header", entry.transform));
-		Set(entry, "bodyTF", Text("Body", entry.transform));
-		Set(entry, "timeTF", Text("Time", entry.transform));
-		return entry;
-	}
-
 	/// <summary>A friendly battle's news entry: one group of objects per battle status.</summary>
 	static FriendlyBattleRequestNewsEntry ClanBattleEntry()
 	{
-		FriendlyBattleRequestNewsEntry entry = ClanNewsEntry<FriendlyBattleRequestNewsEntry>("BattleEntry");
+		FriendlyBattleRequestNewsEntry entry = NewsEntry<FriendlyBattleRequestNewsEntry>("BattleEntry");
 		entry.VisibleGroupPerActivation = new List<FriendlyBattleRequestNewsEntry.FriendlyBattleStatusToObjectGroupMapping>();
 		entry.TxtsChallengerLabel = new List<Text>();
 		entry.TxtsChallengerNames = new List<Text>();

@@ -24,18 +24,8 @@ public static class MissionMapScene
 		List<CampaignMapTargetElement> targets = new List<CampaignMapTargetElement>();
 		for (int i = 0; i < TargetCount; i++)
 		{
-			CampaignMapTargetElement target = Add<CampaignMapTargetElement>("Target" + (i + 1), map.transform);
+			CampaignMapTargetElement target = Target("Target" + (i + 1), map.transform);
 			target.transform.position = new Vector3(i * 4f, i * 3f, 0f);
-			target.SpriteSelected = Add<SpriteRenderer>("Selected", target.transform);
-			target.ActivationMapping = new List<CampaignMapTargetElement.ActivationEffectMapping>();
-			foreach (CampaignMapTargetElement.ActivationState state in Enum.GetValues(typeof(CampaignMapTargetElement.ActivationState)))
-			{
-				target.ActivationMapping.Add(new CampaignMapTargetElement.ActivationEffectMapping
-				{
-					ActivationState = state,
-					Object = Text(state.ToString(), target.transform, state.ToString()).gameObject,
-				});
-			}
 			targets.Add(target);
 		}
 		Set(mapHandler, "missionTargets", targets);
@@ -68,5 +58,22 @@ public static class MissionMapScene
 		Set(manager, "menuScreenRoot", Object("MenuScreens", canvas, false));
 		Set(manager, "mapHandler", mapHandler);
 		Set(manager, "tutorialPhases", new TutorialPhaseHandler[0]);
+	}
+
+	/// <summary>A mission target on a campaign map: its selection sprite and one labelled object per activation state.</summary>
+	public static CampaignMapTargetElement Target(string name, Transform parent)
+	{
+		CampaignMapTargetElement target = Add<CampaignMapTargetElement>(name, parent);
+		target.SpriteSelected = Add<SpriteRenderer>("Selected", target.transform);
+		target.ActivationMapping = new List<CampaignMapTargetElement.ActivationEffectMapping>();
+		foreach (CampaignMapTargetElement.ActivationState state in Enum.GetValues(typeof(CampaignMapTargetElement.ActivationState)))
+		{
+			target.ActivationMapping.Add(new CampaignMapTargetElement.ActivationEffectMapping
+			{
+				ActivationState = state,
+				Object = Text(state.ToString(), target.transform, state.ToString()).gameObject,
+			});
+		}
+		return target;
 	}
 }

@@ -31,18 +31,7 @@ public static class TutorialScene
 		List<CampaignMapTargetElement> targets = new List<CampaignMapTargetElement>();
 		for (int i = 0; i < 3; i++)
 		{
-			CampaignMapTargetElement target = Add<CampaignMapTargetElement>("Target" + (i + 1), map.transform);
-			target.SpriteSelected = Add<SpriteRenderer>("Selected", target.transform);
-			target.ActivationMapping = new List<CampaignMapTargetElement.ActivationEffectMapping>();
-			foreach (CampaignMapTargetElement.ActivationState state in System.Enum.GetValues(typeof(CampaignMapTargetElement.ActivationState)))
-			{
-				target.ActivationMapping.Add(new CampaignMapTargetElement.ActivationEffectMapping
-				{
-					ActivationState = state,
-					Object = Text(state.ToString(), target.transform, state.ToString()).gameObject,
-				});
-			}
-			targets.Add(target);
+			targets.Add(MissionMapScene.Target("Target" + (i + 1), map.transform));
 		}
 		Set(mapHandler, "missionTargets", targets);
 		Tutorial_MissionTargetInfoElement info = Add<Tutorial_MissionTargetInfoElement>("MissionInfo", map.transform);
