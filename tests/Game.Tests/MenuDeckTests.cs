@@ -14,8 +14,6 @@ public class MenuDeckTests : ProgramTestBase
     public MenuDeckTests() : base("deck-tests-") { }
 
     /// <summary>Once the splash is done (the new player is sent to the first tutorial mission), no other save is running.</summary>
-    protected override bool FirstStartDone() { return SceneManager.GetActiveScene().name == Scenes.TutorialMatch; }
-
     /// <summary>A new player of this device, given on the server a name, the finished tutorial and what setup
     /// changes, starts again and reaches the menu.</summary>
     ProfileData StartAtTheMenu(Action<ProfileData> setup = null, string name = "Tester")

@@ -114,9 +114,11 @@ public abstract class ProgramTestBase : IDisposable
     }
 
     /// <summary>When the first start of MakePlayer has gone far enough to change and save the profile.</summary>
-    protected virtual bool FirstStartDone()
+    /// <summary>A new device's first start is over once it reaches the first tutorial mission: by then the splash's
+    /// own saves have answered, so a save made after it is not lost behind them.</summary>
+    static bool FirstStartDone()
     {
-        return GlobalAppData.instance != null && GlobalAppData.instance.playerProfile != null;
+        return SceneManager.GetActiveScene().name == Scenes.TutorialMatch;
     }
 
     /// <summary>A player made by a first start, then given on the server the finished tutorial, the name and what
