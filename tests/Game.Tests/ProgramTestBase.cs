@@ -113,7 +113,6 @@ public abstract class ProgramTestBase : IDisposable
         InputSimulator.Click(target);
     }
 
-    /// <summary>When the first start of MakePlayer has gone far enough to change and save the profile.</summary>
     /// <summary>A new device's first start is over once it reaches the first tutorial mission: by then the splash's
     /// own saves have answered, so a save made after it is not lost behind them.</summary>
     static bool FirstStartDone()

@@ -118,7 +118,7 @@ namespace UnityEngine.Networking
             lock (pending)
             {
                 ready = pending.FindAll(op => op.webRequest.task.IsCompleted).ToArray();
-                pending.RemoveAll(op => op.webRequest.task.IsCompleted);
+                foreach (var op in ready) pending.Remove(op);
             }
             foreach (var op in ready)
             {
