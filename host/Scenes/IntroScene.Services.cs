@@ -24,12 +24,7 @@ public static partial class IntroScene
 
 		// The fight screen's conditional tutorial line (ConditionalTutorialData from the server), and the box
 		// slot's highlight while the ct_002 tutorial asks to unlock a box.
-		TalkingHeadUIPopupHandler talkingHead = Add<TalkingHeadUIPopupHandler>("TutorialTalkingHead", canvas, false);
-		TutorialDialogueBoxHandler dialogueBox = Add<TutorialDialogueBoxHandler>("DialogueBox", talkingHead.transform);
-		Set(dialogueBox, "messageTF", Text("Message", dialogueBox.transform));
-		Set(talkingHead, "dialogueBox", dialogueBox);
-		Set(talkingHead, "closeVolume", Button("Continue", talkingHead.transform, () => talkingHead.ClosePopup()).gameObject);
-		Set(fight, "talkingHeadPopup", talkingHead);
+		Set(fight, "talkingHeadPopup", TalkingHead("TutorialTalkingHead", canvas));
 		Set(ui, "conditionalTutorialAnims", new System.Collections.Generic.List<ConditionalTutorialAnimHandler>
 		{
 			new ConditionalTutorialAnimHandler { id = "ct_002", anim = Object("TutorialHighlight", fight.transform.Find("LootBoxes/Slot1"), false) },

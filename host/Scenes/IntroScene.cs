@@ -147,12 +147,7 @@ public static partial class IntroScene
 		Set(namePopup, "nameConfirmButton", Button("Confirm", namePopup.transform, namePopup.SetPlayerName, "OK"));
 		Set(ui, "usernameEntryPopup", namePopup);
 
-		TalkingHeadUIPopupHandler talkingHead = Add<TalkingHeadUIPopupHandler>("TalkingHead", canvas, false);
-		TutorialDialogueBoxHandler dialogueBox = Add<TutorialDialogueBoxHandler>("DialogueBox", talkingHead.transform);
-		Set(dialogueBox, "messageTF", Text("Message", dialogueBox.transform));
-		Set(talkingHead, "dialogueBox", dialogueBox);
-		Set(talkingHead, "closeVolume", Button("Continue", talkingHead.transform, () => talkingHead.ClosePopup()).gameObject);
-		Set(ui, "endOfNUFTalkingHead", talkingHead);
+		Set(ui, "endOfNUFTalkingHead", TalkingHead("TalkingHead", canvas));
 
 		RaycastBlockerHandler blocker = Add<RaycastBlockerHandler>("RaycastBlocker", canvas, false);
 		blocker.LoadingSpinner = Object("Spinner", blocker.transform);
@@ -170,6 +165,17 @@ public static partial class IntroScene
 		Wire(ui, 2);
 		Wire(header, 1);
 		foreach (ScreenHandlerBase screen in screens) Wire(screen, 4);
+	}
+
+	/// <summary>A hidden talking-head popup: its dialogue box with the message and the button that closes it.</summary>
+	static TalkingHeadUIPopupHandler TalkingHead(string name, RectTransform canvas)
+	{
+		TalkingHeadUIPopupHandler talkingHead = Add<TalkingHeadUIPopupHandler>(name, canvas, false);
+		TutorialDialogueBoxHandler dialogueBox = Add<TutorialDialogueBoxHandler>("DialogueBox", talkingHead.transform);
+		Set(dialogueBox, "messageTF", Text("Message", dialogueBox.transform));
+		Set(talkingHead, "dialogueBox", dialogueBox);
+		Set(talkingHead, "closeVolume", Button("Continue", talkingHead.transform, () => talkingHead.ClosePopup()).gameObject);
+		return talkingHead;
 	}
 
 	static partial void StoreAndBoxes(UIManager ui, RectTransform canvas, StoreScreenHandler store, FightScreenHandler fight);
