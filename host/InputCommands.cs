@@ -1,5 +1,6 @@
 // The host's typed lines for the touch screen and the UI: `click PATH`, `type PATH TEXT`,
-// `drag X Y X Y` (screen pixels, origin bottom-left), and the texts and buttons that `show` prints.
+// `drag X Y X Y` (screen pixels, origin bottom-left), and what `show` prints: the texts and buttons, and the world
+// objects a player would see.
 // PATH is a hierarchy path (Canvas/Menu/PlayButton) or its end (PlayButton), of an active object.
 using System;
 using System.Collections.Generic;
@@ -20,6 +21,7 @@ public static class InputCommands
 		Commands.Register("type", Type);
 		Commands.Register("drag", Drag);
 		Commands.ShowProviders.Add(ShowUi);
+		Commands.ShowProviders.Add(ShowWorld);
 	}
 
 	static void Click(string[] args)
@@ -58,6 +60,20 @@ public static class InputCommands
 			var button = t.GetComponent<Button>();
 			if (button != null && button.isActiveAndEnabled)
 				yield return "button " + PathOf(t) + (button.IsInteractable() ? " [interactable]" : " [not interactable]");
+		}
+	}
+
+	/// <summary>The world objects a player would see (those with an enabled renderer): path, position, and the health
+	/// of the entity they belong to.</summary>
+	static IEnumerable<string> ShowWorld()
+	{
+		foreach (var t in ActiveTransforms())
+		{
+			var renderer = t.GetComponent<Renderer>();
+			if (renderer == null || !renderer.enabled) continue;
+			var entity = t.GetComponentInParent<Entity>();
+			yield return "object " + PathOf(t) + " at " + string.Format(CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00})", t.position.x, t.position.y)
+				+ (entity != null && entity.Model != null ? string.Format(CultureInfo.InvariantCulture, " health {0:0.#}", entity.Model.CurrentHealth.AsFloat()) : "");
 		}
 	}
 

@@ -4,6 +4,9 @@
 // as they come; `frames N` runs N frames at that pace too. It prints each scene's name as the scene loads.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -12,12 +15,8 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
-		Engine.Reset();
-		Scenes.RegisterAll();
-		SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("scene: " + scene.name);
 		Commands.Register("frames", a => { for (int i = a.Length > 0 ? int.Parse(a[0]) : 1; i > 0; i--) Frame(); });
-		if (Engine.SceneNames.Count > 0)
-			SceneManager.LoadScene(0);
+		Start(null);
 
 		var lines = new BlockingCollection<string>();
 		new Thread(() =>
@@ -46,6 +45,38 @@ public static class Program
 		}
 		Engine.Quit();
 		return 0;
+	}
+
+	/// <summary>Starts the program as a new process does: FreshStart, the scenes registered, each scene's name printed as
+	/// it loads, and the scene (null: the first of the build) loaded.</summary>
+	public static void Start(string scene)
+	{
+		FreshStart();
+		Scenes.RegisterAll();
+		SceneManager.sceneLoaded += (loaded, mode) => Console.WriteLine("scene: " + loaded.name);
+		if (scene != null) SceneManager.LoadScene(scene);
+		else if (Engine.SceneNames.Count > 0) SceneManager.LoadScene(0);
+	}
+
+	/// <summary>The engine anew (Engine.Reset) and the game's static state as a new process has it: no singleton
+	/// or other engine object held statically, no profile loaded, no maintenance or update flagged, single player,
+	/// no store purchase running, no listener of the clan news poll (Engine.Reset destroys the objects without
+	/// letting them unregister).</summary>
+	public static void FreshStart()
+	{
+		Engine.Reset();
+		const BindingFlags statics = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly;
+		foreach (Type type in typeof(GlobalAppData).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+			foreach (FieldInfo field in type.GetFields(statics))
+				if (!field.IsInitOnly && !field.IsLiteral && typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType))
+					field.SetValue(null, null);
+		((List<Action<NewsItem>>)typeof(BackendAPIWrapper).GetField("clanNewsListeners", statics).GetValue(null)).Clear();
+		foreach (string flag in new[] { "ProfileIsReady", "IsRunningMaintenance", "IsUpdateAvailable" })
+			typeof(BackendManager).GetProperty(flag).SetValue(null, false);
+		typeof(StoreScreenHandler).GetField("isRunningIAP", statics).SetValue(null, false);
+		typeof(IAPHelper).GetField("instance", statics).SetValue(null, null);
+		GameManager.IsSinglePlayer = true;
+		ChallengeManager.ChallengeEnded = false;
 	}
 
 	/// <summary>One frame, then the rest of its FrameStep in real time.</summary>

@@ -97,6 +97,7 @@ public static class EntityPrefabs
 		unitData data = GlobalAppData.instance.unitsDictionary.ContainsKey(id) ? GlobalAppData.instance.unitsDictionary[id] : null;
 		Entity entity = Core(id, out EntityModel model, out EntityController controller, out EntityView view);
 		GameObject root = entity.gameObject;
+		model.Body.AddComponent<SpriteRenderer>();
 		bool building = kind == Kind.Building;
 		root.layer = LayerMask.NameToLayer(building ? "Building" : data != null && data.unitType == "Air" ? "Air" : "Ground");
 

@@ -84,6 +84,7 @@ public static class ToolsScenes
 	public static void BuildDroneSwarm()
 	{
 		GameObject ship = Object("EnemyShip");
+		ship.AddComponent<SpriteRenderer>();
 		ship.transform.position = new Vector3(0f, 8f, 0f);
 		Transform swarmRoot = Object("Swarm", ship.transform).transform;
 		Transform[] points = new Transform[4];
@@ -92,8 +93,8 @@ public static class ToolsScenes
 			points[i] = Object("AttackPoint" + (i + 1), swarmRoot).transform;
 			points[i].localPosition = Quaternion.Euler(0f, 0f, 90f * i) * new Vector3(2f, 0f, 0f);
 		}
-		Engine.RegisterPrefab("Scene/DroneSwarm/Drone", () => Add<welvavel_swarm_drone_behaviour>("Drone").gameObject);
-		Engine.RegisterPrefab("Scene/DroneSwarm/Explosion", () => Object("Explosion"));
+		Engine.RegisterPrefab("Scene/DroneSwarm/Drone", () => Add<SpriteRenderer>("Drone").gameObject.AddComponent<welvavel_swarm_drone_behaviour>().gameObject);
+		Engine.RegisterPrefab("Scene/DroneSwarm/Explosion", () => Add<SpriteRenderer>("Explosion").gameObject);
 		GameObject drone = Resources.Load<GameObject>("Scene/DroneSwarm/Drone");
 		drone.GetComponent<welvavel_swarm_drone_behaviour>().speed = 4f;
 
@@ -112,8 +113,18 @@ public static class ToolsScenes
 		scale.theSlider.minValue = 0.5f;
 		scale.theSlider.maxValue = 1.5f;
 		scale.theSlider.value = 1f;
-		Button("DestroyEnemy", canvas, swarm.DestroyEnemy, "Destroy enemy");
-		Button("DestroyRandomDrone", canvas, swarm.DestroyRandomDrone, "Destroy drone");
+		// The slider across the lower screen, the two buttons side by side above the ship.
+		Place(scale.theSlider, 0f, -700f, 800f, 80f);
+		Place(Button("DestroyEnemy", canvas, swarm.DestroyEnemy, "Destroy enemy"), -250f, 750f, 400f, 120f);
+		Place(Button("DestroyRandomDrone", canvas, swarm.DestroyRandomDrone, "Destroy drone"), 250f, 750f, 400f, 120f);
+	}
+
+	/// <summary>Sizes a UI element and places its centre at (x, y) from the canvas centre.</summary>
+	static void Place(Component element, float x, float y, float width, float height)
+	{
+		RectTransform rect = (RectTransform)element.transform;
+		rect.sizeDelta = new Vector2(width, height);
+		rect.anchoredPosition = new Vector2(x, y);
 	}
 
 	/// <summary>The physics and synced-transform bench: a unit that the graviton pushes, and a synced mover.</summary>
@@ -174,15 +185,12 @@ public static class ToolsScenes
 	}
 
 	/// <summary>The device's back button (Escape) as the typed line `back`, pressed for one frame; and `open SCENE`, the
-	/// editor's opening of a scene to play it (the tool scenes): the engine anew, with that scene loaded first.</summary>
+	/// editor's opening of a scene to play it (the tool scenes): the program started anew, with that scene loaded first.</summary>
 	public static void RegisterCommands()
 	{
 		Commands.Register("open", args =>
 		{
-			Engine.Reset();
-			Scenes.RegisterAll();
-			SceneManager.sceneLoaded += (scene, mode) => System.Console.WriteLine("scene: " + scene.name);
-			SceneManager.LoadScene(string.Join(" ", args));
+			Program.Start(string.Join(" ", args));
 			Engine.Frame();
 		});
 		Commands.Register("back", args =>

@@ -1,12 +1,11 @@
 // The fixture of the tests that start the program: a temporary device folder, the game's server stand-in started
 // in-process on a free loopback port (with the tables of data/ unless the test starts its own), the frame loop in
 // real time, and the built objects found and clicked by their path. What the program keeps static between runs is
-// reset as a new process would have it.
+// reset as a new process would have it (Program.FreshStart).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using AlmeliaServer;
 using UnityEngine;
@@ -24,10 +23,9 @@ public abstract class ProgramTestBase : IDisposable
     protected ProgramTestBase(string tempPrefix, bool startServer = true)
     {
         root = Path.Combine(Path.GetTempPath(), tempPrefix + Guid.NewGuid().ToString("N"));
-        Engine.Reset();
+        Program.FreshStart();
         Engine.DataRoot = null;
         Engine.PersistentDataPath = Path.Combine(root, "device");
-        ChallengeManager.ChallengeEnded = false;
         if (startServer) StartServer(GameTables.FindDataFolder());
     }
 
@@ -40,32 +38,18 @@ public abstract class ProgramTestBase : IDisposable
 
     public void Dispose()
     {
-        ClearClanNewsListeners();
         server?.Stop();
         // The store (its products from these tables' bundles and a purchase in progress) starts anew in the next test.
-        typeof(IAPHelper).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        typeof(StoreScreenHandler).GetField("isRunningIAP", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        AudioListener.pause = false;
+        Program.FreshStart();
         Engine.DataRoot = null;
         try { Directory.Delete(root, true); } catch (IOException) { }
-    }
-
-    /// <summary>Engine.Reset destroys GlobalAppData before the clan news display, which then cannot unregister
-    /// its listener from the news poll (static, as the program's run is).</summary>
-    static void ClearClanNewsListeners()
-    {
-        ((List<Action<NewsItem>>)typeof(BackendAPIWrapper).GetField("clanNewsListeners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
     }
 
     /// <summary>Starts the program as Program does in a new process (no profile loaded yet): the scenes registered,
     /// the first one (the splash) loaded.</summary>
     protected void StartProgram()
     {
-        ClearClanNewsListeners();
-        Engine.Reset();
-        typeof(BackendManager).GetProperty("ProfileIsReady").SetValue(null, false);
-        typeof(BackendManager).GetProperty("IsRunningMaintenance").SetValue(null, false);
-        typeof(BackendManager).GetProperty("IsUpdateAvailable").SetValue(null, false);
+        Program.FreshStart();
         loadedScenes.Clear();
         Scenes.RegisterAll();
         SceneManager.sceneLoaded += (scene, mode) => loadedScenes.Add(scene.name);
