@@ -1,9 +1,12 @@
 // The tool scenes: the game's own test and editor tools, each in a scene of its own (the code names none, so the
-// names are ours): DataTableUpdater (GameSparksDataUpdater), SheetImport (useData), EntityIntegrationTest,
+// names are ours): DataTableUpdater (GameSparksDataUpdater), SheetImport (useData and the sheet plug-in's part), EntityIntegrationTest,
 // DroneSwarm (welvavel_swarm_manager with its slider) and MechanicsTest (GravitonTest, TransformMoveTest).
 // The debug menu is a part of IntroScene (DebugMenu below), the cluster finder a part of a match scene (ClusterTest);
 // the debug menu's back-button gesture is the typed line `back`; `open SCENE` opens a tool scene as the editor would.
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using LitJson;
 using TrueSync;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -25,10 +28,12 @@ public static class ToolsScenes
 		Button("UpdateAll", canvas, updater.UpdateAll, "Update all");
 	}
 
-	/// <summary>The sheet import's receiver, to which the sheet plug-in hands the rows it reads.</summary>
+	/// <summary>The sheet import's receiver, and the sheet plug-in's part, which hands it the rows of a sheet.</summary>
 	public static void BuildSheetImport()
 	{
-		Add<useData>("SheetData");
+		SheetPlugIn plugIn = Add<SheetPlugIn>("SheetPlugIn");
+		plugIn.Receiver = Add<useData>("SheetData");
+		plugIn.Sheet = "unitData";
 	}
 
 	/// <summary>The entity test bench: the app data, the seed, the tester with its move target, and its UI.</summary>
@@ -216,5 +221,19 @@ public static class ToolsScenes
 		field.textComponent = Text("Text", field.transform);
 		field.text = "0";
 		return field;
+	}
+}
+
+/// <summary>The part of a sheet plug-in (not here) that the sheet import needs: once started, it hands the receiver the
+/// rows of its sheet, a table of data/DataTable, as JsonData.</summary>
+public class SheetPlugIn : MonoBehaviour
+{
+	public useData Receiver;
+	public string Sheet;
+
+	void Start()
+	{
+		JsonData rows = JsonMapper.ToObject(File.ReadAllText(Path.Combine(Engine.DataRoot, "DataTable", Sheet + ".json")));
+		Receiver.StoreDataAsStringData(Enumerable.Range(0, rows.Count).Select(i => rows[i]).ToArray(), Sheet);
 	}
 }
