@@ -150,6 +150,7 @@ public class EntityIntegrationTest : MonoBehaviour {
 					EffectValue = 100,
 					AreaEffectRadius = 0
 				},
+				PlayerSideFilter = new System.Collections.Generic.List<PlayerSlot>(){PlayerSlot.Player1, PlayerSlot.Player2},
 				AttackTargetTypes = UnitType.Building | UnitType.Ground
 			};
 			ec = new EntityConfig(){
@@ -179,6 +180,7 @@ public class EntityIntegrationTest : MonoBehaviour {
 					EffectValue = 5,
 					AreaEffectRadius = 0
 				},
+				PlayerSideFilter = new System.Collections.Generic.List<PlayerSlot>(){PlayerSlot.Player1, PlayerSlot.Player2},
 				AttackTargetTypes = UnitType.Ground
 			};
 			ec = new EntityConfig(){

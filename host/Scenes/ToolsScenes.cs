@@ -36,17 +36,39 @@ public static class ToolsScenes
 		plugIn.Sheet = "unitData";
 	}
 
-	/// <summary>The entity test bench: the app data, the seed, the tester with its move target, and its UI.</summary>
+	/// <summary>The entity test bench: the app data with the game manager (its match config that of a single-player Siege
+	/// match, as the debug menu gives a scene it loads), the seed, the tester with its move target, the waypoints the
+	/// units walk (no Level: the units take the waypoint graph's initial waypoints), and its UI.</summary>
 	public static void BuildEntityIntegrationTest()
 	{
 		GlobalAppData appData = Add<GlobalAppData>("GlobalAppData");
 		Set(appData, "dataLoader", appData.gameObject.AddComponent<GameDataLoader>());
 		// Switched on by GlobalAppData once the tables are ready.
 		Set(appData, "onlineServices", Add<BackendManager>("BackendManager", null, false));
+		Add<GameManager>("GameManager", appData.transform).CurrentMatchConfig = MatchConfig.GetMatchConfig(EntityIntegrationTest, GameMode.Siege, MatchType.SinglePlayer);
+		Add<NetLauncher>("NetLauncher");
 		Add<SeededRandomizer>("SeededRandomizer");
 		EntityIntegrationTest tester = Add<EntityIntegrationTest>("EntityIntegrationTest");
 		tester.MoveTarget = Object("MoveTarget");
 		tester.MoveTarget.transform.position = new Vector3(0f, 10f, 0f);
+
+		// A path up the middle: units start at the initial waypoint nearest to them and walk to the one at the target.
+		WaypointHandler waypoints = Add<WaypointHandler>("Waypoints");
+		waypoints.Waypoints = new List<Waypoint>();
+		foreach (float y in new[] { -6f, 2f, 10f })
+		{
+			Waypoint waypoint = Add<Waypoint>("Waypoint" + y, waypoints.transform);
+			waypoint.transform.position = new Vector3(0f, y, 0f);
+			waypoint.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
+			waypoint.GetComponent<CircleCollider2D>().radius = 0.2f;
+			waypoints.Waypoints.Add(waypoint);
+		}
+		waypoints.InitialWaypoints = new List<Waypoint> { waypoints.Waypoints[0] };
+		waypoints.Relations = new List<WaypointRelation>
+		{
+			new WaypointRelation(waypoints.Waypoints[0], waypoints.Waypoints[1], 0f),
+			new WaypointRelation(waypoints.Waypoints[1], waypoints.Waypoints[2], 0f),
+		};
 
 		RectTransform canvas = Canvas("TestCanvas");
 		EntityIntegrationTestUI ui = canvas.gameObject.AddComponent<EntityIntegrationTestUI>();
@@ -67,12 +89,55 @@ public static class ToolsScenes
 	/// <summary>The test prefabs that EntityIntegrationTest has configs for.</summary>
 	static readonly string[] TestUnits = { "TestTank", "TestBase", "TestFlying", "TestConquerPlatform" };
 
-	/// <summary>A bare entity: model, controller and view on one body, with no behaviours or art.</summary>
+	/// <summary>A test unit: a bare entity with the behaviours the bench switches: FollowPath and GoToWaypoint (the view's Moving) for what moves, BehaviourTree, Aggroable, and Attacking
+	/// with a weapon (the view's WeaponView) for the units whose config has one (TestTank, TestBase).</summary>
 	static GameObject TestUnit(string id)
 	{
+		bool moves = id == "TestTank" || id == "TestFlying", armed = id == "TestTank" || id == "TestBase";
+		Entity entity = BareEntity(id, moves ? RigidbodyType2D.Dynamic : RigidbodyType2D.Kinematic);
+		GameObject go = entity.gameObject;
+		go.layer = LayerMask.NameToLayer(id == "TestFlying" ? "Air" : moves ? "Ground" : "Building");
+		go.AddComponent<EntityControlBehaviour_DeployTime>();
+		go.AddComponent<EntityControlBehaviour_BehaviourTree>().BehaviourTreeId = moves ? "DummyUnit" : "DummyBuilding";
+		go.AddComponent<EntityControlBehaviour_Aggroable>().AggroRangeCollider = RangeSensor("Aggro", go.transform);
+		if (moves)
+		{
+			EntityControlBehaviour_FollowPath path = go.AddComponent<EntityControlBehaviour_FollowPath>();
+			path.unitCollider = go.GetComponent<CircleCollider2D>();
+			path.waypointPrefab = Resources.Load<GameObject>(EntityPrefabs.TemporaryWaypoint);
+			go.AddComponent<EntityControlBehaviour_GoToWaypoint>();
+			go.AddComponent<EntityViewBehaviour_Moving>();
+		}
+		if (armed)
+		{
+			AttackHandler weapon = RangeSensor("Weapon", go.transform).gameObject.AddComponent<AttackHandler>();
+			weapon.RangeCollider = weapon.GetComponent<CircleCollider2D>();
+			weapon.WeaponType = WeaponType.Primary;
+			weapon.AttackPrefabs = new[] { Resources.Load<GameObject>(EntityPrefabs.Bullet) };
+			weapon.AttackSpawnPositions = new[] { weapon.transform };
+			weapon.EnemiesInRange = new List<Entity>();
+			weapon.EntitiesInRange = new List<Entity>();
+			entity.Model.AttackHandlers = new List<AttackHandler> { weapon };
+			EntityControlBehaviour_Attacking attacking = go.AddComponent<EntityControlBehaviour_Attacking>();
+			attacking.ActivationTypePerGameMode = new List<GameModeToActivationTypeMapping>();
+			foreach (GameMode mode in System.Enum.GetValues(typeof(GameMode)))
+				attacking.ActivationTypePerGameMode.Add(new GameModeToActivationTypeMapping { GameMode = mode, ActivationType = AttackActivationType.Always });
+			EntityViewBehaviour_WeaponView view = go.AddComponent<EntityViewBehaviour_WeaponView>();
+			view.MyAttackHandler = weapon;
+			view.WeaponAttackEffects = new List<GameObject>();
+			view.WeaponAttackEffectLocations = new List<Transform>();
+		}
+		return go;
+	}
+
+	/// <summary>A bare entity: model, controller and view on one body (a sprite, no art), with no behaviours.</summary>
+	static Entity BareEntity(string id, RigidbodyType2D bodyType)
+	{
 		GameObject go = Object(id);
-		go.AddComponent<Rigidbody2D>();
+		go.AddComponent<SpriteRenderer>();
+		go.AddComponent<Rigidbody2D>().bodyType = bodyType;
 		go.AddComponent<CircleCollider2D>().radius = 0.5f;
+		go.AddComponent<Triggerable2DColliderRelay>().EntitiesInCollider = new List<Entity>();
 		Entity entity = go.AddComponent<Entity>();
 		entity.Model = go.AddComponent<EntityModel>();
 		entity.Controller = go.AddComponent<EntityController>();
@@ -82,7 +147,18 @@ public static class ToolsScenes
 		entity.Model.GenericData = new SerializableDataCollection { SerializedDataFields = new List<SerializableDataCollection.SerializableDataFieldEntry>() };
 		Wire(entity.Model, 0);
 		Wire(entity.View, 0);
-		return go;
+		return entity;
+	}
+
+	/// <summary>A range (aggro, weapon): a trigger circle on a kinematic body of its own, with its relay.</summary>
+	static CircleCollider2D RangeSensor(string name, Transform parent)
+	{
+		Rigidbody2D body = Add<Rigidbody2D>(name, parent);
+		body.bodyType = RigidbodyType2D.Kinematic;
+		CircleCollider2D range = body.gameObject.AddComponent<CircleCollider2D>();
+		range.isTrigger = true;
+		body.gameObject.AddComponent<Triggerable2DColliderRelay>().EntitiesInCollider = new List<Entity>();
+		return range;
 	}
 
 	/// <summary>The drone swarm: its attack points around the enemy ship, the drone and explosion prefabs, the scale slider.</summary>
@@ -136,10 +212,11 @@ public static class ToolsScenes
 	public static void BuildMechanicsTest()
 	{
 		GravitonTest graviton = Add<GravitonTest>("GravitonTest");
-		graviton.TargetEntity = TestUnit("Target").GetComponent<Entity>();
+		graviton.TargetEntity = BareEntity("Target", RigidbodyType2D.Dynamic);
 		graviton.Direction = new Vector2(500f, 0f);
 
 		TransformMoveTest mover = Add<TransformMoveTest>("TransformMoveTest");
+		mover.gameObject.AddComponent<SpriteRenderer>();
 		mover.Direction = new TSVector2(1, 0);
 		mover.rotation = 45;
 		mover.gameObject.AddComponent<TSCircleCollider2D>().radius = FP.One / 2;
