@@ -70,6 +70,41 @@ public class ToolsTests : ProgramTestBase
     }
 
     [Fact]
+    public void SheetImportSceneHandsTheSheetsRowsToUseData()
+    {
+        var logged = new List<string>();
+        Application.logMessageReceived += (text, stack, type) => logged.Add(text);
+
+        Load(ToolsScenes.SheetImport);
+
+        JsonData sheet = JsonMapper.ToObject(File.ReadAllText(Path.Combine(Engine.DataRoot, "DataTable", "unitData.json")));
+        var rows = logged.Where(line => line.StartsWith("COMPLETED RAW DATA : ")).ToList();
+        Assert.Equal(sheet.Count, rows.Count);
+        Assert.StartsWith("COMPLETED RAW DATA : " + sheet[0]["uniqueID"] + ":True:", rows[0]);
+    }
+
+    [Fact]
+    public void BenchUnitStopsWhenItsPathIsSwitchedOffAndWalksOnWhenSwitchedOn()
+    {
+        Load(ToolsScenes.EntityIntegrationTest);
+        Assert.True(Commands.Run("type PosY -3"));
+        Click("Spawn");
+        Entity tank = EntityIntegrationTest.Instance.TestedEntity;
+        // Deployed after 2 s, it walks to the path's first waypoint.
+        Engine.RunFrames(75);
+        Assert.True(tank.transform.position.y < -3.1f);
+
+        Click("Deactivate");
+        Vector3 stopped = tank.transform.position;
+        Engine.RunFrames(30);
+        Assert.Equal(stopped, tank.transform.position);
+
+        Click("Activate");
+        Engine.RunFrames(30);
+        Assert.True(tank.transform.position.y < stopped.y);
+    }
+
+    [Fact]
     public void EntityTestBenchSpawnsTheChosenTestUnitForTheChosenPlayerAndDestroysIt()
     {
         Load(ToolsScenes.EntityIntegrationTest);
