@@ -42,7 +42,7 @@ public class EntityControlBehaviour_Attacking : EntityBehaviourBase<EntityContro
         }
 
         HandlersAllowedToAttack = false;
-        PlayerBelongingTo = Level.Instance != null ? Level.Instance.GetPlayerForSlot(Model.PlayerSlotBelongingTo) : null;
+        PlayerBelongingTo = Level.Instance.GetPlayerForSlot(Model.PlayerSlotBelongingTo);
 
         foreach(AttackHandler handler in Model.AttackHandlers) {
             WeaponConfig attackConfig = GetConfigForAttack(handler.WeaponType);

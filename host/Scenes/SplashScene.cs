@@ -11,18 +11,7 @@ public static class SplashScene
 
 	public static void Build()
 	{
-		GlobalAppData appData = Add<GlobalAppData>("GlobalAppData");
-		Set(appData, "dataLoader", appData.gameObject.AddComponent<GameDataLoader>());
-		Set(appData, "clanBadges", new System.Collections.Generic.List<Sprite> { new Sprite(), new Sprite(), new Sprite(), new Sprite() });
-		// Switched on by GlobalAppData once the tables are ready.
-		Set(appData, "onlineServices", Add<BackendManager>("BackendManager", null, false));
-		Add<GameManager>("GameManager", appData.transform);
-		Add<NetLauncher>("NetLauncher").WaitTimeBeforeCancellingAcceptedFriendlyBattle = 30;
-		SoundManager sound = Add<SoundManager>("SoundManager");
-		Set(sound, "MenuBackgroundMusic", sound.gameObject.AddComponent<AudioSource>());
-		Add<LuckyBoxProvider>("LuckyBoxProvider");
-		Add<AchievementDataCollectorHandler>("AchievementDataCollector");
-		Add<PlayerDataCollectorHandler>("PlayerDataCollector");
+		BuildLasting();
 
 		RectTransform canvas = Canvas("SplashCanvas");
 		SplashScreenHandler splash = canvas.gameObject.AddComponent<SplashScreenHandler>();
@@ -35,5 +24,24 @@ public static class SplashScene
 		Set(popup, "confirmBtn", Button("OK", popup.transform, popup.OnOK, "OK"));
 		Set(popup, "cancelBtn", Button("Cancel", popup.transform, null, "Cancel"));
 		Set(splash, "popupWindow", popup);
+	}
+
+	/// <summary>The objects that stay across scenes: GlobalAppData, whose GameDataLoader loads the data tables, with its
+	/// BackendManager and GameManager (returned), and the others that the later scenes read.</summary>
+	public static GameManager BuildLasting()
+	{
+		GlobalAppData appData = Add<GlobalAppData>("GlobalAppData");
+		Set(appData, "dataLoader", appData.gameObject.AddComponent<GameDataLoader>());
+		Set(appData, "clanBadges", new System.Collections.Generic.List<Sprite> { new Sprite(), new Sprite(), new Sprite(), new Sprite() });
+		// Switched on by GlobalAppData once the tables are ready.
+		Set(appData, "onlineServices", Add<BackendManager>("BackendManager", null, false));
+		GameManager gameManager = Add<GameManager>("GameManager", appData.transform);
+		Add<NetLauncher>("NetLauncher").WaitTimeBeforeCancellingAcceptedFriendlyBattle = 30;
+		SoundManager sound = Add<SoundManager>("SoundManager");
+		Set(sound, "MenuBackgroundMusic", sound.gameObject.AddComponent<AudioSource>());
+		Add<LuckyBoxProvider>("LuckyBoxProvider");
+		Add<AchievementDataCollectorHandler>("AchievementDataCollector");
+		Add<PlayerDataCollectorHandler>("PlayerDataCollector");
+		return gameManager;
 	}
 }

@@ -3,6 +3,7 @@
 // DroneSwarm (welvavel_swarm_manager with its slider) and MechanicsTest (GravitonTest, TransformMoveTest).
 // The debug menu is a part of IntroScene (DebugMenu below), the cluster finder a part of a match scene (ClusterTest);
 // the debug menu's back-button gesture is the typed line `back`; `open SCENE` opens a tool scene as the editor would.
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -36,39 +37,19 @@ public static class ToolsScenes
 		plugIn.Sheet = "unitData";
 	}
 
-	/// <summary>The entity test bench: the app data with the game manager (its match config that of a single-player Siege
-	/// match, as the debug menu gives a scene it loads), the seed, the tester with its move target, the waypoints the
-	/// units walk (no Level: the units take the waypoint graph's initial waypoints), and its UI.</summary>
+	/// <summary>The entity test bench: the objects that stay across scenes, as the splash builds them (the data tables
+	/// load), with the game manager's match config that of a single-player Siege match, as the debug menu gives a scene
+	/// it loads; the seed, the tester with its move target, its UI, and the match scene's map and Level, which
+	/// BenchMatch loads once the splash's part is done: the Level gives the players for the slots that a unit's setup reads,
+	/// the map the drop zones and waypoints that a unit's path starts from.</summary>
 	public static void BuildEntityIntegrationTest()
 	{
-		GlobalAppData appData = Add<GlobalAppData>("GlobalAppData");
-		Set(appData, "dataLoader", appData.gameObject.AddComponent<GameDataLoader>());
-		// Switched on by GlobalAppData once the tables are ready.
-		Set(appData, "onlineServices", Add<BackendManager>("BackendManager", null, false));
-		Add<GameManager>("GameManager", appData.transform).CurrentMatchConfig = MatchConfig.GetMatchConfig(EntityIntegrationTest, GameMode.Siege, MatchType.SinglePlayer);
-		Add<NetLauncher>("NetLauncher");
+		SplashScene.BuildLasting().CurrentMatchConfig = MatchConfig.GetMatchConfig(EntityIntegrationTest, GameMode.Siege, MatchType.SinglePlayer);
+		Add<BenchMatch>("BenchMatch");
 		Add<SeededRandomizer>("SeededRandomizer");
 		EntityIntegrationTest tester = Add<EntityIntegrationTest>("EntityIntegrationTest");
 		tester.MoveTarget = Object("MoveTarget");
 		tester.MoveTarget.transform.position = new Vector3(0f, 10f, 0f);
-
-		// A path up the middle: units start at the initial waypoint nearest to them and walk to the one at the target.
-		WaypointHandler waypoints = Add<WaypointHandler>("Waypoints");
-		waypoints.Waypoints = new List<Waypoint>();
-		foreach (float y in new[] { -6f, 2f, 10f })
-		{
-			Waypoint waypoint = Add<Waypoint>("Waypoint" + y, waypoints.transform);
-			waypoint.transform.position = new Vector3(0f, y, 0f);
-			waypoint.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
-			waypoint.GetComponent<CircleCollider2D>().radius = 0.2f;
-			waypoints.Waypoints.Add(waypoint);
-		}
-		waypoints.InitialWaypoints = new List<Waypoint> { waypoints.Waypoints[0] };
-		waypoints.Relations = new List<WaypointRelation>
-		{
-			new WaypointRelation(waypoints.Waypoints[0], waypoints.Waypoints[1], 0f),
-			new WaypointRelation(waypoints.Waypoints[1], waypoints.Waypoints[2], 0f),
-		};
 
 		RectTransform canvas = Canvas("TestCanvas");
 		EntityIntegrationTestUI ui = canvas.gameObject.AddComponent<EntityIntegrationTestUI>();
@@ -86,11 +67,24 @@ public static class ToolsScenes
 			Engine.RegisterPrefab("Tests/" + id, () => TestUnit(id));
 	}
 
+	/// <summary>The splash's part for the bench: once the data tables are loaded, logs in as the splash does and, once the
+	/// profile is loaded, loads the Siege match scene into the bench (its Level, players and map; the match runs there).</summary>
+	class BenchMatch : MonoBehaviour
+	{
+		IEnumerator Start()
+		{
+			yield return new WaitUntil(() => GlobalAppData.instance.status == GlobalAppData.DataStatus.Ready);
+			GlobalAppData.instance.GetBackendManager().StartLogin(success => { });
+			yield return new WaitUntil(() => BackendManager.ProfileIsReady);
+			SceneManager.LoadScene(MatchScene.Siege, LoadSceneMode.Additive);
+		}
+	}
+
 	/// <summary>The test prefabs that EntityIntegrationTest has configs for.</summary>
 	static readonly string[] TestUnits = { "TestTank", "TestBase", "TestFlying", "TestConquerPlatform" };
 
-	/// <summary>A test unit: a bare entity with the behaviours the bench switches: FollowPath and GoToWaypoint (the view's Moving) for what moves, BehaviourTree, Aggroable, and Attacking
-	/// with a weapon (the view's WeaponView) for the units whose config has one (TestTank, TestBase).</summary>
+	/// <summary>A test unit: a bare entity with the behaviours the bench switches: FollowPath and GoToWaypoint (the view's Moving) for what moves, BehaviourTree, and Aggroable
+	/// and Attacking with a weapon (the view's WeaponView) for the units whose config has one (TestTank, TestBase): Aggroable reads the primary weapon's config.</summary>
 	static GameObject TestUnit(string id)
 	{
 		bool moves = id == "TestTank" || id == "TestFlying", armed = id == "TestTank" || id == "TestBase";
@@ -99,7 +93,6 @@ public static class ToolsScenes
 		go.layer = LayerMask.NameToLayer(id == "TestFlying" ? "Air" : moves ? "Ground" : "Building");
 		go.AddComponent<EntityControlBehaviour_DeployTime>();
 		go.AddComponent<EntityControlBehaviour_BehaviourTree>().BehaviourTreeId = moves ? "DummyUnit" : "DummyBuilding";
-		go.AddComponent<EntityControlBehaviour_Aggroable>().AggroRangeCollider = RangeSensor("Aggro", go.transform);
 		if (moves)
 		{
 			EntityControlBehaviour_FollowPath path = go.AddComponent<EntityControlBehaviour_FollowPath>();
@@ -110,6 +103,7 @@ public static class ToolsScenes
 		}
 		if (armed)
 		{
+			go.AddComponent<EntityControlBehaviour_Aggroable>().AggroRangeCollider = RangeSensor("Aggro", go.transform);
 			AttackHandler weapon = RangeSensor("Weapon", go.transform).gameObject.AddComponent<AttackHandler>();
 			weapon.RangeCollider = weapon.GetComponent<CircleCollider2D>();
 			weapon.WeaponType = WeaponType.Primary;

@@ -83,31 +83,41 @@ public class ToolsTests : ProgramTestBase
         Assert.StartsWith("COMPLETED RAW DATA : " + sheet[0]["uniqueID"] + ":True:", rows[0]);
     }
 
+    /// <summary>The entity bench once its match is in (the server stand-in logs the player in): the Level has both players.</summary>
+    void LoadBench()
+    {
+        StartServer(GameTables.FindDataFolder());
+        Load(ToolsScenes.EntityIntegrationTest);
+        WaitFor(() => Level.Instance != null && Level.Instance.Players != null && Level.Instance.Players.Count == 2);
+    }
+
     [Fact]
     public void BenchUnitStopsWhenItsPathIsSwitchedOffAndWalksOnWhenSwitchedOn()
     {
-        Load(ToolsScenes.EntityIntegrationTest);
+        LoadBench();
+        // A data unit, whose setup takes its player from the Level.
+        EntityIntegrationTestUI.Instance.DropDownEntity.value = 4 + GlobalAppData.instance.units.FindIndex(u => u.uniqueID == "ud_1");
         Assert.True(Commands.Run("type PosY -3"));
         Click("Spawn");
-        Entity tank = EntityIntegrationTest.Instance.TestedEntity;
-        // Deployed after 2 s, it walks to the path's first waypoint.
+        Entity unit = EntityIntegrationTest.Instance.TestedEntity;
+        // Deployed, it walks from its drop zone to the lane's first waypoint.
         Engine.RunFrames(75);
-        Assert.True(tank.transform.position.y < -3.1f);
+        Assert.True(unit.transform.position.y < -3.1f);
 
         Click("Deactivate");
-        Vector3 stopped = tank.transform.position;
+        Vector3 stopped = unit.transform.position;
         Engine.RunFrames(30);
-        Assert.Equal(stopped, tank.transform.position);
+        Assert.Equal(stopped, unit.transform.position);
 
         Click("Activate");
         Engine.RunFrames(30);
-        Assert.True(tank.transform.position.y < stopped.y);
+        Assert.True(unit.transform.position.y < stopped.y);
     }
 
     [Fact]
     public void EntityTestBenchSpawnsTheChosenTestUnitForTheChosenPlayerAndDestroysIt()
     {
-        Load(ToolsScenes.EntityIntegrationTest);
+        LoadBench();
         var ui = EntityIntegrationTestUI.Instance;
         // The unit ids follow the test prefabs once the data has loaded.
         WaitFor(() => { ui.DropDownEntity.value = 4; return ui.DropDownEntity.captionText.text != "TestConquerPlatform"; });
