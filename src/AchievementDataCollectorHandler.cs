@@ -161,7 +161,7 @@ public class AchievementDataCollectorHandler : DataCollectorHandlerBase, IBacken
         // owned cards count as 10.
         SetToHighestValue("CardsCollected", profile.cardCollection.Count - 2); //starting set + root card
         SetToHighestValue("HighestArena", profile.arenaLevel);
-        SetToHighestValue("JoinedClan", !string.IsNullOrEmpty(profile.clanID) ? 1 : 0);
+        SetToHighestValue("JoinedClan", profile.clanID != null ? 1 : 0);
 
         if (updateData) {
             UpdateProrgressTriggers();

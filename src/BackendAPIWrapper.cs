@@ -18,10 +18,16 @@ public static class BackendAPIWrapper
 
     private const string KEY_DEVICE_ID = "AlmeliaDeviceID";
     private const float CLAN_NEWS_POLL_SECONDS = 5f;
+    private const string CLAN_NEWS_SCRIPT = "CC_GetClanNews";
 
     private static bool initialized;
     private static readonly List<Action<NewsItem>> clanNewsListeners = new List<Action<NewsItem>>();
     private static AlmeliaAPI clanNewsPollHost;
+    /// <summary>
+    /// The clan news entries that any answer held, the poll's and the feed's full reloads alike, so
+    /// that the poll hands on only those that no answer held before.
+    /// </summary>
+    private static readonly HashSet<string> seenClanNews = new HashSet<string>();
 
     public static bool IsAvailable()
     {
@@ -117,6 +123,10 @@ public static class BackendAPIWrapper
                 if (resultCallback != null)
                 {
                     resultCallback(result);
+                }
+                if (request.scriptName == CLAN_NEWS_SCRIPT)
+                {
+                    NewClanNews(result);
                 }
             },
             (error) =>
@@ -218,31 +228,26 @@ public static class BackendAPIWrapper
 
     private static IEnumerator PollClanNews()
     {
-        HashSet<string> seen = null;
+        bool first = true;
         while (clanNewsListeners.Count > 0)
         {
             bool done = false;
-            CallCloudCode(new CloudCodeRequest() { scriptName = "CC_GetClanNews" },
+            CallCloudCode(new CloudCodeRequest() { scriptName = CLAN_NEWS_SCRIPT },
                 (result) =>
                 {
-                    List<object> news = result.result.GetValueOrNull("news") as List<object>;
-                    bool first = seen == null;
-                    seen = seen ?? new HashSet<string>();
-                    if (news != null)
+                    List<object> news = NewClanNews(result);
+                    if (!first)
                     {
                         foreach (object entry in news)
                         {
-                            string key = MiniJSON.Json.Serialize(entry);
-                            if (seen.Add(key) && !first)
+                            NewsItem item = GameSparksDeserializationHelper.GetNewsItemFromObject(entry);
+                            foreach (Action<NewsItem> listener in clanNewsListeners.ToArray())
                             {
-                                NewsItem item = GameSparksDeserializationHelper.GetNewsItemFromObject(entry);
-                                foreach (Action<NewsItem> listener in clanNewsListeners.ToArray())
-                                {
-                                    listener(item);
-                                }
+                                listener(item);
                             }
                         }
                     }
+                    first = false;
                     done = true;
                 },
                 (error, code) => done = true);
@@ -253,6 +258,26 @@ public static class BackendAPIWrapper
             yield return new WaitForSecondsRealtime(CLAN_NEWS_POLL_SECONDS);
         }
         clanNewsPollHost = null;
+    }
+
+    /// <summary>
+    /// Marks the entries of a clan news answer as seen and returns those that no answer held before.
+    /// </summary>
+    private static List<object> NewClanNews(CloudCodeResult result)
+    {
+        List<object> fresh = new List<object>();
+        List<object> news = result.result.GetValueOrNull("news") as List<object>;
+        if (news != null)
+        {
+            foreach (object entry in news)
+            {
+                if (seenClanNews.Add(MiniJSON.Json.Serialize(entry)))
+                {
+                    fresh.Add(entry);
+                }
+            }
+        }
+        return fresh;
     }
     #endregion
 

@@ -2153,10 +2153,23 @@ public class BackendManager : MonoBehaviour
     #region Clan Search
     public void SearchForClanByName(string searchTerm, Action<List<ClanData>> callback)
     {
-        if (callback != null)
+        var param = new Dictionary<string, string>();
+        param["searchTerm"] = searchTerm;
+
+        this.CallCloudCode("CC_GetClanList", param, (result) =>
+        {
+            List<ClanData> foundClans = new List<ClanData>();
+            var clanList = result.result.ContainsKey("clanList") ? result.result["clanList"] as List<System.Object> : new List<System.Object>();
+            foreach (var clan in clanList)
+            {
+                foundClans.Add(GameDataLoader.DictionaryToObject<ClanData>(clan as Dictionary<string, System.Object>));
+            }
+            callback(foundClans);
+        },
+        (error, errorCode) =>
         {
             callback(new List<ClanData>());
-        }
+        });
     }
     #endregion
 

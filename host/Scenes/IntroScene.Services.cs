@@ -18,6 +18,8 @@ public static partial class IntroScene
 
 		Set(fight, "newsPopup", NewsPopup(canvas));
 		Set(fight, "ladderPopup", LadderPopup(canvas));
+		// The profile that a ladder row (or a clan member's row) opens lies above the ladder and the clan info.
+		canvas.Find("ProfilePopup").SetAsLastSibling();
 		Set(fight, "achievementPopup", AchievementPopup(canvas, Text("Count", Object("Badge", achievements.transform, false).transform)));
 		Set(fight, "challengesPopup", ChallengesPopup(canvas));
 		Set(fight, "optionsPopup", OptionsPopup(canvas).gameObject);
@@ -92,6 +94,7 @@ public static partial class IntroScene
 		Engine.RegisterPrefab("Scene/LadderEntry", () =>
 		{
 			LeaderboardDisplayHandler entry = Object("LadderEntry", null, true, true).AddComponent<LeaderboardDisplayHandler>();
+			entry.gameObject.AddComponent<Button>().onClick.AddListener(entry.OnElementClicked);
 			Set(entry, "positionTF", Text("Rank", entry.transform));
 			Set(entry, "usernameTF", Text("Name", entry.transform));
 			Set(entry, "trophyTF", Text("Trophies", entry.transform));

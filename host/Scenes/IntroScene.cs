@@ -30,6 +30,8 @@ public static partial class IntroScene
 		Set(ui, "RectMast", canvas.gameObject.AddComponent<RectMask2D>());
 
 		MenuScreenScrollManager navigation = Add<MenuScreenScrollManager>("Screens", canvas, false);
+		// The screens' container has the screen's rect, so a drag over the menu reaches it.
+		ScreenRect(navigation.transform);
 		ScreenHandlerBase[] screens =
 		{
 			Screen<StoreScreenHandler>(navigation, -2),
@@ -40,6 +42,9 @@ public static partial class IntroScene
 		};
 		Set(navigation, "screens", screens);
 		Set(navigation, "screenAnimCurve", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f));
+		// The back button's quit confirmation.
+		Set(navigation, "closeGameHeader", Entry("Popup_CloseGameHeader"));
+		Set(navigation, "closeGameBody", Entry("Popup_CloseGameBody"));
 		Set(ui, "screens", screens);
 		Set(ui, "screenNavigationManager", navigation);
 
@@ -188,8 +193,21 @@ public static partial class IntroScene
 	{
 		T screen = Add<T>(ScreenNames[index + 2] + "Screen", navigation.transform);
 		screen.gameObject.AddComponent<CanvasGroup>();
+		// Each screen has the screen's rect, 1000 units from the next as the scroll manager slides them, with a blank
+		// background that takes the drags over it.
+		ScreenRect(screen.transform).anchoredPosition = new Vector2(index * 1000f, 0f);
+		screen.gameObject.AddComponent<Image>();
 		Set(screen, "index", index);
 		return screen;
+	}
+
+	static RectTransform ScreenRect(Transform transform)
+	{
+		RectTransform rect = (RectTransform)transform;
+		rect.anchorMin = Vector2.zero;
+		rect.anchorMax = Vector2.one;
+		rect.sizeDelta = Vector2.zero;
+		return rect;
 	}
 
 	static StatHandler Stat(string name, Transform parent)

@@ -198,7 +198,7 @@ public partial class GameServer
             ["achievementDataCollection"] = null, ["collectedAchievementSteps"] = null, ["playerDataCollection"] = new JsonObject(),
             ["currentHand"] = 0, ["hands"] = hands, ["cardCollection"] = cards,
             ["NewCommanderId"] = "", ["CommanderCollection"] = new JsonArray(string.IsNullOrEmpty(general) ? Array.Empty<JsonNode>() : new JsonNode[] { general }),
-            ["clanID"] = "", ["isSocialAccount"] = false, ["isFacebookConnected"] = false,
+            ["clanID"] = null, ["isSocialAccount"] = false, ["isFacebookConnected"] = false,
             ["campaignMissionStats"] = new JsonObject(), ["lastClanGiftRequestTime"] = null, ["banUntil"] = null,
             ["bFreeChallengeToken"] = true, ["luckyBoxInventory"] = inventory,
         };

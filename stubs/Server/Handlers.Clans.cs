@@ -5,7 +5,8 @@ namespace AlmeliaServer;
 
 public partial class GameServer
 {
-    const int ClanMaxMembers = 50;
+    // As many as the client shows (" / 100").
+    const int ClanMaxMembers = 100;
     const int ClanNewsKept = 100;
 
     void RegisterClanHandlers()
@@ -43,7 +44,7 @@ public partial class GameServer
             string me = Json.Str(Profile(p), "userID");
             JsonArray members = Json.Arr(clan, "members");
             members.Remove(members.First(m => m?.ToString() == me));
-            Profile(p)["clanID"] = "";
+            Profile(p)["clanID"] = null;
             if (members.Count == 0) Clans.Remove(Json.Str(clan, "clanID"));
             else if (Json.Str(clan, "ownerID") == me) clan["ownerID"] = members[0].ToString();
             return new JsonObject();
@@ -52,8 +53,11 @@ public partial class GameServer
         {
             int trophies = Currency(p, "trophies");
             string own = Json.Str(Profile(p), "clanID");
+            // A search names a term: only the clans whose names contain it.
+            string term = P(a, "searchTerm") ?? "";
             var list = AllClans().Where(c => !Json.Bool(c, "isPrivate") && Json.Int(c, "minTrophies") <= trophies && Json.Str(c, "clanID") != own
-                                             && Json.Arr(c, "members").Count < ClanMaxMembers)
+                                             && Json.Arr(c, "members").Count < ClanMaxMembers
+                                             && (Json.Str(c, "clanName") ?? "").Contains(term, StringComparison.OrdinalIgnoreCase))
                 .Select(ClanData).OrderByDescending(c => Json.Int(c, "trophies")).Take(20);
             return new JsonObject { ["clanList"] = new JsonArray(list.ToArray()) };
         };
@@ -175,15 +179,19 @@ public partial class GameServer
 
     JsonObject ClanData(JsonObject clan)
     {
-        var members = Members(clan).ToList();
+        int trophies = Trophies(clan);
         return new JsonObject
         {
             ["clanID"] = Json.Str(clan, "clanID"), ["clanName"] = Json.Str(clan, "clanName"), ["clanDescription"] = Json.Str(clan, "clanDescription"),
-            ["ownerID"] = Json.Str(clan, "ownerID"), ["rank"] = 0, ["playerCount"] = members.Count,
-            ["trophies"] = members.Sum(m => Json.Int(Profile(m), "trophies")), ["emblemID"] = Json.Int(clan, "emblemID"),
+            // The place in the clan ladder, by the clans' trophies.
+            ["ownerID"] = Json.Str(clan, "ownerID"), ["rank"] = 1 + AllClans().Count(c => Trophies(c) > trophies), ["playerCount"] = Members(clan).Count(),
+            ["trophies"] = trophies, ["emblemID"] = Json.Int(clan, "emblemID"),
             ["minTrophies"] = Json.Int(clan, "minTrophies"), ["isPrivate"] = Json.Bool(clan, "isPrivate"),
         };
     }
+
+    /// <summary>The sum of the members' trophies.</summary>
+    int Trophies(JsonObject clan) => Members(clan).Sum(m => Json.Int(Profile(m), "trophies"));
 
     static JsonObject LadderEntry(JsonObject player, int position)
     {

@@ -97,12 +97,21 @@ namespace UnityEngine
 
         static object CloneValue(object value, Dictionary<object, object> map)
         {
-            if (value == null || value is string || value.GetType().IsValueType) return value;
+            if (value == null || value is string) return value;
+            var type = value.GetType();
+            if (type.IsValueType)
+            {
+                // A serialized struct is copied field by field, so that its references into the hierarchy point
+                // into the clone too.
+                if (type.IsPrimitive || type.IsEnum || !type.IsDefined(typeof(SerializableAttribute), false)) return value;
+                var copy = RuntimeHelpers.GetUninitializedObject(type);
+                CopyFields(value, copy, map);
+                return copy;
+            }
             if (map.TryGetValue(value, out var mapped)) return mapped;
             // A UnityEvent listener on a component of the cloned hierarchy calls the clone's component.
             if (value is Delegate d && d.Target != null && map.TryGetValue(d.Target, out var target)) return Delegate.CreateDelegate(d.GetType(), target, d.Method);
             if (value is Object) return value;
-            var type = value.GetType();
             if (value is Array array)
             {
                 var copy = Array.CreateInstance(type.GetElementType(), array.Length);

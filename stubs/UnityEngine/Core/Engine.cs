@@ -141,7 +141,8 @@ namespace UnityEngine
                 foreach (var c in go.components.ToArray())
                 {
                     if (!(c is Behaviour b) || !b.onEnabled || b.destroyed) continue;
-                    if (!b.started) { b.started = true; Call(b, "Start"); }
+                    // One destroyed before its Start (in its Awake, say) gets no Start, as in Unity.
+                    if (!b.started) { b.started = true; if (!DestroyPending(b)) Call(b, "Start"); }
                     if (method != null && b.onEnabled && !b.destroyed) Call(b, method);
                 }
             }
@@ -314,6 +315,19 @@ namespace UnityEngine
         {
             if (obj == null) return;
             destroys.Add(new KeyValuePair<Object, double>(obj, delay <= 0 ? double.NegativeInfinity : time + delay));
+        }
+
+        /// <summary>True when the behaviour, its object or one above it is to be destroyed at this frame's end.</summary>
+        static bool DestroyPending(Behaviour b)
+        {
+            foreach (var d in destroys)
+            {
+                if (d.Value > time) continue;
+                if (d.Key == (object)b) return true;
+                for (var t = b.transform; t != null; t = t.parentTransform)
+                    if (d.Key == (object)t.gameObject) return true;
+            }
+            return false;
         }
 
         internal static void DestroyNow(Object obj)
