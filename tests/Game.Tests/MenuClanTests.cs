@@ -164,6 +164,24 @@ public class MenuClanTests : ProgramTestBase
         Assert.Equal(1, (int)Call(rival, "CC_GetClanInfo")["playerCount"]);
     }
 
+    [Fact]
+    public void ASearchByNameListsTheClansWhoseNamesHoldIt()
+    {
+        CreateClan(OtherPlayer("Rival", 500), "Rivals");
+        CreateClan(OtherPlayer("Wolf", 400), "IronWolves");
+        StartOnClanScreen();
+
+        Click("JoinCreate/Join");
+        Assert.True(RunUntil(() => FindAll("ClanSelectPopup/Content/ClanRow(Clone)").Count == 2));
+        Type("ClanSelectPopup/SearchInput", "wolves");
+        Click("ClanSelectPopup/Search");
+        Assert.True(RunUntil(() => FindAll("ClanSelectPopup/Content/ClanRow(Clone)").Count == 1));
+        Assert.Equal("IronWolves", TextAt("ClanRow(Clone)/clanNameTF"));
+        // Its info shows its place in the clan ladder, by trophies.
+        Click("ClanRow(Clone)");
+        Assert.True(RunUntil(() => TextAt("ClanInfoPopup/clanRankTF") == "2"));
+    }
+
     /// <summary>The local player in the clan of another player, who is its owner.</summary>
     string StartInRivalsClan()
     {
@@ -298,11 +316,38 @@ public class MenuClanTests : ProgramTestBase
         // Its news entry offers the requester the cancel button.
         Assert.True(RunUntil(() => Find("BattleEntry(Clone)/WaitingForPlayer/Cancel") != null));
         Assert.Null(Find("BattleEntry(Clone)/WaitingForPlayer/Accept"));
+        Assert.Equal(new[] { "WaitingForPlayer" }, ShownGroups(Find("BattleEntry(Clone)")));
         Click("BattleEntry(Clone)/WaitingForPlayer/Cancel");
         Assert.Null(GameManager.Instance.CurrentFriendlyBattleConfig);
         Assert.True(Find("ClanMain/FriendlyBattle").GetComponent<Button>().interactable);
         Assert.True(RunUntil(() => Find("BattleEntry(Clone)/Cancelled") != null));
+        Assert.Equal(new[] { "Cancelled" }, ShownGroups(Find("BattleEntry(Clone)")));
         Assert.Equal(3, (int)Battle(rival)["friendlyBattleStatus"]);
+    }
+
+    /// <summary>The status groups that a friendly battle's news entry shows.</summary>
+    static string[] ShownGroups(GameObject entry)
+    {
+        return new[] { "WaitingForPlayer", "CurrentlyPlaying", "Finished", "Cancelled" }.Where(g => entry.transform.Find(g).gameObject.activeSelf).ToArray();
+    }
+
+    [Fact]
+    public void EachFriendlyBattleEntryShowsOnlyItsOwnStatusGroup()
+    {
+        string rival = StartInRivalsClan();
+        string mate = OtherPlayer("Mate", 200);
+        Call(mate, "CC_JoinClan", new JsonObject { ["clanID"] = Call(rival, "CC_GetClanInfo")["clanID"].ToString() });
+        // The rival's request, cancelled; then another member's, open.
+        string first = Call(rival, "CC_RequestClanFriendlyBattle", new JsonObject { ["selectedMap"] = "Siege" })["battleId"].ToString();
+        Call(rival, "CC_CancelFriendlyBattle", new JsonObject { ["battleId"] = first });
+        Call(mate, "CC_RequestClanFriendlyBattle", new JsonObject { ["selectedMap"] = "Domination" });
+
+        Assert.True(RunUntil(() => FindAll("News/Content/BattleEntry(Clone)").Count == 2));
+        var entries = FindAll("News/Content/BattleEntry(Clone)");
+        Assert.Equal(new[] { "Cancelled" }, ShownGroups(entries[0]));
+        Assert.Equal(new[] { "WaitingForPlayer" }, ShownGroups(entries[1]));
+        Assert.Equal("Mate", entries[1].transform.Find("WaitingForPlayer/Challenger").GetComponent<Text>().text);
+        Assert.NotNull(Find("BattleEntry(Clone)/WaitingForPlayer/Accept"));
     }
 
     [Fact]

@@ -310,4 +310,37 @@ public class MenuServicesTests : ProgramTestBase
         Restart();
         Assert.Null(Find("TutorialTalkingHead"));
     }
+
+    [Fact]
+    public void TheBackButtonAsksBeforeQuittingWhereCancelStaysAndOkQuits()
+    {
+        ReachMenu();
+        Commands.Run("back");
+        Assert.Equal("Do you want to quit the game?", TextAt("MessagePopup/Body"));
+        Click("MessagePopup/Cancel");
+        Assert.Null(Find("MessagePopup"));
+        Assert.False(Engine.QuitRequested);
+
+        Commands.Run("back");
+        Click("MessagePopup/OK");
+        Assert.True(Engine.QuitRequested);
+    }
+
+    [Fact]
+    public void ARestartFromTheDebugMenuIntoAnArenaUpLogsNoException()
+    {
+        ReachMenu();
+        var exceptions = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+        int reached = PlayerDataCollectorHandler.Instance.GetValueForEntry<int>("numAchievementReached");
+
+        // The debug menu sets the trophies of arena 2 on the server and restarts.
+        for (int i = 0; i < 5; i++) Commands.Run("back");
+        Commands.Run("type MedalsInput 300");
+        Click("DebugUI/Panel/SetMedals");
+        Assert.True(RunUntil(() => loadedScenes.Count(n => n == IntroScene.Name) == 2 && Find("ArenaUpPopup") != null));
+        // The arena-up's achievement step is counted, and nothing throws.
+        Assert.True(RunUntil(() => PlayerDataCollectorHandler.Instance.GetValueForEntry<int>("numAchievementReached") > reached));
+        Assert.Empty(exceptions);
+    }
 }
