@@ -79,11 +79,25 @@ public class IAPHelper : IStoreListener
         storeController.InitiatePurchase(product);
     }
 
+    /// <summary>
+    /// Fills the currency bundles' localized fields from the store catalogue's products.
+    /// </summary>
     public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
     {
         initializing = false;
         storeController = controller;
         storeExtensions = extensions;
+
+        foreach (currencyBundleData bundle in GlobalAppData.instance.currencyBundles)
+        {
+            // Every bundle was added as a product in Initialize.
+            Product product = controller.products.WithID(bundle.GetBundleID());
+            bundle.localizedTitle = product.metadata.localizedTitle;
+            bundle.localizedDescription = product.metadata.localizedDescription;
+            bundle.localizedPrice = product.metadata.localizedPrice;
+            bundle.localizedPriceString = product.metadata.localizedPriceString;
+            bundle.isoCurrencyCode = product.metadata.isoCurrencyCode;
+        }
     }
 
     public void OnInitializeFailed(InitializationFailureReason error)

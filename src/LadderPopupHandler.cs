@@ -10,7 +10,7 @@ public class LadderPopupHandler : MonoBehaviour, IClosablePopup
     [SerializeField] private Text ladderNameTF;
     [SerializeField] private Text globalTF;
     [SerializeField] private Text friendsTF;
-    [SerializeField] private PrizeDisplayHandler[] prizeDisplayElements;
+    [SerializeField] private prizeDisplayHandler[] prizeDisplayElements;
     [SerializeField] private Text timeRemainingTF;
     [SerializeField] private Transform ladderContentHolder;
     [SerializeField] private Transform friendsLadderContentHolder;
@@ -77,7 +77,7 @@ public class LadderPopupHandler : MonoBehaviour, IClosablePopup
             // Assumes there are at least as many prize display elements as prizes.
             for (int i = 0; i < ladderData.prizes.Count; i++)
             {
-                prizeDisplayElements[i].Initialise(ladderData.prizes[i].itemID, ladderData.prizes[i].minPos + 1);
+                prizeDisplayElements[i].Initialise(ladderData.prizes[i]);
             }
         }
 

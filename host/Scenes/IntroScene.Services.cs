@@ -78,13 +78,14 @@ public static partial class IntroScene
 		Set(popup, "globalTF", Text("Global", popup.transform));
 		Set(popup, "friendsTF", Text("Friends", popup.transform));
 		Set(popup, "timeRemainingTF", Text("TimeRemaining", popup.transform));
-		PrizeDisplayHandler[] prizes = new PrizeDisplayHandler[3];
+		prizeDisplayHandler[] prizes = new prizeDisplayHandler[3];
 		for (int i = 0; i < prizes.Length; i++)
 		{
-			prizes[i] = Add<PrizeDisplayHandler>("Prize" + (i + 1), popup.transform);
+			prizes[i] = Add<prizeDisplayHandler>("Prize" + (i + 1), popup.transform);
 			Set(prizes[i], "iconHolder", Add<Image>("Icon", prizes[i].transform));
-			Set(prizes[i], "rewardNameTF", Text("Name", prizes[i].transform));
-			Set(prizes[i], "winsNeededTF", Text("Rank", prizes[i].transform));
+			Set(prizes[i], "prizeNameTF", Text("Name", prizes[i].transform));
+			Set(prizes[i], "amountTF", Text("Amount", prizes[i].transform));
+			Set(prizes[i], "rankTF", Text("Rank", prizes[i].transform));
 		}
 		Set(popup, "prizeDisplayElements", prizes);
 		Set(popup, "ladderContentHolder", Object("GlobalList", popup.transform).transform);
@@ -192,12 +193,8 @@ public static partial class IntroScene
 		Set(detail, "fightButton", Button("Fight", detail.transform, () => popup.OnButtonPress("fight"), "Fight"));
 		GameObject prizes = Object("Prizes", detail.transform);
 		Set(detail, "prizesRoot", prizes);
-		CrateContentInfoHandler minimum = Add<CrateContentInfoHandler>("Minimum", prizes.transform);
-		CrateContentInfoHandler maximum = Add<CrateContentInfoHandler>("Maximum", prizes.transform);
-		Wire(minimum, 0);
-		Wire(maximum, 0);
-		Set(detail, "minimumPrizeDisplay", minimum);
-		Set(detail, "maximumPrizeDisplay", maximum);
+		Set(detail, "minimumPrizeDisplay", Contents(prizes.transform, "Minimum"));
+		Set(detail, "maximumPrizeDisplay", Contents(prizes.transform, "Maximum"));
 		Button("Back", detail.transform, () => popup.OnButtonPress("back"), "Back");
 		Button("Close", popup.transform, popup.Close, "Close");
 		return popup;

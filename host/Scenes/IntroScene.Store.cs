@@ -80,9 +80,10 @@ public static partial class IntroScene
 			slot.transform.Find("button").GetComponent<Button>().onClick.AddListener(slot.OnClick);
 			UnityEngine.Object.Destroy(slot.transform.Find("startUnlockPopup").gameObject);
 			Set(slot, "startUnlockPopup", boxPopup);
-			// The box's icon and arena, its unlock time, its rush price: each in its root, as the slot shows them.
-			Under(slot.transform, "boxDisplayRoot", "iconHolder", "luckyBoxArenaTF");
+			// The box's icon and arena, its unlock time, its rush price: each in its root, as the slot shows them. The
+			// time shows only with a box, so its root lies in the box's display, which an empty slot hides.
 			Under(slot.transform, "timeRemainingRoot", "timeRemainingTF");
+			Under(slot.transform, "boxDisplayRoot", "iconHolder", "luckyBoxArenaTF", "timeRemainingRoot");
 			GameObject rush = Under(slot.transform, "rushDisplayRoot", "currencyIcon", "unlockAmountTF");
 			rush.SetActive(false);
 			Set(slot, "emptyStateObjects", new[] { State("Empty", slot.transform, "Empty") });
@@ -131,9 +132,9 @@ public static partial class IntroScene
 		return rootTransform.gameObject;
 	}
 
-	static CrateContentInfoHandler Contents(Transform parent)
+	static CrateContentInfoHandler Contents(Transform parent, string name = "Contents")
 	{
-		CrateContentInfoHandler contents = Add<CrateContentInfoHandler>("Contents", parent);
+		CrateContentInfoHandler contents = Add<CrateContentInfoHandler>(name, parent);
 		Set(contents, "softCurrencyAmountTF", Text("Coins", contents.transform));
 		Set(contents, "cardAmountTF", Text("Cards", contents.transform));
 		Set(contents, "guaranteedRarityDisplay", Object("Guaranteed", contents.transform));

@@ -262,7 +262,8 @@ public partial class GameServer
             case "xp": AddCurrency(player, "xp", amount); return null;
             case "card": AddCards(player, item, Math.Max(1, amount)); return null;
             default:
-                string boxId = Json.Bool(reward, "useArenaLevel") ? item + "_" + Currency(player, "arenaLevel") : item;
+                // The arena level is appended to the item id, as the client does ("lbi_05_" at arena 1 is "lbi_05_1").
+                string boxId = Json.Bool(reward, "useArenaLevel") ? item + Currency(player, "arenaLevel") : item;
                 Json.Arr(Json.Obj(player, "boxes"), "pending").Add(boxId);
                 return boxId;
         }

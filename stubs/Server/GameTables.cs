@@ -17,7 +17,6 @@ public class GameTables
     public const int MaxBattleBoxCount = 3;         // GlobalVariables maxBattleBoxCount
     public const int BattleBoxGaugePerBox = 5;      // towers destroyed a battle box, as LuckyBox.LuckyBoxStatus counts
     public const int BoxUnlockSeconds = 10800;      // luckyBoxData unlockTime
-    public const int BoxScMin = 20, BoxScMax = 60, BoxCards = 3;
     public const int ClanGiftCooldownHours = 8;     // GlobalVariables cardRequestCooldown
     public const int SeasonDays = 7;
 
@@ -134,14 +133,9 @@ public class GameTables
         return (Json.Int(row, prefix + "Amount"), Json.Int(row, prefix + "Gold"), Json.Int(row, prefix + "XP"));
     }
 
-    /// <summary>luckyBoxData row of a box id, or built-in contents.</summary>
+    /// <summary>luckyBoxData row of a box id; an unknown box is an error.</summary>
     public JsonObject LuckyBox(string boxId)
     {
-        return Row("luckyBoxData", boxId) ?? new JsonObject
-        {
-            ["uniqueID"] = boxId, ["name"] = "reward_box", ["scLootMin"] = BoxScMin, ["scLootMax"] = BoxScMax,
-            ["cardLootAmount"] = BoxCards, ["guaranteedRareCards"] = 0, ["guaranteedEpicCards"] = 0,
-            ["guaranteedLegendaryCards"] = 0, ["unlockTime"] = BoxUnlockSeconds,
-        };
+        return Row("luckyBoxData", boxId) ?? throw new ApiError(404, "Unknown box " + boxId);
     }
 }

@@ -152,6 +152,7 @@ public partial class GameServer
         JsonObject boxes = Boxes(player);
         string boxId = Json.Str(request, "idBox");
         if (string.IsNullOrEmpty(boxId)) throw new ApiError(400, "idBox missing");
+        JsonObject row = Tables.LuckyBox(boxId);
         int costSC = Json.Int(request, "costSC"), costHC = Json.Int(request, "costHC");
         int slot = Json.Int(request, "openedLBSlot", -1);
         string slotType = request["slotType"] is JsonValue v && v.GetValueKind() == System.Text.Json.JsonValueKind.String
@@ -200,7 +201,7 @@ public partial class GameServer
         }
         Pay(player, costSC, costHC);
 
-        JsonObject data = BoxContents(player, boxId);
+        JsonObject data = BoxContents(player, row);
         return new JsonObject { ["rawResult"] = data.ToJsonString(), ["resultData"] = data };
     }
 
@@ -225,9 +226,8 @@ public partial class GameServer
 
     /// <summary>Draws a box's contents from its luckyBoxData row and gives them: soft currency between
     /// scLootMin and scLootMax, cardLootAmount cards with the guaranteed rare, epic and legendary ones.</summary>
-    JsonObject BoxContents(JsonObject player, string boxId)
+    JsonObject BoxContents(JsonObject player, JsonObject row)
     {
-        JsonObject row = Tables.LuckyBox(boxId);
         int arena = Math.Max(1, Currency(player, "arenaLevel"));
         int scMin = Json.Int(row, "scLootMin"), scMax = Math.Max(scMin, Json.Int(row, "scLootMax"));
         int sc = random.Next(scMin, scMax + 1);
@@ -257,7 +257,7 @@ public partial class GameServer
         AddCurrency(player, "softCurrency", sc);
         return new JsonObject
         {
-            ["boxID"] = boxId, ["name"] = Json.Str(row, "name") ?? "reward_box", ["cardDrops"] = drops,
+            ["boxID"] = Json.Str(row, "uniqueID"), ["name"] = Json.Str(row, "name"), ["cardDrops"] = drops,
             ["sc"] = sc, ["hc"] = 0, ["bonusRate"] = 0,
         };
     }

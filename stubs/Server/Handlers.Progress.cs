@@ -154,7 +154,8 @@ public partial class GameServer
         scripts["CC_GetInbox"] = (p, a) =>
         {
             var mails = Mails(p).ToList();
-            var result = new JsonObject { ["mails"] = new JsonArray(mails.Select(m => Json.Clone(m)).ToArray()) };
+            // Newest first: the client lists mails until the first one it already shows.
+            var result = new JsonObject { ["mails"] = new JsonArray(mails.AsEnumerable().Reverse().Select(m => Json.Clone(m)).ToArray()) };
             foreach (JsonObject mail in mails) mail["read"] = true;
             return result;
         };
@@ -224,6 +225,12 @@ public partial class GameServer
         else challenge["remainingLives"] = Json.Int(challenge, "remainingLives") - 1;
         bool ended = Json.Int(challenge, "matchesWon") >= Json.Int(challenge, "maxWins") || Json.Int(challenge, "remainingLives") <= 0;
         challenge["ended"] = ended;
+        if (ended)
+        {
+            // The reward for the wins reached: the event's rewards (split by ':') at matchesWon, as the challenge shows it.
+            string[] rewards = Json.Str(Tables.Row("ChallengeEventData", Json.Str(challenge, "challengeEventID")), "rewards").Split(':');
+            SendMail(player, "challenge_reward_title", "challenge_reward_body", rewards[Json.Int(challenge, "matchesWon")]);
+        }
         return new JsonObject { ["win"] = Json.Int(challenge, "matchesWon"), ["ended"] = ended };
     }
 

@@ -1,5 +1,6 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing), a billing service: there is no store. Products
-// come from the ConfigurationBuilder; initialising answers OnInitialized a frame later; every
+// come from the ConfigurationBuilder, each with the metadata (title, price) of its entry in the
+// stand-in's own catalogue; initialising answers OnInitialized a frame later; every
 // purchase is declined (OnPurchaseFailed with PaymentDeclined) a frame later. Only a test may make
 // the next purchase go through, by setting FakeStore.PayNextPurchase (nothing in the game, the
 // host or the settings does): then ProcessPurchase gets the product with a receipt.
@@ -40,9 +41,28 @@ namespace UnityEngine.Purchasing
         public string id { get; internal set; }
     }
 
+    public class ProductMetadata
+    {
+        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
+        {
+            localizedPriceString = priceString;
+            localizedTitle = title;
+            localizedDescription = description;
+            isoCurrencyCode = currencyCode;
+            this.localizedPrice = localizedPrice;
+        }
+
+        public string localizedPriceString { get; private set; }
+        public string localizedTitle { get; private set; }
+        public string localizedDescription { get; private set; }
+        public string isoCurrencyCode { get; private set; }
+        public decimal localizedPrice { get; private set; }
+    }
+
     public class Product
     {
         public ProductDefinition definition { get; internal set; }
+        public ProductMetadata metadata { get; internal set; }
         public bool availableToPurchase { get { return true; } }
         public string receipt { get; internal set; }
     }
@@ -82,7 +102,7 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var store = new FakeStore(listener);
-            foreach (ProductDefinition d in builder.products) store.products.list.Add(new Product { definition = d });
+            foreach (ProductDefinition d in builder.products) store.products.list.Add(new Product { definition = d, metadata = FakeStore.Metadata(d.id) });
             FakeStore.NextFrame(() =>
             {
                 if (store.products.list.Count == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
@@ -96,6 +116,21 @@ namespace UnityEngine.Purchasing
     {
         static int transactions;
         static List<Action> answers;
+
+        /// <summary>The store's catalogue, as a store console holds it: each product id with its title and price.</summary>
+        static readonly Dictionary<string, ProductMetadata> catalogue = new Dictionary<string, ProductMetadata>
+        {
+            { "gems_1", new ProductMetadata("$0.99", "80 Gems", "A pouch of gems", "USD", 0.99m) },
+            { "gems_2", new ProductMetadata("$4.99", "500 Gems", "A chest of gems", "USD", 4.99m) },
+            { "first_time_buyer", new ProductMetadata("$1.99", "Starter Pack", "Coins, gems and a box, once", "USD", 1.99m) },
+        };
+
+        /// <summary>A product's metadata from the catalogue; a product not in it has empty metadata.</summary>
+        internal static ProductMetadata Metadata(string id)
+        {
+            ProductMetadata metadata;
+            return catalogue.TryGetValue(id, out metadata) ? metadata : new ProductMetadata(string.Empty, string.Empty, string.Empty, string.Empty, 0m);
+        }
 
         /// <summary>Set only by tests: the next purchase is paid, then it goes back to false.</summary>
         public static bool PayNextPurchase;
