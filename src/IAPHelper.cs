@@ -36,11 +36,17 @@ public class IAPHelper : IStoreListener
     }
 
     /// <summary>
-    /// Registers every currency bundle of the loaded store data as a consumable product.
+    /// Registers every currency bundle of the loaded store data as a consumable product. Once the
+    /// store is initialised, a restart's freshly loaded bundles only get the products' fields.
     /// </summary>
     public void Initialize()
     {
-        if (IsInitialized || initializing)
+        if (IsInitialized)
+        {
+            FillLocalizedFields();
+            return;
+        }
+        if (initializing)
         {
             return;
         }
@@ -79,19 +85,23 @@ public class IAPHelper : IStoreListener
         storeController.InitiatePurchase(product);
     }
 
-    /// <summary>
-    /// Fills the currency bundles' localized fields from the store catalogue's products.
-    /// </summary>
     public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
     {
         initializing = false;
         storeController = controller;
         storeExtensions = extensions;
+        FillLocalizedFields();
+    }
 
+    /// <summary>
+    /// Fills the currency bundles' localized fields from the store catalogue's products.
+    /// </summary>
+    private void FillLocalizedFields()
+    {
         foreach (currencyBundleData bundle in GlobalAppData.instance.currencyBundles)
         {
             // Every bundle was added as a product in Initialize.
-            Product product = controller.products.WithID(bundle.GetBundleID());
+            Product product = storeController.products.WithID(bundle.GetBundleID());
             bundle.localizedTitle = product.metadata.localizedTitle;
             bundle.localizedDescription = product.metadata.localizedDescription;
             bundle.localizedPrice = product.metadata.localizedPrice;

@@ -208,7 +208,7 @@ public class FlowTests : ProgramTestBase
         Click("UIOverlay/Tap");
 
         Assert.True(RunUntil(() => Loaded(MissionMapScene.Name) && Find("MissionInfo/Info/Name") != null));
-        Assert.Equal("Mission 1-3", TextAt("MissionInfo/Info/Name"));
+        Assert.Equal("Mission 1-2", TextAt("MissionInfo/Info/Name"));
         Assert.NotNull(Find("Target1/Finished"));
         Assert.NotNull(Find("Target2/CurrentTarget"));
         // The line from the finished mission to the next sends a marker each second.

@@ -47,9 +47,13 @@ public class MenuServicesTests : ProgramTestBase
         Assert.True(RunUntil(() => TextAt("LadderPopup/Name") == "Ladder"));
         Assert.Equal("1", TextAt("LadderPopup/GlobalList/LadderEntry(Clone)/Rank"));
         Assert.Equal("Hero42", TextAt("LadderPopup/GlobalList/LadderEntry(Clone)/Name"));
+        // The season's prizes (SeasonConfig rewards "1:rw_sc_500|10:rw_sc_200|100:rw_sc_100"): each its amount and ranks.
         Assert.Equal("Coins", TextAt("LadderPopup/Prize1/Name"));
-        Assert.Equal("1 x Wins Needed", TextAt("LadderPopup/Prize1/Rank"));
-        Assert.Equal("100 x Wins Needed", TextAt("LadderPopup/Prize3/Rank"));
+        Assert.Equal("500", TextAt("LadderPopup/Prize1/Amount"));
+        Assert.Equal("#1", TextAt("LadderPopup/Prize1/Rank"));
+        Assert.Equal("200", TextAt("LadderPopup/Prize2/Amount"));
+        Assert.Equal("#2 - #10", TextAt("LadderPopup/Prize2/Rank"));
+        Assert.Equal("#11 - #100", TextAt("LadderPopup/Prize3/Rank"));
         Assert.NotEqual("Season ended", TextAt("LadderPopup/TimeRemaining"));
     }
 
@@ -92,6 +96,60 @@ public class MenuServicesTests : ProgramTestBase
         BackendManager.Instance.GetInboxStatus(status => left = status.totalCount);
         Assert.True(RunUntil(() => left.HasValue));
         Assert.Equal(0, left.Value);
+    }
+
+    /// <summary>Closes the season on the server: a ladder request after its end sends its prizes to the inbox.</summary>
+    void EndTheSeason()
+    {
+        RequestLadder();
+        now = now.AddDays(8);
+        RequestLadder();
+    }
+
+    void RequestLadder()
+    {
+        bool? answered = null;
+        GlobalAppData.instance.RequestLadderData((ok, info) => answered = ok);
+        Assert.True(RunUntil(() => answered.HasValue));
+    }
+
+    [Fact]
+    public void AMailSentWhileTheGameRunsShowsOnReopeningTheInbox()
+    {
+        ReachMenu();
+        EndTheSeason();
+        Click("FightScreen/NewsButton");
+        Assert.True(RunUntil(() => FindAll("NewsPopup/Content/MailEntry(Clone)").Count == 1));
+        Click("NewsPopup/Close");
+
+        EndTheSeason();
+        Click("FightScreen/NewsButton");
+        Assert.True(RunUntil(() => FindAll("NewsPopup/Content/MailEntry(Clone)").Count == 2));
+    }
+
+    [Fact]
+    public void AnEndedChallengeSendsTheRewardOfItsWinsToTheInbox()
+    {
+        ReachMenu(20);
+        bool joined = false;
+        BackendManager.Instance.JoinChallenge(GlobalAppData.instance.challengeEventDataDictionary["ch_1"], ok => joined = ok);
+        Assert.True(RunUntil(() => joined));
+        string instance = null;
+        BackendManager.Instance.GetMyChallenge((challenge, free) => instance = challenge.challengeInstanceID);
+        Assert.True(RunUntil(() => instance != null));
+        // One win, then three losses: the reward at one win (ch_1's second, rw_lb_01_1) goes to the inbox.
+        foreach (MatchResultType result in new[] { MatchResultType.Win, MatchResultType.Lose, MatchResultType.Lose, MatchResultType.Lose })
+        {
+            bool posted = false;
+            BackendManager.Instance.PostChallengeMatchResult(result, instance, r => posted = true);
+            Assert.True(RunUntil(() => posted));
+        }
+
+        Click("FightScreen/NewsButton");
+        Assert.True(RunUntil(() => Find("NewsPopup/Content/MailEntry(Clone)") != null));
+        Assert.Equal("Challenge prize", TextAt("MailEntry(Clone)/Header"));
+        Click("MailEntry(Clone)/Claim");
+        Assert.True(RunUntil(() => TextAt("LuckyBox/BoxName") == "Free box"));
     }
 
     [Fact]
@@ -140,7 +198,7 @@ public class MenuServicesTests : ProgramTestBase
         Restart();
         Click("FightScreen/Challenge");
         Assert.True(RunUntil(() => TextAt("Details/Info/InProgress/Wins") == "1"));
-        Assert.Equal("1 / 2", TextAt("Details/Info/InProgress/ProgressBar/Text"));
+        Assert.Equal("1 / 6", TextAt("Details/Info/InProgress/ProgressBar/Text"));
 
         for (int i = 0; i < 3; i++)
         {

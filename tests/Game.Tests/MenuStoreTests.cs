@@ -118,6 +118,15 @@ public class MenuStoreTests : ProgramTestBase
     }
 
     [Fact]
+    public void GemBundlesAndTheStarterPackShowTheirPricesFromTheStoreCatalogue()
+    {
+        StartAtTheMenu();
+        Assert.Equal("$0.99", Tile("GemBundles", 0).Find("priceTF").GetComponent<Text>().text);
+        Assert.Equal("$4.99", Tile("GemBundles", 1).Find("priceTF").GetComponent<Text>().text);
+        Assert.Equal("$1.99", TextAt("StarterPack/priceTF"));
+    }
+
+    [Fact]
     public void GemBundleIsAnsweredUnpaidByTheBillingStandInAndChangesNothing()
     {
         StartAtTheMenu();
@@ -214,7 +223,7 @@ public class MenuStoreTests : ProgramTestBase
         server.Clock = () => now;
         StartAtTheMenu(boxesWon: 2);
         Assert.NotNull(Find("LootBoxes/Slot1/TapToUnlock"));
-        Assert.Equal("1H", TextAt("LootBoxes/Slot1/timeRemainingRoot/timeRemainingTF"));
+        Assert.Equal("1H", TextAt("LootBoxes/Slot1/boxDisplayRoot/timeRemainingRoot/timeRemainingTF"));
         Assert.NotNull(Find("LootBoxes/Slot3/Empty"));
         Click("LootBoxes/Slot1/button");
         Click("BoxPopup/Start/Unlock");
