@@ -127,23 +127,29 @@ public class MenuServicesTests : ProgramTestBase
         Assert.True(RunUntil(() => FindAll("NewsPopup/Content/MailEntry(Clone)").Count == 2));
     }
 
-    [Fact]
-    public void AnEndedChallengeSendsTheRewardOfItsWinsToTheInbox()
+    /// <summary>Joins ch_1 and posts its matches' results, as the match's end does.</summary>
+    void PlayChallenge(params MatchResultType[] results)
     {
-        ReachMenu(20);
         bool joined = false;
         BackendManager.Instance.JoinChallenge(GlobalAppData.instance.challengeEventDataDictionary["ch_1"], ok => joined = ok);
         Assert.True(RunUntil(() => joined));
         string instance = null;
         BackendManager.Instance.GetMyChallenge((challenge, free) => instance = challenge.challengeInstanceID);
         Assert.True(RunUntil(() => instance != null));
-        // One win, then three losses: the reward at one win (ch_1's second, rw_lb_01_1) goes to the inbox.
-        foreach (MatchResultType result in new[] { MatchResultType.Win, MatchResultType.Lose, MatchResultType.Lose, MatchResultType.Lose })
+        foreach (MatchResultType result in results)
         {
             bool posted = false;
             BackendManager.Instance.PostChallengeMatchResult(result, instance, r => posted = true);
             Assert.True(RunUntil(() => posted));
         }
+    }
+
+    [Fact]
+    public void AnEndedChallengeSendsTheRewardOfItsWinsToTheInbox()
+    {
+        ReachMenu(20);
+        // One win, then three losses: the reward at one win (ch_1's second, rw_lb_01_1) goes to the inbox.
+        PlayChallenge(MatchResultType.Win, MatchResultType.Lose, MatchResultType.Lose, MatchResultType.Lose);
 
         Click("FightScreen/NewsButton");
         Assert.True(RunUntil(() => Find("NewsPopup/Content/MailEntry(Clone)") != null));
@@ -238,18 +244,7 @@ public class MenuServicesTests : ProgramTestBase
     {
         ReachMenu(20);
         // The free entry used up and ended.
-        bool joined = false;
-        BackendManager.Instance.JoinChallenge(GlobalAppData.instance.challengeEventDataDictionary["ch_1"], ok => joined = ok);
-        Assert.True(RunUntil(() => joined));
-        string instance = null;
-        BackendManager.Instance.GetMyChallenge((challenge, free) => instance = challenge.challengeInstanceID);
-        Assert.True(RunUntil(() => instance != null));
-        for (int i = 0; i < 3; i++)
-        {
-            bool posted = false;
-            BackendManager.Instance.PostChallengeMatchResult(MatchResultType.Lose, instance, r => posted = true);
-            Assert.True(RunUntil(() => posted));
-        }
+        PlayChallenge(MatchResultType.Lose, MatchResultType.Lose, MatchResultType.Lose);
         Restart();
 
         GlobalAppData.instance.playerProfile.hardCurrency = 5;
