@@ -100,8 +100,12 @@ public class IAPHelper : IStoreListener
     {
         foreach (currencyBundleData bundle in GlobalAppData.instance.currencyBundles)
         {
-            // Every bundle was added as a product in Initialize.
+            // A bundle loaded after the store was initialised may not be one of its products.
             Product product = storeController.products.WithID(bundle.GetBundleID());
+            if (product == null)
+            {
+                continue;
+            }
             bundle.localizedTitle = product.metadata.localizedTitle;
             bundle.localizedDescription = product.metadata.localizedDescription;
             bundle.localizedPrice = product.metadata.localizedPrice;
