@@ -36,11 +36,17 @@ public class IAPHelper : IStoreListener
     }
 
     /// <summary>
-    /// Registers every currency bundle of the loaded store data as a consumable product.
+    /// Registers every currency bundle of the loaded store data as a consumable product. Once the
+    /// store is initialised, a restart's freshly loaded bundles only get the products' fields.
     /// </summary>
     public void Initialize()
     {
-        if (IsInitialized || initializing)
+        if (IsInitialized)
+        {
+            FillLocalizedFields();
+            return;
+        }
+        if (initializing)
         {
             return;
         }
@@ -84,6 +90,28 @@ public class IAPHelper : IStoreListener
         initializing = false;
         storeController = controller;
         storeExtensions = extensions;
+        FillLocalizedFields();
+    }
+
+    /// <summary>
+    /// Fills the currency bundles' localized fields from the store catalogue's products.
+    /// </summary>
+    private void FillLocalizedFields()
+    {
+        foreach (currencyBundleData bundle in GlobalAppData.instance.currencyBundles)
+        {
+            // A bundle loaded after the store was initialised may not be one of its products.
+            Product product = storeController.products.WithID(bundle.GetBundleID());
+            if (product == null)
+            {
+                continue;
+            }
+            bundle.localizedTitle = product.metadata.localizedTitle;
+            bundle.localizedDescription = product.metadata.localizedDescription;
+            bundle.localizedPrice = product.metadata.localizedPrice;
+            bundle.localizedPriceString = product.metadata.localizedPriceString;
+            bundle.isoCurrencyCode = product.metadata.isoCurrencyCode;
+        }
     }
 
     public void OnInitializeFailed(InitializationFailureReason error)
