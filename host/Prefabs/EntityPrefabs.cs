@@ -15,7 +15,7 @@ public static class EntityPrefabs
 	public const string TemporaryWaypoint = "Waypoints/Temporary";
 	public const string AreaDamageIndicator = "Effects/AreaDamageIndicator";
 
-	enum Kind { Unit, Building, Spell }
+	internal enum Kind { Unit, Building, Spell }
 
 	/// <summary>The unit prefabs by prefab id: kind, body size, ranged (shoots bullets) or melee.</summary>
 	static readonly Dictionary<string, (Kind kind, float size, bool ranged)> Units = new Dictionary<string, (Kind, float, bool)>
@@ -42,6 +42,7 @@ public static class EntityPrefabs
 			var recipe = unit.Value;
 			Engine.RegisterPrefab("Units/" + id, () => recipe.kind == Kind.Spell ? SpellPrefab(id) : EntityPrefab(id, recipe.kind, recipe.size, recipe.ranged));
 		}
+		UnitKindPrefabs.RegisterAll();
 		Engine.RegisterPrefab(Bullet, () => Projectile<Bullet>("Bullet"));
 		Engine.RegisterPrefab(Missile, MissilePrefab);
 		Engine.RegisterPrefab(TemporaryWaypoint, () =>
@@ -56,7 +57,7 @@ public static class EntityPrefabs
 	}
 
 	/// <summary>The parts every entity has: the entity's three halves, its body transform, a PhotonView.</summary>
-	static Entity Core(string id, out EntityModel model, out EntityController controller, out EntityView view)
+	internal static Entity Core(string id, out EntityModel model, out EntityController controller, out EntityView view)
 	{
 		GameObject root = Object(id);
 		Entity entity = root.AddComponent<Entity>();
@@ -82,7 +83,7 @@ public static class EntityPrefabs
 	}
 
 	/// <summary>A trigger circle on its own kinematic body, so its contacts reach only its own object.</summary>
-	static CircleCollider2D Sensor(string name, Transform parent)
+	internal static CircleCollider2D Sensor(string name, Transform parent)
 	{
 		GameObject go = Object(name, parent);
 		go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
@@ -92,7 +93,9 @@ public static class EntityPrefabs
 		return circle;
 	}
 
-	static GameObject EntityPrefab(string id, Kind kind, float size, bool ranged)
+	/// <summary>A unit or building: its tree (by default the dummy one of its kind) and the projectile its weapons
+	/// shoot when ranged (by default the bullet).</summary>
+	internal static GameObject EntityPrefab(string id, Kind kind, float size, bool ranged, string tree = null, string projectile = Bullet)
 	{
 		unitData data = GlobalAppData.instance.unitsDictionary.ContainsKey(id) ? GlobalAppData.instance.unitsDictionary[id] : null;
 		Entity entity = Core(id, out EntityModel model, out EntityController controller, out EntityView view);
@@ -123,7 +126,7 @@ public static class EntityPrefabs
 			conquer.GainSpeed = 0.5f;
 			conquer.LooseSpeed = 0.5f;
 		}
-		root.AddComponent<EntityControlBehaviour_BehaviourTree>().BehaviourTreeId = building ? "DummyBuilding" : "DummyUnit";
+		root.AddComponent<EntityControlBehaviour_BehaviourTree>().BehaviourTreeId = tree ?? (building ? "DummyBuilding" : "DummyUnit");
 		var attacking = root.AddComponent<EntityControlBehaviour_Attacking>();
 		attacking.ActivationTypePerGameMode = new List<GameModeToActivationTypeMapping>();
 		foreach (GameMode mode in System.Enum.GetValues(typeof(GameMode)))
@@ -151,7 +154,7 @@ public static class EntityPrefabs
 			handler.RangeCollider = range;
 			handler.WeaponType = i == 0 ? WeaponType.Primary : WeaponType.Secondary;
 			handler.WeaponIndex = i;
-			handler.AttackPrefabs = ranged ? new[] { Resources.Load<GameObject>(Bullet) } : new GameObject[0];
+			handler.AttackPrefabs = ranged ? new[] { Resources.Load<GameObject>(projectile) } : new GameObject[0];
 			handler.AttackSpawnPositions = new[] { range.transform };
 			handler.EnemiesInRange = new List<Entity>();
 			handler.EntitiesInRange = new List<Entity>();
@@ -183,7 +186,7 @@ public static class EntityPrefabs
 		return root.gameObject;
 	}
 
-	static GameObject Projectile<T>(string name) where T : ProjectileBase
+	internal static GameObject Projectile<T>(string name) where T : ProjectileBase
 	{
 		T projectile = Add<T>(name);
 		Set(projectile, "Speed", 8f);

@@ -44,7 +44,16 @@ public static class HudPrefabs
 		});
 		Engine.RegisterPrefab(Elements[DynamicUIElementType.ConquerBar], () => Wired<ConquerBarElement>("ConquerBar"));
 		Engine.RegisterPrefab(Elements[DynamicUIElementType.Indicator], () => Wired<IndicatorUIElement>("Indicator"));
-		Engine.RegisterPrefab(Elements[DynamicUIElementType.Hangar], () => Wired<HangarUIElement>("Hangar"));
+		Engine.RegisterPrefab(Elements[DynamicUIElementType.Hangar], () =>
+		{
+			// One empty cell per hangar slot, six at most (HangarUIElement's MaxHangarElements).
+			HangarUIElement hangar = Element<HangarUIElement>("Hangar");
+			hangar.HangarEmptyElements = new List<GameObject>();
+			for (int i = 0; i < 6; i++)
+				hangar.HangarEmptyElements.Add(Object("EmptySlot" + i, hangar.transform));
+			Wire(hangar, 1);
+			return hangar.gameObject;
+		});
 		Engine.RegisterPrefab(Elements[DynamicUIElementType.UnitInfo], () =>
 		{
 			// The energy icon for enough energy and the one for too little.

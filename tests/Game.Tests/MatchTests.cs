@@ -53,7 +53,7 @@ public class MatchTests
     }
 
     /// <summary>The campaign mission's match, loaded as GameManager loads it, run until it is under way.</summary>
-    static Level StartMission(GameManager game, string missionId = "mis_1_1")
+    internal static Level StartMission(GameManager game, string missionId = "mis_1_1")
     {
         game.CurrentMatchConfig = MatchConfig.GetMatchConfig(missionId, MatchType.SinglePlayer);
         game.StartSinglePlayerGame(0f, false);
