@@ -16,6 +16,10 @@ public static class UnitKindPrefabs
 		{ "ud_1_07", Minion },
 		{ "ud_2_01", Carrier },
 		{ "ud_2_05", Barracks },
+		{ "ud_1_08", id => EntityPrefab(id, Kind.Unit, 0.5f, true) },
+		{ "ud_3_08", DropPods },
+		{ "ud_3_07", DropMech },
+		{ "ud_1_04", id => EntityPrefab(id, Kind.Unit, 1.3f, true, "Mech", EntityPrefabs.Missile) },
 	};
 
 	public static void RegisterAll()
@@ -100,6 +104,50 @@ public static class UnitKindPrefabs
 		UnityEngine.Object.DestroyImmediate(root.GetComponent<EntityControlBehaviour_Aggroable>());
 		root.GetComponent<EntityModel>().AttackHandlers.ForEach(handler => handler.MinionControlled = true);
 		root.AddComponent<EntityControlBehaviour_Minion>();
+		return root;
+	}
+
+	/// <summary>A bare entity (no body, as a spell's): the three halves and a PhotonView.</summary>
+	static GameObject Bare(string id, out EntityModel model)
+	{
+		Entity entity = Core(id, out model, out EntityController controller, out EntityView view);
+		return entity.gameObject;
+	}
+
+	/// <summary>Three pods launched at random delays: each falls (its clip's event calls spawnTrooper on the pod's
+	/// DropPodEventReceiver) and releases the data's spawn unit where it lands.</summary>
+	static GameObject DropPods(string id)
+	{
+		GameObject root = Bare(id, out EntityModel model);
+		var handler = root.AddComponent<EntityControlBehaviour_DropPodHandler>();
+		handler.MaxDelay = 0.6f;
+		handler.WaitTimeAfterLastDrop = 2f;
+		handler.DropPodGos = new List<GameObject>();
+		var view = root.AddComponent<EntityViewBehaviour_DropPodView>();
+		view.DropPodMainAnimtors = new List<Animator>();
+		view.RangeIndicator = Object("RangeIndicator", root.transform);
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject pod = Point("DropPod" + i, root.transform, (i - 1) * 1.2f, i == 1 ? 0.8f : 0f).gameObject;
+			pod.SetActive(false);
+			Animator animator = Animated(pod, 0.8f, false, "fall", "landed");
+			animator.AddEvent("fall", 0.7f, "spawnTrooper");
+			DropPodEventReceiver receiver = pod.AddComponent<DropPodEventReceiver>();
+			receiver.Handler = handler;
+			receiver.DropPodIndex = i;
+			handler.DropPodGos.Add(pod);
+			view.DropPodMainAnimtors.Add(animator);
+		}
+		return root;
+	}
+
+	/// <summary>The mech's drop: its falling mech and shadow hide on landing and the data's spawn unit stands there.</summary>
+	static GameObject DropMech(string id)
+	{
+		GameObject root = Bare(id, out EntityModel model);
+		var handler = root.AddComponent<EntityControlBehaviour_DropMechHandler>();
+		handler.MechSKGroup = Object("MechSKGroup", model.Body.transform);
+		handler.Shadow = Object("Shadow", model.Body.transform);
 		return root;
 	}
 }

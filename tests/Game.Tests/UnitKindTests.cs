@@ -38,14 +38,34 @@ public class UnitKindTests
         Level level = Match();
         Spawn(level, "ud_2_05", PlayerSlot.Player1, -4.5f, -8f);
         Engine.RunFrames(45);
-        Assert.Equal(3, Count(level.Player1, "ud_1_01"));
+        Assert.Equal(1, Count(level.Player1, "ud_1_08"));
         Engine.RunFrames(30 * 6);
-        Assert.True(Count(level.Player1, "ud_1_01") >= 4);
+        Assert.Equal(2, Count(level.Player1, "ud_1_08"));
 
         Spawn(level, "ud_2_01", PlayerSlot.Player1, 4.5f, -8f);
         Engine.RunFrames(45);
         Spawn(level, "ud_2", PlayerSlot.Player2, 4.5f, -4f);
         Engine.RunFrames(60);
         Assert.True(Count(level.Player1, "ud_1_07") >= 1);
+    }
+
+    [Fact]
+    public void DropPodsLandAndReleaseTheirTroopersAndTheDroppedMechStandsWhereItLanded()
+    {
+        Level level = Match();
+        Entity pods = Spawn(level, "ud_3_08", PlayerSlot.Player1, -4.5f, 2f);
+        Engine.RunFrames(45);
+        Assert.Equal(3, Count(level.Player1, "ud_1_08"));
+        Assert.All(level.Player1.OwnedEntities.Where(e => e.EntityId == "ud_1_08"), e => Assert.True(e.transform.position.y > 1f));
+        Engine.RunFrames(30 * 3);
+        Assert.True(pods == null || pods.Model.IsDestroyed);
+
+        Entity drop = Spawn(level, "ud_3_07", PlayerSlot.Player1, 4.5f, -3f);
+        Engine.RunFrames(5);
+        Entity mech = level.Player1.OwnedEntities.Single(e => e.EntityId == "ud_1_04");
+        Assert.Equal(-3f, mech.transform.position.y, 1);
+        Assert.True(drop == null || drop.Model.IsDestroyed);
+        Engine.RunFrames(30 * 8);
+        Assert.True(mech.transform.position.y > 0f);
     }
 }
