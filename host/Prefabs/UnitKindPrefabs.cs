@@ -20,6 +20,9 @@ public static class UnitKindPrefabs
 		{ "ud_3_08", DropPods },
 		{ "ud_3_07", DropMech },
 		{ "ud_1_04", id => EntityPrefab(id, Kind.Unit, 1.3f, true, "Mech", EntityPrefabs.Missile) },
+		{ "ud_3_01", Nuke },
+		{ "ud_3_02", PhosphorCloud },
+		{ "ud_3_03", BlackHole },
 	};
 
 	public static void RegisterAll()
@@ -40,16 +43,19 @@ public static class UnitKindPrefabs
 		return point;
 	}
 
-	/// <summary>An animator whose states run one after another (each `length` long, the last one stays); `finished`
-	/// puts AnimatorFinished on the last state.</summary>
-	static Animator Animated(GameObject go, float length, bool finished, params string[] states)
+	/// <summary>An animator with its default state; the other states are added by the caller.</summary>
+	static Animator Animated(GameObject go, string defaultState, float length = 0f, string next = null)
 	{
 		Animator animator = go.AddComponent<Animator>();
-		for (int i = 0; i < states.Length; i++)
-			animator.AddState(states[i], i < states.Length - 1 ? length : 0f, i < states.Length - 1 ? states[i + 1] : null);
-		if (finished)
-			animator.AddBehaviour(new AnimatorFinished(), states[states.Length - 1]);
+		animator.AddState(defaultState, length, next);
 		return animator;
+	}
+
+	/// <summary>The state an animation ends in, whose AnimatorFinished tells the owner it has finished.</summary>
+	static void FinishedState(Animator animator, string state)
+	{
+		animator.AddState(state);
+		animator.AddBehaviour(new AnimatorFinished(), state);
 	}
 
 	/// <summary>The stat mods of the unit's data row go on it when it has deployed (a ticking spawn or produce stat).</summary>
@@ -68,7 +74,7 @@ public static class UnitKindPrefabs
 		StatModsOnDeploy(root);
 		var view = root.AddComponent<EntityViewBehaviour_SpawnView>();
 		view.SpawnViewType = SpawnViewType.Animation;
-		view.SpawnAnimator = Animated(root.GetComponent<EntityModel>().Body, 0.5f, false, "idle");
+		view.SpawnAnimator = Animated(root.GetComponent<EntityModel>().Body, "idle");
 		view.SpawnAnimator.AddState("spawn", 0.5f, "idle");
 		return root;
 	}
@@ -84,7 +90,7 @@ public static class UnitKindPrefabs
 		control.spawnUnitPosition = Point("HangarDoor", root.transform, 0f, 1f);
 		control.MinionsInPlay = new List<Entity>();
 		GameObject swarm = Object("Swarm", root.transform);
-		Animated(swarm, 0f, false, "idle");
+		Animated(swarm, "idle");
 		control.SwarmAnimationObject = swarm;
 		control.SwarmAnimationFollowObject = swarm.AddComponent<FollowObject>();
 		control.SwarmPositions = new List<SwarmPosition>();
@@ -130,7 +136,8 @@ public static class UnitKindPrefabs
 		{
 			GameObject pod = Point("DropPod" + i, root.transform, (i - 1) * 1.2f, i == 1 ? 0.8f : 0f).gameObject;
 			pod.SetActive(false);
-			Animator animator = Animated(pod, 0.8f, false, "fall", "landed");
+			Animator animator = Animated(pod, "fall", 0.8f, "landed");
+			animator.AddState("landed");
 			animator.AddEvent("fall", 0.7f, "spawnTrooper");
 			DropPodEventReceiver receiver = pod.AddComponent<DropPodEventReceiver>();
 			receiver.Handler = handler;
@@ -148,6 +155,83 @@ public static class UnitKindPrefabs
 		var handler = root.AddComponent<EntityControlBehaviour_DropMechHandler>();
 		handler.MechSKGroup = Object("MechSKGroup", model.Body.transform);
 		handler.Shadow = Object("Shadow", model.Body.transform);
+		return root;
+	}
+
+	static AudioSource Sound(string name, Transform parent)
+	{
+		return Object(name, parent).AddComponent<AudioSource>();
+	}
+
+	/// <summary>A nuke: launched from the owner's silo once its handler locks the animator, the launch clip's event
+	/// deals the area damage, and the finished state ends it. A ghost's animator stays idle.</summary>
+	static GameObject Nuke(string id)
+	{
+		GameObject root = Bare(id, out EntityModel model);
+		Animator animator = Animated(root, "idle");
+		animator.AddState("launch", 2f, "done");
+		FinishedState(animator, "done");
+		animator.AddTransition("idle", "launch", a => a.GetBool("lock"));
+		animator.AddEvent("launch", 1.9f, "DealDamage");
+		GameObject indicator = Object("Indicator", root.transform);
+		var handler = root.AddComponent<EntityControlBehaviour_NukeHandler>();
+		handler.MainAnimator = animator;
+		handler.NukeLevel = 1;
+		handler.LaunchNukeObject = Object("LaunchNuke", root.transform);
+		handler.DelayBeforeDestroy = 0.5f;
+		handler.Indicator = indicator;
+		var ghost = root.AddComponent<EntityViewBehaviour_NukeGhostView>();
+		ghost._usedByGhost = true;
+		ghost.MainAnimator = animator;
+		ghost.NukeLevel = 1;
+		ghost.Indicator = indicator;
+		var sounds = root.AddComponent<EntityViewBehaviour_NukeSoundHandler>();
+		sounds.LaunchSound = Sound("LaunchSound", root.transform);
+		sounds.ImpactSound = Sound("ImpactSound", root.transform);
+		return root;
+	}
+
+	/// <summary>A burning cloud: a ghost shows its radius; the real one hits its area each attack interval of its
+	/// lifetime, then its animator's stop state ends it.</summary>
+	static GameObject PhosphorCloud(string id)
+	{
+		GameObject root = Bare(id, out EntityModel model);
+		var handler = root.AddComponent<EntityControlBehaviour_PhosphorCloudHandler>();
+		handler._usedByGhost = true;
+		handler.PosIndicator = Object("PosIndicator", root.transform);
+		handler.DamageIndicator = Object("DamageIndicator", root.transform, false);
+		handler.EffectObject = Object("Effect", root.transform, false);
+		handler.DamageAnimator = Animated(handler.EffectObject, "burn");
+		handler.DamageAnimator.AddState("stop", 0.5f, "stopped");
+		FinishedState(handler.DamageAnimator, "stopped");
+		var sounds = root.AddComponent<EntityViewBehaviour_PhosphorSoundHandler>();
+		sounds.LaunchSound = Sound("LaunchSound", root.transform);
+		sounds.ImpactSound = Sound("ImpactSound", root.transform);
+		return root;
+	}
+
+	/// <summary>A black hole: its spawn clip's event (the impact) stuns the enemies in its outer range, then it pulls
+	/// and damages them each attack interval until its lifetime ends and its die state has played.</summary>
+	static GameObject BlackHole(string id)
+	{
+		GameObject root = Bare(id, out EntityModel model);
+		Animator animator = Animated(root, "idle");
+		animator.AddState("spawn", 0.5f, "active");
+		animator.AddEvent("spawn", 0.4f, "HandleEventWithName", "BlackHoleImpactAnimationEvent");
+		animator.AddState("active");
+		animator.AddState("die", 0.5f, "dead");
+		FinishedState(animator, "dead");
+		Triggerable2DColliderRelay relay = Sensor("PullRange", root.transform).GetComponent<Triggerable2DColliderRelay>();
+		var handler = root.AddComponent<EntityControlBehaviour_BlackHoleHandler>();
+		handler.BlackHoleAnimator = animator;
+		handler.ImpactMarker = Object("ImpactMarker", root.transform);
+		handler.PositionMarker = Object("PositionMarker", root.transform);
+		handler.ColliderRelay = relay;
+		var view = root.AddComponent<EntityViewBehaviour_BlackHoleView>();
+		view._usedByGhost = true;
+		view.ImpactMarker = handler.ImpactMarker;
+		view.PositionMarker = handler.PositionMarker;
+		view.ColliderRelay = relay;
 		return root;
 	}
 }

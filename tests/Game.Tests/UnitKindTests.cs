@@ -68,4 +68,29 @@ public class UnitKindTests
         Engine.RunFrames(30 * 8);
         Assert.True(mech.transform.position.y > 0f);
     }
+
+    static bool Hurt(Entity e) { return e == null || e.Model.IsDestroyed || e.Model.CurrentHealth < e.Model.MaxHealth; }
+
+    [Fact]
+    public void NukeAndBlackHoleHitTheirAreaAfterTheirDelayAndPhosphorBurnsGroundUnitsOnly()
+    {
+        Level level = Match();
+        Entity nuked = Spawn(level, "ud_2", PlayerSlot.Player2, -4.5f, 3f);
+        Entity held = Spawn(level, "ud_2", PlayerSlot.Player2, 4.5f, 3f);
+        Entity tank = Spawn(level, "ud_2", PlayerSlot.Player2, 0f, 6.5f);
+        Engine.RunFrames(30);
+
+        Entity drone = Spawn(level, "ud_3", PlayerSlot.Player2, 0f, 6.2f);
+        Spawn(level, "ud_3_01", PlayerSlot.Player1, -4.5f, 3f);
+        Spawn(level, "ud_3_03", PlayerSlot.Player1, 4.5f, 3f);
+        Spawn(level, "ud_3_02", PlayerSlot.Player1, 0f, 6.2f);
+        Engine.RunFrames(40);
+        Assert.False(Hurt(nuked));
+        Assert.True(held.Model.IsStunned);
+        Assert.True(Hurt(tank));
+        Assert.Equal(drone.Model.MaxHealth, drone.Model.CurrentHealth);
+        Engine.RunFrames(40);
+        Assert.True(Hurt(nuked));
+        Assert.True(Hurt(held));
+    }
 }
