@@ -23,6 +23,9 @@ public static class UnitKindPrefabs
 		{ "ud_3_01", Nuke },
 		{ "ud_3_02", PhosphorCloud },
 		{ "ud_3_03", BlackHole },
+		{ "ud_2_06", Shield },
+		{ "ud_1_06", Warden },
+		{ "ud_3_04", EnergySurge },
 	};
 
 	public static void RegisterAll()
@@ -232,6 +235,52 @@ public static class UnitKindPrefabs
 		view.ImpactMarker = handler.ImpactMarker;
 		view.PositionMarker = handler.PositionMarker;
 		view.ColliderRelay = relay;
+		return root;
+	}
+
+	/// <summary>A shield generator: its bubble (a trigger circle on the entity, on the Shield layer) stops the enemy's
+	/// shots that cross it, and the generator takes their damage; units inside it shoot out.</summary>
+	static GameObject Shield(string id)
+	{
+		GameObject root = EntityPrefab(id, Kind.Building, 1f, false);
+		root.layer = LayerMask.NameToLayer("Shield");
+		CircleCollider2D bubble = root.AddComponent<CircleCollider2D>();
+		bubble.isTrigger = true;
+		bubble.radius = 1.5f;
+		root.AddComponent<EntityControlBehaviour_Shielding>();
+		var view = root.AddComponent<EntityViewBehaviour_ShieldView>();
+		view._usedByGhost = true;
+		view.MeshRoot = Object("Mesh", root.transform);
+		view.RangeIndicator = Object("RangeIndicator", root.transform);
+		view.Animators = new List<Animator> { Animated(view.MeshRoot, "idle") };
+		return root;
+	}
+
+	/// <summary>A unit whose aura gives its own units in range its data's stat mods: the first to their weapons, the
+	/// second to themselves.</summary>
+	static GameObject Warden(string id)
+	{
+		GameObject root = EntityPrefab(id, Kind.Unit, 0.6f, true);
+		CircleCollider2D range = Sensor("AuraRange", root.transform);
+		range.radius = 3f;
+		var aura = root.AddComponent<EntityControlBehaviour_Aura>();
+		Set(aura, "RangeCollider", range);
+		aura.StatModTargetInfos = new List<StatModTargetIndexMapping>
+		{
+			new StatModTargetIndexMapping { StatModTarget = StatModTargetType.AttackHandlers, StatModIndex = 0 },
+			new StatModTargetIndexMapping { StatModTarget = StatModTargetType.Model, StatModIndex = 1 },
+		};
+		aura.AuraIndicators = new List<GameObject> { Object("AuraPlayer1", root.transform, false), Object("AuraPlayer2", root.transform, false) };
+		return root;
+	}
+
+	/// <summary>A spell whose data's stat mod goes on its player once deployed; it fades over its lifetime.</summary>
+	static GameObject EnergySurge(string id)
+	{
+		GameObject root = Bare(id, out EntityModel model);
+		root.AddComponent<EntityControlBehaviour_DeployTime>();
+		StatModsOnDeploy(root);
+		root.AddComponent<EntityControlBehaviour_LooseHealth>();
 		return root;
 	}
 }

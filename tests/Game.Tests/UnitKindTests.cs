@@ -93,4 +93,33 @@ public class UnitKindTests
         Assert.True(Hurt(nuked));
         Assert.True(Hurt(held));
     }
+
+    [Fact]
+    public void ShieldTakesTheShotsAimedThroughItWardenSpeedsItsUnitsAndTheSurgeGivesEnergy()
+    {
+        Level level = Match();
+        Entity bunker = level.Player1.BaseEntitites.Find(e => e.EntityId == "ud_0_02");
+        Vector3 at = bunker.transform.position;
+        Spawn(level, "ud_4", PlayerSlot.Player2, at.x, at.y + 4.5f);
+        Engine.RunFrames(90);
+        Assert.True(Hurt(bunker));
+        Entity shield = Spawn(level, "ud_2_06", PlayerSlot.Player1, at.x, at.y + 2.25f);
+        Engine.RunFrames(20);
+        float bunkerHealth = bunker.Model.CurrentHealth.AsFloat();
+        Engine.RunFrames(90);
+        Assert.Equal(bunkerHealth, bunker.Model.CurrentHealth.AsFloat());
+        Assert.True(Hurt(shield));
+
+        Entity trooper = Spawn(level, "ud_1_08", PlayerSlot.Player1, 4.5f, -8f);
+        float speed = trooper.Model.MoveSpeed;
+        Spawn(level, "ud_1_06", PlayerSlot.Player1, 4.5f, -8.5f);
+        Engine.RunFrames(5);
+        Assert.Equal(speed * 1.3f, trooper.Model.MoveSpeed, 2);
+
+        level.Player1.AdjustEnergyPoints(-level.Player1.CurrentEnergyPoints);
+        level.Player1.AddStatMod(new StatModDefinition { StatName = "EnergyGenerationSpeed", Value = 0f, Type = StatModType.Permanent, InfluenceType = StatModInfluenceType.Multiplicative, InfluenceTarget = InfluenceTarget.Player }, OriginDefinition.GetStandardUndefinedOrigin());
+        Spawn(level, "ud_3_04", PlayerSlot.Player1, -4.5f, -6f);
+        Engine.RunFrames(30 * 7);
+        Assert.Equal(5f, level.Player1.CurrentEnergyPoints, 1);
+    }
 }
