@@ -26,6 +26,7 @@ public static class UnitKindPrefabs
 		{ "ud_2_06", Shield },
 		{ "ud_1_06", Warden },
 		{ "ud_3_04", EnergySurge },
+		{ "ud_2_02", EnergyMaker },
 	};
 
 	public static void RegisterAll()
@@ -281,6 +282,15 @@ public static class UnitKindPrefabs
 		root.AddComponent<EntityControlBehaviour_DeployTime>();
 		StatModsOnDeploy(root);
 		root.AddComponent<EntityControlBehaviour_LooseHealth>();
+		return root;
+	}
+
+	/// <summary>A building that gives its player energy from its drop on, for its lifetime.</summary>
+	static GameObject EnergyMaker(string id)
+	{
+		GameObject root = EntityPrefab(id, Kind.Building, 1.2f, false);
+		root.AddComponent<EntityControlBehaviour_CreateEnergy>();
+		root.AddComponent<EntityViewBehaviour_EnergyCosts>();
 		return root;
 	}
 }

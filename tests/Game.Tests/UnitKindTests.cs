@@ -69,6 +69,13 @@ public class UnitKindTests
         Assert.True(mech.transform.position.y > 0f);
     }
 
+    /// <summary>The player's energy emptied and its regeneration stopped, so only what a unit gives counts.</summary>
+    static void NoEnergy(Player player)
+    {
+        player.AdjustEnergyPoints(-player.CurrentEnergyPoints);
+        player.AddStatMod(new StatModDefinition { StatName = "EnergyGenerationSpeed", Value = 0f, Type = StatModType.Permanent, InfluenceType = StatModInfluenceType.Multiplicative, InfluenceTarget = InfluenceTarget.Player }, OriginDefinition.GetStandardUndefinedOrigin());
+    }
+
     static bool Hurt(Entity e) { return e == null || e.Model.IsDestroyed || e.Model.CurrentHealth < e.Model.MaxHealth; }
 
     [Fact]
@@ -116,10 +123,23 @@ public class UnitKindTests
         Engine.RunFrames(5);
         Assert.Equal(speed * 1.3f, trooper.Model.MoveSpeed, 2);
 
-        level.Player1.AdjustEnergyPoints(-level.Player1.CurrentEnergyPoints);
-        level.Player1.AddStatMod(new StatModDefinition { StatName = "EnergyGenerationSpeed", Value = 0f, Type = StatModType.Permanent, InfluenceType = StatModInfluenceType.Multiplicative, InfluenceTarget = InfluenceTarget.Player }, OriginDefinition.GetStandardUndefinedOrigin());
+        NoEnergy(level.Player1);
         Spawn(level, "ud_3_04", PlayerSlot.Player1, -4.5f, -6f);
         Engine.RunFrames(30 * 7);
         Assert.Equal(5f, level.Player1.CurrentEnergyPoints, 1);
+    }
+
+    [Fact]
+    public void PowerPlantGivesItsPlayerAnEnergyPointEveryHalfSecondOfItsLife()
+    {
+        Level level = Match();
+        NoEnergy(level.Player1);
+        Spawn(level, "ud_2_02", PlayerSlot.Player1, 4.5f, -6f);
+        Engine.RunFrames(60);
+        Assert.Equal(4f, level.Player1.CurrentEnergyPoints, 0);
+        Engine.RunFrames(30 * 8);
+        float energy = level.Player1.CurrentEnergyPoints;
+        Engine.RunFrames(60);
+        Assert.Equal(energy, level.Player1.CurrentEnergyPoints);
     }
 }
