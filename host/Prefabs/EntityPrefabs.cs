@@ -127,10 +127,14 @@ public static class EntityPrefabs
 			conquer.LooseSpeed = 0.5f;
 		}
 		root.AddComponent<EntityControlBehaviour_BehaviourTree>().BehaviourTreeId = tree ?? (building ? "DummyBuilding" : "DummyUnit");
-		var attacking = root.AddComponent<EntityControlBehaviour_Attacking>();
-		attacking.ActivationTypePerGameMode = new List<GameModeToActivationTypeMapping>();
-		foreach (GameMode mode in System.Enum.GetValues(typeof(GameMode)))
-			attacking.ActivationTypePerGameMode.Add(new GameModeToActivationTypeMapping { GameMode = mode, ActivationType = AttackActivationType.Always });
+		string[] attacks = data == null || string.IsNullOrEmpty(data.attacks) ? new string[0] : data.attacks.Split(':');
+		if (attacks.Length > 0)
+		{
+			var attacking = root.AddComponent<EntityControlBehaviour_Attacking>();
+			attacking.ActivationTypePerGameMode = new List<GameModeToActivationTypeMapping>();
+			foreach (GameMode mode in System.Enum.GetValues(typeof(GameMode)))
+				attacking.ActivationTypePerGameMode.Add(new GameModeToActivationTypeMapping { GameMode = mode, ActivationType = AttackActivationType.Always });
+		}
 		if (data != null && data.lifetime > 0)
 			root.AddComponent<EntityControlBehaviour_LooseHealth>();
 		root.AddComponent<EntityViewBehaviour_HPBarView>().ShowType = HPBarShowType.OnDeploy;
@@ -145,7 +149,6 @@ public static class EntityPrefabs
 			root.AddComponent<EntityControlBehaviour_CanConquer>();
 		}
 
-		string[] attacks = data == null || string.IsNullOrEmpty(data.attacks) ? new string[0] : data.attacks.Split(':');
 		for (int i = 0; i < attacks.Length; i++)
 		{
 			CircleCollider2D range = Sensor("Weapon" + i, root.transform);

@@ -65,7 +65,7 @@ public class FlowTests : ProgramTestBase
         Assert.False(PhotonNetwork.connected);
         Assert.True(GameManager.IsSinglePlayer);
         Assert.Equal(MatchType.MultiplayerVsNPC, game.CurrentMatchConfig.MatchType);
-        Assert.Contains(game.MatchedNPC.NPCId, new[] { "bot_1", "bot_2" });
+        Assert.Contains(game.MatchedNPC.NPCId, new[] { "bot_1", "bot_2", "bot_3", "bot_4", "bot_5", "bot_6", "bot_7" });
     }
 
     /// <summary>A multiplayer match against a player with 40 trophies ends as Level ends it, with its match-over

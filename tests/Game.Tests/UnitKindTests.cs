@@ -15,9 +15,9 @@ public class UnitKindTests
     }
 
     /// <summary>The mission's match under way, the AI's cards held back.</summary>
-    static Level Match(string heroId = "cd_0_001")
+    static Level Match(string heroId = "cd_0_001", string missionId = "mis_1_1")
     {
-        Level level = MatchTests.StartMission(MatchTests.StartGame(heroId));
+        Level level = MatchTests.StartMission(MatchTests.StartGame(heroId), missionId);
         level.Player2.AI.Enabled = false;
         return level;
     }
@@ -141,5 +141,47 @@ public class UnitKindTests
         float energy = level.Player1.CurrentEnergyPoints;
         Engine.RunFrames(60);
         Assert.Equal(energy, level.Player1.CurrentEnergyPoints);
+    }
+
+    /// <summary>Does what the player's commander's mechanic counts, on the player's side of the map.</summary>
+    static void PlayToTheRuleOf(Level level, Player player)
+    {
+        PlayerSlot enemy = Player.GetEnemySlotForSlot(player.Slot);
+        float side = player.Slot == PlayerSlot.Player1 ? -1f : 1f;
+        switch (player.HeroId)
+        {
+            case "cd_0_003": // own units dying
+                Spawn(level, "ud_1_08", player.Slot, -4.5f, 8f * side).Model.ReduceHealthToZero();
+                break;
+            case "cd_0_004": // units its buildings spawn
+                Spawn(level, "ud_2_05", player.Slot, 4.5f, 8f * side);
+                break;
+            case "cd_0_005": // damage its spells deal
+                Spawn(level, "ud_1", enemy, 4.5f, 3f * side);
+                Spawn(level, "ud_6", player.Slot, 4.5f, 3f * side);
+                break;
+            case "cd_0_007": // damage its units deal
+                Spawn(level, "ud_1", enemy, -4.5f, 4.5f * side);
+                Spawn(level, "ud_1_08", player.Slot, -4.5f, 2f * side);
+                break;
+        }
+    }
+
+    [Theory]
+    [InlineData("cd_0_003", "mis_2_2")]
+    [InlineData("cd_0_007", "mis_2_3")]
+    public void EachNewCommanderFillsItsHeroEnergyByItsOwnRule(string commander, string missionId)
+    {
+        // The player's commander and the mission's enemy commander (the mission unlocks it).
+        Level level = Match(commander, missionId);
+        Assert.Equal(GlobalAppData.instance.missionDataDictionary[missionId].unlockHero, level.Player2.HeroId);
+        foreach (Player player in new[] { level.Player1, level.Player2 })
+        {
+            Engine.RunFrames(30);
+            Assert.Equal(0f, player.HeroEnergy);
+            PlayToTheRuleOf(level, player);
+            Engine.RunFrames(75);
+            Assert.True(player.HeroEnergy > 0f, player.HeroId);
+        }
     }
 }
