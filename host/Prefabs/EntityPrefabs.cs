@@ -170,21 +170,28 @@ public static class EntityPrefabs
 		return root;
 	}
 
-	/// <summary>A spell: a missile flies from above the drop point onto it and deals its area effect there.</summary>
-	static GameObject SpellPrefab(string id)
+	/// <summary>A spell: a missile flies from above the drop point onto it and deals its area effect there; or, aimed
+	/// at the strongest enemies in its range, a projectile strikes each of up to `targets` of them.</summary>
+	internal static GameObject SpellPrefab(string id, StartingPositionType start = StartingPositionType.RelativePosition, string projectile = Missile, int targets = 1)
 	{
 		Entity entity = Core(id, out EntityModel model, out EntityController controller, out EntityView view);
 		Transform root = entity.transform;
 		var shoot = root.gameObject.AddComponent<EntityControlBehaviour_ShootProjectile>();
-		shoot.StartingPositionType = StartingPositionType.RelativePosition;
+		shoot.StartingPositionType = start;
 		shoot.DistributionType = DamamgeDistributionType.OnlyFirst;
 		shoot.EffectLength = EffectLength.OnlyOnce;
-		shoot.ProjectilePrefab = Resources.Load<GameObject>(Missile);
+		shoot.ProjectilePrefab = Resources.Load<GameObject>(projectile);
 		shoot.DamageAreaIndicator = Object("DamageArea", root);
-		shoot.RelativeStartingTransforms = new List<Transform> { Object("Launch", root).transform };
-		shoot.RelativeStartingTransforms[0].localPosition = new Vector3(0f, -6f, 0f);
-		shoot.RelativeTargetPositions = new List<Transform> { Object("Target", root).transform };
-		shoot.SpawnDelays = new List<float> { 0f };
+		shoot.RelativeStartingTransforms = new List<Transform>();
+		shoot.RelativeTargetPositions = new List<Transform>();
+		shoot.SpawnDelays = new List<float>();
+		for (int i = 0; i < targets; i++)
+		{
+			shoot.RelativeStartingTransforms.Add(Object("Launch", root).transform);
+			shoot.RelativeStartingTransforms[i].localPosition = new Vector3(0f, -6f, 0f);
+			shoot.RelativeTargetPositions.Add(Object("Target", root).transform);
+			shoot.SpawnDelays.Add(i * 0.2f);
+		}
 		shoot.WaitAfterLastMissileBeforeDestroy = 0.5f;
 		return root.gameObject;
 	}

@@ -12,14 +12,14 @@ public static class UnitKindPrefabs
 {
 	static readonly Dictionary<string, Func<string, GameObject>> Builders = new Dictionary<string, Func<string, GameObject>>
 	{
-		{ "ud_1_01", id => EntityPrefab(id, Kind.Unit, 0.5f, false) },
+		{ "ud_1_01", id => EntityPrefab(id, Kind.Unit, 0.5f, false, "MeleeTrooper") },
 		{ "ud_1_07", Minion },
 		{ "ud_2_01", Carrier },
 		{ "ud_2_05", Barracks },
 		{ "ud_1_08", id => EntityPrefab(id, Kind.Unit, 0.5f, true) },
 		{ "ud_3_08", DropPods },
 		{ "ud_3_07", DropMech },
-		{ "ud_1_04", id => EntityPrefab(id, Kind.Unit, 1.3f, true, "Mech", EntityPrefabs.Missile) },
+		{ "ud_1_04", SiegeMech },
 		{ "ud_3_01", Nuke },
 		{ "ud_3_02", PhosphorCloud },
 		{ "ud_3_03", BlackHole },
@@ -27,7 +27,18 @@ public static class UnitKindPrefabs
 		{ "ud_1_06", Warden },
 		{ "ud_3_04", EnergySurge },
 		{ "ud_2_02", EnergyMaker },
+		{ "ud_1_02", Artillery },
+		{ "ud_1_03", Lancer },
+		{ "ud_2_03", RocketTower },
+		{ "ud_3_05", id => SpellPrefab(id, StartingPositionType.StrongestTargetsPos, DelayedStrike, 3) },
+		{ "ud_7_01", DarkTower },
+		{ "ud_7_02_1", LaserTower },
+		{ "ud_7_02_2", LaserTower },
 	};
+
+	public const string Laser = "Projectiles/Laser";
+	public const string Beam = "Projectiles/Beam";
+	public const string DelayedStrike = "Projectiles/DelayedStrike";
 
 	public static void RegisterAll()
 	{
@@ -37,6 +48,29 @@ public static class UnitKindPrefabs
 			Func<string, GameObject> build = builder.Value;
 			Engine.RegisterPrefab("Units/" + id, () => build(id));
 		}
+		Engine.RegisterPrefab(Laser, () =>
+		{
+			GameObject laser = Projectile<global::Laser>("Laser");
+			Set(laser.GetComponent<global::Laser>(), "lineRenderer", laser.AddComponent<LineRenderer>());
+			return laser;
+		});
+		Engine.RegisterPrefab(Beam, () =>
+		{
+			// The beam's fire clip deals its damage along its line halfway through, then finishes.
+			GameObject beam = Projectile<AnimatedProjectile>("Beam");
+			Animator animator = Animated(beam, "idle");
+			animator.AddState("fire", 0.4f, "done");
+			animator.AddEvent("fire", 0.2f, "HandleAniDealDamageEvent");
+			FinishedState(animator, "done");
+			beam.GetComponent<AnimatedProjectile>().ProjectileAnimator = animator;
+			return beam;
+		});
+		Engine.RegisterPrefab(DelayedStrike, () =>
+		{
+			GameObject strike = Projectile<DelayedDirektStrike>("DelayedStrike");
+			strike.GetComponent<DelayedDirektStrike>().Delay = 1;
+			return strike;
+		});
 	}
 
 	/// <summary>An empty child at a local position, as the inspector's transforms are.</summary>
@@ -71,7 +105,7 @@ public static class UnitKindPrefabs
 	/// <summary>A building that spawns its data's spawn unit on deploy and at each tick of its SpawnUnit stat.</summary>
 	static GameObject Barracks(string id)
 	{
-		GameObject root = EntityPrefab(id, Kind.Building, 1.4f, false);
+		GameObject root = Building(id, 1.4f);
 		var spawn = root.AddComponent<EntityControlBehaviour_SpawnUnits>();
 		spawn.SpawnTriggerType = SpawnTriggerType.OnSpawnInterval;
 		spawn.spawnUnitPosition = Point("SpawnPoint", root.transform, 0f, 1.2f);
@@ -87,7 +121,7 @@ public static class UnitKindPrefabs
 	/// launches one drone a shot while an enemy is in range; the swarm follows the target.</summary>
 	static GameObject Carrier(string id)
 	{
-		GameObject root = EntityPrefab(id, Kind.Building, 1.6f, false);
+		GameObject root = Building(id, 1.6f);
 		var control = root.AddComponent<EntityControlBehaviour_MinionControl>();
 		control.SpawnOnDeploy = false;
 		control.SpawnTriggerType = SpawnTriggerType.OnAnimationEvent;
@@ -149,6 +183,12 @@ public static class UnitKindPrefabs
 			handler.DropPodGos.Add(pod);
 			view.DropPodMainAnimtors.Add(animator);
 		}
+		var sounds = root.AddComponent<EntityViewBehaviour_SoundManagerView>();
+		sounds.Type = EntityViewBehaviour_SoundManagerView.PlayType.Event;
+		sounds.SfxElememts = new List<EntityViewBehaviour_SoundManagerView.AudioElement>
+		{
+			new EntityViewBehaviour_SoundManagerView.AudioElement { Sfx = Sound("AllLandedSound", root.transform), LinkedEventName = "AllDropPodsDropped" },
+		};
 		return root;
 	}
 
@@ -189,6 +229,7 @@ public static class UnitKindPrefabs
 		ghost.MainAnimator = animator;
 		ghost.NukeLevel = 1;
 		ghost.Indicator = indicator;
+		root.AddComponent<EntityViewBehaviour_MainBaseSiloControl>().ControlledSilo = ControlledSilo.Left;
 		var sounds = root.AddComponent<EntityViewBehaviour_NukeSoundHandler>();
 		sounds.LaunchSound = Sound("LaunchSound", root.transform);
 		sounds.ImpactSound = Sound("ImpactSound", root.transform);
@@ -243,7 +284,7 @@ public static class UnitKindPrefabs
 	/// shots that cross it, and the generator takes their damage; units inside it shoot out.</summary>
 	static GameObject Shield(string id)
 	{
-		GameObject root = EntityPrefab(id, Kind.Building, 1f, false);
+		GameObject root = Building(id, 1f);
 		root.layer = LayerMask.NameToLayer("Shield");
 		CircleCollider2D bubble = root.AddComponent<CircleCollider2D>();
 		bubble.isTrigger = true;
@@ -288,9 +329,111 @@ public static class UnitKindPrefabs
 	/// <summary>A building that gives its player energy from its drop on, for its lifetime.</summary>
 	static GameObject EnergyMaker(string id)
 	{
-		GameObject root = EntityPrefab(id, Kind.Building, 1.2f, false);
+		GameObject root = Building(id, 1.2f);
 		root.AddComponent<EntityControlBehaviour_CreateEnergy>();
 		root.AddComponent<EntityViewBehaviour_EnergyCosts>();
+		return root;
+	}
+
+	/// <summary>A building of the new kinds: it shows its deploy timer from its drop on.</summary>
+	static GameObject Building(string id, float size, bool ranged = false, string tree = null, string projectile = EntityPrefabs.Bullet)
+	{
+		GameObject root = EntityPrefab(id, Kind.Building, size, ranged, tree, projectile);
+		root.AddComponent<EntityViewBehaviour_DeployView>();
+		return root;
+	}
+
+	/// <summary>The lane-following part of a unit swapped for another way of walking.</summary>
+	static T Walks<T>(GameObject root) where T : EntityControlBehaviour_GoToWaypoint
+	{
+		UnityEngine.Object.DestroyImmediate(root.GetComponent<EntityControlBehaviour_FollowPath>());
+		return root.AddComponent<T>();
+	}
+
+	/// <summary>Its range ring, shown while it is placed too.</summary>
+	static void RangeViz(GameObject root)
+	{
+		var viz = root.AddComponent<EntityViewBehaviour_HasRangeViz>();
+		viz._usedByGhost = true;
+		viz.RangeIndicator = Object("RangeIndicator", root.transform);
+	}
+
+	/// <summary>Artillery on its own tree: it walks straight to the waypoint nearest its target and shells from afar,
+	/// each shell striking a second after it is fired.</summary>
+	static GameObject Artillery(string id)
+	{
+		GameObject root = EntityPrefab(id, Kind.Unit, 1f, true, "Artillery", DelayedStrike);
+		Walks<EntityControlBehaviour_GoToWaypoint>(root);
+		RangeViz(root);
+		return root;
+	}
+
+	/// <summary>A lancer: its continuous beam grows stronger with each hit; it heads for the enemy's closest base
+	/// building, lands (ground layer, held fast) to fire and hovers (air layer) to move; it flashes when hit.</summary>
+	static GameObject Lancer(string id)
+	{
+		GameObject root = EntityPrefab(id, Kind.Unit, 0.6f, true, null, Laser);
+		Walks<EntityControlBehaviour_GotoClosestBaseBuilding>(root);
+		root.AddComponent<EntityControlBehaviour_ChangeLayerOnState>().LayerChangesPerState = new List<StateToLayerMapping>
+		{
+			new StateToLayerMapping { State = EntityActionState.Attacking, LayerName = "Ground" },
+			new StateToLayerMapping { State = EntityActionState.Moving, LayerName = "Air" },
+		};
+		var weight = root.AddComponent<EntityControlBehaviour_GainWeightInState>();
+		weight.StateToGainWeight = EntityActionState.Attacking;
+		weight.StateToLooseWeight = EntityActionState.Moving;
+		weight.WeightToGain = 10;
+		root.AddComponent<EntityViewBehaviour_OnHealthChangeEffect>().FlashEffect = true;
+		return root;
+	}
+
+	/// <summary>A rocket tower on its own tree: it unhides to fire missiles and hides again; its range ring shows
+	/// while it is placed, its launcher opens on deploy.</summary>
+	static GameObject RocketTower(string id)
+	{
+		GameObject root = Building(id, 1.2f, true, "RocketTower", EntityPrefabs.Missile);
+		RangeViz(root);
+		var opening = root.AddComponent<EntityViewBehaviour_AnimationOnEvent>();
+		opening.AnimationEventTiming = EntityViewBehaviour_AnimationOnEvent.EventType.OnDeploy;
+		opening.AnimatorOfAnimation = Animated(root.GetComponent<EntityModel>().Body, "closed");
+		opening.AnimatorOfAnimation.AddState("open");
+		opening.AnimatorOfAnimation.AddTransition("closed", "open", a => a.GetBool("Play"));
+		return root;
+	}
+
+	/// <summary>A neutral building that is lost to the player who destroys it.</summary>
+	static GameObject NeutralBuilding(string id, string tree, string projectile)
+	{
+		GameObject root = Building(id, 1.6f, true, tree, projectile);
+		root.GetComponent<EntityControlBehaviour_KillEffectHandler>().Type = DestroyBehaviourType.SwitchSide;
+		return root;
+	}
+
+	/// <summary>The dark tower: its beam hits all along its line; it takes the side its linked buildings share.</summary>
+	static GameObject DarkTower(string id)
+	{
+		GameObject root = NeutralBuilding(id, "TheDarkTower", Beam);
+		root.AddComponent<EntityControlBehaviour_LinkedEntitiesHandler>().LinkedEntitiesAction = LinkedEntitiesActions.MatchPlayerSideWithLinkedEntities;
+		root.GetComponent<EntityModel>().PlayerSideDependentEntities = new List<Entity>();
+		return root;
+	}
+
+	/// <summary>A laser tower on the conquest laser tower's tree: it unhides to fire its beam.</summary>
+	static GameObject LaserTower(string id)
+	{
+		return NeutralBuilding(id, "ConquestLaserTower", Laser);
+	}
+
+	/// <summary>The siege mech on the Mech tree, firing missiles; its treads' texture runs while it moves.</summary>
+	static GameObject SiegeMech(string id)
+	{
+		GameObject root = EntityPrefab(id, Kind.Unit, 1.3f, true, "Mech", EntityPrefabs.Missile);
+		var treads = root.AddComponent<EntityViewBehaviour_TextureMove>();
+		treads.MoveCondition = MoveTextureCondition.OnEntityMove;
+		treads.TargetRenderer = Object("Treads", root.GetComponent<EntityModel>().Body.transform).AddComponent<MeshRenderer>();
+		treads.TargetRenderer.sharedMaterials = new[] { new Material() };
+		treads.Speed = 1f;
+		treads.OffsetY = 1f;
 		return root;
 	}
 }
