@@ -173,7 +173,8 @@ public partial class GameServer
         List<string> hand = Tables.StartHand();
         var (general, special) = Tables.StartCommander();
         var cards = new JsonObject();
-        foreach (string unit in hand.Append(special).Where(u => !string.IsNullOrEmpty(u)).Distinct())
+        IEnumerable<string> arenaCards = Tables.CardsUpToArena(1).Select(r => Json.Str(r, "uniqueID"));
+        foreach (string unit in hand.Append(special).Concat(arenaCards).Where(u => !string.IsNullOrEmpty(u)).Distinct())
         {
             cards[unit] = Card(unit, 1, 0);
         }

@@ -108,9 +108,13 @@ public class GameTables
     {
         string hand = Global("StartHand")?.ToString();
         if (!string.IsNullOrEmpty(hand)) return hand.Split(':', StringSplitOptions.RemoveEmptyEntries).ToList();
-        return ActiveUnits().Where(r => Json.Int(r, "arena") <= 1 && Json.Str(r, "cardType") != "None")
-            .Select(r => Json.Str(r, "uniqueID")).Take(HandSize).ToList();
+        return CardsUpToArena(1).Select(r => Json.Str(r, "uniqueID")).Take(HandSize).ToList();
     }
+
+    /// <summary>The active cards unlocked up to the arena (unitData arena): a new player's collection holds those of
+    /// arena 1, boxes draw from those of the player's arena.</summary>
+    public List<JsonObject> CardsUpToArena(int arena) =>
+        ActiveUnits().Where(r => Json.Int(r, "arena") <= arena && Json.Str(r, "cardType") != "None").ToList();
 
     /// <summary>The first commander in CommanderData, with its special unit.</summary>
     public (string general, string special) StartCommander()

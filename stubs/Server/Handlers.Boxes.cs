@@ -232,7 +232,7 @@ public partial class GameServer
         int scMin = Json.Int(row, "scLootMin"), scMax = Math.Max(scMin, Json.Int(row, "scLootMax"));
         int sc = random.Next(scMin, scMax + 1);
 
-        var pool = Tables.ActiveUnits().Where(u => Json.Int(u, "arena") <= arena && Json.Str(u, "cardType") != "None")
+        var pool = Tables.CardsUpToArena(arena)
             .Select(u => (id: Json.Str(u, "uniqueID"), rarity: Math.Clamp(Json.Int(u, "rarity"), 0, 3))).ToList();
         if (pool.Count == 0)
         {

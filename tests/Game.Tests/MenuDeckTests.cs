@@ -37,8 +37,8 @@ public class MenuDeckTests : ProgramTestBase
         Assert.Equal("02", TextAt("DeckScreen/Decks/DeckNumber"));
         RunFrames(2);
 
-        // The collection, by arena, holds what is not in the hand: ud_9 (arena 1), ud_8 (arena 2).
-        InputSimulator.Click(Find("DeckScreen/Cards").transform.GetChild(1).gameObject);
+        // The collection, by arena, holds what is not in the hand: ud_9, ud_1_01, ud_3_04, ud_2_02 (arena 1), ud_8 (arena 2).
+        InputSimulator.Click(Find("DeckScreen/Cards").transform.GetChild(4).gameObject);
         Assert.Equal("Mech", TextAt("CardInfoPopup/Name"));
         Click("CardInfoPopup/Select");
         Assert.NotNull(Find("DeckScreen/SelectedCard"));
@@ -79,8 +79,8 @@ public class MenuDeckTests : ProgramTestBase
         Assert.Equal(StringUtility.GetLocalizedString("cd_0_001_name"), TextAt("CommanderInfoPopup/Name"));
         Click("CommanderInfoPopup/Change");
         Assert.Null(Find("CommanderInfoPopup"));
-        // The hand's own commander is not offered.
-        Assert.Equal(1, Find("SelectCommanderPopup/Commanders").transform.childCount);
+        // The hand's own commander is not offered, the five others are.
+        Assert.Equal(5, Find("SelectCommanderPopup/Commanders").transform.childCount);
         Click("SelectCommanderPopup/Commanders/CommanderCard(Clone)");
         Assert.Null(Find("SelectCommanderPopup"));
         Assert.Equal(StringUtility.GetLocalizedString("cd_0_002_name"), TextAt("DeckScreen/Hand/CommanderName"));
@@ -198,9 +198,8 @@ public class MenuDeckTests : ProgramTestBase
         Assert.Equal("2", TextAt("ArenaUpPopup/ArenaLevel"));
         Assert.Equal("250", TextAt("ArenaUpPopup/PerviousArena"));
         Assert.Equal("700", TextAt("ArenaUpPopup/NextArena"));
-        // ud_8 is the only card of arena 2.
-        Assert.NotNull(Find("ArenaUpPopup/NewCard1"));
-        Assert.Null(Find("ArenaUpPopup/NewCard2"));
+        // Arena 2 brings more cards than the popup's four slots.
+        Assert.NotNull(Find("ArenaUpPopup/NewCard4"));
         Click("ArenaUpPopup/Close");
         Assert.Null(Find("ArenaUpPopup"));
         Assert.False(UIManager.instance.bShowingArenaPopup);
