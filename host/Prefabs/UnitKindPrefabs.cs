@@ -298,8 +298,8 @@ public static class UnitKindPrefabs
 		return root;
 	}
 
-	/// <summary>A unit whose aura gives its own units in range its data's stat mods: the first to their weapons, the
-	/// second to themselves.</summary>
+	/// <summary>A unit whose aura gives its own units in range its data's two stat mods. Both go on the units' models:
+	/// a card held over the aura enters it too, and a held card's weapons are not set up.</summary>
 	static GameObject Warden(string id)
 	{
 		GameObject root = EntityPrefab(id, Kind.Unit, 0.6f, true);
@@ -309,7 +309,7 @@ public static class UnitKindPrefabs
 		Set(aura, "RangeCollider", range);
 		aura.StatModTargetInfos = new List<StatModTargetIndexMapping>
 		{
-			new StatModTargetIndexMapping { StatModTarget = StatModTargetType.AttackHandlers, StatModIndex = 0 },
+			new StatModTargetIndexMapping { StatModTarget = StatModTargetType.Model, StatModIndex = 0 },
 			new StatModTargetIndexMapping { StatModTarget = StatModTargetType.Model, StatModIndex = 1 },
 		};
 		aura.AuraIndicators = new List<GameObject> { Object("AuraPlayer1", root.transform, false), Object("AuraPlayer2", root.transform, false) };

@@ -119,9 +119,11 @@ public class UnitKindTests
 
         Entity trooper = Spawn(level, "ud_1_08", PlayerSlot.Player1, 4.5f, -8f);
         float speed = trooper.Model.MoveSpeed;
+        int health = trooper.Model.MaxHealth;
         Spawn(level, "ud_1_06", PlayerSlot.Player1, 4.5f, -8.5f);
         Engine.RunFrames(5);
         Assert.Equal(speed * 1.3f, trooper.Model.MoveSpeed, 2);
+        Assert.Equal((int)(health * 1.2f), trooper.Model.MaxHealth);
 
         NoEnergy(level.Player1);
         Spawn(level, "ud_3_04", PlayerSlot.Player1, -4.5f, -6f);
