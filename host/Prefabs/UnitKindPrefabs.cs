@@ -207,6 +207,12 @@ public static class UnitKindPrefabs
 		return Object(name, parent).AddComponent<AudioSource>();
 	}
 
+	/// <summary>A spell's launch and impact sounds.</summary>
+	static (AudioSource launch, AudioSource impact) LaunchAndImpactSounds(Transform root)
+	{
+		return (Sound("LaunchSound", root), Sound("ImpactSound", root));
+	}
+
 	/// <summary>A nuke: launched from the owner's silo once its handler locks the animator, the launch clip's event
 	/// deals the area damage, and the finished state ends it. A ghost's animator stays idle.</summary>
 	static GameObject Nuke(string id)
@@ -231,8 +237,7 @@ public static class UnitKindPrefabs
 		ghost.Indicator = indicator;
 		root.AddComponent<EntityViewBehaviour_MainBaseSiloControl>().ControlledSilo = ControlledSilo.Left;
 		var sounds = root.AddComponent<EntityViewBehaviour_NukeSoundHandler>();
-		sounds.LaunchSound = Sound("LaunchSound", root.transform);
-		sounds.ImpactSound = Sound("ImpactSound", root.transform);
+		(sounds.LaunchSound, sounds.ImpactSound) = LaunchAndImpactSounds(root.transform);
 		return root;
 	}
 
@@ -250,8 +255,7 @@ public static class UnitKindPrefabs
 		handler.DamageAnimator.AddState("stop", 0.5f, "stopped");
 		FinishedState(handler.DamageAnimator, "stopped");
 		var sounds = root.AddComponent<EntityViewBehaviour_PhosphorSoundHandler>();
-		sounds.LaunchSound = Sound("LaunchSound", root.transform);
-		sounds.ImpactSound = Sound("ImpactSound", root.transform);
+		(sounds.LaunchSound, sounds.ImpactSound) = LaunchAndImpactSounds(root.transform);
 		return root;
 	}
 
