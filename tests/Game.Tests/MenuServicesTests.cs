@@ -103,14 +103,18 @@ public class MenuServicesTests : ProgramTestBase
         Click("FightScreen/AchievementsButton");
         Assert.True(RunUntil(() => FindAll("AchievementPopup/Content/Achievement(Clone)").Count == 9));
         GameObject collector = FindAll("Achievement(Clone)").First(a => a.transform.Find("Name").GetComponent<Text>().text == "Collector");
-        Assert.Equal("7 / 5", collector.transform.Find("Progress/Status").GetComponent<Text>().text);
+        Assert.Equal("10 / 5", collector.transform.Find("Progress/Status").GetComponent<Text>().text);
 
+        // The new player's ten cards reach the first two steps: each claim gives its reward.
+        InputSimulator.Click(collector.transform.Find("Claim").gameObject);
+        Assert.True(RunUntil(() => GlobalAppData.instance.playerProfile.xp == 5));
+        Assert.Equal(60, (int)GlobalAppData.instance.playerProfile.hardCurrency);
         InputSimulator.Click(collector.transform.Find("Claim").gameObject);
         Assert.True(RunUntil(() => collector.transform.Find("Progress").gameObject.activeSelf));
-        Assert.Equal(60, (int)GlobalAppData.instance.playerProfile.hardCurrency);
-        Assert.Equal(5, GlobalAppData.instance.playerProfile.xp);
-        Assert.Equal("7 / 10", collector.transform.Find("Progress/Status").GetComponent<Text>().text);
-        Assert.Equal("Collect 10 cards", collector.transform.Find("Description").GetComponent<Text>().text);
+        Assert.Equal(80, (int)GlobalAppData.instance.playerProfile.hardCurrency);
+        Assert.Equal(15, GlobalAppData.instance.playerProfile.xp);
+        Assert.Equal("10 / 20", collector.transform.Find("Progress/Status").GetComponent<Text>().text);
+        Assert.Equal("Collect 20 cards", collector.transform.Find("Description").GetComponent<Text>().text);
         Assert.False(Find("AchievementsButton/Badge") != null);
     }
 
