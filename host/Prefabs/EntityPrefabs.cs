@@ -15,7 +15,7 @@ public static class EntityPrefabs
 	public const string TemporaryWaypoint = "Waypoints/Temporary";
 	public const string AreaDamageIndicator = "Effects/AreaDamageIndicator";
 
-	enum Kind { Unit, Building, Spell }
+	internal enum Kind { Unit, Building, Spell }
 
 	/// <summary>The unit prefabs by prefab id: kind, body size, ranged (shoots bullets) or melee.</summary>
 	static readonly Dictionary<string, (Kind kind, float size, bool ranged)> Units = new Dictionary<string, (Kind, float, bool)>
@@ -42,6 +42,7 @@ public static class EntityPrefabs
 			var recipe = unit.Value;
 			Engine.RegisterPrefab("Units/" + id, () => recipe.kind == Kind.Spell ? SpellPrefab(id) : EntityPrefab(id, recipe.kind, recipe.size, recipe.ranged));
 		}
+		UnitKindPrefabs.RegisterAll();
 		Engine.RegisterPrefab(Bullet, () => Projectile<Bullet>("Bullet"));
 		Engine.RegisterPrefab(Missile, MissilePrefab);
 		Engine.RegisterPrefab(TemporaryWaypoint, () =>
@@ -56,7 +57,7 @@ public static class EntityPrefabs
 	}
 
 	/// <summary>The parts every entity has: the entity's three halves, its body transform, a PhotonView.</summary>
-	static Entity Core(string id, out EntityModel model, out EntityController controller, out EntityView view)
+	internal static Entity Core(string id, out EntityModel model, out EntityController controller, out EntityView view)
 	{
 		GameObject root = Object(id);
 		Entity entity = root.AddComponent<Entity>();
@@ -82,7 +83,7 @@ public static class EntityPrefabs
 	}
 
 	/// <summary>A trigger circle on its own kinematic body, so its contacts reach only its own object.</summary>
-	static CircleCollider2D Sensor(string name, Transform parent)
+	internal static CircleCollider2D Sensor(string name, Transform parent)
 	{
 		GameObject go = Object(name, parent);
 		go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
@@ -92,7 +93,9 @@ public static class EntityPrefabs
 		return circle;
 	}
 
-	static GameObject EntityPrefab(string id, Kind kind, float size, bool ranged)
+	/// <summary>A unit or building: its tree (by default the dummy one of its kind) and the projectile its weapons
+	/// shoot when ranged (by default the bullet).</summary>
+	internal static GameObject EntityPrefab(string id, Kind kind, float size, bool ranged, string tree = null, string projectile = Bullet)
 	{
 		unitData data = GlobalAppData.instance.unitsDictionary.ContainsKey(id) ? GlobalAppData.instance.unitsDictionary[id] : null;
 		Entity entity = Core(id, out EntityModel model, out EntityController controller, out EntityView view);
@@ -124,11 +127,15 @@ public static class EntityPrefabs
 			conquer.GainSpeed = 0.5f;
 			conquer.LooseSpeed = 0.5f;
 		}
-		root.AddComponent<EntityControlBehaviour_BehaviourTree>().BehaviourTreeId = building ? "DummyBuilding" : "DummyUnit";
-		var attacking = root.AddComponent<EntityControlBehaviour_Attacking>();
-		attacking.ActivationTypePerGameMode = new List<GameModeToActivationTypeMapping>();
-		foreach (GameMode mode in System.Enum.GetValues(typeof(GameMode)))
-			attacking.ActivationTypePerGameMode.Add(new GameModeToActivationTypeMapping { GameMode = mode, ActivationType = AttackActivationType.Always });
+		root.AddComponent<EntityControlBehaviour_BehaviourTree>().BehaviourTreeId = tree ?? (building ? "DummyBuilding" : "DummyUnit");
+		string[] attacks = data == null || string.IsNullOrEmpty(data.attacks) ? new string[0] : data.attacks.Split(':');
+		if (attacks.Length > 0)
+		{
+			var attacking = root.AddComponent<EntityControlBehaviour_Attacking>();
+			attacking.ActivationTypePerGameMode = new List<GameModeToActivationTypeMapping>();
+			foreach (GameMode mode in System.Enum.GetValues(typeof(GameMode)))
+				attacking.ActivationTypePerGameMode.Add(new GameModeToActivationTypeMapping { GameMode = mode, ActivationType = AttackActivationType.Always });
+		}
 		if (data != null && data.lifetime > 0)
 			root.AddComponent<EntityControlBehaviour_LooseHealth>();
 		root.AddComponent<EntityViewBehaviour_HPBarView>().ShowType = HPBarShowType.OnDeploy;
@@ -143,7 +150,6 @@ public static class EntityPrefabs
 			root.AddComponent<EntityControlBehaviour_CanConquer>();
 		}
 
-		string[] attacks = data == null || string.IsNullOrEmpty(data.attacks) ? new string[0] : data.attacks.Split(':');
 		for (int i = 0; i < attacks.Length; i++)
 		{
 			CircleCollider2D range = Sensor("Weapon" + i, root.transform);
@@ -152,7 +158,7 @@ public static class EntityPrefabs
 			handler.RangeCollider = range;
 			handler.WeaponType = i == 0 ? WeaponType.Primary : WeaponType.Secondary;
 			handler.WeaponIndex = i;
-			handler.AttackPrefabs = ranged ? new[] { Resources.Load<GameObject>(Bullet) } : new GameObject[0];
+			handler.AttackPrefabs = ranged ? new[] { Resources.Load<GameObject>(projectile) } : new GameObject[0];
 			handler.AttackSpawnPositions = new[] { range.transform };
 			handler.EnemiesInRange = new List<Entity>();
 			handler.EntitiesInRange = new List<Entity>();
@@ -165,26 +171,33 @@ public static class EntityPrefabs
 		return root;
 	}
 
-	/// <summary>A spell: a missile flies from above the drop point onto it and deals its area effect there.</summary>
-	static GameObject SpellPrefab(string id)
+	/// <summary>A spell: a missile flies from above the drop point onto it and deals its area effect there; or, aimed
+	/// at the strongest enemies in its range, a projectile strikes each of up to `targets` of them.</summary>
+	internal static GameObject SpellPrefab(string id, StartingPositionType start = StartingPositionType.RelativePosition, string projectile = Missile, int targets = 1)
 	{
 		Entity entity = Core(id, out EntityModel model, out EntityController controller, out EntityView view);
 		Transform root = entity.transform;
 		var shoot = root.gameObject.AddComponent<EntityControlBehaviour_ShootProjectile>();
-		shoot.StartingPositionType = StartingPositionType.RelativePosition;
+		shoot.StartingPositionType = start;
 		shoot.DistributionType = DamamgeDistributionType.OnlyFirst;
 		shoot.EffectLength = EffectLength.OnlyOnce;
-		shoot.ProjectilePrefab = Resources.Load<GameObject>(Missile);
+		shoot.ProjectilePrefab = Resources.Load<GameObject>(projectile);
 		shoot.DamageAreaIndicator = Object("DamageArea", root);
-		shoot.RelativeStartingTransforms = new List<Transform> { Object("Launch", root).transform };
-		shoot.RelativeStartingTransforms[0].localPosition = new Vector3(0f, -6f, 0f);
-		shoot.RelativeTargetPositions = new List<Transform> { Object("Target", root).transform };
-		shoot.SpawnDelays = new List<float> { 0f };
+		shoot.RelativeStartingTransforms = new List<Transform>();
+		shoot.RelativeTargetPositions = new List<Transform>();
+		shoot.SpawnDelays = new List<float>();
+		for (int i = 0; i < targets; i++)
+		{
+			shoot.RelativeStartingTransforms.Add(Object("Launch", root).transform);
+			shoot.RelativeStartingTransforms[i].localPosition = new Vector3(0f, -6f, 0f);
+			shoot.RelativeTargetPositions.Add(Object("Target", root).transform);
+			shoot.SpawnDelays.Add(i * 0.2f);
+		}
 		shoot.WaitAfterLastMissileBeforeDestroy = 0.5f;
 		return root.gameObject;
 	}
 
-	static GameObject Projectile<T>(string name) where T : ProjectileBase
+	internal static GameObject Projectile<T>(string name) where T : ProjectileBase
 	{
 		T projectile = Add<T>(name);
 		Set(projectile, "Speed", 8f);
