@@ -11,7 +11,7 @@ public static class MissionMapScene
 {
 	public const string Name = "MissionMapScene";
 
-	const int TargetCount = 3;
+	const int TargetCount = 4;
 
 	public static void Build()
 	{
