@@ -10,6 +10,16 @@ public static partial class IntroScene
 {
 	static partial void DeckAndCards(UIManager ui, RectTransform canvas, DeckScreenHandler deck)
 	{
+		CardInfoPopupHandler cardInfo = DeckScreen(canvas, deck);
+		Set(ui, "newCommanderPopup", CommanderPopup("NewCommanderPopup", canvas, cardInfo));
+		MenuPopups(ui, canvas);
+		RaisePopups(cardInfo);
+	}
+
+	/// <summary>The deck screen's fields and the popups it opens: the card info with the card upgrade result, the
+	/// commander info, commander select and deck select popups. Returns the card info, which other popups open.</summary>
+	internal static CardInfoPopupHandler DeckScreen(RectTransform canvas, DeckScreenHandler deck)
+	{
 		CardUpgradePopupHandler upgradePopup = Add<CardUpgradePopupHandler>("CardUpgradePopup", canvas, false);
 		Set(upgradePopup, "unitCard", Card("Card", upgradePopup.transform, false));
 		Set(upgradePopup, "unitName", Text("Name", upgradePopup.transform));
@@ -43,7 +53,6 @@ public static partial class IntroScene
 		Button("Close", info, () => cardInfo.OnButtonPressed("close"), "Close");
 
 		CommanderInfoPopupHandler commanderInfo = CommanderPopup("CommanderInfoPopup", canvas, cardInfo);
-		Set(ui, "newCommanderPopup", CommanderPopup("NewCommanderPopup", canvas, cardInfo));
 
 		SelectCommanderPopupHandler selectCommander = Add<SelectCommanderPopupHandler>("SelectCommanderPopup", canvas, false);
 		Set(selectCommander, "cardScrollerContent", Add<GridLayoutGroup>("Commanders", selectCommander.transform));
@@ -87,7 +96,13 @@ public static partial class IntroScene
 		Set(deck, "selectedStateUI", selected);
 		Set(deck, "selectedUnitDisplay", Card("Card", selected.transform, false));
 		Button("Cancel", selected.transform, deck.CloseCardSelectUI, "Cancel");
+		RaisePopups(cardInfo);
+		return cardInfo;
+	}
 
+	/// <summary>The popups that hang on UIManager: player profile, level-up, arena-up and the arena overview.</summary>
+	static void MenuPopups(UIManager ui, RectTransform canvas)
+	{
 		PlayerProfilePopup profile = Add<PlayerProfilePopup>("ProfilePopup", canvas, false);
 		Transform p = profile.transform;
 		foreach (string field in new[] { "playerNameTF", "playerIDTF", "clanNameTF", "clanRankTF", "medalsAmountTF", "arenaTF", "campaignTF", "campaignProgressTF" })
@@ -137,9 +152,13 @@ public static partial class IntroScene
 		Set(overview, "arenaListPrefab", Resources.Load<ArenaListElementsHandler>("Scene/ArenaListElement"));
 		Button("Close", overview.transform, () => overview.gameObject.SetActive(false), "Close");
 		fight.transform.Find("Arena").gameObject.AddComponent<Button>().onClick.AddListener(() => overview.gameObject.SetActive(true));
-		// The card info opens over the commander popups, the upgrade result over the card info.
+	}
+
+	/// <summary>The card info opens over the commander popups, the upgrade result over the card info.</summary>
+	static void RaisePopups(CardInfoPopupHandler cardInfo)
+	{
 		cardInfo.transform.SetAsLastSibling();
-		upgradePopup.transform.SetAsLastSibling();
+		cardInfo.transform.parent.Find("CardUpgradePopup").SetAsLastSibling();
 	}
 
 	/// <summary>A card tile; a clickable one is a button that calls CardHandler.OnClick.</summary>

@@ -12,6 +12,9 @@ public static partial class IntroScene
 	/// <summary>Navigation index of each screen, in the canvas group order (index + 2) the scroll manager uses.</summary>
 	static readonly string[] ScreenNames = { "Store", "Deck", "Fight", "Clan", "Replay" };
 
+	/// <summary>The footer's strip along the bottom of the screen, up to this corner (fractions of the screen).</summary>
+	static readonly Vector2 FooterTop = new Vector2(1f, 0.1f);
+
 	public static void Build()
 	{
 		Camera backgroundCamera = Add<Camera>("BackgroundCamera");
@@ -117,6 +120,7 @@ public static partial class IntroScene
 		Set(screens[0], "firstTimeBuyerPackHandler", starterPack);
 
 		GameObject footer = Object("Footer", canvas, false);
+		Stretch(footer, Vector2.zero, FooterTop);
 		FooterButtonHandler[] footerButtons = new FooterButtonHandler[ScreenNames.Length];
 		for (int i = 0; i < ScreenNames.Length; i++)
 		{
@@ -127,7 +131,10 @@ public static partial class IntroScene
 		}
 		Set(navigation, "footerButtons", footerButtons);
 		Set(ui, "footer", footer);
-		Set(ui, "FooterBlocker", Object("FooterBlocker", canvas, false));
+		// The footer lock: an image over the footer's strip that takes its taps and drags.
+		GameObject footerBlocker = Object("FooterBlocker", canvas, false);
+		Stretch(footerBlocker, Vector2.zero, FooterTop).gameObject.AddComponent<Image>();
+		Set(ui, "FooterBlocker", footerBlocker);
 
 		PopupManager popups = Add<PopupManager>("Popups", canvas);
 		Set(popups, "overlay", Object("Overlay", popups.transform, false));

@@ -43,6 +43,18 @@ public static class SceneBuilder
 		return (RectTransform)go.transform;
 	}
 
+	/// <summary>Stretches a UI object over the part of its parent between the anchors (fractions of the parent's
+	/// rectangle), as the inspector's anchor presets do.</summary>
+	public static RectTransform Stretch(GameObject go, Vector2 anchorMin, Vector2 anchorMax)
+	{
+		RectTransform rect = (RectTransform)go.transform;
+		rect.anchorMin = anchorMin;
+		rect.anchorMax = anchorMax;
+		rect.sizeDelta = Vector2.zero;
+		rect.anchoredPosition = Vector2.zero;
+		return rect;
+	}
+
 	public static Text Text(string name, Transform parent, string text = "")
 	{
 		Text label = Add<Text>(name, parent);

@@ -1,6 +1,7 @@
 // The tutorial missions' match scene "TutorialMatch": the plain match (MatchScene) and the tutorial's part of it, the
-// TutorialMatchController with the first mission's steps (TMA_* actions and their serialized fields), the UI spot it
-// points at, the dialog box prefab that DialogUIHandler shows and the TutorialUIHandler's overlay message.
+// TutorialMatchController with the steps of the mission being played (TMA_* actions and their serialized fields),
+// the UI spot, animator and objects they point at, the dialog box prefab that DialogUIHandler shows over its dark
+// background (which takes the taps and drags meant for the HUD below it) and the TutorialUIHandler's overlay message.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,8 +18,14 @@ public static class TutorialMatchScene
 		IngameUI ui = UnityEngine.Object.FindObjectOfType<IngameUI>();
 		Transform canvas = ui.transform;
 		DialogUIHandler dialogs = UnityEngine.Object.FindObjectOfType<DialogUIHandler>();
+		// The dialogs lie over the whole HUD; their dark background is an image over the screen.
+		Stretch(dialogs.gameObject, Vector2.zero, Vector2.one).SetAsLastSibling();
+		Stretch(dialogs.DarkBackground, Vector2.zero, Vector2.one).gameObject.AddComponent<Image>();
 		dialogs.DarkBackground.SetActive(false);
 		dialogs.DialogBoxPrefab = DialogBoxPrefab();
+
+		// The drop zones' handler on the map that holds them, through which TMA_GiveDropZoneToPlayer opens one.
+		UnityEngine.Object.FindObjectOfType<DropZone>().transform.parent.gameObject.AddComponent<DropZoneHandler>();
 
 		TutorialUIHandler tutorialUI = Add<TutorialUIHandler>("TutorialUI", canvas);
 		Wire(tutorialUI, 1);
@@ -26,7 +33,18 @@ public static class TutorialMatchScene
 		TutorialMatchController controller = Add<TutorialMatchController>("TutorialMatchController");
 		controller.UISpots.Add(new TutorialMatchController.UISpotReference { Id = "Card0", RectTransform = (RectTransform)ui.PlayerCardsHandler.CardHandlers[0].transform });
 		controller.FirstStepId = "intro";
-		controller.Steps = FirstMissionSteps();
+		string mission = GameManager.Instance.CurrentMatchConfig.MissionId;
+		controller.Steps = mission == "m_00_002" ? SecondMissionSteps() : mission == "m_00_003" ? ThirdMissionSteps(controller, ui) : FirstMissionSteps();
+		if (mission != "m_00_001") RetryButton(controller, tutorialUI.transform);
+	}
+
+	/// <summary>The Retry button of the later missions' tutorial overlay, shown by their last step: it queues the
+	/// step that restarts the mission.</summary>
+	static void RetryButton(TutorialMatchController controller, Transform parent)
+	{
+		Button retry = Button("Retry", parent, () => controller.QueueNUFStep("restart"), "Retry");
+		retry.gameObject.SetActive(false);
+		controller.ReferencedGameObjects.Add(new TutorialMatchController.GameObjectReference { Id = "retry", GameObject = retry.gameObject });
 	}
 
 	/// <summary>The first mission: the HUD hidden and the enemy AI off; a greeting over the paused match; the hand
@@ -59,6 +77,86 @@ public static class TutorialMatchScene
 				Action("TMA_ResumeMatch"),
 				Action("TMA_SetEnemyAIActivation", 1),
 				Action("TMA_ShowOverlayMessage", "tut_01_destroy")),
+		};
+	}
+
+	/// <summary>The second mission: the enemy's base shielded (out of reach on the Hidden layer) and its AI off; a
+	/// greeting and a line on the deck cycle in one dialog over the paused match; the hand set to a known cycle, full
+	/// energy and an indicator on the first card. Once a card is played: the indicator gone, the shield down (the
+	/// base's objects back on the Building layer), the AI on, saving energy for a 4-energy card; the enemy's left
+	/// half of the map opened to the player; the whole HUD, the overlay message and the Retry button.</summary>
+	static List<TutorialMatchController.NUFStep> SecondMissionSteps()
+	{
+		return new List<TutorialMatchController.NUFStep>
+		{
+			Step("intro", null,
+				Action("TMA_SetEnemyAIActivation", 0),
+				Action("TMA_SetPlayerUIElementVisibility", 0, 0, 0, 0, 0, 0, 0, 0),
+				Action("TMA_SetTaggedObjectLayer", "Untagged", "Hidden", 1),
+				Action("TMA_PauseMatch"),
+				Action("TMA_ShowDialogBoxForNUFStep", "tut_02_welcome", 0, 0, 0),
+				Action("TMA_AddMsgToDialogBox", "tut_02_cycle", 0, 0, 1),
+				Action("TMA_SetPlayerDeckCycle", "ud_2", "ud_1", "ud_3", "ud_4", "ud_5", "ud_6", "ud_7", "ud_8"),
+				Action("TMA_SetPlayerUIElementVisibility", 1, 1, 0, 0, 1, 0, 0, 0),
+				Action("TMA_SetEnergyForPlayer", 0, 10),
+				Action("TMA_ShowIndicatorAtPos", "Card0", "cardIndicator"),
+				Action("TMA_ResumeMatch"),
+				Action("TMA_GoToNUFStep", "played")),
+			Step("played", "CardPlayed",
+				Action("TMA_HideAllIndicators"),
+				Action("TMA_SetTaggedObjectLayer", "Untagged", "Building", 1),
+				Action("TMA_SetAICardEnergyTarget", 4),
+				Action("TMA_SetEnemyAIActivation", 1),
+				Action("TMA_PauseMatch"),
+				Action("TMA_ShowDialogBoxForNUFStep", "tut_02_enemy", 0, 0, 1),
+				Action("TMA_GiveDropZoneToPlayer", "DropZoneP2Left"),
+				Action("TMA_ShowDialogBoxForNUFStep", "tut_02_zone", 0, 0, 1),
+				Action("TMA_SetPlayerUIElementVisibility", 1, 1, 1, 1, 1, 0, 1, 0),
+				Action("TMA_ResumeMatch"),
+				Action("TMA_ShowOverlayMessage", "tut_01_destroy"),
+				Action("TMA_SetGameObjectActiveState", "retry", 1)),
+			Step("restart", null, Action("TMA_RestartMatch")),
+		};
+	}
+
+	/// <summary>The third mission, which unlocks the commander cd_0_001 and its hero: the enemy AI off, a greeting
+	/// over the paused match, the HUD with the hero display; the hero energy filled, the hero display's highlight shown
+	/// and its animation played, a dialog asking to call the hero. Once the hero (or a card) is played: the highlight
+	/// off, a last line, the AI on, the whole HUD, the overlay message and the Retry button.</summary>
+	static List<TutorialMatchController.NUFStep> ThirdMissionSteps(TutorialMatchController controller, IngameUI ui)
+	{
+		Transform hero = ui.PlayerCommanderDisplayHandler.transform;
+		Animator pulse = Add<Animator>("HeroPulse", hero);
+		pulse.AddState("Idle");
+		pulse.AddState("Pulse");
+		pulse.AddTransition("Idle", "Pulse", "Play");
+		pulse.AddTransition("Pulse", "Idle", "Stop");
+		controller.Animators.Add(new TutorialMatchController.AnimatorReference { Id = "heroPulse", Animator = pulse });
+		controller.ReferencedGameObjects.Add(new TutorialMatchController.GameObjectReference { Id = "heroHighlight", GameObject = Object("HeroHighlight", hero, false) });
+		return new List<TutorialMatchController.NUFStep>
+		{
+			Step("intro", null,
+				Action("TMA_SetEnemyAIActivation", 0),
+				Action("TMA_SetPlayerUIElementVisibility", 0, 0, 0, 0, 0, 0, 0, 0),
+				Action("TMA_PauseMatch"),
+				Action("TMA_ShowDialogBoxForNUFStep", "tut_03_welcome", 0, 0, 1),
+				Action("TMA_SetPlayerUIElementVisibility", 1, 1, 0, 0, 1, 0, 0, 0),
+				Action("TMA_GiveHeroEnergy", 100),
+				Action("TMA_SetGameObjectActiveState", "heroHighlight", 1),
+				Action("TMA_PlayAnimation", "heroPulse"),
+				Action("TMA_ShowDialogBoxForNUFStep", "tut_03_hero", 0, 0, 1),
+				Action("TMA_ResumeMatch"),
+				Action("TMA_GoToNUFStep", "deployed")),
+			Step("deployed", "CardPlayed",
+				Action("TMA_SetGameObjectActiveState", "heroHighlight", 0),
+				Action("TMA_PauseMatch"),
+				Action("TMA_ShowDialogBoxForNUFStep", "tut_03_fight", 0, 0, 1),
+				Action("TMA_SetPlayerUIElementVisibility", 1, 1, 1, 1, 1, 0, 1, 0),
+				Action("TMA_ResumeMatch"),
+				Action("TMA_SetEnemyAIActivation", 1),
+				Action("TMA_ShowOverlayMessage", "tut_01_destroy"),
+				Action("TMA_SetGameObjectActiveState", "retry", 1)),
+			Step("restart", null, Action("TMA_RestartMatch")),
 		};
 	}
 

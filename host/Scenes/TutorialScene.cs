@@ -1,22 +1,35 @@
 // TutorialScene, the menu between the tutorial missions: TutorialUIManager (on "TutorialElements", where the card
 // and commander popups look for it) shows the map of the tutorial stage (campaign 0) and runs the phase for the
-// missions finished so far. Each phase's stages show one instructor line and wait for the named button: the map's
-// Deck button ("deck") opens the deck screen, its Back button ("back") returns to the map. The map's Start button
-// starts the next tutorial mission; it is dimmed while a phase runs and highlighted once none does.
+// missions finished so far. The map's Deck button opens the deck screen, built with its card info, card upgrade,
+// commander info and commander select popups as IntroScene builds them; its Back button returns to the map, whose
+// Start button starts the next tutorial mission (dimmed while a phase runs, highlighted once none does).
+// Each phase's stages show one instructor line and wait for the button the code reports: the Deck button ("deck"),
+// the phase's card opened in the card info ("unitCard", also when an upgrade of it is done) or the commander select
+// popup closed ("selectCommander"); the last stage ends at the next button reported.
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 using static SceneBuilder;
 
 public static class TutorialScene
 {
 	public const string Name = "TutorialScene";
 
-	/// <summary>The phases by finished tutorial missions less one: each stage's line (a StringTable key) and the
-	/// button that moves on from it.</summary>
-	static readonly string[][] PhaseStages =
+	/// <summary>A phase: its card (put into the hand with bEquipCheck, then upgraded) or its commander, and its stages
+	/// as "line:button" (a StringTable key and the button that moves on from it; "+" marks a stage on the deck screen,
+	/// which dims the Back button).</summary>
+	struct Phase
 	{
-		new[] { "tut_phase1_deck:deck", "tut_phase1_back:back" },
-		new[] { "tut_phase2_deck:deck", "tut_phase2_back:back" },
+		public string CardID, CommanderID;
+		public string[] Stages;
+	}
+
+	/// <summary>The phases by finished tutorial missions less one: after the first mission the won copies of ud_9 go
+	/// into the hand and make it level 2; after the second, a look at the commander and the other commanders.</summary>
+	static readonly Phase[] Phases =
+	{
+		new Phase { CardID = "ud_9", Stages = new[] { "tut_phase1_deck:deck", "tut_phase1_card:unitCard+", "tut_phase1_use:unitCard+", "tut_phase1_upgrade:unitCard+", "tut_phase1_done:" } },
+		new Phase { CommanderID = "cd_0_001", Stages = new[] { "tut_phase2_deck:deck", "tut_phase2_commander:selectCommander+", "tut_phase2_done:" } },
 	};
 
 	public static void Build()
@@ -41,28 +54,48 @@ public static class TutorialScene
 		CanvasGroup start = Button("Start", infoRoot.transform, info.OnStartMissionPressed, "Start").gameObject.AddComponent<CanvasGroup>();
 		Set(info, "tutorialHighlight", Object("Highlight", start.transform, false));
 		Set(mapHandler, "missionInfo", info);
-		Button("Deck", map.transform, () => { manager.GoToDeckScreen(); manager.OnTutorialButtonPressed("deck"); }, "Deck");
 
 		GameObject menu = Object("MenuScreens", canvas, false);
 		DeckScreenHandler deck = Add<DeckScreenHandler>("DeckScreen", menu.transform);
+		CardInfoPopupHandler cardInfo = IntroScene.DeckScreen(canvas, deck);
+		Set(cardInfo, "tutorialManager", manager);
 		Wire(deck, 4);
-		Button("Back", menu.transform, () => { manager.GoToCampaignMap(); manager.OnTutorialButtonPressed("back"); }, "Back");
+		// The tutorial keeps the first deck: no deck select (its OK refreshes the menu's UIManager).
+		deck.transform.Find("Decks").gameObject.SetActive(false);
+		Button back = Button("Back", menu.transform, () => { manager.GoToCampaignMap(); manager.OnTutorialButtonPressed("back"); }, "Back");
+		CanvasGroup backGroup = back.gameObject.AddComponent<CanvasGroup>();
+		// The way back to the mission is highlighted on the deck screen once no phase runs: checked as the deck
+		// screen opens and as its popups close.
+		TutorialButtonHighlightHandler highlight = back.gameObject.AddComponent<TutorialButtonHighlightHandler>();
+		Set(highlight, "fightButtonHighlight", Object("Highlight", back.transform, false));
+		foreach (string popup in new[] { "CardInfoPopup", "CardUpgradePopup", "CommanderInfoPopup", "SelectCommanderPopup" })
+			canvas.Find(popup + "/Close").GetComponent<Button>().onClick.AddListener(() => highlight.ToggleHighlight(true));
+		Button("Deck", map.transform, () =>
+		{
+			manager.GoToDeckScreen();
+			manager.OnTutorialButtonPressed("deck");
+			highlight.ToggleHighlight(true);
+		}, "Deck");
 
-		TutorialPhaseHandler[] phases = new TutorialPhaseHandler[PhaseStages.Length];
+		TutorialPhaseHandler[] phases = new TutorialPhaseHandler[Phases.Length];
 		for (int i = 0; i < phases.Length; i++)
 		{
 			phases[i] = Add<TutorialPhaseHandler>("Phase" + (i + 1), canvas, false);
 			phases[i].index = i;
-			TutorialStageHandler[] stages = new TutorialStageHandler[PhaseStages[i].Length];
+			Set(phases[i], "cardID", Phases[i].CardID);
+			Set(phases[i], "bEquipCheck", Phases[i].CardID != null);
+			Set(phases[i], "commanderID", Phases[i].CommanderID);
+			TutorialStageHandler[] stages = new TutorialStageHandler[Phases[i].Stages.Length];
 			for (int s = 0; s < stages.Length; s++)
 			{
-				string[] stage = PhaseStages[i][s].Split(':');
+				string[] stage = Phases[i].Stages[s].TrimEnd('+').Split(':');
 				stages[s] = Add<TutorialStageHandler>("Stage" + (s + 1), phases[i].transform, false);
 				stages[s].buttonID = stage[1];
 				TutorialDialogueBoxHandler box = Add<TutorialDialogueBoxHandler>("DialogueBox", stages[s].transform);
 				Set(box, "messageTF", Text("Message", box.transform));
 				Set(stages[s], "textID", stage[0]);
 				Set(stages[s], "textBox", box);
+				if (Phases[i].Stages[s].EndsWith("+")) Set(stages[s], "buttonToAlpha", backGroup);
 			}
 			Set(phases[i], "stages", stages);
 			Set(phases[i], "buttonsToGreyOut", new[] { start });

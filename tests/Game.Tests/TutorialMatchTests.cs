@@ -19,12 +19,12 @@ public class TutorialMatchTests
         GameManager.IsSinglePlayer = true;
     }
 
-    /// <summary>What the splash leaves for a new player (data loaded, a signed-in profile), then the first tutorial
-    /// mission started as GameManager starts it and run until the match is under way.</summary>
-    static Level StartFirstMission()
+    /// <summary>What the splash leaves for a new player (data loaded, a signed-in profile), then a tutorial mission
+    /// (the first unless named) started as GameManager starts it and run until the match is under way.</summary>
+    static Level StartFirstMission(string missionId = "m_00_001")
     {
         GameManager game = MatchTests.StartGame();
-        game.CurrentMatchConfig = MatchConfig.GetMatchConfig("m_00_001", MatchType.SinglePlayer);
+        game.CurrentMatchConfig = MatchConfig.GetMatchConfig(missionId, MatchType.SinglePlayer);
         game.StartSinglePlayerGame(0f, false);
         Assert.True(RunUntil(() => Level.Instance != null && Level.Instance.CurrentGameState == GameState.Running));
         Assert.Equal(Scenes.TutorialMatch, SceneManager.GetActiveScene().name);
@@ -170,5 +170,44 @@ public class TutorialMatchTests
         Engine.RunFrames(30);
         Assert.True(level.GameTimeLeft < timeLeft - 0.9f);
         Assert.NotEqual(position, unit.transform.position);
+    }
+
+    [Fact]
+    public void CardDraggedWhileADialogIsOpenIsNotDeployedAndTheStepStillWaits()
+    {
+        Level level = StartFirstMission();
+        TutorialMatchController tutorial = UnityEngine.Object.FindObjectOfType<TutorialMatchController>();
+        Tap(ReadDialog("tut_01_welcome"));
+        DialogBoxUIElementHandler drag = ReadDialog("tut_01_drag");
+        int units = level.Player1.OwnedEntities.Count;
+
+        DragCard(0);
+        Assert.Equal(units, level.Player1.OwnedEntities.Count);
+        Assert.Same(drag, UnityEngine.Object.FindObjectOfType<DialogBoxUIElementHandler>());
+        Tap(drag);
+        Engine.RunFrames(30);
+        Assert.NotNull(tutorial.GetActiveIndicatorWithId("cardIndicator"));
+    }
+
+    [Theory]
+    [InlineData("m_00_002", "tut_02_welcome tut_02_cycle | tut_02_enemy tut_02_zone")]
+    [InlineData("m_00_003", "tut_03_welcome tut_03_hero | tut_03_fight")]
+    public void LaterMissionsRunTheirOwnStepsToTheEnd(string missionId, string dialogs)
+    {
+        Level level = StartFirstMission(missionId);
+        foreach (string key in dialogs.Split(' '))
+        {
+            // "|": the step that waits for a card played.
+            if (key == "|") DragCard(0);
+            else Tap(ReadDialog(key));
+        }
+
+        Assert.True(RunUntil(() => GameObject.Find("Retry") != null));
+        Assert.True(level.Player2.AI.Enabled);
+        Assert.Equal(StringUtility.GetLocalizedString("tut_01_destroy"), TutorialUIHandler.Instance.OverlayMessageHandler.TxtMsgContent.text);
+        if (missionId == "m_00_002")
+            Assert.Contains(PlayerSlot.Player1, DropZoneHandler.Instance.DropZones.Find(z => z.name == "DropZoneP2Left").PlayersAllowedToDrop);
+        else
+            Assert.True(level.LocalPlayer.CanPlayHeroUnit || level.LocalPlayer.HasHeroUnitOnField);
     }
 }

@@ -1,6 +1,8 @@
 // Not Unity API: how the host's typed lines and the tests set the state that Input reports. A
 // change is seen by the game from the next frame on (Engine.BeforeUpdate), when the EventSystem
 // stand-in also turns the mouse state into pointer events.
+using System;
+using System.Collections.Generic;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -13,15 +15,48 @@ namespace UnityEngine
         public static void SetKey(KeyCode key, bool held) { if (held) Input.held.Add(key); else Input.held.Remove(key); }
 
         // A tap on the object: pointer down, up and click go to its handlers (or its parents'), as the
-        // EventSystem would send them, without a raycast. The pointer stands at the object's centre.
+        // EventSystem would send them. The pointer stands at the object's centre. The builders leave most
+        // objects on one default rectangle, so the raycast there only decides when a raycast target in
+        // front covers more than the object's whole rectangle (a blocker): the tap lands on the blocker.
         public static void Click(GameObject target)
         {
             Vector2 at = ScreenPointOf(target);
+            target = BlockerOver(target, at) ?? target;
             var p = new PointerEventData(EventSystem.current) { position = at };
             p.pointerCurrentRaycast = new RaycastResult { gameObject = target, screenPosition = at };
             EventSystem.Press(p, target);
             EventSystem.Release(p, target);
         }
+
+        static GameObject BlockerOver(GameObject target, Vector2 at)
+        {
+            Vector2[] corners = ScreenCorners(target);
+            if (corners == null) return null;
+            var hits = new List<RaycastResult>();
+            EventSystem.Raycast(at, hits);
+            foreach (var hit in hits)
+            {
+                Transform t = hit.gameObject.transform;
+                if (t.IsChildOf(target.transform) || target.transform.IsChildOf(t)) return null;
+                Vector2[] cover = ScreenCorners(hit.gameObject);
+                Camera cam = hit.gameObject.GetComponentInParent<Canvas>().EventCamera;
+                if (Area(cover) > Area(corners) && Array.TrueForAll(corners, c => RectTransformUtility.RectangleContainsScreenPoint((RectTransform)t, (c + at) / 2f, cam)))
+                    return hit.gameObject;
+            }
+            return null;
+        }
+
+        static Vector2[] ScreenCorners(GameObject go)
+        {
+            var rt = go.transform as RectTransform;
+            Canvas canvas = go.GetComponentInParent<Canvas>();
+            if (rt == null || canvas == null) return null;
+            var world = new Vector3[4];
+            rt.GetWorldCorners(world);
+            return Array.ConvertAll(world, w => RectTransformUtility.WorldToScreenPoint(canvas.EventCamera, w));
+        }
+
+        static float Area(Vector2[] c) { return Mathf.Abs((c[2].x - c[0].x) * (c[2].y - c[0].y)); }
 
         // Presses at from, moves to to in steps frames, releases there: one frame each, so Input and
         // the pointer events (to whatever is under the pointer) follow it frame by frame.
