@@ -154,6 +154,16 @@ public static partial class IntroScene
 		fight.transform.Find("Arena").gameObject.AddComponent<Button>().onClick.AddListener(() => overview.gameObject.SetActive(true));
 	}
 
+	/// <summary>The colours of the cards' rarities, the hero and a blocked card.</summary>
+	internal static GlobalColors Colors()
+	{
+		GlobalColors colors = Add<GlobalColors>("GlobalColors");
+		colors.blockedColor = Color.red;
+		colors.heroUnitColor = new Color(1f, 0.5f, 0f);
+		colors.rarityColors = new[] { Color.white, new Color(0f, 0.4f, 1f), new Color(0.6f, 0f, 0.8f), new Color(1f, 0.8f, 0f) };
+		return colors;
+	}
+
 	/// <summary>The card info opens over the commander popups, the upgrade result over the card info.</summary>
 	static void RaisePopups(CardInfoPopupHandler cardInfo)
 	{

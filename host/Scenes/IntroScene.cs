@@ -21,10 +21,7 @@ public static partial class IntroScene
 		Camera mainCamera = Add<Camera>("Main Camera");
 		mainCamera.tag = "MainCamera";
 
-		GlobalColors colors = Add<GlobalColors>("GlobalColors");
-		colors.blockedColor = Color.red;
-		colors.heroUnitColor = new Color(1f, 0.5f, 0f);
-		colors.rarityColors = new[] { Color.white, new Color(0f, 0.4f, 1f), new Color(0.6f, 0f, 0.8f), new Color(1f, 0.8f, 0f) };
+		Colors();
 
 		RectTransform canvas = Canvas("MenuCanvas");
 		UIManager ui = canvas.gameObject.AddComponent<UIManager>();

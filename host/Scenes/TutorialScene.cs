@@ -15,7 +15,7 @@ public static class TutorialScene
 {
 	public const string Name = "TutorialScene";
 
-	/// <summary>A phase: its card (put into the hand with bEquipCheck, then upgraded) or its commander, and its stages
+	/// <summary>A phase: its card (skipped once in the hand, with bEquipCheck; then upgraded) or its commander, and its stages
 	/// as "line:button" (a StringTable key and the button that moves on from it; "+" marks a stage on the deck screen,
 	/// which dims the Back button).</summary>
 	struct Phase
@@ -24,17 +24,19 @@ public static class TutorialScene
 		public string[] Stages;
 	}
 
-	/// <summary>The phases by finished tutorial missions less one: after the first mission the won copies of ud_9 go
-	/// into the hand and make it level 2; after the second, a look at the commander and the other commanders.</summary>
+	/// <summary>The phases by finished tutorial missions less one: after the first mission the won copies of ud_9 (the
+	/// commander's special unit, the only card outside the start hand, so the equip check lets the phase run) make it
+	/// level 2; after the second, a look at the commander and the other commanders.</summary>
 	static readonly Phase[] Phases =
 	{
-		new Phase { CardID = "ud_9", Stages = new[] { "tut_phase1_deck:deck", "tut_phase1_card:unitCard+", "tut_phase1_use:unitCard+", "tut_phase1_upgrade:unitCard+", "tut_phase1_done:" } },
+		new Phase { CardID = "ud_9", Stages = new[] { "tut_phase1_deck:deck", "tut_phase1_card:unitCard+", "tut_phase1_upgrade:unitCard+", "tut_phase1_done:" } },
 		new Phase { CommanderID = "cd_0_001", Stages = new[] { "tut_phase2_deck:deck", "tut_phase2_commander:selectCommander+", "tut_phase2_done:" } },
 	};
 
 	public static void Build()
 	{
 		Add<Camera>("Main Camera").tag = "MainCamera";
+		IntroScene.Colors();
 		RectTransform canvas = Canvas("TutorialCanvas");
 		// Inactive until its fields are set: its Awake picks and begins the phase.
 		TutorialUIManager manager = Object("TutorialElements", canvas, false).AddComponent<TutorialUIManager>();
