@@ -258,8 +258,13 @@ public class MenuServicesTests : ProgramTestBase
     {
         StartProgram();
         Assert.True(RunUntil(() => loadedScenes.Contains(Scenes.TutorialMatch)));
-        // The first mission won, the match is cleaned up and ReturnFromMatch sends the player to the tutorial menu.
+        // The first mission won with its 9 copies of ud_9, the match is cleaned up and ReturnFromMatch sends the
+        // player to the tutorial menu.
         GlobalAppData.instance.playerProfile.campaignMissionStats["m_00_001"] = 3;
+        GlobalAppData.instance.playerProfile.cardCollection["ud_9"].owned = 9;
+        bool? saved = null;
+        GlobalAppData.instance.SaveProfileToServer(ok => saved = ok);
+        Assert.True(RunUntil(() => saved.HasValue));
         GameManager.Instance.AfterMatchCleanup();
         GameManager.Instance.GoToTutorialMenu();
         Assert.True(RunUntil(() => Find("Phase1/Stage1/DialogueBox") != null));
@@ -269,7 +274,19 @@ public class MenuServicesTests : ProgramTestBase
         Assert.NotNull(Find("MenuScreens/DeckScreen"));
         Assert.Null(Find("Phase1/Stage1"));
         RunFrames(90);
-        Assert.Equal("Back to the map: your next mission is ready.", TextAt("Phase1/Stage2/DialogueBox/Message"));
+        Assert.Equal("Tap the new copies in your collection.", TextAt("Phase1/Stage2/DialogueBox/Message"));
+        Assert.Equal(0.2f, Find("MenuScreens/Back").GetComponent<CanvasGroup>().alpha);
+
+        // The card info of the phase's card, then its upgrade done, each move the phase on.
+        Click("DeckScreen/Cards/DeckCard(Clone)");
+        Assert.Equal("Titan", TextAt("CardInfoPopup/Name"));
+        Assert.NotNull(Find("Phase1/Stage3"));
+        Click("CardInfoPopup/Upgrade");
+        Assert.True(RunUntil(() => Find("Phase1/Stage4") != null));
+        Assert.Equal("Level 2", TextAt("CardInfoPopup/Card/Level/Text"));
+        Click("CardUpgradePopup/Close");
+        Click("CardInfoPopup/Close");
+        Assert.Equal(1f, Find("MenuScreens/Back").GetComponent<CanvasGroup>().alpha);
 
         Click("MenuScreens/Back");
         Assert.False(TutorialUIManager.bTutorialPhaseActive());
