@@ -3,6 +3,7 @@
 // the UI spot, animator and objects they point at, the dialog box prefab that DialogUIHandler shows over its dark
 // background (which takes the taps and drags meant for the HUD below it) and the TutorialUIHandler's overlay message.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using static SceneBuilder;
@@ -55,28 +56,19 @@ public static class TutorialMatchScene
 	{
 		return new List<TutorialMatchController.NUFStep>
 		{
-			Step("intro", null,
-				Action("TMA_SetEnemyAIActivation", 0),
-				Action("TMA_SetPlayerUIElementVisibility", 0, 0, 0, 0, 0, 0, 0, 0),
-				Action("TMA_PauseMatch"),
-				Action("TMA_ShowDialogBoxForNUFStep", "tut_01_welcome", 0, 0, 1),
-				Action("TMA_SetPlayerUIElementVisibility", 1, 1, 0, 0, 1, 0, 0, 0),
+			Step("intro", null, Greeting("tut_01_welcome",
 				Action("TMA_SetEnergyForPlayer", 0, 10),
 				Action("TMA_SetLimitUsableCards", 1, 1, 0, 0, 0, 0),
 				Action("TMA_ShowIndicatorAtPos", "Card0", "cardIndicator"),
 				Action("TMA_ShowDialogBoxForNUFStep", "tut_01_drag", 0, 0, 1),
 				Action("TMA_ResumeMatch"),
-				Action("TMA_GoToNUFStep", "deployed")),
-			Step("deployed", "CardPlayed",
+				Action("TMA_GoToNUFStep", "deployed"))),
+			Step("deployed", "CardPlayed", Battle(false,
 				Action("TMA_RemoveIndicatorWithId", "cardIndicator"),
 				Action("TMA_CreateUnitForPlayer", -4, 6, 1, "ud_1"),
 				Action("TMA_PauseMatch"),
 				Action("TMA_ShowDialogBoxForNUFStep", "tut_01_enemy", 0, 0, 1),
-				Action("TMA_SetLimitUsableCards", 0, 0, 0, 0, 0, 0),
-				Action("TMA_SetPlayerUIElementVisibility", 1, 1, 1, 1, 1, 0, 1, 0),
-				Action("TMA_ResumeMatch"),
-				Action("TMA_SetEnemyAIActivation", 1),
-				Action("TMA_ShowOverlayMessage", "tut_01_destroy")),
+				Action("TMA_SetLimitUsableCards", 0, 0, 0, 0, 0, 0))),
 		};
 	}
 
@@ -102,19 +94,14 @@ public static class TutorialMatchScene
 				Action("TMA_ShowIndicatorAtPos", "Card0", "cardIndicator"),
 				Action("TMA_ResumeMatch"),
 				Action("TMA_GoToNUFStep", "played")),
-			Step("played", "CardPlayed",
+			Step("played", "CardPlayed", Battle(true,
 				Action("TMA_HideAllIndicators"),
 				Action("TMA_SetTaggedObjectLayer", "Untagged", "Building", 1),
 				Action("TMA_SetAICardEnergyTarget", 4),
-				Action("TMA_SetEnemyAIActivation", 1),
 				Action("TMA_PauseMatch"),
 				Action("TMA_ShowDialogBoxForNUFStep", "tut_02_enemy", 0, 0, 1),
 				Action("TMA_GiveDropZoneToPlayer", "DropZoneP2Left"),
-				Action("TMA_ShowDialogBoxForNUFStep", "tut_02_zone", 0, 0, 1),
-				Action("TMA_SetPlayerUIElementVisibility", 1, 1, 1, 1, 1, 0, 1, 0),
-				Action("TMA_ResumeMatch"),
-				Action("TMA_ShowOverlayMessage", "tut_01_destroy"),
-				Action("TMA_SetGameObjectActiveState", "retry", 1)),
+				Action("TMA_ShowDialogBoxForNUFStep", "tut_02_zone", 0, 0, 1))),
 			Step("restart", null, Action("TMA_RestartMatch")),
 		};
 	}
@@ -135,29 +122,46 @@ public static class TutorialMatchScene
 		controller.ReferencedGameObjects.Add(new TutorialMatchController.GameObjectReference { Id = "heroHighlight", GameObject = Object("HeroHighlight", hero, false) });
 		return new List<TutorialMatchController.NUFStep>
 		{
-			Step("intro", null,
-				Action("TMA_SetEnemyAIActivation", 0),
-				Action("TMA_SetPlayerUIElementVisibility", 0, 0, 0, 0, 0, 0, 0, 0),
-				Action("TMA_PauseMatch"),
-				Action("TMA_ShowDialogBoxForNUFStep", "tut_03_welcome", 0, 0, 1),
-				Action("TMA_SetPlayerUIElementVisibility", 1, 1, 0, 0, 1, 0, 0, 0),
+			Step("intro", null, Greeting("tut_03_welcome",
 				Action("TMA_GiveHeroEnergy", 100),
 				Action("TMA_SetGameObjectActiveState", "heroHighlight", 1),
 				Action("TMA_PlayAnimation", "heroPulse"),
 				Action("TMA_ShowDialogBoxForNUFStep", "tut_03_hero", 0, 0, 1),
 				Action("TMA_ResumeMatch"),
-				Action("TMA_GoToNUFStep", "deployed")),
-			Step("deployed", "CardPlayed",
+				Action("TMA_GoToNUFStep", "deployed"))),
+			Step("deployed", "CardPlayed", Battle(true,
 				Action("TMA_SetGameObjectActiveState", "heroHighlight", 0),
 				Action("TMA_PauseMatch"),
-				Action("TMA_ShowDialogBoxForNUFStep", "tut_03_fight", 0, 0, 1),
-				Action("TMA_SetPlayerUIElementVisibility", 1, 1, 1, 1, 1, 0, 1, 0),
-				Action("TMA_ResumeMatch"),
-				Action("TMA_SetEnemyAIActivation", 1),
-				Action("TMA_ShowOverlayMessage", "tut_01_destroy"),
-				Action("TMA_SetGameObjectActiveState", "retry", 1)),
+				Action("TMA_ShowDialogBoxForNUFStep", "tut_03_fight", 0, 0, 1))),
 			Step("restart", null, Action("TMA_RestartMatch")),
 		};
+	}
+
+	/// <summary>A mission's opening: the enemy AI off and the HUD hidden, the greeting over the paused match, the hand
+	/// and energy shown; then the given actions.</summary>
+	static TutorialMatchController.NUFAction[] Greeting(string welcome, params TutorialMatchController.NUFAction[] then)
+	{
+		return new[]
+		{
+			Action("TMA_SetEnemyAIActivation", 0),
+			Action("TMA_SetPlayerUIElementVisibility", 0, 0, 0, 0, 0, 0, 0, 0),
+			Action("TMA_PauseMatch"),
+			Action("TMA_ShowDialogBoxForNUFStep", welcome, 0, 0, 1),
+			Action("TMA_SetPlayerUIElementVisibility", 1, 1, 0, 0, 1, 0, 0, 0),
+		}.Concat(then).ToArray();
+	}
+
+	/// <summary>A mission's last step: the given actions, then the whole HUD, the match running on with the enemy AI
+	/// and the overlay message asking for the enemy headquarters; with retry, the Retry button shown.</summary>
+	static TutorialMatchController.NUFAction[] Battle(bool retry, params TutorialMatchController.NUFAction[] before)
+	{
+		return before.Concat(new[]
+		{
+			Action("TMA_SetPlayerUIElementVisibility", 1, 1, 1, 1, 1, 0, 1, 0),
+			Action("TMA_ResumeMatch"),
+			Action("TMA_SetEnemyAIActivation", 1),
+			Action("TMA_ShowOverlayMessage", "tut_01_destroy"),
+		}).Concat(retry ? new[] { Action("TMA_SetGameObjectActiveState", "retry", 1) } : new TutorialMatchController.NUFAction[0]).ToArray();
 	}
 
 	static TutorialMatchController.NUFStep Step(string id, string waitFor, params TutorialMatchController.NUFAction[] actions)
