@@ -4,7 +4,8 @@
 //   Engine.Reset()                  destroys every object silently (no callbacks), clears scenes, scene and prefab
 //                                   builders, coroutines, invokes and the PlayerPrefs cache; time, frame count and
 //                                   timeScale back to start; drops the handlers of SceneManager's events and of
-//                                   Application.logMessageReceived; then raises OnReset. Tests call it first.
+//                                   Application.logMessageReceived; the logger logs everything again; then raises
+//                                   OnReset. Tests call it first.
 //   Engine.Frame() / RunFrames(n)   one / n frames of FrameStep simulated seconds: pending scene loads, Start,
 //                                   fixed steps (BeforeFixedUpdate, FixedUpdate, AfterFixedUpdate, WaitForFixedUpdate),
 //                                   BeforeUpdate, Update, Invoke, coroutines, LateUpdate, AfterLateUpdate,
@@ -96,6 +97,8 @@ namespace UnityEngine
             QuitRequested = false; OpenedUrls.Clear();
             PlayerPrefs.ClearCache();
             Application.ClearLogHandlers();
+            Debug.unityLogger.logEnabled = true;
+            Debug.unityLogger.filterLogType = LogType.Log;
             ResetScenes();
             OnReset?.Invoke();
         }
