@@ -12,16 +12,16 @@ public static partial class IntroScene
 	/// <summary>Navigation index of each screen, in the canvas group order (index + 2) the scroll manager uses.</summary>
 	static readonly string[] ScreenNames = { "Store", "Deck", "Fight", "Clan", "Replay" };
 
+	/// <summary>The footer's strip along the bottom of the screen, up to this corner (fractions of the screen).</summary>
+	static readonly Vector2 FooterTop = new Vector2(1f, 0.1f);
+
 	public static void Build()
 	{
 		Camera backgroundCamera = Add<Camera>("BackgroundCamera");
 		Camera mainCamera = Add<Camera>("Main Camera");
 		mainCamera.tag = "MainCamera";
 
-		GlobalColors colors = Add<GlobalColors>("GlobalColors");
-		colors.blockedColor = Color.red;
-		colors.heroUnitColor = new Color(1f, 0.5f, 0f);
-		colors.rarityColors = new[] { Color.white, new Color(0f, 0.4f, 1f), new Color(0.6f, 0f, 0.8f), new Color(1f, 0.8f, 0f) };
+		Colors();
 
 		RectTransform canvas = Canvas("MenuCanvas");
 		UIManager ui = canvas.gameObject.AddComponent<UIManager>();
@@ -122,6 +122,7 @@ public static partial class IntroScene
 		Set(screens[0], "firstTimeBuyerPackHandler", starterPack);
 
 		GameObject footer = Object("Footer", canvas, false);
+		Stretch(footer, Vector2.zero, FooterTop);
 		FooterButtonHandler[] footerButtons = new FooterButtonHandler[ScreenNames.Length];
 		for (int i = 0; i < ScreenNames.Length; i++)
 		{
@@ -132,7 +133,10 @@ public static partial class IntroScene
 		}
 		Set(navigation, "footerButtons", footerButtons);
 		Set(ui, "footer", footer);
-		Set(ui, "FooterBlocker", Object("FooterBlocker", canvas, false));
+		// The footer lock: an image over the footer's strip that takes its taps and drags.
+		GameObject footerBlocker = Object("FooterBlocker", canvas, false);
+		Stretch(footerBlocker, Vector2.zero, FooterTop).gameObject.AddComponent<Image>();
+		Set(ui, "FooterBlocker", footerBlocker);
 
 		PopupManager popups = Add<PopupManager>("Popups", canvas);
 		Set(popups, "overlay", Object("Overlay", popups.transform, false));
