@@ -4,7 +4,8 @@ using UnityEngine.UI;
 /// <summary>
 /// Capture bar above a conquerable building. The model's ConquerStatus runs from -1 (taken by the
 /// other player) to 1 (taken by the local player); the local fill shows the positive part and the
-/// enemy fill the negative part. The bar goes away with its building.
+/// enemy fill the negative part. The bar goes away when its building is removed (not when a switch of owner
+/// leaves it destroyed for a while).
 /// </summary>
 public class ConquerBarElement : EntityFollowingUIElement
 {
@@ -21,7 +22,7 @@ public class ConquerBarElement : EntityFollowingUIElement
         SetupFollowedEntity(entity);
 
         entity.Model.OnConquerStatusChanged += HandleConquerStatusChanged;
-        entity.Model.OnDestroyed += HandleEntityDestroyed;
+        entity.Model.OnRemove += HandleEntityDestroyed;
 
         HandleConquerStatusChanged(entity.Model.ConquerStatus);
         UpdateUIElementPosition();
@@ -57,7 +58,7 @@ public class ConquerBarElement : EntityFollowingUIElement
         if (ObservedEntity != null)
         {
             ObservedEntity.Model.OnConquerStatusChanged -= HandleConquerStatusChanged;
-            ObservedEntity.Model.OnDestroyed -= HandleEntityDestroyed;
+            ObservedEntity.Model.OnRemove -= HandleEntityDestroyed;
         }
     }
 }

@@ -993,6 +993,15 @@ public class EntityModel : MonoBehaviour
         // Must run on every client so the owner and materials stay the same across the match.
         PlayerSlotBelongingTo = newOwnerSlot;
 
+        // Same effect as Kill except for Remove, and without the IsDestroyed guard, so OnDestroyed
+        // can fire again.
+        if (DestroyOnSwitchPlayer)
+        {
+            SetColliderActivation(false);
+            IsDestroyed = true;
+            OnDestroyed(OwnEntity);
+        }
+
         if ((Level.Instance != null) && (PlayerSlotBelongingTo != PlayerSlot.Neutral))
         {
             Player owningPlayer = Level.Instance.GetPlayerForSlot(PlayerSlotBelongingTo);
@@ -1011,14 +1020,6 @@ public class EntityModel : MonoBehaviour
         // Resetting to Idle passes through the action state setter, so an entity that was moving
         // or attacking raises the matching stop events.
         CurrentActionState = EntityActionState.Idle;
-        // Same effect as Kill except for Remove, and without the IsDestroyed guard, so OnDestroyed
-        // can fire again.
-        if (DestroyOnSwitchPlayer)
-        {
-            SetColliderActivation(false);
-            IsDestroyed = true;
-            OnDestroyed(OwnEntity);
-        }
         OnSwitchPlayerSide();
     }
 

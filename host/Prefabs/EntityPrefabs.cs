@@ -122,15 +122,22 @@ public static class EntityPrefabs
 			conquer.ConquerAreaColliderRelay.EntitiesInCollider = new List<Entity>();
 			conquer.GainSpeed = 0.5f;
 			conquer.LooseSpeed = 0.5f;
+			// A switch of owner leaves the tower destroyed for the one who had it; it recovers for the new owner.
+			model.DestroyOnSwitchPlayer = true;
+			root.AddComponent<EntityControlBehaviour_RecoverAfterPlayerSwitch>();
+			root.AddComponent<EntityViewBehaviour_ConquerBarView>();
 		}
-		root.AddComponent<EntityControlBehaviour_BehaviourTree>().BehaviourTreeId = building ? "DummyBuilding" : "DummyUnit";
+		root.AddComponent<EntityControlBehaviour_BehaviourTree>().BehaviourTreeId = conquerable ? "TheDarkTower" : building ? "DummyBuilding" : "DummyUnit";
 		var attacking = root.AddComponent<EntityControlBehaviour_Attacking>();
 		attacking.ActivationTypePerGameMode = new List<GameModeToActivationTypeMapping>();
 		foreach (GameMode mode in System.Enum.GetValues(typeof(GameMode)))
 			attacking.ActivationTypePerGameMode.Add(new GameModeToActivationTypeMapping { GameMode = mode, ActivationType = AttackActivationType.Always });
 		if (data != null && data.lifetime > 0)
 			root.AddComponent<EntityControlBehaviour_LooseHealth>();
-		root.AddComponent<EntityViewBehaviour_HPBarView>().ShowType = HPBarShowType.OnDeploy;
+		var hpBar = root.AddComponent<EntityViewBehaviour_HPBarView>();
+		hpBar.ShowType = HPBarShowType.OnDeploy;
+		// The tower's bar stays through its destroyed spells between owners.
+		if (conquerable) hpBar.DestroyType = HPBarDestroyType.FadeOut;
 
 		if (!building)
 		{
