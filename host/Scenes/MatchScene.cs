@@ -172,6 +172,7 @@ public static class MatchScene
 		Add<PlayerGlobalInputHandler>("PlayerInput");
 		Add<AnalyticsDataManager>("Analytics");
 		Add<AchievementDataMatchCollector>("AchievementDataMatchCollector");
+		Add<MatchGamesparksHandler>("MatchGamesparksHandler");
 		Add<CardDragHandler>("CardDrag");
 		InputHandler input = Add<InputHandler>("Input", null, false);
 		input.UnitDropHandle = Object("UnitDropHandle");
@@ -279,6 +280,7 @@ public static class MatchScene
 		ui.PlayerCardsBackDrop.AddComponent<Animator>();
 
 		ui.PlayerCommanderDisplayHandler = Hero("PlayerHero", canvas, PlayerClientType.Local);
+		Portrait(ui.PlayerCommanderDisplayHandler);
 		ui.EnemyCommanderDisplayHandler = Hero("EnemyHero", canvas, PlayerClientType.Opponent);
 		ui.Timer = Add<GameTimer>("Clock", canvas);
 		Wire(ui.Timer, 0);
@@ -296,13 +298,47 @@ public static class MatchScene
 		ui.GameOverScreen = Object("GameOverScreen", canvas, false);
 		Wire(ui, 1);
 
+		// The overlay: each view holds its message; the messages that come and go are shown by their animators' states.
 		OverlayScreenHandler overlay = Add<OverlayScreenHandler>("Overlay", canvas);
 		overlay.GameOverMenu = Object("GameOverMenu", overlay.transform, false);
 		MatchOverUIHandler matchOver = Add<MatchOverUIHandler>("MatchOver", overlay.GameOverMenu.transform, false);
 		Wire(matchOver, 0);
 		overlay.MatchOverHandler = matchOver;
-		Set(overlay, "okTF", Button("OK", overlay.GameOverMenu.transform, () => GameManager.Instance.GoToReturnFromMatchScene(), "OK").GetComponentInChildren<Text>());
+		Set(overlay, "okTF", Button("OK", overlay.GameOverMenu.transform, matchOver.ReturnToMenu, "OK").GetComponentInChildren<Text>(true));
+		overlay.WaitingForPlayerMenu = Object("WaitingForPlayerMenu", overlay.transform);
+		Set(overlay, "waitingForPlayerTF", Text("Text", overlay.WaitingForPlayerMenu.transform));
+		overlay.ReconnectView = Object("ReconnectView", overlay.transform);
+		Set(overlay, "connectionIssueTF", Text("Text", overlay.ReconnectView.transform));
+		overlay.NotEnoughEnergyAnimator = Add<Animator>("NotEnoughEnergy", overlay.transform);
+		overlay.NotEnoughEnergyAnimator.AddState("Hidden");
+		Set(overlay, "notEnoughTF", Shown(overlay.NotEnoughEnergyAnimator, "Show", 1.5f));
+		overlay.OverTimeAnimator = Add<Animator>("OverTime", overlay.transform);
+		overlay.OverTimeAnimator.AddState("Hidden");
+		Text overtime = Shown(overlay.OverTimeAnimator, "overtime", overlay.OvertimeDisplayTime);
+		Set(overlay, "overTimeTF", overtime);
+		Set(overlay, "overTime2TF", Text("NextPointWins", overtime.transform));
+		overlay.OverTimeAnimator.AddState("energy", 1.5f, "Hidden");
 		Wire(overlay, 0);
+	}
+
+	/// <summary>An animator's state that its trigger starts and that shows its text for the clip's length, then hides it.</summary>
+	static Text Shown(Animator animator, string state, float length)
+	{
+		Text text = Text("Text", animator.transform);
+		text.gameObject.SetActive(false);
+		animator.AddState(state, length, "Hidden");
+		animator.AddBehaviour(new ClipShows { Shown = text.gameObject }, state);
+		return text;
+	}
+
+	/// <summary>The clip's curve on the shown object's active flag: on while the state plays.</summary>
+	sealed class ClipShows : StateMachineBehaviour
+	{
+		public GameObject Shown;
+
+		public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { Shown.SetActive(true); }
+
+		public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { Shown.SetActive(false); }
 	}
 
 	static EventTrigger.Entry Entry(EventTriggerType type, System.Action action)
@@ -321,6 +357,24 @@ public static class MatchScene
 		rect.anchoredPosition = new Vector2(0f, 130f);
 		Wire(card, 1);
 		return card;
+	}
+
+	/// <summary>The local hero's unit portrait, left of the hand above the next card: pressed, tapped to select the hero
+	/// unit or dragged onto the map.</summary>
+	static void Portrait(HeroDisplayHandler hero)
+	{
+		RectTransform panel = (RectTransform)hero.transform;
+		panel.anchorMin = Vector2.zero;
+		panel.anchorMax = Vector2.one;
+		panel.sizeDelta = Vector2.zero;
+		RectTransform portrait = (RectTransform)hero.HeroUnitSprite.transform;
+		portrait.anchorMin = portrait.anchorMax = new Vector2(0.1f, 0f);
+		portrait.sizeDelta = new Vector2(160f, 160f);
+		portrait.anchoredPosition = new Vector2(0f, 330f);
+		EventTrigger trigger = portrait.gameObject.AddComponent<EventTrigger>();
+		trigger.triggers.Add(Entry(EventTriggerType.PointerDown, hero.OnPointerDown));
+		trigger.triggers.Add(Entry(EventTriggerType.PointerClick, hero.OnHeroUnitClicked));
+		trigger.triggers.Add(Entry(EventTriggerType.BeginDrag, hero.OnHeroUnitDragged));
 	}
 
 	static HeroDisplayHandler Hero(string name, Transform parent, PlayerClientType type)

@@ -261,7 +261,7 @@ public class MatchTests
     [Fact]
     public void HeroEnergyFillsFromDamageToOwnBuildingsAndPlayingTheHeroUnitSpendsIt()
     {
-        // The data's commander cd_0_001: own units receiving damage fill the hero energy; one stage at full energy.
+        // The data's commander cd_0_001: own units receiving damage fill the hero energy; its third stage at full energy.
         Level level = StartMission(StartGame("cd_0_001"));
         level.Player2.AI.Enabled = false;
         Player player = level.LocalPlayer;
@@ -275,7 +275,7 @@ public class MatchTests
         Assert.Equal("20.0 %", IngameUI.Instance.PlayerCommanderDisplayHandler.heroPercentageTF.text);
 
         bunker.Model.AdjustHealth(-40f);
-        Assert.Equal(1, player.HeroUnitStage);
+        Assert.Equal(3, player.HeroUnitStage);
         Assert.True(player.CanPlayHeroUnit);
 
         Entity hero = Deploy(level, player.HeroMechanic.HeroUnitForCurrentStage, -3f, -6f);
