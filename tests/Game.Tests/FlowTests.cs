@@ -58,8 +58,8 @@ public class FlowTests : ProgramTestBase
         RunFrames(90);
         Assert.Matches("^0:0[34]$", TextAt("LoadToMatchCanvas/WaitTime"));
 
-        Assert.True(RunUntil(() => Loaded(GameManager.c_sceneGamePlay)));
-        Assert.Equal(new[] { LoadToMatchScene.Name, GameManager.c_sceneGamePlay }, loadedScenes);
+        Assert.True(RunUntil(() => game.CurrentMatchConfig != null && Loaded(game.CurrentMatchConfig.MatchScene)));
+        Assert.Equal(new[] { LoadToMatchScene.Name, GameManager.GetSceneNameForGameMode(game.CurrentMatchConfig.GameMode) }, loadedScenes);
         // The fallback waits the table's time (10 s) give or take 2 s, then leaves Photon for the server's NPC.
         Assert.InRange(Time.time - asked, 8f, 12.5f);
         Assert.False(PhotonNetwork.connected);
@@ -192,7 +192,7 @@ public class FlowTests : ProgramTestBase
         RunFrames(2);
         Assert.Equal("Starting the match...", TextAt("LoadToMatchCanvas/LoadingText"));
         Assert.Null(Find("LoadToMatchCanvas/Cancel"));
-        Assert.True(RunUntil(() => Loaded(GameManager.c_sceneGamePlay)));
+        Assert.True(RunUntil(() => Loaded(MatchScene.Siege)));
         Assert.Equal("mis_1_1", game.CurrentMatchConfig.MissionId);
 
         // Won with one point: the mission's first reward, 100 coins, shown in a box.
@@ -220,6 +220,33 @@ public class FlowTests : ProgramTestBase
     }
 
     [Fact]
+    public void AfterAWonMissionLeftByItsOkButtonTheNextMissionFromTheMapBegins()
+    {
+        GameManager game = StartAtTheMenu();
+        Click("FightScreen/CampaignButton");
+        Assert.True(RunUntil(() => Loaded(MissionMapScene.Name) && Find("MissionInfo/Info/Start") != null));
+        Click("MissionInfo/Info/Start");
+        Assert.True(RunUntil(() => Level.Instance != null && Level.Instance.CurrentGameState == GameState.Running));
+        Entity headquarters = Level.Instance.Player2.MainBase;
+        headquarters.Model.AdjustHealth(-headquarters.Model.CurrentHealth.AsFloat());
+        Assert.True(RunUntil(() => Find("GameOverMenu/OK") != null));
+        Click("GameOverMenu/OK");
+        // The reward boxes tapped through, back on the map.
+        Assert.True(RunUntil(() =>
+        {
+            if (Find("UIOverlay/Tap") != null) Click("UIOverlay/Tap");
+            return Loaded(MissionMapScene.Name) && Find("MissionInfo/Info/Start") != null;
+        }));
+
+        Click("MissionInfo/Info/Start");
+        Assert.True(RunUntil(() => Loaded(MatchScene.Siege) && Level.Instance != null && Level.Instance.CurrentGameState == GameState.Running));
+        Assert.Equal("mis_1_3", game.CurrentMatchConfig.MissionId);
+        float energy = Level.Instance.LocalPlayer.CurrentEnergyPoints;
+        RunFrames(30);
+        Assert.True(Level.Instance.LocalPlayer.CurrentEnergyPoints > energy);
+    }
+
+    [Fact]
     public void MissionWonAgainWithMorePointsGrantsOnlyTheNewRewardTiers()
     {
         GameManager game = StartAtTheMenu();
@@ -229,7 +256,7 @@ public class FlowTests : ProgramTestBase
         int coins = (int)start.softCurrency, gems = (int)start.hardCurrency, medics = start.cardCollection["ud_5"].owned;
 
         game.StartCampaignMission("mis_1_3");
-        Assert.True(RunUntil(() => Loaded(GameManager.c_sceneGamePlay)));
+        Assert.True(RunUntil(() => Loaded(MatchScene.Siege)));
         // Three points: tier 2 (10 gems) and tier 3 (2 cards ud_5, added by the server); tier 1 was had before.
         game.LastMatchResult = new MatchResult { PlayerWon = true, Result = MatchResultType.Win, LocalPlayerBattlePoints = 3 };
         game.GoToReturnFromMatchScene();

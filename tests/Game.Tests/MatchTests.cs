@@ -326,4 +326,46 @@ public class MatchTests
         Assert.Equal(MatchResultType.Win, game.LastMatchResult.Result);
         Assert.Equal(3, game.LastMatchResult.LocalPlayerBattlePoints);
     }
+
+    [Fact]
+    public void HeroUnitDeploysFromThePortraitDraggedOntoTheMap()
+    {
+        Level level = StartMission(StartGame("cd_0_001"));
+        level.Player2.AI.Enabled = false;
+        Player player = level.LocalPlayer;
+        player.SetHeroEnergy(100f);
+        int before = level.EntitiesInPlay.Count;
+
+        GameObject portrait = IngameUI.Instance.PlayerCommanderDisplayHandler.HeroUnitSprite.gameObject;
+        InputSimulator.Drag(InputSimulator.ScreenPointOf(portrait), Camera.main.WorldToScreenPoint(new Vector3(-3f, -6f, 0f)), 6);
+        Engine.RunFrames(3);
+
+        Entity hero = level.EntitiesInPlay[level.EntitiesInPlay.Count - 1];
+        Assert.Equal(before + 1, level.EntitiesInPlay.Count);
+        Assert.Equal("ud_9", hero.EntityId);
+        Assert.Equal(PlayerSlot.Player1, hero.Model.PlayerSlotBelongingTo);
+        Assert.Equal(0f, player.HeroEnergy);
+        Assert.True(player.HasHeroUnitOnField);
+    }
+
+    [Fact]
+    public void ConquestTowerTakenByTheEnemyCountsDownForItsFormerOwner()
+    {
+        Level level = StartMode(StartGame(), MatchScene.Conquest, GameMode.Conquest);
+        Entity tower = level.EntitiesInPlay.Find(e => e.EntityId == "ud_7_04" && e.transform.position.x == 0f);
+        Deploy(level, "ud_2", 0f, -1.2f);
+        for (int i = 0; i < 300 && level.Player1.OwnedNeutralBuildingsCnt == 0; i++) Engine.Frame();
+        Assert.Equal(PlayerSlot.Player1, tower.Model.PlayerSlotBelongingTo);
+        Assert.Equal(1, level.Player1.OwnedNeutralBuildingsCnt);
+
+        // The player's tank falls and enemy tanks hold the tower's area: it goes neutral, then to the enemy.
+        level.Player1.OwnedEntities.Find(e => e.EntityId == "ud_2").Model.AdjustHealth(-10000f);
+        level.AddEntitiesForPlayerAtPos("ud_2", PlayerSlot.Player2, new Vector3(0f, 1.2f, 0f), 1);
+        for (int i = 0; i < 600 && tower.Model.PlayerSlotBelongingTo != PlayerSlot.Player2; i++) Engine.Frame();
+
+        Assert.Equal(PlayerSlot.Player2, tower.Model.PlayerSlotBelongingTo);
+        Assert.Equal(0, level.Player1.OwnedNeutralBuildingsCnt);
+        Assert.Equal(1, level.Player2.OwnedNeutralBuildingsCnt);
+        Assert.Equal(GameState.Running, level.CurrentGameState);
+    }
 }
