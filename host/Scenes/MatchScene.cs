@@ -1,9 +1,10 @@
-// The match scenes that GameManager.LoadArena loads (the mission's and arena's "OneVsOneMatch", the tutorial
-// missions' "TutorialMatch", and the three scenes GameManager.GetSceneNameForGameMode names): one map of two lanes
-// with each player's headquarters and two bunkers, the waypoint graph the units walk, the drop zones bound to the
-// bases, the AI's spawn spots and map areas; the synced Level with its player configs and the game mode's
-// MatchDefinition; the camera, the intro, the HUD (cards in hand, energy bar, clock, hero displays, battle points,
-// health bars) and the match-over screen. Domination and Conquest add conquerable towers between the lanes.
+// The match scenes that GameManager.LoadArena loads (the three scenes GameManager.GetSceneNameForGameMode names, which
+// the missions and arenas name, the tutorial missions' "TutorialMatch", and GameManager.c_sceneGamePlay
+// "OneVsOneMatch"): one map of two lanes with each player's headquarters and two bunkers, the waypoint graph the
+// units walk, the drop zones bound to the bases, the AI's spawn spots and map areas; the synced Level with its player
+// configs and the game mode's MatchDefinition; the camera, the intro, the HUD (cards in hand, energy bar, clock, hero
+// displays with the local hero's unit portrait, battle points, health bars), the overlay's messages and the match-over
+// screen. Domination and Conquest add conquerable towers between the lanes.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
