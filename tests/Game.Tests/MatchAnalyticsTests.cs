@@ -26,11 +26,15 @@ public class MatchAnalyticsTests : ProgramTestBase
         RunFrames(40);
     }
 
-    /// <summary>The multiplayer match from the fight screen's Battle button (a new player's goes to the server's NPC),
-    /// played until it is over: the player plays his hero unit and fires a missile at the enemy headquarters every
+    /// <summary>The multiplayer Siege match from the fight screen's Battle button (a new player's goes to the server's
+    /// NPC), played until it is over: the player plays his hero unit and fires a missile at the enemy headquarters every
     /// third of a second, or the enemy fires them at his.</summary>
     Level PlayMatch(bool win)
     {
+        // The arena's Siege, whose headquarters decides the match (the arena offers each mode).
+        arenaData arena = GlobalAppData.instance.arenaDataDictionary[GlobalAppData.instance.playerProfile.arenaLevel];
+        arena.Scenes = MatchScene.Siege;
+        arena.GameModes = "Siege";
         Click("FightScreen/BattleButton");
         Assert.True(RunUntil(() => Level.Instance != null && Level.Instance.CurrentGameState == GameState.Running));
         Level level = Level.Instance;
