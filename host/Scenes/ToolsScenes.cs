@@ -52,6 +52,8 @@ public static class ToolsScenes
 		tester.MoveTarget.transform.position = new Vector3(0f, 10f, 0f);
 
 		RectTransform canvas = Canvas("TestCanvas");
+		// The bench's controls lie above the match it loads into itself.
+		canvas.GetComponent<Canvas>().sortingOrder = 100;
 		EntityIntegrationTestUI ui = canvas.gameObject.AddComponent<EntityIntegrationTestUI>();
 		ui.DropDownEntity = Dropdown("Entity", canvas, TestUnits);
 		ui.DropDowmBehaviour = Dropdown("Behaviour", canvas, "MoveAlongPath", "MoveDirect", "BehaviourTree", "Attacking", "Aggroable");
