@@ -240,7 +240,7 @@ public class FlowTests : ProgramTestBase
 
         Click("MissionInfo/Info/Start");
         Assert.True(RunUntil(() => Loaded(MatchScene.Siege) && Level.Instance != null && Level.Instance.CurrentGameState == GameState.Running));
-        Assert.Equal("mis_1_3", game.CurrentMatchConfig.MissionId);
+        Assert.Equal("mis_1_2", game.CurrentMatchConfig.MissionId);
         float energy = Level.Instance.LocalPlayer.CurrentEnergyPoints;
         RunFrames(30);
         Assert.True(Level.Instance.LocalPlayer.CurrentEnergyPoints > energy);
