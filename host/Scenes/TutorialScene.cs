@@ -4,8 +4,9 @@
 // commander info and commander select popups as IntroScene builds them; its Back button returns to the map, whose
 // Start button starts the next tutorial mission (dimmed while a phase runs, highlighted once none does).
 // Each phase's stages show one instructor line and wait for the button the code reports: the Deck button ("deck"),
-// the phase's card opened in the card info ("unitCard", also when an upgrade of it is done) or the commander select
-// popup closed ("selectCommander"); the last stage ends at the next button reported.
+// the phase's card opened in the card info ("unitCard", also when an upgrade of it is done) or put into a hand slot
+// (each slot reports its index, OnTutorialCardPressed(int), after the deck screen has placed the card), or the
+// commander select popup closed ("selectCommander"); the last stage ends at the next button reported.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -24,12 +25,13 @@ public static class TutorialScene
 		public string[] Stages;
 	}
 
-	/// <summary>The phases by finished tutorial missions less one: after the first mission the won copies of ud_9 (the
-	/// commander's special unit, the only card outside the start hand, so the equip check lets the phase run) make it
-	/// level 2; after the second, a look at the commander and the other commanders.</summary>
+	/// <summary>The phases by finished tutorial missions less one: after the first mission the won copies of ud_1_01
+	/// (an arena 1 card outside the start hand, so the equip check lets the phase run) make it level 2, then it goes
+	/// into the hand (upgraded first: in the hand its card opens from its slot, which reports it a second time);
+	/// after the second, a look at the commander and the other commanders.</summary>
 	static readonly Phase[] Phases =
 	{
-		new Phase { CardID = "ud_9", Stages = new[] { "tut_phase1_deck:deck", "tut_phase1_card:unitCard+", "tut_phase1_upgrade:unitCard+", "tut_phase1_done:" } },
+		new Phase { CardID = "ud_1_01", Stages = new[] { "tut_phase1_deck:deck", "tut_phase1_card:unitCard+", "tut_phase1_upgrade:unitCard+", "tut_phase1_hand:unitCard+", "tut_phase1_done:" } },
 		new Phase { CommanderID = "cd_0_001", Stages = new[] { "tut_phase2_deck:deck", "tut_phase2_commander:selectCommander+", "tut_phase2_done:" } },
 	};
 
@@ -64,6 +66,11 @@ public static class TutorialScene
 		Wire(deck, 4);
 		// The tutorial keeps the first deck: no deck select (its OK refreshes the menu's UIManager).
 		deck.transform.Find("Decks").gameObject.SetActive(false);
+		for (int i = 0; i < 8; i++)
+		{
+			int slot = i;
+			deck.transform.Find("Hand/Card" + (i + 1)).GetComponent<Button>().onClick.AddListener(() => manager.OnTutorialCardPressed(slot));
+		}
 		Button back = Button("Back", menu.transform, () => { manager.GoToCampaignMap(); manager.OnTutorialButtonPressed("back"); }, "Back");
 		CanvasGroup backGroup = back.gameObject.AddComponent<CanvasGroup>();
 		// The way back to the mission is highlighted on the deck screen once no phase runs: checked as the deck

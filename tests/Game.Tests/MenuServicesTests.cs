@@ -315,10 +315,10 @@ public class MenuServicesTests : ProgramTestBase
     {
         StartProgram();
         Assert.True(RunUntil(() => loadedScenes.Contains(Scenes.TutorialMatch)));
-        // The first mission won with its 9 copies of ud_9, the match is cleaned up and ReturnFromMatch sends the
+        // The first mission won with its 3 copies of ud_1_01, the match is cleaned up and ReturnFromMatch sends the
         // player to the tutorial menu.
         GlobalAppData.instance.playerProfile.campaignMissionStats["m_00_001"] = 3;
-        GlobalAppData.instance.playerProfile.cardCollection["ud_9"].owned = 9;
+        GlobalAppData.instance.playerProfile.cardCollection["ud_1_01"].owned = 3;
         bool? saved = null;
         GlobalAppData.instance.SaveProfileToServer(ok => saved = ok);
         Assert.True(RunUntil(() => saved.HasValue));
@@ -331,18 +331,21 @@ public class MenuServicesTests : ProgramTestBase
         Assert.NotNull(Find("MenuScreens/DeckScreen"));
         Assert.Null(Find("Phase1/Stage1"));
         RunFrames(90);
-        Assert.Equal("Tap the new copies in your collection.", TextAt("Phase1/Stage2/DialogueBox/Message"));
+        Assert.Equal("Tap the Brawler in your collection.", TextAt("Phase1/Stage2/DialogueBox/Message"));
         Assert.Equal(0.2f, Find("MenuScreens/Back").GetComponent<CanvasGroup>().alpha);
 
-        // The card info of the phase's card, then its upgrade done, each move the phase on.
-        Click("DeckScreen/Cards/DeckCard(Clone)");
-        Assert.Equal("Titan", TextAt("CardInfoPopup/Name"));
+        // The card info of the phase's card, its upgrade done, then the card put into a hand slot, each move the phase on.
+        InputSimulator.Click(Find("DeckScreen/Cards").transform.GetChild(1).gameObject);
+        Assert.Equal("Brawler", TextAt("CardInfoPopup/Name"));
         Assert.NotNull(Find("Phase1/Stage3"));
         Click("CardInfoPopup/Upgrade");
         Assert.True(RunUntil(() => Find("Phase1/Stage4") != null));
         Assert.Equal("Level 2", TextAt("CardInfoPopup/Card/Level/Text"));
         Click("CardUpgradePopup/Close");
-        Click("CardInfoPopup/Close");
+        Click("CardInfoPopup/Select");
+        Click("DeckScreen/Hand/Card8");
+        Assert.NotNull(Find("Phase1/Stage5"));
+        Assert.True(RunUntil(() => ServerProfile().hands[0].unitIDs[7] == "ud_1_01"));
         Assert.Equal(1f, Find("MenuScreens/Back").GetComponent<CanvasGroup>().alpha);
 
         Click("MenuScreens/Back");

@@ -39,7 +39,7 @@ public class TutorialFlowTests : ProgramTestBase
         Assert.True(RunUntil(() => Find("OK") != null));
         Assert.Equal(3, GameManager.Instance.LastMatchResult.LocalPlayerBattlePoints);
         Click("OK");
-        // The box holds the three tiers: 50 coins, 10 gems and 9 cards ud_9.
+        // The box holds the three tiers: 50 coins, 10 gems and 3 cards ud_1_01.
         Assert.True(RunUntil(() => Find("LuckyBox/UIOverlay/Tap") != null), string.Join(",", loadedScenes));
         while (SceneManager.GetActiveScene().name != TutorialScene.Name && Find("UIOverlay/Tap") != null)
         {
@@ -52,6 +52,6 @@ public class TutorialFlowTests : ProgramTestBase
         Assert.Equal(3, profile.campaignMissionStats["m_00_001"]);
         Assert.Equal(coins + 50, (int)profile.softCurrency);
         Assert.Equal(gems + 10, (int)profile.hardCurrency);
-        Assert.Equal(9, profile.cardCollection["ud_9"].owned);
+        Assert.Equal(3, profile.cardCollection["ud_1_01"].owned);
     }
 }
