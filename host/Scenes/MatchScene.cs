@@ -301,7 +301,7 @@ public static class MatchScene
 		MatchOverUIHandler matchOver = Add<MatchOverUIHandler>("MatchOver", overlay.GameOverMenu.transform, false);
 		Wire(matchOver, 0);
 		overlay.MatchOverHandler = matchOver;
-		Set(overlay, "okTF", Button("OK", overlay.GameOverMenu.transform, matchOver.ReturnToMenu, "OK").GetComponentInChildren<Text>());
+		Set(overlay, "okTF", Button("OK", overlay.GameOverMenu.transform, () => GameManager.Instance.GoToReturnFromMatchScene(), "OK").GetComponentInChildren<Text>());
 		Wire(overlay, 0);
 	}
 
