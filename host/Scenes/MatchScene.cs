@@ -166,7 +166,7 @@ public static class MatchScene
 		Set(level, "overTime", OverTime);
 		level.ReconnectThreshold = 3f;
 		level.IsTutorialMatch = false;
-		if (mode != GameMode.Siege) AddTowers(level, map, mode);
+		if (mode != GameMode.Siege) AddTowers(level, map, mode, (name, x, y, w, h) => Zone(name, x, y, w, h, wp["L2"]));
 
 		Add<PhotonView>("MatchPhotonHandler").gameObject.AddComponent<MatchPhotonHandler>();
 		Add<PhotonView>("SeededRandomizer").gameObject.AddComponent<SeededRandomizer>();
@@ -215,17 +215,24 @@ public static class MatchScene
 		};
 	}
 
-	/// <summary>Domination: one conquerable tower in the middle; Conquest: one in each lane and one in the middle.</summary>
-	static void AddTowers(Level level, Transform map, GameMode mode)
+	/// <summary>Domination: one conquerable tower in the middle, a laser tower in each lane and the dark tower beside the
+	/// left lane, which goes to the player who holds both laser towers and opens its drop zone to its holder; Conquest:
+	/// one conquerable tower in each lane and one in the middle.</summary>
+	static void AddTowers(Level level, Transform map, GameMode mode, System.Func<string, float, float, float, float, DropZone> zone)
 	{
 		Transform towers = Object("Towers", map).transform;
+		void Place(string id, string entity, float x, List<string> dependencies, List<DropZone> zones)
+		{
+			level.NeutralPlayerBuildings.Add(new BaseBuildingPosition { Id = id, EntityId = entity, Location = At(id, towers, x, 0f), AdditionalDataCollection = new List<StringToStringMapping>(), PlayerSideEntityDependencies = dependencies });
+			level.NeutralDropZones.Add(new DropZoneDefinition { Id = id, LinkedDropZones = zones });
+		}
 		var xs = mode == GameMode.Conquest ? new[] { -4.5f, 0f, 4.5f } : new[] { 0f };
 		for (int i = 0; i < xs.Length; i++)
-		{
-			string id = "tower" + i;
-			level.NeutralPlayerBuildings.Add(new BaseBuildingPosition { Id = id, EntityId = "ud_7_04", Location = At(id, towers, xs[i], 0f), AdditionalDataCollection = new List<StringToStringMapping>(), PlayerSideEntityDependencies = new List<string>() });
-			level.NeutralDropZones.Add(new DropZoneDefinition { Id = id, LinkedDropZones = new List<DropZone>() });
-		}
+			Place("tower" + i, "ud_7_04", xs[i], new List<string>(), new List<DropZone>());
+		if (mode != GameMode.Domination) return;
+		Place("laserL", "ud_7_02_1", -4.5f, new List<string>(), new List<DropZone>());
+		Place("laserR", "ud_7_02_2", 4.5f, new List<string>(), new List<DropZone>());
+		Place("darkTower", "ud_7_01", -6.5f, new List<string> { "laserL", "laserR" }, new List<DropZone> { zone("DropZoneDarkTower", -6.5f, 0f, 3f, 4f) });
 	}
 
 	/// <summary>The HUD canvas: intro, cards in hand, energy bar, clock, hero displays, battle points, the

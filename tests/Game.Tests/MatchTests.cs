@@ -368,4 +368,27 @@ public class MatchTests
         Assert.Equal(1, level.Player2.OwnedNeutralBuildingsCnt);
         Assert.Equal(GameState.Running, level.CurrentGameState);
     }
+
+    [Fact]
+    public void DominationLaserTowersFightAndTheDarkTowerGoesToThePlayerHoldingBoth()
+    {
+        Level level = StartMode(StartGame(), MatchScene.Domination, GameMode.Domination);
+        Entity laserL = level.EntitiesInPlay.Find(e => e.EntityId == "ud_7_02_1");
+        Entity laserR = level.EntitiesInPlay.Find(e => e.EntityId == "ud_7_02_2");
+        Entity dark = level.EntitiesInPlay.Find(e => e.EntityId == "ud_7_01");
+        // Neutral, the towers hold fire; a laser tower taken by Player1 unhides and fires at the enemies in its range,
+        // here the still neutral dark tower beside it.
+        laserL.Model.SwitchPlayer(PlayerSlot.Player1);
+        for (int i = 0; i < 300 && dark.Model.HasMaxHealth; i++) Engine.Frame();
+        Assert.Equal(EntityActionState.Attacking, laserL.Model.CurrentActionState);
+        Assert.False(dark.Model.HasMaxHealth);
+        Assert.Equal(PlayerSlot.Neutral, dark.Model.PlayerSlotBelongingTo);
+
+        laserR.Model.SwitchPlayer(PlayerSlot.Player1);
+        Engine.Frame();
+
+        Assert.Equal(PlayerSlot.Player1, dark.Model.PlayerSlotBelongingTo);
+        Assert.Contains(dark, level.Player1.BaseEntitites);
+        Assert.Equal(3, level.Player1.OwnedNeutralBuildingsCnt);
+    }
 }
