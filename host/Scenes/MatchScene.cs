@@ -4,7 +4,8 @@
 // units walk, the drop zones bound to the bases, the AI's spawn spots and map areas; the synced Level with its player
 // configs and the game mode's MatchDefinition; the camera, the intro, the HUD (cards in hand, energy bar, clock, hero
 // displays with the local hero's unit portrait, battle points, health bars), the overlay's messages and the match-over
-// screen. Domination and Conquest add conquerable towers between the lanes.
+// screen. Domination and Conquest add conquerable towers between the lanes; Domination also the neutral laser towers
+// and the dark tower.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -390,5 +390,6 @@ public class MatchTests
         Assert.Equal(PlayerSlot.Player1, dark.Model.PlayerSlotBelongingTo);
         Assert.Contains(dark, level.Player1.BaseEntitites);
         Assert.Equal(3, level.Player1.OwnedNeutralBuildingsCnt);
+        Assert.True(GameObject.Find("DropZoneDarkTower").GetComponent<DropZone>().LocalPlayerCanDropHere);
     }
 }
