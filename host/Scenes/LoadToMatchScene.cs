@@ -12,8 +12,6 @@ public static class LoadToMatchScene
 	public static void Build()
 	{
 		RectTransform canvas = Canvas("LoadToMatchCanvas");
-		// Shown while the menu is still loaded, its canvas lies above the menu's.
-		canvas.GetComponent<Canvas>().sortingOrder = 10;
 		LoadToMatchUIHandler handler = canvas.gameObject.AddComponent<LoadToMatchUIHandler>();
 		handler.Txt_LoadingText = Text("LoadingText", canvas, "Searching for an opponent...");
 		handler.BtnCancelButton = Button("Cancel", canvas, handler.CancelMatchmaking, "Cancel");

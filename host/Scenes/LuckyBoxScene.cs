@@ -24,8 +24,6 @@ public static class LuckyBoxScene
 	public static void Build()
 	{
 		RectTransform canvas = Canvas("LuckyBox");
-		// Loaded over the current scene, its canvas lies above that scene's.
-		canvas.GetComponent<Canvas>().sortingOrder = 10;
 		canvas.gameObject.SetActive(false);
 		LuckyBoxLootDisplayHandler handler = canvas.gameObject.AddComponent<LuckyBoxLootDisplayHandler>();
 

@@ -20,7 +20,8 @@ namespace UnityEngine.EventSystems
         private static PointerEventData pointer;
 
         // Every UI object under the pointer, the top-most first: later canvases by sortingOrder,
-        // then later in the hierarchy (last sibling, deeper first). An object counts when it has
+        // then later in the hierarchy (a later-loaded scene, the DontDestroyOnLoad scene last;
+        // last sibling, deeper first). An object counts when it has
         // an enabled Graphic with raycastTarget, or an enabled event handler.
         internal static void Raycast(Vector2 position, List<RaycastResult> raycastResults)
         {
@@ -30,7 +31,7 @@ namespace UnityEngine.EventSystems
             {
                 if (!canvas.isActiveAndEnabled || !canvas.isRootCanvas) continue;
                 canvas.FitScreen();
-                Walk(canvas.transform, canvas, new List<int> { canvas.sortingOrder, canvas.transform.GetSiblingIndex() }, position, all);
+                Walk(canvas.transform, canvas, new List<int> { canvas.sortingOrder, SceneOrder(canvas.gameObject), canvas.transform.GetSiblingIndex() }, position, all);
             }
             all.Sort((a, b) => Compare(b.Key, a.Key));
             for (int i = 0; i < all.Count; i++)
@@ -39,6 +40,12 @@ namespace UnityEngine.EventSystems
                 r.index = i;
                 raycastResults.Add(r);
             }
+        }
+
+        // Scenes stand in the hierarchy in load order (handles rise with each load), the DontDestroyOnLoad scene last.
+        private static int SceneOrder(GameObject go)
+        {
+            return go.sceneHandle == Engine.dontDestroyScene ? int.MaxValue : go.sceneHandle;
         }
 
         private static void Walk(Transform t, Canvas canvas, List<int> order, Vector2 pos, List<KeyValuePair<List<int>, RaycastResult>> into)
