@@ -148,6 +148,7 @@ public static class UnitKindPrefabs
 		UnityEngine.Object.DestroyImmediate(root.GetComponent<EntityControlBehaviour_Aggroable>());
 		root.GetComponent<EntityModel>().AttackHandlers.ForEach(handler => handler.MinionControlled = true);
 		root.AddComponent<EntityControlBehaviour_Minion>();
+		root.GetComponent<EntityViewBehaviour_Moving>().IsMinion = true;
 		return root;
 	}
 
@@ -410,6 +411,9 @@ public static class UnitKindPrefabs
 	{
 		GameObject root = Building(id, 1.6f, true, tree, projectile);
 		root.GetComponent<EntityControlBehaviour_KillEffectHandler>().Type = DestroyBehaviourType.SwitchSide;
+		// As the conquest tower's: a change of side is a loss for the old owner, so Player counts it down there.
+		root.GetComponent<EntityModel>().DestroyOnSwitchPlayer = true;
+		root.GetComponent<EntityViewBehaviour_HPBarView>().DestroyType = HPBarDestroyType.FadeOut;
 		return root;
 	}
 
@@ -417,6 +421,8 @@ public static class UnitKindPrefabs
 	static GameObject DarkTower(string id)
 	{
 		GameObject root = NeutralBuilding(id, "TheDarkTower", Beam);
+		// Its tree waits in RecoveringAfterSwitch after a change of side, also one its linked buildings make.
+		root.AddComponent<EntityControlBehaviour_RecoverAfterPlayerSwitch>();
 		root.AddComponent<EntityControlBehaviour_LinkedEntitiesHandler>().LinkedEntitiesAction = LinkedEntitiesActions.MatchPlayerSideWithLinkedEntities;
 		root.GetComponent<EntityModel>().PlayerSideDependentEntities = new List<Entity>();
 		return root;

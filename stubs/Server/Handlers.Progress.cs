@@ -198,9 +198,8 @@ public partial class GameServer
         JsonObject player = Session(request);
         int result = Json.Int(request, "win");   // MatchResultType: Win, Lose, Draw, Broken, EnemyLeftMatch
         int matchType = Json.Int(request, "matchType");
-        int before = Currency(player, "trophies");
         RefundPendingLoss(player);
-        int mine = Currency(player, "trophies");
+        int mine = Currency(player, "trophies");   // before the match: earnedTrophies is the match's own change
         int enemy = Json.Int(request, "enemyTrophies");
         if (IsTrophyMatch(matchType))
         {
@@ -212,7 +211,7 @@ public partial class GameServer
         {
             foreach (JsonObject entry in NpcLadder(player).OfType<JsonObject>().Where(n => Json.Str(n, "missionDataID") == npc)) entry["played"] = true;
         }
-        return new JsonObject { ["totalTrophies"] = Currency(player, "trophies"), ["earnedTrophies"] = Currency(player, "trophies") - before };
+        return new JsonObject { ["totalTrophies"] = Currency(player, "trophies"), ["earnedTrophies"] = Currency(player, "trophies") - mine };
     }
 
     JsonObject PostChallengeMatchResult(JsonObject request)

@@ -138,10 +138,14 @@ public class FlowTests : ProgramTestBase
         GameManager game = StartAtTheMenu();
         GlobalAppData.instance.playerProfile.trophies = 100;
         SaveProfile();
+        // The match scene takes the loss at its start; the screen shows the match's change from before that.
+        BackendManager.Instance.PreMatchTrophyUpdate(40, MatchType.MultiPlayer);
+        Assert.True(RunUntil(() => GlobalAppData.instance.playerProfile.trophies < 100));
         MatchOverUIHandler matchOver = EndMultiplayerMatch(game, false);
         int lost = game.LastMatchResult.AdjustedPlayerTrophies;
         Assert.True(lost < 0);
         Assert.Equal(lost.ToString(), matchOver.TxtEarnedMedals.text);
+        Assert.Equal(100 + lost, GlobalAppData.instance.playerProfile.trophies);
 
         matchOver.ReturnToMenu();
         Assert.True(RunUntil(() => Loaded(IntroScene.Name)));

@@ -369,27 +369,65 @@ public class MatchTests
         Assert.Equal(GameState.Running, level.CurrentGameState);
     }
 
+    /// <summary>A building taken as in play: the player's damage brings its health to nothing.</summary>
+    static void Take(Entity building, PlayerSlot slot)
+    {
+        building.SendPlayerDealingDamage(slot);
+        building.Model.AdjustHealth(-building.Model.CurrentHealth.AsFloat());
+        Engine.Frame();
+    }
+
     [Fact]
-    public void DominationLaserTowersFightAndTheDarkTowerGoesToThePlayerHoldingBoth()
+    public void DominationLaserTowersFightTheDarkTowerGoesToThePlayerHoldingBothAndThePointsFollowEachChange()
     {
         Level level = StartMode(StartGame(), MatchScene.Domination, GameMode.Domination);
         Entity laserL = level.EntitiesInPlay.Find(e => e.EntityId == "ud_7_02_1");
         Entity laserR = level.EntitiesInPlay.Find(e => e.EntityId == "ud_7_02_2");
         Entity dark = level.EntitiesInPlay.Find(e => e.EntityId == "ud_7_01");
+        Engine.RunFrames(30);   // the buildings' deploy time
         // Neutral, the towers hold fire; a laser tower taken by Player1 unhides and fires at the enemies in its range,
         // here the still neutral dark tower beside it.
-        laserL.Model.SwitchPlayer(PlayerSlot.Player1);
+        Take(laserL, PlayerSlot.Player1);
+        Assert.Equal(1, level.Player1.BattlePointsCount);
         for (int i = 0; i < 300 && dark.Model.HasMaxHealth; i++) Engine.Frame();
         Assert.Equal(EntityActionState.Attacking, laserL.Model.CurrentActionState);
+        Assert.True(laserL.Model.HasMaxHealth);
         Assert.False(dark.Model.HasMaxHealth);
         Assert.Equal(PlayerSlot.Neutral, dark.Model.PlayerSlotBelongingTo);
 
-        laserR.Model.SwitchPlayer(PlayerSlot.Player1);
-        Engine.Frame();
-
+        Take(laserR, PlayerSlot.Player1);
         Assert.Equal(PlayerSlot.Player1, dark.Model.PlayerSlotBelongingTo);
         Assert.Contains(dark, level.Player1.BaseEntitites);
         Assert.Equal(3, level.Player1.OwnedNeutralBuildingsCnt);
+        Assert.Equal(3, level.Player1.BattlePointsCount);
         Assert.True(GameObject.Find("DropZoneDarkTower").GetComponent<DropZone>().LocalPlayerCanDropHere);
+
+        // The enemy takes a laser back: Player1 loses it, and the dark tower, its lasers split, goes neutral.
+        Take(laserL, PlayerSlot.Player2);
+        Assert.Equal(PlayerSlot.Neutral, dark.Model.PlayerSlotBelongingTo);
+        Assert.Equal(1, level.Player1.OwnedNeutralBuildingsCnt);
+        Assert.Equal(1, level.Player2.OwnedNeutralBuildingsCnt);
+        Assert.Equal(1, level.Player1.BattlePointsCount);
+        Assert.Equal(1, level.Player2.BattlePointsCount);
+    }
+
+    [Fact]
+    public void FallenHeadquartersLosesTheMatchWhateverItsSideHeld()
+    {
+        GameManager game = StartGame();
+        Level level = StartMode(game, MatchScene.Domination, GameMode.Domination);
+        Engine.RunFrames(30);
+        Take(level.EntitiesInPlay.Find(e => e.EntityId == "ud_7_02_1"), PlayerSlot.Player1);
+        Take(level.EntitiesInPlay.Find(e => e.EntityId == "ud_7_02_2"), PlayerSlot.Player1);
+        Take(level.Player2.TowerEntities[0], PlayerSlot.Player1);
+        Assert.Equal(4, level.Player1.BattlePointsCount);
+
+        Take(level.Player1.MainBase, PlayerSlot.Player2);
+        Engine.RunFrames(5);
+
+        Assert.Equal(GameState.Over, level.CurrentGameState);
+        Assert.Equal(MatchResultType.Lose, game.LastMatchResult.Result);
+        Assert.Equal(0, game.LastMatchResult.LocalPlayerBattlePoints);
+        Assert.Equal(3, game.LastMatchResult.OtherPlayerBattlePoints);
     }
 }

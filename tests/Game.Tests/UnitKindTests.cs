@@ -42,11 +42,17 @@ public class UnitKindTests
         Engine.RunFrames(30 * 6);
         Assert.Equal(2, Count(level.Player1, "ud_1_08"));
 
-        Spawn(level, "ud_2_01", PlayerSlot.Player1, 4.5f, -8f);
+        // The carrier's drones fly from the hangar door to their slots by its target and hit it.
+        Entity carrier = Spawn(level, "ud_2_01", PlayerSlot.Player1, 4.5f, -8f);
         Engine.RunFrames(45);
-        Spawn(level, "ud_2", PlayerSlot.Player2, 4.5f, -4f);
-        Engine.RunFrames(60);
+        Entity tank = Spawn(level, "ud_2", PlayerSlot.Player2, 4.5f, -4f);
+        int droneHits = 0;
+        level.Player1.OnUnitShooting += (shooter, target, damage, weapon) => { if (shooter.EntityId == "ud_1_07" && target == tank) droneHits++; };
+        Engine.RunFrames(90);
         Assert.True(Count(level.Player1, "ud_1_07") >= 1);
+        Vector3 door = carrier.transform.Find("HangarDoor").position;
+        Assert.Contains(level.Player1.OwnedEntities, e => e.EntityId == "ud_1_07" && Vector3.Distance(e.transform.position, door) > 1.5f);
+        Assert.True(droneHits > 0);
     }
 
     [Fact]
