@@ -14,10 +14,9 @@ public partial class GameServer
 
         scripts["CC_PreMatchTrophyUpdate"] = (p, a) =>
         {
-            // The loss is taken at the start, so that a match left early counts as lost; the result gives it back.
+            // The loss is taken at the start, so that a match left early counts as lost (its loss stands); the result gives it back.
             if (IsTrophyMatch(PInt(a, "matchType")))
             {
-                RefundPendingLoss(p);
                 int loss = TrophyLoss(Currency(p, "trophies"), PInt(a, "otherPlayerTrophies"));
                 AddCurrency(p, "trophies", -loss);
                 p["pendingTrophyLoss"] = loss;
