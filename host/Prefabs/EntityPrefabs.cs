@@ -113,7 +113,11 @@ public static class EntityPrefabs
 
 		root.AddComponent<EntityControlBehaviour_DeployTime>();
 		bool conquerable = id == "ud_7_04";
-		root.AddComponent<EntityControlBehaviour_KillEffectHandler>().Type = conquerable ? DestroyBehaviourType.SwitchSide : DestroyBehaviourType.DestroyUnit;
+		// A neutral building (ud_7_*) goes to the side that destroys it, and the switch leaves it destroyed for the
+		// one who had it, so Player counts it down there.
+		bool neutral = id.StartsWith("ud_7_");
+		root.AddComponent<EntityControlBehaviour_KillEffectHandler>().Type = neutral ? DestroyBehaviourType.SwitchSide : DestroyBehaviourType.DestroyUnit;
+		model.DestroyOnSwitchPlayer = neutral;
 		if (conquerable)
 		{
 			// The conquer area is a trigger on the tower's own body, so the tower never counts as its own occupant.
@@ -126,8 +130,7 @@ public static class EntityPrefabs
 			conquer.ConquerAreaColliderRelay.EntitiesInCollider = new List<Entity>();
 			conquer.GainSpeed = 0.5f;
 			conquer.LooseSpeed = 0.5f;
-			// A switch of owner leaves the tower destroyed for the one who had it; it recovers for the new owner.
-			model.DestroyOnSwitchPlayer = true;
+			// Destroyed for its old owner by a switch, the tower recovers for the new owner.
 			root.AddComponent<EntityControlBehaviour_RecoverAfterPlayerSwitch>();
 			root.AddComponent<EntityViewBehaviour_ConquerBarView>();
 		}
@@ -144,8 +147,8 @@ public static class EntityPrefabs
 			root.AddComponent<EntityControlBehaviour_LooseHealth>();
 		var hpBar = root.AddComponent<EntityViewBehaviour_HPBarView>();
 		hpBar.ShowType = HPBarShowType.OnDeploy;
-		// The tower's bar stays through its destroyed spells between owners.
-		if (conquerable) hpBar.DestroyType = HPBarDestroyType.FadeOut;
+		// A neutral building's bar stays through its destroyed spells between owners.
+		if (neutral) hpBar.DestroyType = HPBarDestroyType.FadeOut;
 
 		if (!building)
 		{

@@ -406,15 +406,10 @@ public static class UnitKindPrefabs
 		return root;
 	}
 
-	/// <summary>A neutral building that is lost to the player who destroys it.</summary>
+	/// <summary>A neutral building that is lost to the player who destroys it (EntityPrefab sets that up for ud_7_*).</summary>
 	static GameObject NeutralBuilding(string id, string tree, string projectile)
 	{
-		GameObject root = Building(id, 1.6f, true, tree, projectile);
-		root.GetComponent<EntityControlBehaviour_KillEffectHandler>().Type = DestroyBehaviourType.SwitchSide;
-		// As the conquest tower's: a change of side is a loss for the old owner, so Player counts it down there.
-		root.GetComponent<EntityModel>().DestroyOnSwitchPlayer = true;
-		root.GetComponent<EntityViewBehaviour_HPBarView>().DestroyType = HPBarDestroyType.FadeOut;
-		return root;
+		return Building(id, 1.6f, true, tree, projectile);
 	}
 
 	/// <summary>The dark tower: its beam hits all along its line; it takes the side its linked buildings share.</summary>
