@@ -99,6 +99,7 @@ public class AchievementDataCollectorHandler : DataCollectorHandlerBase, IBacken
                 Debug.LogError("AchievementDataCollector: profile achievement data is null! Attempting to fix by resetting achievement data in backend.");
                 UpdateBackendWithCollectedData();
 
+                InitialiseFinished();
                 OnDataCollectedFromBackend();
                 return;
             }
@@ -119,9 +120,9 @@ public class AchievementDataCollectorHandler : DataCollectorHandlerBase, IBacken
 
                 // The target type comes from the local default value, not from the backend value.
                 object v = Collection.GetFieldValue<object>(key);
-                if (v.GetType() == typeof(bool)) {
+                if (v is bool) {
                     tmpCollection.SetBool(key, (bool)objToCopy);
-                } else if (v.GetType() == typeof(int)) {
+                } else if (v is int) {
                     try {
                         // Convert handles numeric types other than int coming back from the
                         // backend; a failed conversion leaves the key unset in the new collection.
@@ -131,8 +132,8 @@ public class AchievementDataCollectorHandler : DataCollectorHandlerBase, IBacken
                         Debug.LogError("Exception:" + e.Message);
                     }
 
-                } else if (v.GetType() == typeof(float)) {
-                    tmpCollection.SetFloat(key, (float)objToCopy);
+                } else if (v is float) {
+                    tmpCollection.SetFloat(key, Convert.ToSingle(objToCopy));
                 } else {
                     tmpCollection.SetString(key, (string)objToCopy);
                 }
@@ -145,9 +146,13 @@ public class AchievementDataCollectorHandler : DataCollectorHandlerBase, IBacken
             UpdateProfileSpecificDataForAchievements(false);
             UpdateProrgressTriggers(false);
 
-            // Replaced by the backend dictionary, so its keys come from the profile, not from the
-            // definitions.
+            // Replaced by the backend dictionary; definitions missing from the profile start at 0.
             CollectedAchievementSteps = collectedStages;
+            foreach (string key in AchievementSteps.Keys) {
+                if (!CollectedAchievementSteps.ContainsKey(key)) {
+                    CollectedAchievementSteps.Add(key, 0);
+                }
+            }
 
             InitialiseFinished();
             OnDataCollectedFromBackend();
@@ -259,7 +264,7 @@ public class AchievementDataCollectorHandler : DataCollectorHandlerBase, IBacken
     /// requirement is less than or equal to it. Other types never count as reached.
     /// </summary>
     private bool CalcTriggerType(object collectedData, int stepVal) {
-        if (collectedData.GetType() == typeof(bool)) {
+        if (collectedData is bool) {
             // if it is bool, check against stepVal 1 and return
             if (stepVal == 1 && (bool)collectedData) {
                 return true;
@@ -267,7 +272,7 @@ public class AchievementDataCollectorHandler : DataCollectorHandlerBase, IBacken
                 return false;
             }
 
-        } else if (collectedData.GetType() == typeof(int)) {
+        } else if (collectedData is int) {
             // if it is int check against step value
             return ((int)collectedData >= stepVal);
         } else {
@@ -312,9 +317,9 @@ public class AchievementDataCollectorHandler : DataCollectorHandlerBase, IBacken
 
         int currentProrgessNumbers = 0;
         object val = Collection.GetFieldValue<object>(achievement.trackedElement);
-        if (val.GetType() == typeof(bool)) {
+        if (val is bool) {
             currentProrgessNumbers = Collection.GetBool(achievement.trackedElement) ? 1 : 0;
-        } else if (val.GetType() == typeof(int)) {
+        } else if (val is int) {
             currentProrgessNumbers = Collection.GetInt(achievement.trackedElement);
         }
 
