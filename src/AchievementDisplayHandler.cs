@@ -152,16 +152,24 @@ public class AchievementDisplayHandler : MonoBehaviour
                     GlobalAppData.instance.playerProfile = profile;
                     UIManager.instance.RefreshHeader();
                     Handler.ShowAchievementIndicator();
-                    // Input is turned back on only when the profile reload succeeds; if it fails,
-                    // UI interaction stays disabled.
+                    // Input is turned back on once the profile reload returns, whether or not it
+                    // succeeds.
+                    UIManager.instance.SetUIInteractionState(true);
+                    UIManager.instance.SetCameraActivationState(true);
+                    var claimedXP = CurrentData.RewardXPAmount;
+                    var claimedHC = CurrentData.RewardHCAmount;
+                    SetupForData(updatedData);
+
+                    // The reward is read before SetupForData, so it comes from the achievement
+                    // info just claimed rather than the updated one.
+                    UIManager.instance.GiveHeaderXP(claimedXP, XPpos.position);
+                    UIManager.instance.GiveHeaderHC(claimedHC, HCpos.position);
+                }
+                else
+                {
                     UIManager.instance.SetUIInteractionState(true);
                     UIManager.instance.SetCameraActivationState(true);
                     SetupForData(updatedData);
-
-                    // The reward is read after SetupForData, so it comes from the updated
-                    // achievement info rather than the one just claimed.
-                    UIManager.instance.GiveHeaderXP(CurrentData.RewardXPAmount, XPpos.position);
-                    UIManager.instance.GiveHeaderHC(CurrentData.RewardHCAmount, HCpos.position);
                 }
             });
         },
@@ -172,6 +180,8 @@ public class AchievementDisplayHandler : MonoBehaviour
             ProgressBarGO.SetActive(ShowProgressBar);
             ClaimButtonGO.SetActive(ShowClaimButton);
             RewardGroupGO.SetActive(ShowRewards);
+            Handler.SetInteractable(true);
+            UIManager.instance.SetUIInteractionState(true);
         });
     }
 }
