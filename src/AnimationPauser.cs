@@ -22,6 +22,15 @@ public class AnimationPauser : MonoBehaviour
         CardDragHandler.Instance.OnStopDraggingCard += ResumeAnimation;
     }
 
+    private void OnDestroy()
+    {
+        if (CardDragHandler.Instance != null)
+        {
+            CardDragHandler.Instance.OnStartDraggingCard -= PauseAnimation;
+            CardDragHandler.Instance.OnStopDraggingCard -= ResumeAnimation;
+        }
+    }
+
     void PauseAnimation() {
         // Only drives the Animator while its object is active.
         if (Animator.gameObject.activeSelf) {
