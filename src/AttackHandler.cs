@@ -812,6 +812,10 @@ public class AttackHandler : MonoBehaviour
 
     private void StopBurstAttack()
     {
+        if (BurstCoroutine != null)
+        {
+            StopCoroutine(BurstCoroutine);
+        }
         if (ControlAttackAnimation)
         {
             HandleBurstFinished();
