@@ -113,6 +113,7 @@ public class BackendManager : MonoBehaviour
         }
         else if (instance != this)
         {
+            BackendManager.Instance = instance;
             Destroy(gameObject);
         }
 
@@ -1257,7 +1258,11 @@ public class BackendManager : MonoBehaviour
             {
                 callback(false);
             });
-        } );
+        },
+        (error, errorCode) =>
+        {
+            callback(false);
+        });
 
         
     }
@@ -1378,10 +1383,14 @@ public class BackendManager : MonoBehaviour
                 }
                 callback(true, leaderboard);
             }
+            else
+            {
+                callback(false, null);
+            }
         },
             (error, errorCode) =>
             {
-
+                callback(false, null);
             });
     }
 
@@ -1753,7 +1762,7 @@ public class BackendManager : MonoBehaviour
 
         //...between last 2 border entries
         int ind = 2;
-        for (int i = ind; i < timeBorders.Length; i++)
+        for (int i = ind; i < timeBorders.Length - 1; i++)
         {
             if (secondsLeft > timeBorders[i])
             {
@@ -1897,6 +1906,7 @@ public class BackendManager : MonoBehaviour
             {
                 Debug.Log("BackendManager: CC_BuyStoreCard returned error: " + result.response[ERROR_MSG_CODE]);
                 int errorId = (int)((double)result.response["ERROR_ID"]);
+                callback(false, storeData);
             }
             else
             {
@@ -1920,6 +1930,7 @@ public class BackendManager : MonoBehaviour
         (error, errorCode) =>
         {
             Debug.Log("BackendManager: CC_BuyStoreCard returned error: " + error);
+            callback(false, storeData);
         });
     }
 
@@ -1940,6 +1951,10 @@ public class BackendManager : MonoBehaviour
                 {
                     callback(true, data);
                 }
+            }
+            else if (callback != null)
+            {
+                callback(false, null);
             }
         });
     }
@@ -2352,6 +2367,7 @@ public class BackendManager : MonoBehaviour
             if (result.response.ContainsKey ("ERROR") )
             {
                 errorCallback(result.response["ERROR"].ToString());
+                return;
             }
             else
             {
