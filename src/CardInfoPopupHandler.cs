@@ -66,6 +66,7 @@ public class CardInfoPopupHandler : MonoBehaviour
         }
 
         //Upgrade info
+        upgradeButton.gameObject.SetActive(true);
         ShowUpgradeInfo();
         // When an upgrade is affordable, stats are shown as a preview of the next level; an
         // unowned card previews level 1.
