@@ -69,7 +69,7 @@ public class ChallengeButtonHandler: MonoBehaviour
         {
             currentChallenge = challenge;
             // If the event id is unknown, challengeData becomes null, and UpdateButton then
-            // dereferences it.
+            // skips the parts that need it.
             challengeData = currentChallenge == null ? null : GlobalAppData.instance.challengeEventDataDictionary.GetValueOrNull(currentChallenge.challengeEventID);
 
             UpdateButton(false);
@@ -93,7 +93,7 @@ public class ChallengeButtonHandler: MonoBehaviour
     {
         // Only counts as current when the player's active challenge has the same id as the
         // displayed event.
-        bIsCurrentChallenge = currentChallenge != null && (string.Compare(currentChallenge.challengeEventID, challengeData.uniqueID) == 0);
+        bIsCurrentChallenge = currentChallenge != null && challengeData != null && (string.Compare(currentChallenge.challengeEventID, challengeData.uniqueID) == 0);
         DisplayChallengeInfo(bForce);
         UpdateLockedDisplay();
         UpdateCostDisplay();
@@ -119,7 +119,7 @@ public class ChallengeButtonHandler: MonoBehaviour
             }
         }
 
-        if (currentSCRewardAmountTF != null)
+        if (currentSCRewardAmountTF != null && currentChallenge != null && challengeData != null)
         {
             // Rewards are indexed by matchesWon, so this block needs currentChallenge to be set
             // and the list to be longer than matchesWon.
@@ -141,7 +141,7 @@ public class ChallengeButtonHandler: MonoBehaviour
             nextCardRewardAmountTF.text = "+ " + (nextStoreCrateData.cardCount - currentStoreCrateData.cardCount).ToString();
         }
 
-        if (timerTF != null)
+        if (timerTF != null && challengeData != null)
         {
             System.DateTime sTime = TimeHelper.ParseStringToTime(challengeData.startDate, true);
             System.DateTime eTime = TimeHelper.ParseStringToTime(challengeData.endDate, true);
@@ -183,7 +183,7 @@ public class ChallengeButtonHandler: MonoBehaviour
         if (priceDisplay != null)
         {
             // The active challenge has already been paid for, so no price is shown.
-            if (bIsCurrentChallenge)
+            if (bIsCurrentChallenge || challengeData == null)
             {
                 priceDisplay.SetActive(false);
             }
