@@ -45,9 +45,9 @@ public class ChallengeDetailRootHandler : MonoBehaviour
             DisplayPrizeInfo();
         }
 
-        // Runs after UpdateButtonStates and overrides its join-button visibility, hiding the
-        // button for events that have not started yet.
-        joinButton.gameObject.SetActive(!TimeHelper.TimeIsInFuture(TimeHelper.ParseStringToTime(selectedEvent.startDate, false)));
+        // Runs after UpdateButtonStates and additionally hides the join button for events
+        // that have not started yet.
+        joinButton.gameObject.SetActive(joinButton.gameObject.activeSelf && !TimeHelper.TimeIsInFuture(TimeHelper.ParseStringToTime(selectedEvent.startDate, false)));
     }
 
     private void UpdateButtonStates(bool bIsCurrent)
