@@ -56,6 +56,8 @@ public class ClanCreatePopup : MonoBehaviour {
         clanNameIF.interactable = false; 
         clanDescriptionIF.text = data.clanDescription;
         clanEmblemID = data.emblemID;
+        trophiesRequired = data.minTrophies;
+        trophiesRequiredTF.text = trophiesRequired.ToString();
         ClanEmblem.sprite = GlobalAppData.instance.ClanBadges[data.emblemID];
     }
 
