@@ -45,10 +45,14 @@ public class ClanInfoHeader : MonoBehaviour
     }
 
     /// <summary>
-    /// Opens the popup with whatever data was last passed to Initialise, which may be null.
+    /// Opens the popup with whatever data was last passed to Initialise; does nothing if that was null.
     /// </summary>
     public void ShowClanInfo()
     {
+        if (data == null)
+        {
+            return;
+        }
         clanInfo.Initialise(data, editClanCallback);
     }
 }
