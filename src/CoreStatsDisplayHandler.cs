@@ -74,8 +74,8 @@ public class CoreStatsDisplayHandler : MonoBehaviour
         // The previous level is one below, so stats animate from level N-1 to N.
         int level_prev = level_current - 1;
 
-        // Passes level, not level_current, so with the default -1 the current stats use level -1.
-        int health_current = unit.TotalMaxHealth(level);
+        // Passes level_current, so with the default -1 the current stats use the owned level.
+        int health_current = unit.TotalMaxHealth(level_current);
         int health_prev = unit.TotalMaxHealth(level_prev);
         healthStat.Initialise(health_prev, health_current, bAnimate);
 
@@ -84,7 +84,7 @@ public class CoreStatsDisplayHandler : MonoBehaviour
         speedStat.Initialise(unit.moveSpeed);
         countStat.Initialise(unit.count);
 
-        int spawnLevel_current = unit.TotalSpawnLevel(level);
+        int spawnLevel_current = unit.TotalSpawnLevel(level_current);
         int spawnLevel_prev = unit.TotalSpawnLevel(level_prev);
         spawnLevelStat.Initialise(spawnLevel_prev, spawnLevel_current, bAnimate);
     }
