@@ -45,11 +45,11 @@ public class DeckScreenHandler : ScreenHandlerBase
             deckNumber = 0;
         }
 
-        // A hand with no commander resets the stored active index to 0, yet the hand at deckNumber
-        // is still the one displayed.
+        // A hand with no commander falls back to deck 0 and also resets the stored active index.
         if (string.IsNullOrEmpty(GlobalAppData.instance.playerProfile.hands[deckNumber].generalID))
         {
             GlobalAppData.instance.ChangeHandIndex(0);
+            deckNumber = 0;
         }
 
         HandData hand = GlobalAppData.instance.playerProfile.hands[deckNumber];
@@ -220,9 +220,12 @@ public class DeckScreenHandler : ScreenHandlerBase
 
         if (selectedCard == null) // no card selected just shopw the info.
         {
-            // With no card selected, an empty slot looks up the empty string in the dictionary,
-            // which throws KeyNotFoundException when that key is absent.
-            unitData selectedInHandUnit = GlobalAppData.instance.unitsDictionary[cardInHand];
+            // With no card selected, a slot whose ID is not in the dictionary shows nothing.
+            unitData selectedInHandUnit;
+            if (!GlobalAppData.instance.unitsDictionary.TryGetValue(cardInHand, out selectedInHandUnit))
+            {
+                return;
+            }
             cardInfoDisplay.Initialise(selectedInHandUnit, null, false);
             return;
             //check its not already in there
