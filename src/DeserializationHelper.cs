@@ -43,9 +43,9 @@ public class DeserializationHelper
 		{
 			for (int j = 0; j < stringList.Count; j++)
 			{
-				// float.Parse follows the current culture, so the decimal separator depends on the
+				// float.Parse uses the invariant culture, so the decimal separator does not depend on the
 				// machine's settings.
-				list.Add(float.Parse(stringList[j]));
+				list.Add(float.Parse(stringList[j], System.Globalization.CultureInfo.InvariantCulture));
 			}
 		}
 		else if (typeof(T) == typeof(bool))
