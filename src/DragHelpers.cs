@@ -103,10 +103,13 @@ public class CardDragHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Assumes a card is registered; it dereferences TargetCardObj without checking it.
+    /// Restores the registered card, if any; does nothing when no card is registered.
     /// </summary>
     void HandleStopDragging(Vector3 ignoredObj)
     {
+        if (TargetCardObj == null)
+            return;
+
         ((Transform)TargetCardRectTransform).localScale = new Vector3(1f, 1f, 1f);
         TargetCardRectTransform.anchoredPosition = DraggedObjStartingPos;
         TargetCardObj = null;
