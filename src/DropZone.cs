@@ -170,10 +170,9 @@ public class DropZone : MonoBehaviour
                     {
                         PlayersAllowedToDrop.Add(playerSlot);
                     }
-                    // Raised only when some player has enough entities, unlike the other two cases
-                    // which always raise it.
-                    OnPlayersAllowedToDropChanged();
                 }
+                // Always raised, as in the other two cases.
+                OnPlayersAllowedToDropChanged();
 
                 break;
 
