@@ -116,7 +116,7 @@ public class DummyUnitBehaviourTree : UnitBehaviourBase, IBehaviourTree
 		{
 			if (Entity.Model.IsAnimated)
 			{
-				if (!EntityModelHasState(EntityActionState.StopMoving))
+				if (!EntityModelHasState(EntityActionState.StopMoving) && !EntityModelHasState(EntityActionState.Idle))
 				{
 					SetEntityModelState(EntityActionState.StopMoving);
 				}
