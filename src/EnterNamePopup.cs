@@ -20,6 +20,7 @@ public class EnterNamePopup : MonoBehaviour
     public void Initialise(Action<bool> callback)
     {
         this.callback = callback;
+        nameConfirmButton.interactable = true;
         gameObject.SetActive(true);
     }
 
@@ -35,9 +36,9 @@ public class EnterNamePopup : MonoBehaviour
         string text = input.text;
         bRegexPass = false;
 
-        // Passes when no character outside ASCII letters and digits is found; an empty name also
-        // passes.
-        if (!Regex.IsMatch(text, @"[^a-zA-Z0-9]"))
+        // Passes when the name is not empty and no character outside ASCII letters and digits is
+        // found.
+        if (text.Length > 0 && !Regex.IsMatch(text, @"[^a-zA-Z0-9]"))
         {
             bRegexPass = true;
         }
@@ -50,8 +51,8 @@ public class EnterNamePopup : MonoBehaviour
             string name = " ";
             name = input.text;
 
-            // Disabled during the save to prevent duplicate submissions; re-enabled only on
-            // failure.
+            // Disabled during the save to prevent duplicate submissions; re-enabled on failure
+            // or when the popup is initialised again.
             nameConfirmButton.interactable = false;
 
             GlobalAppData.instance.playerProfile.username = name;
