@@ -170,6 +170,7 @@ public class EntireAI : PlayerAIBase {
 				spelLocation = new Vector2(0f,-10f);
 			}
 			Level.Instance.AddEntitiesForPlayerAtPos(ControlledPlayer.HeroMechanic.HeroUnitForCurrentStage,ControlledPlayerSlot,spelLocation,ControlledPlayer.PlayerLevel);
+			nextHeroUnitAt = 100;
 		}
 		
 		// An attack spell hero was already placed above. For that status GenerateRandomSpawnPos
@@ -440,8 +441,12 @@ public class EntireAI : PlayerAIBase {
 		}
 		UnitInformation possibleDefence = possibleDefences[0];
 		
-		// GenerateRandomSpawnPos can return null, and in that case reading transform throws.
-		PlayCard(possibleDefence,GenerateRandomSpawnPos(lane,possibleDefence.UnitStatus).transform.position);
+		// GenerateRandomSpawnPos can return null, and in that case no defence is placed.
+		SpawnPositionInfo spawnInfo = GenerateRandomSpawnPos(lane,possibleDefence.UnitStatus);
+		if(spawnInfo == null){
+			return;
+		}
+		PlayCard(possibleDefence,spawnInfo.transform.position);
 	}
 	
 	private void DefendPlattform (Lane lane){
@@ -449,7 +454,10 @@ public class EntireAI : PlayerAIBase {
 		List<UnitInformation> possibleDefences = GetPlayableCardUnitInfosOfType(UnitStatus.Defence);
 		if(possibleDefences.Count > 0){
 			UnitInformation possibleDefence = possibleDefences[0];
-			PlayCard(possibleDefence,findPlattformDefenceSpot(lane).transform.position);
+			SpawnPositionInfo spawnInfo = findPlattformDefenceSpot(lane);
+			if(spawnInfo != null){
+				PlayCard(possibleDefence,spawnInfo.transform.position);
+			}
 		}else {
 			placeSpellWithMinWorthiness(1f);
 		}
@@ -478,6 +486,7 @@ public class EntireAI : PlayerAIBase {
 		// spell list gives worthiness 0 and plays nothing.
 		if(model.worthiness > minWorthiness){
 			hasSpellWithMinWorthiness = true;
+			timeLastSpellPlayed = Time.timeSinceLevelLoad;
 			this.PlayCard(model.unitInformation,model.position);
 		}
 		return hasSpellWithMinWorthiness;
@@ -657,6 +666,9 @@ public class EntireAI : PlayerAIBase {
 		if(unit != null && unit.Range >= minRange) {
 			
 			SpawnPositionInfo spawnInfo = GenerateRandomSpawnPos(lane, UnitStatus.Normal);
+			if(spawnInfo == null) {
+				return false;
+			}
 			this.PlayCard(unit,spawnInfo.transform.position);
 			
 			hasPlayedUnit = true;
