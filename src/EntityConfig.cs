@@ -110,9 +110,9 @@ public class EntityConfig
 				{
 					string attackId = attackIds[i];
 					WeaponConfig newConfig = GetAttackConfigForId(attackId, i, false, level);
-					// Dictionary.Add throws on a duplicate key, so more than one secondary attack
-					// fails here.
-					config.WeaponConfigs.Add (newConfig.WeaponType, newConfig);
+					// Only one weapon is kept per type, so a later secondary attack replaces an
+					// earlier one.
+					config.WeaponConfigs[newConfig.WeaponType] = newConfig;
 				}
 
 				//Aggrotype is the type of the first weaponTargetId.
