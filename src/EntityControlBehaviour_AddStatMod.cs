@@ -25,6 +25,13 @@ public class EntityControlBehaviour_AddStatMod : EntityBehaviourBase<EntityContr
 
     private void HandlePlayerSideSwitched() {
         if(AddType == global::AddType.OnPlayerChange) {
+            // A switch that destroys the entity has already removed the mods through OnDestroyed.
+            if(!Model.DestroyOnSwitchPlayer) {
+                RemoveStatMod();
+            }
+            if(TargetPlayer != null) {
+                TargetPlayer.OnGainedEnergyFromStatMod -= HandlePlayerGainedEnergy;
+            }
             TargetPlayer = Level.Instance.GetPlayerForSlot(Model.PlayerSlotBelongingTo);
             AddStatMod();
         }
@@ -41,10 +48,10 @@ public class EntityControlBehaviour_AddStatMod : EntityBehaviourBase<EntityContr
                     if(statModDef.StatName == "EnergyOverTime") {
                         TargetPlayer.OnGainedEnergyFromStatMod += HandlePlayerGainedEnergy;
                     }
-                    return;
+                    break;
                 case InfluenceTarget.Self:
                     Model.AddStatMod(statModDef, origin);
-                    return;
+                    break;
             }
         }
     }
@@ -68,10 +75,10 @@ public class EntityControlBehaviour_AddStatMod : EntityBehaviourBase<EntityContr
                     if(TargetPlayer != null) {
                         TargetPlayer.RemoveStatMod(statModDef);
                     }
-                    return;
+                    break;
                 case InfluenceTarget.Self:
                     Model.RemoveStatMod(statModDef);
-                    return;
+                    break;
             }
         }
     }
