@@ -28,10 +28,10 @@ public class EntityControlBehaviour_Aura : EntityBehaviourBase<EntityController>
 
     protected override void OnDestroyBehaviour()
     {
-        // Only StatModEffects[0] is taken off each entity here, whatever StatModTargetInfos maps.
+        // Every mod granted through StatModTargetInfos is taken off each entity here.
         foreach (Entity entityInAura in this.EntitiesInAuraRange)
         {
-            entityInAura.Model.RemoveStatMod(this.Model.EntityConfig.StatModEffects[0]);  
+            this.UpdateStatModTargets(entityInAura, SatModModifyType.Remove);
         }
     }
 
