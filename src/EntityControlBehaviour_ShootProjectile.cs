@@ -180,15 +180,14 @@ public class EntityControlBehaviour_ShootProjectile : EntityBehaviourBase<Entity
     }
 
     /// <summary>
-    /// The strongest-target mode fires only one projectile, index 0, on drop, even when more
-    /// targets were found.
+    /// The strongest-target mode fires one projectile for each target found on drop.
     /// </summary>
     private void StartShooting()
     {
         int iterations = 0;
         if (StartingPositionType == StartingPositionType.StrongestTargetsPos)
         {
-            iterations = 1;
+            iterations = StrongestEntititesInArea.Count;
         }
         else
         {
