@@ -907,9 +907,9 @@ public class EntityModel : MonoBehaviour
         foreach (var rendererDef in MaterialsPerRenderer)
         {
             var targetRenderer = rendererDef.TargetRenderer;
-            // Find returns null when no entry matches the slot, so reading Materials from it
-            // throws; this needs one entry per slot.
-            var materialsForRenderer = rendererDef.MaterialsPerPlayer.Find(x => x.PlayerId == targetSlot).Materials;
+            // Find returns null when no entry matches the slot; such renderers are skipped.
+            var materialsDef = rendererDef.MaterialsPerPlayer.Find(x => x.PlayerId == targetSlot);
+            var materialsForRenderer = materialsDef != null ? materialsDef.Materials : null;
             if (materialsForRenderer == null)
             {
                 continue;
@@ -1309,9 +1309,8 @@ public class EntityModel : MonoBehaviour
             }
             else
             {
-                // This branch adds the definition as stored on the weapon effect, not the rebuilt
-                // statModDef, so building values are used only for DoT and Stun.
-                StatModSystem.AddStatMod(weaponEffectDefinition.StatMod, origin);
+                // This branch adds statModDef, which holds the building values when they apply.
+                StatModSystem.AddStatMod(statModDef, origin);
             }
         }
     }
