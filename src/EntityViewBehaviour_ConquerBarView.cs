@@ -38,7 +38,10 @@ public class EntityViewBehaviour_ConquerBarView : EntityBehaviourBase<EntityView
 
     protected override void OnDestroyBehaviour()
     {
-        InGameCameraController.Instance.OnZoomInAnimationFinished -= HandleZoomInFinished;
+        if (InGameCameraController.Instance != null)
+        {
+            InGameCameraController.Instance.OnZoomInAnimationFinished -= HandleZoomInFinished;
+        }
         
     }
 }
