@@ -148,7 +148,7 @@ public class EntityViewBehaviour_Moving : EntityBehaviourBase<EntityView>
                 Translate(moveDirection, actualMoveDistance);
                 break;
             case MoveType.Tank:
-                if(AngleToTarget <= TankMoveAngleThreshold)
+                if(Mathf.Abs(AngleToTarget) <= TankMoveAngleThreshold)
                 {
                     // Tank and car move along their facing, so the path curves as the rotation
                     // catches up.
