@@ -143,7 +143,7 @@ public class GameManagerDebugUIHandler : MonoBehaviour
   {
     BackendManager backendManager = ((GlobalAppData)GlobalAppData.instance).GetBackendManager();
     // Convert.ToInt32 throws on text that isn't a number; empty text throws as well.
-    int credit = System.Convert.ToInt32(inputCurrency.text);
+    int credit = (currencyType == (int)CurrencyType.SoftCurrency || currencyType == (int)CurrencyType.HardCurrency) ? System.Convert.ToInt32(inputCurrency.text) : 0;
 
     switch (currencyType)
     {
