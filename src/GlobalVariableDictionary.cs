@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
-/// Typed accessors over the global settings table. Most of them return 0, null or string.Empty for
-/// a missing key; GetCastedElement has no such fallback.
+/// Typed accessors over the global settings table. They return 0, null or string.Empty for a
+/// missing key.
 /// </summary>
 public class GlobalVariableDictionary
 {
@@ -164,7 +165,6 @@ public class GlobalVariableDictionary
 
     public int GetTournamentPlayerLevel()
     {
-        // Goes through GetCastedElement, so a missing key is not turned into a default value of 0.
         return Convert.ToInt32(GetCastedElement<System.Object>("tournamentPlayerLevel"));
     }
 
@@ -224,27 +224,26 @@ public class GlobalVariableDictionary
     }
 
     /// <summary>
-    /// Casts or parses a setting's Value to T. The null check only logs; execution continues, so
-    /// the float branch then throws on obj.ToString().
+    /// Casts or parses a setting's Value to T. The null check logs and returns the default of T.
     /// </summary>
     private T GetCastedElement<T>(string elementName)
     {
-        // The result of GetValueOrNull is dereferenced with .Value, so a missing key is not
-        // covered by the null log below.
-        object obj = DictionaryExtensions.GetValueOrNull(dictionary, elementName).Value;
+        // A missing key yields null here and is covered by the null log below.
+        object obj = DictionaryExtensions.GetValueOrNull(dictionary, elementName)?.Value;
 
         if (obj == null)
         {
             Debug.LogError("GlobalVariables: element to cast is null!");
+            return default(T);
         }
 
         // Floats are parsed from text so that a double or string Value can become a float. A
         // direct unboxing cast would throw for those.
         if (typeof(T) == typeof(float))
         {
-            // float.Parse uses the current culture, so the decimal separator in the stored text
-            // has to match it.
-            var back = float.Parse(obj.ToString());
+            // The text is formatted and parsed with the invariant culture, so a dot is the decimal
+            // separator.
+            var back = float.Parse(Convert.ToString(obj, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
             return (T)((object)back);
         }
 
