@@ -82,12 +82,15 @@ public class HandDisplayHandler : MonoBehaviour
 
         string id = currentSpecialID;
 
-        // An unset or invalid special unit falls back to the commander's first one and is saved to
-        // the profile; throws if the commander has none.
+        // An unset or invalid special unit falls back to the commander's first one and, for the
+        // local player's own hand, is saved to the profile; throws if the commander has none.
         if (string.IsNullOrEmpty(currentSpecialID) || !ids.Contains(currentSpecialID))
         {
             id = ids[0];
-            GlobalAppData.instance.ChangeSelectedSpecialUnit(id);
+            if (otherPlayerProfileData == null)
+            {
+                GlobalAppData.instance.ChangeSelectedSpecialUnit(id);
+            }
         }
 
         unitData unit = GlobalAppData.instance.unitsDictionary[id];
