@@ -6,6 +6,7 @@ public class IndicatorUIElement : MonoBehaviour
 
     UIElementToWorldPosMapper PositionMapper;
     RectTransform FollowedRectTrans;
+    Entity IndicatedEntity;
 
     /// <summary>
     /// Follows a world entity and removes itself when that entity is destroyed.
@@ -17,6 +18,7 @@ public class IndicatorUIElement : MonoBehaviour
         
         MainAnimator.SetTrigger("Play");
 
+        IndicatedEntity = entityToIndicate;
         entityToIndicate.Model.OnDestroyed += HandleTargetEntityDestroyed;
     }
 
@@ -40,6 +42,11 @@ public class IndicatorUIElement : MonoBehaviour
 
     public void Remove()
     {
+        if (IndicatedEntity != null)
+        {
+            IndicatedEntity.Model.OnDestroyed -= HandleTargetEntityDestroyed;
+            IndicatedEntity = null;
+        }
         Destroy(gameObject);
     }
 
