@@ -225,6 +225,7 @@ public class IngameUI : MonoBehaviour {
         foreach(IndicatorUIElement indicator in Indicators) {
             // Each indicator removes itself; the list is cleared afterwards rather than during
             // iteration.
+            if(indicator == null) continue;
             indicator.Remove();
         }
 
