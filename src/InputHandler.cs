@@ -129,8 +129,12 @@ public class InputHandler : MonoBehaviour
             searchDirections.ForEach(x => testPositions.Add(x * GridSize));
 
             var searchIndex = 0;
-            // Loops until a sampled spot is free of buildings and landmarks. There is no ring
-            // limit, so it only ends once some free spot is found.
+            var ringCount = 0;
+            var maxSearchDist = 0f;
+            foreach (var dz in Level.Instance.DropZones.FindAll(x => x.PlayersAllowedToDrop.Contains(GameManager.Instance.PlayerFaction)))
+                maxSearchDist = Mathf.Max(maxSearchDist, Vector3.Distance(dz.Collider.bounds.center, mousePos) + dz.Collider.bounds.extents.magnitude);
+            // Loops until a sampled spot is free of buildings and landmarks, or until a ring lies
+            // past every allowed drop zone, in which case the handle stays at the start position.
             while (hitBuilding || hitLandmark)
             {
                 //sample position outwards from start position
@@ -147,6 +151,12 @@ public class InputHandler : MonoBehaviour
                 // (0,-2).
                 if (searchIndex == searchDirections.Count)
                 {
+                    ringCount++;
+                    if (GridSize == 0f || ringCount * Mathf.Abs(GridSize) > maxSearchDist)
+                    {
+                        trackPos = mousePos;
+                        break;
+                    }
                     var allSearchDirs = new List<Vector2>();
                     var baseDir = searchDirections[0];
 
