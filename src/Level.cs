@@ -1362,13 +1362,7 @@ private void HandlePlayerDroppedFromTruesync()
             bool allowedToDrop = true;
             foreach (Entity entity in EntitiesHeldByLocalPlayer)
             {
-                if (entity.Model.CanBeDropped)
-                {
-                    entity.Model.CurrentActionState = EntityActionState.Idle;
-                    GhostsForLocalPlayer.Add(entity);
-                    OnUnitDroppedSuccessful();
-                }
-                else
+                if (!entity.Model.CanBeDropped)
                 {
                     allowedToDrop = false;
                 }
@@ -1377,6 +1371,12 @@ private void HandlePlayerDroppedFromTruesync()
             int unitLevel = this.GetUnitLevelForPlayer(EntitiesHeldByLocalPlayer[0].EntityId);
             if (allowedToDrop)
             {
+                foreach (Entity entity in EntitiesHeldByLocalPlayer)
+                {
+                    entity.Model.CurrentActionState = EntityActionState.Idle;
+                    GhostsForLocalPlayer.Add(entity);
+                    OnUnitDroppedSuccessful();
+                }
                 Entity referenceEntity = EntitiesHeldByLocalPlayer[0];
                 Vector3 addedPos = referenceEntity.transform.position;
 
@@ -1390,7 +1390,14 @@ private void HandlePlayerDroppedFromTruesync()
             // totalCosts stays 0 when placement was blocked, so nothing is charged in that case.
             localPlayer.AdjustEnergyPoints(-totalCosts);
             ShowEnergyCostEffect(EntitiesHeldByLocalPlayer[0].transform.position, this.LocalPlayer.Slot, totalCosts);
-            OnCardsPlayedSuccessfull(this.CardsDraggedByLocalPlayer, unitLevel);
+            if (allowedToDrop)
+            {
+                OnCardsPlayedSuccessfull(this.CardsDraggedByLocalPlayer, unitLevel);
+            }
+            else
+            {
+                this.HandleUnableToDropDraggedUnits(false);
+            }
             this.CardsDraggedByLocalPlayer.Clear();
             this.ClearHeldEntities();
         }
@@ -1447,6 +1454,7 @@ private void HandlePlayerDroppedFromTruesync()
     private void ClearHeldEntities()
     {
         this.EntitiesHeldByLocalPlayer.Clear();
+        this.CardsDraggedByLocalPlayer.Clear();
         this.OnEntitiesInHandAmountChanged(0, 0);
         this.TotalCostsForCardsInHand = 0;
     }
