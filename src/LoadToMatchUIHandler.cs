@@ -133,9 +133,11 @@ public class LoadToMatchUIHandler : MonoBehaviour {
 			if (GameManager.Instance.MatchWithNPCFallback) {
 				WaitTimeStopWatch.UpdateTime();
 			}
-			// WaitTimeStopWatch is created only when the fallback is enabled, yet it is read here
-			// on every multiplayer frame.
-			TxtWaitTime.text = ConvertTimeSpanToClock(WaitTimeStopWatch.TimePassedSinceStart);
+			// WaitTimeStopWatch is created only when the fallback is enabled, so it is read here
+			// only when it exists.
+			if (WaitTimeStopWatch != null) {
+				TxtWaitTime.text = ConvertTimeSpanToClock(WaitTimeStopWatch.TimePassedSinceStart);
+			}
 		}
 		
 		// Hide Main Scene
@@ -188,8 +190,10 @@ public class LoadToMatchUIHandler : MonoBehaviour {
 		if (playerCount == 2)
 		{
 			SetLoadingText("Found Player");
-			WaitTimeStopWatch.Stop();
-			WaitTimeStopWatch.OnTimeIsUp -= MatchWithNPC;
+			if (WaitTimeStopWatch != null) {
+				WaitTimeStopWatch.Stop();
+				WaitTimeStopWatch.OnTimeIsUp -= MatchWithNPC;
+			}
 			BG_Animator.SetBool("FoundPlayer", true);
 			BtnCancelButton.gameObject.SetActive(false);
 		}
