@@ -240,8 +240,8 @@ public class LootCrateDisplayHandler : MonoBehaviour
     {
         BackendManager backend = GlobalAppData.instance.GetBackendManager();
         UIManager ui = UIManager.instance;
-        // Interaction is turned back on only when a reveal finishes and a callback was given. With
-        // a null box it stays off.
+        // Interaction is turned back on when a reveal finishes and a callback was given, or when
+        // no box data arrives.
         ui.SetUIInteractionState(false, true);
         LuckyBoxProvider.Instance.HideUIDelegate = () => ui.SetCameraActivationState(false);
         LuckyBoxProvider.Instance.ShowUIDelegate = () => ui.SetCameraActivationState(true);
@@ -257,6 +257,10 @@ public class LootCrateDisplayHandler : MonoBehaviour
                         ui.SetUIInteractionState(true, true);
                     }
                 });
+            }
+            else
+            {
+                ui.SetUIInteractionState(true, true);
             }
         }, -1);
     }
