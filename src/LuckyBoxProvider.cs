@@ -111,6 +111,10 @@ public class LuckyBoxProvider : MonoBehaviour
                         {
                             OpenLuckyBox(BackendManager.Instance, LuckyBox.SlotType.Loot, boxId, 0, 0, callback);
                         }
+                        else
+                        {
+                            callback(null);
+                        }
                     }
                     else
                     {
@@ -122,6 +126,8 @@ public class LuckyBoxProvider : MonoBehaviour
                 (errorMsg) =>
                 {
                     Debug.LogError("LuckyBoxProvider: Opening lucky box encountered an error: " + errorMsg);
+                    callback(null);
+                    done = true;
                 });
         }
         else
