@@ -32,10 +32,10 @@ public class MenuScreenScrollManager : MonoBehaviour, IBeginDragHandler, IEndDra
 	private float dragEndX;
 
 	/// <summary>
-	/// This is 5% of the screen width, read once when the component is created. Example: 54 px at
+	/// This is 5% of the screen width, read again at the start of each drag. Example: 54 px at
 	/// 1080 wide.
 	/// </summary>
-	private float distanceUntilDraggingStarts	= (Screen.width / 20); 
+	private float distanceUntilDraggingStarts; 
 
 	private float dragDistance;
 	private bool activateDragging;
@@ -154,6 +154,7 @@ public class MenuScreenScrollManager : MonoBehaviour, IBeginDragHandler, IEndDra
 		if (eventData.button == PointerEventData.InputButton.Left)
 		{
 			dragStartX = eventData.pointerCurrentRaycast.screenPosition.x;
+			distanceUntilDraggingStarts = (Screen.width / 20);
 			dragDistance = 0f;
 			activateDragging = false;
 		}
