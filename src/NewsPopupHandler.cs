@@ -58,7 +58,7 @@ public class NewsPopupHandler : MonoBehaviour
             // Just in case.
             if (mailList.Contains(mail.GetID()))
             {
-                return;
+                continue;
             }
 
             // Overwritten in both branches below; Unity does not support creating a MonoBehaviour
