@@ -11,6 +11,8 @@ public class PlayerDataCollectorHandler : DataCollectorHandlerBase,IBackendDataC
 
     public static PlayerDataCollectorHandler Instance;
 
+    private bool collectedDataLoadFailed;
+
 	public void Awake () {
 		if(Instance == null){
 			Instance = this;
@@ -74,6 +76,7 @@ public class PlayerDataCollectorHandler : DataCollectorHandlerBase,IBackendDataC
                 }
             },
              (string errorMsg) => {
+            collectedDataLoadFailed = true;
             Debug.LogError("PlayerDataCollectorHandler: Error when receiving collected data from backend: " + errorMsg);
             }
         );
@@ -90,6 +93,10 @@ public class PlayerDataCollectorHandler : DataCollectorHandlerBase,IBackendDataC
     /// Assumes every entry is an int, because GetInt casts each one.
     /// </summary>
     public void UpdateBackendWithCollectedData () {
+        if (collectedDataLoadFailed) {
+            Debug.LogWarning("PlayerDataCollectorHandler: collected data was not loaded from backend; backend update skipped.");
+            return;
+        }
 		Dictionary<string,int> playerCollectData = new Dictionary<string, int>();
 		foreach(string key in Collection.Keys){
 			playerCollectData.Add(key,Collection.GetInt(key));
