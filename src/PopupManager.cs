@@ -18,6 +18,8 @@ public class PopupManager : MonoBehaviour
 
     GameObject[] menuFX;
 
+    bool popupOpen;
+
     /// <summary>
     /// The MenuFX objects are looked up once, on the first popup. Objects tagged later are not
     /// toggled.
@@ -29,7 +31,10 @@ public class PopupManager : MonoBehaviour
         {
             menuFX = GameObject.FindGameObjectsWithTag("MenuFX");
         }
-        AttemptToShowPopup();
+        if (!popupOpen)
+        {
+            AttemptToShowPopup();
+        }
     }
 
     void AttemptToShowPopup()
@@ -41,6 +46,7 @@ public class PopupManager : MonoBehaviour
             // the next one.
             displayList.RemoveAt(0);
 
+            popupOpen = true;
             overlay.SetActive(true);
             showHighlights(false);
             messagePopup.Initialise(data, PopupCloseCallback);
@@ -57,6 +63,7 @@ public class PopupManager : MonoBehaviour
     {
         showHighlights(true);
         messagePopup.gameObject.SetActive(false);
+        popupOpen = false;
         AttemptToShowPopup();
     }
 
