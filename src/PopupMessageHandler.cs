@@ -28,16 +28,17 @@ public class PopupMessageHandler : MonoBehaviour
 
     public void OnClick(bool bConfirm)
     {
+        PopupData clickedData = data;
         if(popupCallback != null)
         {
             // The manager's callback runs first, so the next popup can already be initialised on
-            // this handler before data.callback runs. data is read after it.
+            // this handler before data.callback runs. The clicked popup's data is kept before it.
             popupCallback();
         }
 
-        if(data.callback != null)
+        if(clickedData.callback != null)
         {
-            data.callback(bConfirm);
+            clickedData.callback(bConfirm);
         }
     }
 }
