@@ -146,14 +146,15 @@ public class RewardedNewsEntryHandler : NewsEntryHandler
     /// <summary>
     /// The ID parameter is unused and the mail's own rewardID is looked up. The arena level is
     /// appended to itemID, or "1" when it is empty. For example, "box_" with level "3" gives
-    /// "box_3". The entry is changed in place and useArenaLevel is cleared, so the suffix is
-    /// applied only once.
+    /// "box_3". A copy of the entry is changed and its useArenaLevel is cleared, so the shared
+    /// entry keeps its original values.
     /// </summary>
     rewardData getRewardBox(string ID)
     {
         rewardData reward = GlobalAppData.instance.rewardDictionary.GetValueOrNull(MailEntityData.rewardID);
         if (reward != null && reward.useArenaLevel)
         {
+            reward = new rewardData { uniqueID = reward.uniqueID, type = reward.type, itemID = reward.itemID, amount = reward.amount, useArenaLevel = reward.useArenaLevel };
             if (string.IsNullOrEmpty(MailEntityData.arenaLevel))
             {
                 reward.useArenaLevel = false;
