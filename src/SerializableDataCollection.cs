@@ -32,7 +32,7 @@ public class SerializableDataCollection : DataCollection {
                 break;
                 case SerializableFieldType.Float:
                 float floatValue = 0;
-                float.TryParse(field.Field.BaseData, out floatValue);
+                float.TryParse(field.Field.BaseData, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out floatValue);
                 SetFloat(field.Name, floatValue);
                 break;
                 case SerializableFieldType.Boolean:
