@@ -116,8 +116,14 @@ public class SinglePlayerMissionReward
                         case RewardCollectType.CollectBox:
                             OpenLuckyBox(rewardElement.BoxId, rewardElement.BoxSlotType, (luckyBoxInfo receivedBoxInfo) =>
                             {
-                                MergeBoxInfos(receivedBoxInfo, resultBoxInfo);
-                                currentlyCollecting = false;
+                                try
+                                {
+                                    MergeBoxInfos(receivedBoxInfo, resultBoxInfo);
+                                }
+                                finally
+                                {
+                                    currentlyCollecting = false;
+                                }
                             });
                             break;
                         default:
@@ -138,8 +144,7 @@ public class SinglePlayerMissionReward
     }
 
     /// <summary>
-    /// Throws when the backend returns null; the exception surfaces inside the backend callback, so
-    /// currentlyCollecting stays true.
+    /// Throws when the backend returns null; the exception surfaces inside the backend callback.
     /// </summary>
     void MergeBoxInfos(luckyBoxInfo receivedBoxInfo, luckyBoxInfo resultBoxInfo)
     {
