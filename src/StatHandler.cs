@@ -16,6 +16,7 @@ public class StatHandler : MonoBehaviour
     {
         this.targetValue = targetValue;
         startValue = targetValue - amount;
+        lerpVal = 0f;
 
         // Ten ticks of 0.1 seconds take the lerp from 0 to 1, plus one more tick that shows the
         // final value.
