@@ -142,6 +142,7 @@ public class StoreScreenHandler : ScreenHandlerBase
             int storeID = GlobalAppData.instance.GetBackendManager().GetStoreBundleID();
             if (lastStoreBundleID != storeID)
             {
+                lastStoreBundleID = storeID;
                 Initialise();
             }
             yield return new WaitForSeconds(interval);
@@ -651,7 +652,7 @@ public class StoreScreenHandler : ScreenHandlerBase
             UIManager.instance.ToggleScreenOverlay(true);
             GlobalAppData.instance.PurchaseStoreCards(card, CardPurchaseCallback, card.remainingCards);
         }
-        else if (!multiple && GlobalAppData.instance.playerProfile.softCurrency >= (int)card.currentCost)
+        else if (!multiple && string.IsNullOrEmpty(card.offerID) && GlobalAppData.instance.playerProfile.softCurrency >= (int)card.currentCost)
         {
             GlobalAppData.instance.PurchaseStoreCards(card, CardPurchaseCallback, 1);
             // The local count goes up as soon as the request is sent, without waiting for the
