@@ -24,10 +24,14 @@ public class SystemPopup : MonoBehaviour
         callbackOK = okFunc;
         callbackCancel = cancelFunc;
 
-        // This only hides the cancel button; nothing here shows it again.
+        // The cancel button is shown only when a cancel callback is given.
         if (cancelFunc == null)
         {
             cancelBtn.gameObject.SetActive(false);
+        }
+        else
+        {
+            cancelBtn.gameObject.SetActive(true);
         }
     }
     
