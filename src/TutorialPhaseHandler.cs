@@ -44,9 +44,8 @@ public class TutorialPhaseHandler : MonoBehaviour {
         {
             if (bEquipCheck)
             {
-                // Each deck card that is not cardID calls Progress with an empty ID, and an empty
-                // ID always matches while stageIndex is 0, so the phase can move on several stages
-                // here.
+                // A deck card that is not cardID shows the first stage, and only while no stage
+                // has been shown yet.
                 foreach (string id in profile.hands[profile.currentHand].unitIDs)
                 {
                     if (id == cardID)
@@ -60,7 +59,7 @@ public class TutorialPhaseHandler : MonoBehaviour {
                             return;
                         }
                     }
-                    else
+                    else if (stageIndex == 0)
                     {
                         Progress(string.Empty);
                     }
@@ -123,9 +122,9 @@ public class TutorialPhaseHandler : MonoBehaviour {
         {
             string targetButtonID = stageIndex == 0 ? string.Empty : stages[stageIndex - 1].buttonID;
 
-            // This check comes before the button match, so any call at the end completes the
-            // phase, whatever button was sent.
-            if (stageIndex == stages.Length)
+            // At the end, a call completes the phase only when its button matches the last
+            // stage's button; a last stage with no button ends at any call.
+            if (stageIndex == stages.Length && (string.IsNullOrEmpty(targetButtonID) || string.Compare(buttonID, targetButtonID) == 0))
             {
                 if (onCompleteCallback != null)
                 {
