@@ -239,7 +239,7 @@ public class UIManager : MonoBehaviour
 
     /// <summary>
     /// Loads the profile again after name entry, then shows the closing tutorial line before the
-    /// menu opens. On failure the menu never starts.
+    /// menu opens. On failure the app restarts.
     /// </summary>
     private void EnterNameCallback(bool bSuccess)
     {
@@ -254,6 +254,10 @@ public class UIManager : MonoBehaviour
                      gApp.playerProfile = profile;
 
                      endOfNUFTalkingHead.Initialise("tut_end", OnNUFComplete);
+                 }
+                 else
+                 {
+                     AlmeliaUtility.RestartApp(false);
                  }
              });
         }
