@@ -32,6 +32,7 @@ namespace Warzone.Helper
 
         static bool _searchedForRelay = false;
         static Triggerable2DColliderRelay _foundRelay;
+        static GameObject _searchedObject;
         /// <summary>
         /// Only call this directly bofore the trigger/collision event passtes the information. Since we use it only to delete duplicate collisions, we shouldnt call it in other functions 
         /// </summary>
@@ -39,11 +40,12 @@ namespace Warzone.Helper
         /// <returns></returns>
         public static Triggerable2DColliderRelay GetColliderRelay(this GameObject gameObject)
         {
-            // The result is stored in statics after the first call. Every later call returns that
-            // same relay, whatever GameObject it is called on.
-            if (!_searchedForRelay)
+            // The result is stored in statics for the last GameObject searched. A call on a
+            // different GameObject searches again.
+            if (!_searchedForRelay || _searchedObject != gameObject)
             {
                 _foundRelay = gameObject.GetComponent<Triggerable2DColliderRelay>();
+                _searchedObject = gameObject;
                 _searchedForRelay = true;
             }
             return _foundRelay;
