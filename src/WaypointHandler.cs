@@ -90,10 +90,11 @@ public class WaypointHandler : MonoBehaviour {
         // Visits every waypoint even after the target is settled, so the cost is quadratic in the
         // waypoint count times the relation count.
         while (unvisitedWaypoints.Count > 0) {
-            // Returns null once the remaining nodes are all at infinity (unreachable); the
-            // neighbour update then matches no relation and the null removal changes nothing, so
-            // the loop still ends as the list shrinks only on real nodes.
+            // Returns null once the remaining nodes are all at infinity (unreachable); those can
+            // never be settled, so the search stops there.
             Waypoint waypoint = GetWPWithLowestDistance(nodeDistances, unvisitedWaypoints);
+            if (waypoint == null)
+                break;
             UpdateNeightbors(waypoint, nodeDistances, predecessor, unvisitedWaypoints);
             unvisitedWaypoints.Remove(waypoint);
         }
