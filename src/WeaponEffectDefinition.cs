@@ -13,8 +13,8 @@ public struct WeaponEffectDefinition
 	public void SetSpreadEffectValues(float lifetime, float intervalSpeed){
 		// Both divisions round down toward zero. For example lifetime 5 with interval 2 gives 2
 		// ticks, so an EffectValue of 100 becomes 50 per tick. A lifetime shorter than the
-		// interval gives 0 ticks, and the int division then throws.
-		int ticksForDuration = (int) (lifetime / intervalSpeed);
+		// interval counts as 1 tick, so the full value is kept.
+		int ticksForDuration = Mathf.Max(1, (int) (lifetime / intervalSpeed));
 		this.EffectValue = this.EffectValue / ticksForDuration;
 		this.BaseBuildingEffectValue = this.BaseBuildingEffectValue / ticksForDuration;
 		this.StatMod.Value = this.StatMod.Value / ticksForDuration;
