@@ -50,8 +50,8 @@ public class baseData : IUniqueId
                 result = baseValue * powResult;
                 break;
             case LevelIncreaseType.Linear:
-                // Multiplies instead of adding, so level 1 gives 0 and level 3 gives baseValue.
-                result = baseValue * (specificLinearFactor * (level - 1));
+                // Adds a linear share of the base per level, so level 1 gives baseValue.
+                result = baseValue + baseValue * (specificLinearFactor * (level - 1));
                 break;
             default:
                 throw new Exception("baseData: Unhandled level increase type: " + type);
