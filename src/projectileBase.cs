@@ -370,7 +370,7 @@ public abstract class ProjectileBase : MonoBehaviour
     }
 
     /// <summary>
-    /// Casts along the 2D path and keeps the last qualifying shield hit in the array. With no such
+    /// Casts along the 2D path and keeps the first (nearest) qualifying shield hit. With no such
     /// hit the default result has ShieldIsInTheWay false.
     /// </summary>
     protected ShieldTestResult TestForShieldInWay(Vector2 startPos, Vector2 targetPos)
@@ -401,6 +401,7 @@ public abstract class ProjectileBase : MonoBehaviour
                     HitPos = hit.point,
                     ShieldEntity = hit.collider != null ? hit.collider.gameObject.GetComponent<Entity>() : null,
                 };
+                break;
             }
         }
 
