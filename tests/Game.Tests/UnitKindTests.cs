@@ -138,6 +138,22 @@ public class UnitKindTests
     }
 
     [Fact]
+    public void WardensFallTakesBothItsStatModsOffItsUnits()
+    {
+        Level level = Match();
+        Entity trooper = Spawn(level, "ud_1_08", PlayerSlot.Player1, 4.5f, -8f);
+        float speed = trooper.Model.MoveSpeed;
+        int health = trooper.Model.MaxHealth;
+        Entity warden = Spawn(level, "ud_1_06", PlayerSlot.Player1, 4.5f, -8.5f);
+        Engine.RunFrames(5);
+        warden.Model.ReduceHealthToZero();
+        Engine.RunFrames(30);
+        Assert.True(warden == null);
+        Assert.Equal(speed, trooper.Model.MoveSpeed, 2);
+        Assert.Equal(health, trooper.Model.MaxHealth);
+    }
+
+    [Fact]
     public void PowerPlantGivesItsPlayerAnEnergyPointEveryHalfSecondOfItsLife()
     {
         Level level = Match();
