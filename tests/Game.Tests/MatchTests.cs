@@ -161,11 +161,15 @@ public class MatchTests
         Assert.Equal(entities, level.EntitiesInPlay.Count);
         Assert.Empty(level.EntitiesHeldByLocalPlayer);
 
+        // The refused card is not reported again with the next one played.
+        var played = new List<string>();
+        level.OnCardsPlayedSuccessfull += (cards, unitLevel) => played.AddRange(cards);
         player.SetEnergyPoints(5f);
         level.AddEntityForPlayerInHand("ud_2", PlayerSlot.Player1);
         level.DropEntitiesHeldByPlayer();
         Engine.RunFrames(3);
         Assert.Equal(entities + 1, level.EntitiesInPlay.Count);
+        Assert.Equal(new[] { "ud_2" }, played);
         Assert.InRange(player.CurrentEnergyPoints, 1f, 1.5f);
 
         player.SetEnergyPoints(9.9f);
