@@ -282,4 +282,24 @@ public class ServicesTests
         Engine.Frame();
         Assert.False((bool)running.GetValue(null));
     }
+
+    [Fact]
+    public void FloatSettingReadsItsDotOnACommaDeviceAndAMissingOneGivesZero()
+    {
+        var settings = new GlobalVariableDictionary { dictionary = new Dictionary<string, GlobalVariables>
+        {
+            { "DefaultPlayerEnergyProduction", new GlobalVariables { uniqueID = "DefaultPlayerEnergyProduction", Value = "1.5" } },
+        } };
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(1.5f, settings.GetDefaultPlayerEnergyProduction());
+            Assert.Equal(0f, settings.GetWaitTimeBeforeMatchingWithNPC());
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
 }
