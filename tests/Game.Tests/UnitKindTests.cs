@@ -154,6 +154,25 @@ public class UnitKindTests
     }
 
     [Fact]
+    public void AUnitFiresOutOfAnEnemyShieldItStandsInAfterAnotherShieldWasHit()
+    {
+        Level level = Match();
+        Entity bunker = level.Player1.BaseEntitites.Find(e => e.EntityId == "ud_0_02");
+        Vector3 at = bunker.transform.position;
+        Spawn(level, "ud_4", PlayerSlot.Player2, at.x, at.y + 4.5f);
+        // The first shield's relay is looked up; the second shield, around the shooter, must use its own.
+        Entity shield = Spawn(level, "ud_2_06", PlayerSlot.Player1, at.x, at.y + 2.25f);
+        Engine.RunFrames(90);
+        Assert.True(Hurt(shield));
+        shield.Model.AdjustHealth(-shield.Model.CurrentHealth.AsFloat());
+        Spawn(level, "ud_2_06", PlayerSlot.Player1, at.x, at.y + 4.5f);
+        Engine.RunFrames(20);
+        float bunkerHealth = bunker.Model.CurrentHealth.AsFloat();
+        Engine.RunFrames(90);
+        Assert.True(bunker.Model.CurrentHealth.AsFloat() < bunkerHealth);
+    }
+
+    [Fact]
     public void PowerPlantGivesItsPlayerAnEnergyPointEveryHalfSecondOfItsLife()
     {
         Level level = Match();
