@@ -2380,6 +2380,10 @@ public class BackendManager : MonoBehaviour
             }
 
             successCallback(data);
+        },
+        (msg, error) =>
+        {
+            errorCallback(msg);
         });
     }
 
