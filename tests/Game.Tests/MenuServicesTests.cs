@@ -404,6 +404,25 @@ public class MenuServicesTests : ProgramTestBase
     }
 
     [Fact]
+    public void TheBackButtonUnderAnOpenMessageQueuesTheQuitQuestionBehindIt()
+    {
+        ReachMenu();
+        bool? answered = null;
+        UIManager.instance.ShowPopup(new PopupData { headerText = "Note", bodyText = "First message", callback = ok => answered = ok });
+        Commands.Run("back");
+        Assert.Equal("First message", TextAt("MessagePopup/Body"));
+
+        // OK answers the message itself; the quit question comes next and waits for its own answer.
+        Click("MessagePopup/OK");
+        Assert.True(answered);
+        Assert.False(Engine.QuitRequested);
+        Assert.Equal("Do you want to quit the game?", TextAt("MessagePopup/Body"));
+        Click("MessagePopup/Cancel");
+        Assert.Null(Find("MessagePopup"));
+        Assert.False(Engine.QuitRequested);
+    }
+
+    [Fact]
     public void ARestartFromTheDebugMenuIntoAnArenaUpLogsNoException()
     {
         ReachMenu();
