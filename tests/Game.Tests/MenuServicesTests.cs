@@ -2,7 +2,11 @@
 // scenes from the splash on, through the frame loop, clicks on the built buttons, against the game's server
 // stand-in started in-process (as StartTests does) on a clock the test sets.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using AlmeliaServer;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -420,6 +424,31 @@ public class MenuServicesTests : ProgramTestBase
         Click("MessagePopup/Cancel");
         Assert.Null(Find("MessagePopup"));
         Assert.False(Engine.QuitRequested);
+    }
+
+    [Fact]
+    public void StatsThatFailedToLoadAreNotOverwrittenOnTheServer()
+    {
+        MakePlayer("Hero42", profile => profile.playerDataCollection = new Dictionary<string, int> { { "numMultiplayerMatchesPlayed", 5 } });
+        // The server fails the next request for the collected stats once, as a dropped connection would.
+        var scripts = (Dictionary<string, Func<JsonObject, Dictionary<string, string>, JsonObject>>)typeof(GameServer).GetField("scripts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+        Func<JsonObject, Dictionary<string, string>, JsonObject> getStats = scripts["CC_GetCollectedPlayerData"];
+        bool failed = false;
+        scripts["CC_GetCollectedPlayerData"] = (player, args) =>
+        {
+            if (failed) return getStats(player, args);
+            failed = true;
+            throw new ApiError(503, "Service unavailable");
+        };
+        Restart();
+        Assert.True(failed);
+
+        PlayerDataCollectorHandler.Instance.IncrementValueOfEntry("numUpgrades");
+        bool? saved = null;
+        GlobalAppData.instance.SaveProfileToServer(ok => saved = ok);
+        Assert.True(RunUntil(() => saved.HasValue) && saved.Value);
+        RunFrames(20);
+        Assert.Equal(5, ServerProfile().playerDataCollection["numMultiplayerMatchesPlayed"]);
     }
 
     [Fact]
