@@ -1,7 +1,11 @@
 // Tests of the start (issue: splash, game data, login, then the first tutorial mission or the menu): the host's
 // scenes from the splash scene on, through the frame loop, against the game's server stand-in started in-process
 // on a free loopback port with the tables of data/.
+using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using AlmeliaServer;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -69,6 +73,30 @@ public class StartTests : ProgramTestBase
 
         StartProgram();
         Assert.True(RunUntil(() => TextAt("Header/Profile/Name") == "Hero42"));
+    }
+
+    [Fact]
+    public void AProfileReloadThatFailsAfterTheNameIsSavedRestartsIntoTheMenu()
+    {
+        MakePlayer(new Dictionary<string, int> { { "m_00_003", 3 } }, "");
+        StartProgram();
+        Assert.True(RunUntil(() => Find("EnterNamePopup") != null));
+
+        // The server fails the next profile request once, as a dropped connection would.
+        var endpoints = (Dictionary<string, Func<JsonObject, JsonObject>>)typeof(GameServer).GetField("endpoints", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+        Func<JsonObject, JsonObject> getUserData = endpoints["GetUserData"];
+        bool failed = false;
+        endpoints["GetUserData"] = request =>
+        {
+            if (failed) return getUserData(request);
+            failed = true;
+            throw new ApiError(503, "Service unavailable");
+        };
+
+        InputSimulator.Type(Find("NameInput").GetComponent<InputField>(), "Hero42");
+        Click("EnterNamePopup/Confirm");
+        Assert.True(RunUntil(() => failed && TextAt("Header/Profile/Name") == "Hero42"));
+        Assert.Equal(new[] { "SplashScene", "IntroScene", "SplashScene", "IntroScene" }, loadedScenes);
     }
 
     [Fact]
