@@ -57,18 +57,17 @@ public class DataCollection : IDataCollection {
     }
 
     /// <summary>
-    /// Throws when the key is missing, because GetFieldValue then returns null and GetType is
-    /// called on it.
+    /// A missing key, or one holding null (a string entry's default), gives null.
     /// </summary>
     public object GetDefaultValueForEntry (string key) {
         object entryValue = GetFieldValue<object>(key);
-        if (entryValue.GetType() == typeof(bool)) {
+        if (entryValue is bool) {
             return false;
         }
-        if (entryValue.GetType() == typeof(int)) {
+        if (entryValue is int) {
             return 0;
         }
-        if (entryValue.GetType() == typeof(float)) {
+        if (entryValue is float) {
             return 0f;
         }
         return null;
