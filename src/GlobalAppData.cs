@@ -1140,10 +1140,15 @@ public partial class GlobalAppData : MonoBehaviour
 
     public void PurchaseStoreCards(StoreCardData card, Action<bool, StoreData> callback, int amount)
     {
-        // The store status is updated after the purchase whatever the result, and the caller
-        // receives the purchase result, not whether the store update worked.
+        // The store status is updated after a successful purchase, and the caller receives the
+        // purchase result, not whether the store update worked.
         onlineServices.PurchaseStoreCard(card, amount > 1, delegate (bool success, StoreData storeData)
         {
+            if (!success)
+            {
+                callback(false, storeData);
+                return;
+            }
             onlineServices.UpdateStoreStatus(card.id, amount, delegate (bool storeUpdated, StoreStatus storeStatus)
             {
                 StoreStatus.Current = storeStatus;
