@@ -217,6 +217,25 @@ public class MenuStoreTests : ProgramTestBase
     }
 
     [Fact]
+    public void CardPurchaseRefusedByTheServerShowsTheFailureAndCountsNoCard()
+    {
+        StartAtTheMenu(coins: 1000);
+        // The same account buys a card for 20 coins on another device; this one still shows 1000 coins.
+        bool bought = false;
+        BackendManager.Instance.CallCloudCode("CC_BuyStoreCards", new System.Collections.Generic.Dictionary<string, string> { { "cardId", "ud_1" }, { "amount", "1" } }, result => bought = true);
+        Assert.True(RunUntil(() => bought));
+        // A card for 1000 coins: the server refuses it.
+        ClickTile("Cards", 3);
+        Click("PurchasePopup/Item/CardButtons/BuyOne");
+        Assert.True(RunUntil(() => TextAt("MessagePopup/Body") == "The purchase failed."));
+        StoreStatus status = null;
+        BackendManager.Instance.GetStoreStatus((ok, s) => status = s);
+        Assert.True(RunUntil(() => status != null));
+        Assert.Empty(status.cardPurchases);
+        Assert.Equal(980, (int)ServerProfile().softCurrency);
+    }
+
+    [Fact]
     public void WonBoxInASlotUnlocksByTheTimerWhileTheOthersWaitThenOpens()
     {
         DateTime now = DateTime.UtcNow;
