@@ -187,6 +187,23 @@ public class MenuServicesTests : ProgramTestBase
     }
 
     [Fact]
+    public void AnAchievementStepAlreadyClaimedOnAnotherDeviceIsRefusedAndTheMenuStaysUsable()
+    {
+        ReachMenu();
+        Restart();
+        Click("FightScreen/AchievementsButton");
+        Assert.True(RunUntil(() => FindAll("AchievementPopup/Content/Achievement(Clone)").Count == 9));
+        GameObject collector = FindAll("Achievement(Clone)").First(a => a.transform.Find("Name").GetComponent<Text>().text == "Collector");
+        // The same account claims the first step on another device; the claim here is refused.
+        bool claimed = false;
+        BackendManager.Instance.CollectAchievementStep("CardsCollected", 1, () => claimed = true, () => { });
+        Assert.True(RunUntil(() => claimed));
+        InputSimulator.Click(collector.transform.Find("Claim").gameObject);
+        Assert.True(RunUntil(() => collector.transform.Find("Claim").gameObject.activeSelf));
+        Assert.Null(Find("RaycastBlocker"));
+    }
+
+    [Fact]
     public void AChallengeIsJoinedFreeFoughtAndItsProgressAndEndShown()
     {
         ReachMenu(20);
