@@ -92,7 +92,7 @@ public class AreaDamageHandler : IDamageHandler
 
 	private void CreateAndPlayEffect(GameObject effect, Vector3 pos, float radius)
 	{
-		GameObject effectInstance = GameObject.Instantiate(effect) as GameObject;
+		GameObject effectInstance = GameObject.Instantiate(effect);
 		pos.z = 0; //we're working in 3D space but all our game objects are 2d on the ground so their z should always be zero
 		effectInstance.transform.position = pos;
 		// Effect prefabs scale with the radius, so they should be authored at a size of one unit.

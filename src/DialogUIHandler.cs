@@ -82,7 +82,7 @@ public class DialogUIHandler : MonoBehaviour
 
   private DialogBoxUIElementHandler CreateDialogBoxElement()
   {
-    var newElement = (GameObject) Instantiate(DialogBoxPrefab);
+    var newElement = Instantiate(DialogBoxPrefab);
     newElement.transform.SetParent(transform);
 
     var rectTransform = newElement.transform as RectTransform;

@@ -48,8 +48,7 @@ public class EnterNamePopup : MonoBehaviour
     {
         if (bRegexPass)
         {
-            string name = " ";
-            name = input.text;
+            string name = input.text;
 
             // Disabled during the save to prevent duplicate submissions; re-enabled on failure
             // or when the popup is initialised again.

@@ -223,7 +223,7 @@ public class EntityViewBehaviour_WeaponView : EntityBehaviourBase<EntityView>
 			GameObject currentEffect = WeaponAttackEffects[currentMuzzle];
 			Transform currentLocation = WeaponAttackEffectLocations[currentMuzzle];
 
-			GameObject thisAttackEffect = GameObject.Instantiate(currentEffect) as GameObject;
+			GameObject thisAttackEffect = GameObject.Instantiate(currentEffect);
 			thisAttackEffect.transform.position = currentLocation.position;
 			thisAttackEffect.transform.rotation = currentLocation.rotation;
 		}

@@ -303,7 +303,7 @@ public class IngameUI : MonoBehaviour {
         if(config == null) {
             throw new System.Exception("IngameUI: Missing dnymaic ui element config for type: "+type);
         }
-        GameObject instance = GameObject.Instantiate(config.Prefab) as GameObject;
+        GameObject instance = GameObject.Instantiate(config.Prefab);
         // SetParent keeps world position, so the element's final placement is left to its own
         // Setup.
         instance.transform.SetParent(config.RootPos.transform);

@@ -1257,8 +1257,7 @@ private void HandlePlayerDroppedFromTruesync()
         }
         string prefabName = entityPrefab.name;
 
-        GameObject newGO = null;
-        newGO = InstantiateLocalObjectAtPos(entityPrefab, spawnPos);
+        GameObject newGO = InstantiateLocalObjectAtPos(entityPrefab, spawnPos);
         
         if(newGO)
         {
@@ -1269,9 +1268,7 @@ private void HandlePlayerDroppedFromTruesync()
 
     private GameObject InstantiateLocalObjectAtPos(GameObject prefab, Vector3 spawnPos)
     {
-        GameObject newGO = null;
-        newGO = Instantiate(prefab, spawnPos, Quaternion.identity) as GameObject;
-        return newGO;
+        return Instantiate(prefab, spawnPos, Quaternion.identity);
     }
 
     public Entity SetupEntity(GameObject newGO, string entityId, string prefabName, PlayerSlot slot, EntityActionState startingState, int level, bool isGhost)

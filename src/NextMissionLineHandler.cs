@@ -62,7 +62,7 @@ public class NextMissionLineHandler : MonoBehaviour
         // of only once.
         FxSpawnWatch.Reset();
 
-        GameObject fx = Instantiate(FxPrefab, StartPos, Quaternion.identity) as GameObject;
+        GameObject fx = Instantiate(FxPrefab, StartPos, Quaternion.identity);
         LineFX lfx = new LineFX
         {
             FXGameObject = fx,

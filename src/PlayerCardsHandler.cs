@@ -99,7 +99,7 @@ public class PlayerCardsHandler : MonoBehaviour {
                 unitData data = getNextAvailableCard();
                 if (data != null) {
                     // Should generate n card handlers after this loop
-                    GameObject cardObj = (GameObject)Instantiate(CardPrefabDebug);
+                    GameObject cardObj = Instantiate(CardPrefabDebug);
                     cardObj.transform.SetParent(DebugCardHandlerParent);
                     cardObj.transform.localScale = Vector3.one;
                     IngameCardHandler handler = cardObj.GetComponentInChildren<IngameCardHandler>();

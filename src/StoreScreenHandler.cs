@@ -307,7 +307,7 @@ public class StoreScreenHandler : ScreenHandlerBase
 
         foreach (var crate in data.crates)
         {
-            GameObject obj = Instantiate(UnitCardPrefab.gameObject) as GameObject;
+            GameObject obj = Instantiate(UnitCardPrefab.gameObject);
             StoreCardHandler handler = obj.GetComponent<StoreCardHandler>();
             handler.Initialise(crate, PurchaseCrate);
 
@@ -324,7 +324,7 @@ public class StoreScreenHandler : ScreenHandlerBase
                 continue;
             }
 
-            GameObject obj = Instantiate(UnitCardPrefab.gameObject) as GameObject;
+            GameObject obj = Instantiate(UnitCardPrefab.gameObject);
             StoreCardHandler handler = obj.GetComponent<StoreCardHandler>();
             handler.Initialise(bundle, PurchaseBundle);
 
@@ -333,7 +333,7 @@ public class StoreScreenHandler : ScreenHandlerBase
 
         foreach (var bundle in data.softCurrencyBundles)
         {
-            GameObject obj = Instantiate(UnitCardPrefab.gameObject) as GameObject;
+            GameObject obj = Instantiate(UnitCardPrefab.gameObject);
             StoreCardHandler handler = obj.GetComponent<StoreCardHandler>();
             handler.Initialise(bundle, PurchaseSoftCurrencyBundle);
 
