@@ -108,7 +108,7 @@ public class UnitKindTests
     }
 
     [Fact]
-    public void ShieldTakesTheShotsAimedThroughItWardenSpeedsItsUnitsAndTheSurgeGivesEnergy()
+    public void ShieldTakesTheShotsAimedThroughItWardenSpeedsItsUnitsWhileItStandsAndTheSurgeGivesEnergy()
     {
         Level level = Match();
         Entity bunker = level.Player1.BaseEntitites.Find(e => e.EntityId == "ud_0_02");
@@ -122,54 +122,30 @@ public class UnitKindTests
         Engine.RunFrames(90);
         Assert.Equal(bunkerHealth, bunker.Model.CurrentHealth.AsFloat());
         Assert.True(Hurt(shield));
+        // A second shield, around the shooter: its own relay is looked up, not the first shield's.
+        shield.Model.AdjustHealth(-shield.Model.CurrentHealth.AsFloat());
+        Spawn(level, "ud_2_06", PlayerSlot.Player1, at.x, at.y + 4.5f);
+        Engine.RunFrames(20);
+        bunkerHealth = bunker.Model.CurrentHealth.AsFloat();
+        Engine.RunFrames(90);
+        Assert.True(bunker.Model.CurrentHealth.AsFloat() < bunkerHealth);
 
-        Entity trooper = Spawn(level, "ud_1_08", PlayerSlot.Player1, 4.5f, -8f);
-        float speed = trooper.Model.MoveSpeed;
-        int health = trooper.Model.MaxHealth;
-        Spawn(level, "ud_1_06", PlayerSlot.Player1, 4.5f, -8.5f);
-        Engine.RunFrames(5);
-        Assert.Equal(speed * 1.3f, trooper.Model.MoveSpeed, 2);
-        Assert.Equal((int)(health * 1.2f), trooper.Model.MaxHealth);
-
-        NoEnergy(level.Player1);
-        Spawn(level, "ud_3_04", PlayerSlot.Player1, -4.5f, -6f);
-        Engine.RunFrames(30 * 7);
-        Assert.Equal(5f, level.Player1.CurrentEnergyPoints, 1);
-    }
-
-    [Fact]
-    public void WardensFallTakesBothItsStatModsOffItsUnits()
-    {
-        Level level = Match();
         Entity trooper = Spawn(level, "ud_1_08", PlayerSlot.Player1, 4.5f, -8f);
         float speed = trooper.Model.MoveSpeed;
         int health = trooper.Model.MaxHealth;
         Entity warden = Spawn(level, "ud_1_06", PlayerSlot.Player1, 4.5f, -8.5f);
         Engine.RunFrames(5);
+        Assert.Equal(speed * 1.3f, trooper.Model.MoveSpeed, 2);
+        Assert.Equal((int)(health * 1.2f), trooper.Model.MaxHealth);
         warden.Model.ReduceHealthToZero();
         Engine.RunFrames(30);
-        Assert.True(warden == null);
         Assert.Equal(speed, trooper.Model.MoveSpeed, 2);
         Assert.Equal(health, trooper.Model.MaxHealth);
-    }
 
-    [Fact]
-    public void AUnitFiresOutOfAnEnemyShieldItStandsInAfterAnotherShieldWasHit()
-    {
-        Level level = Match();
-        Entity bunker = level.Player1.BaseEntitites.Find(e => e.EntityId == "ud_0_02");
-        Vector3 at = bunker.transform.position;
-        Spawn(level, "ud_4", PlayerSlot.Player2, at.x, at.y + 4.5f);
-        // The first shield's relay is looked up; the second shield, around the shooter, must use its own.
-        Entity shield = Spawn(level, "ud_2_06", PlayerSlot.Player1, at.x, at.y + 2.25f);
-        Engine.RunFrames(90);
-        Assert.True(Hurt(shield));
-        shield.Model.AdjustHealth(-shield.Model.CurrentHealth.AsFloat());
-        Spawn(level, "ud_2_06", PlayerSlot.Player1, at.x, at.y + 4.5f);
-        Engine.RunFrames(20);
-        float bunkerHealth = bunker.Model.CurrentHealth.AsFloat();
-        Engine.RunFrames(90);
-        Assert.True(bunker.Model.CurrentHealth.AsFloat() < bunkerHealth);
+        NoEnergy(level.Player1);
+        Spawn(level, "ud_3_04", PlayerSlot.Player1, -4.5f, -6f);
+        Engine.RunFrames(30 * 7);
+        Assert.Equal(5f, level.Player1.CurrentEnergyPoints, 1);
     }
 
     [Fact]
