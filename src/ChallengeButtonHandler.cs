@@ -123,12 +123,12 @@ public class ChallengeButtonHandler: MonoBehaviour
         {
             // Rewards are indexed by matchesWon, so this block needs currentChallenge to be set
             // and the list to be longer than matchesWon.
-            rewardData currentRewardData = GlobalAppData.instance.rewardDictionary[challengeData.rewardList[(int)currentChallenge.matchesWon]];
+            rewardData currentRewardData = GlobalAppData.instance.rewardDictionary[challengeData.rewardList[currentChallenge.matchesWon]];
             rewardData nextRewardData = new rewardData();
             // On the last reward tier the next reward equals the current one, so both deltas show
             // "+ 0".
             if (challengeData.rewardList.Length > currentChallenge.matchesWon + 1)
-                nextRewardData = GlobalAppData.instance.rewardDictionary[challengeData.rewardList[(int)currentChallenge.matchesWon + 1]];
+                nextRewardData = GlobalAppData.instance.rewardDictionary[challengeData.rewardList[currentChallenge.matchesWon + 1]];
             else
                 nextRewardData = currentRewardData;
 
@@ -203,12 +203,12 @@ public class ChallengeButtonHandler: MonoBehaviour
         int matchesWon = 0;
         if (currentChallenge != null)
         {
-            matchesWon = (int)currentChallenge.matchesWon;
+            matchesWon = currentChallenge.matchesWon;
 
             if (progressBar != null)
             {
                 // One block per reward after the first, so with 4 rewards there are 3 blocks.
-                progressBar.Initialise(challengeData.rewardList.Length - 1, (int)currentChallenge.matchesWon);
+                progressBar.Initialise(challengeData.rewardList.Length - 1, currentChallenge.matchesWon);
             }
         }
 

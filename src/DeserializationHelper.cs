@@ -70,7 +70,7 @@ public class DeserializationHelper
 		// The values were stored as object, so each one is unboxed here to T.
 		foreach (object current in list)
 		{
-			T item = (T)((object)current);
+			T item = (T)current;
 			list2.Add(item);
 		}
 		return list2;

@@ -91,7 +91,7 @@ public class CardDragHandler : MonoBehaviour
 
         var newObjRelativeSize = maxDragDistance;
         var scale = Mathf.Clamp01(1-dragDelta.magnitude/newObjRelativeSize);
-        ((Transform)TargetCardRectTransform).localScale = new Vector3(scale, scale, scale);
+        TargetCardRectTransform.localScale = new Vector3(scale, scale, scale);
 
         // The card only counts as out of the deck once it has shrunk completely to 0.
         DraggedCardLeftDeck = scale == 0 ? true : false;
@@ -110,7 +110,7 @@ public class CardDragHandler : MonoBehaviour
         if (TargetCardObj == null)
             return;
 
-        ((Transform)TargetCardRectTransform).localScale = new Vector3(1f, 1f, 1f);
+        TargetCardRectTransform.localScale = new Vector3(1f, 1f, 1f);
         TargetCardRectTransform.anchoredPosition = DraggedObjStartingPos;
         TargetCardObj = null;
 

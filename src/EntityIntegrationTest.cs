@@ -46,7 +46,7 @@ public class EntityIntegrationTest : MonoBehaviour {
 		if (unitModel == null){
 			unitModel = Resources.Load("Tests/" + id) as GameObject;
 		}
-		GameObject instantiatedEntity = (GameObject) GameObject.Instantiate(unitModel, spawnPos, Quaternion.identity);
+		GameObject instantiatedEntity = GameObject.Instantiate(unitModel, spawnPos, Quaternion.identity);
 		TestedEntity = instantiatedEntity.GetComponent<Entity>();
 
 		EntityConfig entityConfig = null;

@@ -141,7 +141,7 @@ public class GameManagerDebugUIHandler : MonoBehaviour
 
   public void AddCurrency(int currencyType)
   {
-    BackendManager backendManager = ((GlobalAppData)GlobalAppData.instance).GetBackendManager();
+    BackendManager backendManager = GlobalAppData.instance.GetBackendManager();
     // Convert.ToInt32 throws on text that isn't a number; empty text throws as well.
     int credit = (currencyType == (int)CurrencyType.SoftCurrency || currencyType == (int)CurrencyType.HardCurrency) ? System.Convert.ToInt32(inputCurrency.text) : 0;
 

@@ -473,12 +473,12 @@ public partial class GlobalAppData : MonoBehaviour
 			weaponEffectsDictionary = new Dictionary<string, weaponEffectData>();
 			foreach (KeyValuePair<string, damageData> data in attacksDictionary)
 			{
-				weaponEffectsDictionary.Add(data.Key, (weaponEffectData)data.Value);
+				weaponEffectsDictionary.Add(data.Key, data.Value);
 			}
 
 			foreach (KeyValuePair<string, healData> data in healsDictionary)
 			{
-				weaponEffectsDictionary.Add(data.Key, (weaponEffectData)data.Value);
+				weaponEffectsDictionary.Add(data.Key, data.Value);
 			}
 
 			// Merge campaign bots and multiplayer bots together for easier access
@@ -489,7 +489,7 @@ public partial class GlobalAppData : MonoBehaviour
             }
             foreach (KeyValuePair<string, missionData> data in missionDataDictionary)
             {
-                allBotDataDictionary.Add(data.Key, (multiplayerBotData)data.Value);
+                allBotDataDictionary.Add(data.Key, data.Value);
             }
 
 			arenaDataDictionary = new Dictionary<int, arenaData>();

@@ -119,7 +119,7 @@ public class LadderPopupHandler : MonoBehaviour, IClosablePopup
 
         foreach (LadderEntry entry in ladderinfo.leaderboard)
         {
-            LeaderboardDisplayHandler e = Instantiate(leaderboardDisplayHandler) as LeaderboardDisplayHandler;
+            LeaderboardDisplayHandler e = Instantiate(leaderboardDisplayHandler);
             e.Initialise(entry, this);
             // Passing false keeps the prefab's local layout instead of its world position.
             e.gameObject.transform.SetParent(container, false);

@@ -67,11 +67,11 @@ public class NewsPopupHandler : MonoBehaviour
 
             if (mail.mailType == "item")
             {
-                newEntry = Instantiate(rewardedNewsEntryHandler) as RewardedNewsEntryHandler;
+                newEntry = Instantiate(rewardedNewsEntryHandler);
             }
             else
             {
-                newEntry = Instantiate(newsEntryPrefab) as NewsEntryHandler;
+                newEntry = Instantiate(newsEntryPrefab);
             }
 
             newEntry.Initialise(mail);
@@ -102,7 +102,7 @@ public class NewsPopupHandler : MonoBehaviour
     {
         foreach (NewsItem item in newsItems)
         {
-            NewsEntryHandler newEntry = Instantiate(newsEntryPrefab, scrollerContent, false) as NewsEntryHandler;
+            NewsEntryHandler newEntry = Instantiate(newsEntryPrefab, scrollerContent, false);
             newEntry.Initialise(item);
             // With one item the entry is left in place, and the layout is refreshed shortly
             // afterwards instead.

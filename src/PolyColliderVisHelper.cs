@@ -61,7 +61,7 @@ public class PolyColliderVisHelper:MonoBehaviour {
     private void ShowPolyColliderVis()
     {
         // Set Renderer.
-        PlaneMeshRenderer =(MeshRenderer)PlaneMeshFilter.GetComponent<MeshRenderer>();
+        PlaneMeshRenderer = PlaneMeshFilter.GetComponent<MeshRenderer>();
         PlaneMeshRenderer.enabled = true;
 
 

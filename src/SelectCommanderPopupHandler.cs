@@ -51,7 +51,7 @@ public class SelectCommanderPopupHandler : MonoBehaviour
                 continue;
             }
 
-            CommanderCardHandler handler = Instantiate(UnitCardPrefab) as CommanderCardHandler;
+            CommanderCardHandler handler = Instantiate(UnitCardPrefab);
             bool bIsLocked = !GlobalAppData.instance.playerProfile.CommanderCollection.Contains(data.uniqueID);
 			
             handler.Initialise(data, OnGeneralSelection, bIsLocked);

@@ -248,7 +248,7 @@ public class StoreScreenHandler : ScreenHandlerBase
 
         for (int i = 0; i < data.cards.Count; i++)
         {
-            storeCardHandlers[i] = Instantiate(UnitCardPrefab) as StoreCardHandler;
+            storeCardHandlers[i] = Instantiate(UnitCardPrefab);
             refreshCardhandler(storeCardHandlers[i], data.cards[i], i);
             storeCardHandlers[i].gameObject.transform.SetParent(cardStoreContent, false);
         }
@@ -282,7 +282,7 @@ public class StoreScreenHandler : ScreenHandlerBase
                 offer.maxPurchaseAmount = 1;
                 offer.offerID = item.uniqueID;
 
-                StoreCardHandler storeCardHandler = Instantiate(UnitCardPrefab) as StoreCardHandler;
+                StoreCardHandler storeCardHandler = Instantiate(UnitCardPrefab);
                 storeCardHandler.gameObject.transform.SetParent(cardOffersContent, false);
                 storeCardHandler.Initialise( 
                     offer, 
@@ -620,7 +620,7 @@ public class StoreScreenHandler : ScreenHandlerBase
     void PurchaseCard(StoreCardData storeItem)
     {
         storeItem.currentCost = getCurrentPrize(storeItem);
-        purchaseConfirmPopup.Initialise((StoreItemData)storeItem, PurchaseCardsConfirm);
+        purchaseConfirmPopup.Initialise(storeItem, PurchaseCardsConfirm);
         // Remembered so that increaseCardPurchasedAmount and CardPurchaseCallback can find this
         // card in data.cards.
         purchasedCard = storeItem.number;
@@ -628,13 +628,13 @@ public class StoreScreenHandler : ScreenHandlerBase
 
     void PurchaseCards(StoreCardData storeItem)
     {
-        purchaseConfirmPopup.Initialise((StoreItemData) storeItem, PurchaseCardsConfirm);
+        purchaseConfirmPopup.Initialise(storeItem, PurchaseCardsConfirm);
         purchasedCard = -1;
     }
 
     void PurchaseCardOffer(StoreCardData storeItem)
     {
-        purchaseConfirmPopup.Initialise((StoreItemData) storeItem, PurchaseCardsConfirm);
+        purchaseConfirmPopup.Initialise(storeItem, PurchaseCardsConfirm);
     }
 
     void PurchaseCardsConfirm(StoreItemData item, bool multiple)
@@ -733,7 +733,7 @@ public class StoreScreenHandler : ScreenHandlerBase
 
     void PurchaseCrate(StoreCrateData crate)
     {
-        purchaseConfirmPopup.Initialise((StoreItemData) crate, PurchaseCrateConfirm);
+        purchaseConfirmPopup.Initialise(crate, PurchaseCrateConfirm);
     }
     
     void ShowNotEnoughHCPopup()
