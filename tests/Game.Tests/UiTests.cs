@@ -148,7 +148,7 @@ public class UiTests
             close.onClick.AddListener(blocker.Hide);
             return blocker.gameObject;
         });
-        var copy = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UI/Blocker"), canvas, false);
+        var copy = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UI/Blocker"), canvas, false);
 
         // A tap on the top-right corner of the screen, where the copy's close button sits.
         Run("drag 1030 1870 1030 1870");
