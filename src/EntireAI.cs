@@ -283,7 +283,6 @@ public class EntireAI : PlayerAIBase {
 		// Hero cd_0_005 chains spells: within 3 seconds of its last spell it tries another one,
 		// and each success restarts that 3-second window.
 		if(ControlledPlayer.HeroId == "cd_0_005" && timeSinceSpellPlayed() < 3f && placeSpellWithMinWorthiness(1f,null)) {
-			timeLastSpellPlayed = Time.timeSinceLevelLoad;
 			return;
 			
 		}

@@ -1395,7 +1395,6 @@ private void HandlePlayerDroppedFromTruesync()
             {
                 this.HandleUnableToDropDraggedUnits(false);
             }
-            this.CardsDraggedByLocalPlayer.Clear();
             this.ClearHeldEntities();
         }
         else

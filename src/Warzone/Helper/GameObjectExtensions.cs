@@ -30,7 +30,6 @@ namespace Warzone.Helper
             return null;
         }
 
-        static bool _searchedForRelay = false;
         static Triggerable2DColliderRelay _foundRelay;
         static GameObject _searchedObject;
         /// <summary>
@@ -42,11 +41,10 @@ namespace Warzone.Helper
         {
             // The result is stored in statics for the last GameObject searched. A call on a
             // different GameObject searches again.
-            if (!_searchedForRelay || _searchedObject != gameObject)
+            if (_searchedObject != gameObject)
             {
                 _foundRelay = gameObject.GetComponent<Triggerable2DColliderRelay>();
                 _searchedObject = gameObject;
-                _searchedForRelay = true;
             }
             return _foundRelay;
         }
