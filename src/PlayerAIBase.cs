@@ -359,7 +359,7 @@ public abstract class PlayerAIBase
         List<BaseBuildingInformation> playerBaseBuildings = new List<BaseBuildingInformation>();
         foreach(Entity entity in player.BaseEntitites)
         {
-            BaseBuildingInformation newBaseBuildingInfo = new BaseBuildingInformation(entity, Level.Instance.Players[(int)Player.GetEnemySlotForSlot(player.Slot)]);
+            BaseBuildingInformation newBaseBuildingInfo = new BaseBuildingInformation(entity, Level.Instance.GetPlayerForSlot(Player.GetEnemySlotForSlot(player.Slot)));
             playerBaseBuildings.Add(newBaseBuildingInfo);
         }
         return playerBaseBuildings;
