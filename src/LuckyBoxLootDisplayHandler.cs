@@ -169,6 +169,7 @@ public class LuckyBoxLootDisplayHandler : MonoBehaviour
 		amountTF.text = "+" + data.hc;
 		upgradeData.gameObject.SetActive(false);
 		showUnitField();
+		showedHC = true;
 	}
 
 	/// <summary>
@@ -223,16 +224,8 @@ public class LuckyBoxLootDisplayHandler : MonoBehaviour
 		else if (data.hc > 0 && !showedHC)
 		{
 			scCard.anim.SetTrigger("card_die");
+			// When gems are the last item, the next tap closes the flow without an overview.
 			ShowGems();
-			if (cardsToDisplay.Length == 0)
-			{
-				// Gems were the last item, so the flow closes without an overview.
-				Complete();
-			}
-			else
-			{
-				showedHC = true;
-			}
 		}
 		else
 		{
