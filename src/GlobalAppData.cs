@@ -297,13 +297,12 @@ public partial class GlobalAppData : MonoBehaviour
 		else
 		{
 			DateTime currentTime = GetCorrectedLocalTime();
-			// If no pause was recorded, lastPausedTime is DateTime's default, so the elapsed time
-			// is huge and the callback fires. A pause that was blocked by the checks above, or a
-			// resume with no pause, therefore still runs ReturnFromAppPauseCallback.
+			// A pause that was blocked by the checks above, or a resume with no pause, has no
+			// recorded pause time and runs no callback.
 			TimeSpan elapsedTimeInSeconds = (currentTime - lastPausedTime);
 			float elapsedDiffTime = (float)elapsedTimeInSeconds.TotalSeconds;
 			Debug.LogFormat("[SSLog] back from pause : {0} sec elapsed", elapsedDiffTime);
-			if (elapsedDiffTime > MinimumPauseTimeBeforeCallingAction)
+			if (lastPausedTime != new DateTime() && elapsedDiffTime > MinimumPauseTimeBeforeCallingAction)
 			{
 				Debug.LogFormat("[SSLog] Restart the app. Paused for {0} sec", elapsedDiffTime);
 				ReturnFromAppPauseCallback();
@@ -1297,10 +1296,10 @@ public partial class GlobalAppData : MonoBehaviour
         }, () =>
         {
             Debug.LogError("Unable to update campaign progress!");
+            done = true;
         });
 
-        // The coroutine waits until the backend confirms. On failure done is never set, so the
-        // wait lasts forever.
+        // The coroutine waits until the backend answers, with success or failure.
         yield return new WaitUntil(() =>
         {
             bool bTrue = true;

@@ -52,6 +52,11 @@ public class StartTests : ProgramTestBase
         MakePlayer(new Dictionary<string, int> { { "m_00_003", 3 } }, "");
         StartProgram();
         Assert.True(RunUntil(() => Find("EnterNamePopup") != null));
+        // Sent to the background and back before a name is set: the pause doesn't count, and the app doesn't restart.
+        Engine.SetApplicationPause(true);
+        Engine.SetApplicationPause(false);
+        RunFrames(5);
+        Assert.Equal(new[] { "SplashScene", "IntroScene" }, loadedScenes);
 
         // Confirmed before any edit, and with other signs than letters and digits: refused.
         Click("EnterNamePopup/Confirm");
