@@ -5,8 +5,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Turns GameSparks clan messages into NewsItems. The body is read again as JSON to pick the
-/// concrete subtype.
+/// Turns GameSparks clan messages into NewsItems. A news entry's body is read again as JSON to pick
+/// the concrete subtype.
 /// </summary>
 public class GameSparksDeserializationHelper
 {
@@ -15,10 +15,9 @@ public class GameSparksDeserializationHelper
         var newsItem = new NewsItem();
         newsItem.header = message.Who;
         newsItem.body = message.Message;
+        // A player's chat text stays a chat message; only news entries are read again as gifts or
+        // battle requests.
         newsItem.newsType = NewsItemType.ClanChatMesasge;
-        // Chat messages go through the same body check, so a JSON body turns them into a gift or a
-        // battle request.
-        newsItem = UpdateIfSpecificNewsItemType(newsItem);
         return newsItem;
     }
 
