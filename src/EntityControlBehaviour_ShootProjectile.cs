@@ -270,8 +270,7 @@ public class EntityControlBehaviour_ShootProjectile : EntityBehaviourBase<Entity
 
     private void SetupProjectile(GameObject projectile, Vector2 targetPos, int index)
     {
-        // This changes the shared config object, so zeroing for OnlyFirst also affects the
-        // following projectiles and any later casts that use the same definition.
+        // A copy of the config's struct, so zeroing for OnlyFirst changes only this projectile.
         WeaponEffectDefinition weaponEffect = Model.EntityConfig.SpellConfig.WeaponEffectDefinition;
         // check if effectValue needs to be changed
         if (DistributionType == DamamgeDistributionType.OnlyFirst)

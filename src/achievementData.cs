@@ -1,14 +1,14 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Achievement definition with one entry per step in each semicolon-delimited list. For example,
-/// requirements "10;50;100" gives three steps.
+/// Achievement definition with one entry per step in each colon-delimited list. For example,
+/// requirements "10:50:100" gives three steps.
 /// </summary>
 public class achievementData : baseData {
 
 	public int steps { get; set; }
     public string descriptions { get; set; }
-	public string requirements { get; set; }  //semi colon delimited
+	public string requirements { get; set; }  //colon delimited
 	public string iconId { get; set; }
 	public string nameText { get; set; }
 	public string reward1Amount { get; set; }
@@ -16,8 +16,8 @@ public class achievementData : baseData {
 	public string trackedElement { get; set; }
 	public string trackType { get; set; }
 	public bool enabled { get; set; }
-	public string googleAVMIDs { get; set; } 	//semi colon delimited list of avm ids per step in trophy
-	public string iOSAVMIDs { get; set; }		//semi colon delimited list of avm ids per step in trophy
+	public string googleAVMIDs { get; set; } 	//colon delimited list of avm ids per step in trophy
+	public string iOSAVMIDs { get; set; }		//colon delimited list of avm ids per step in trophy
 
     public List<string> GetGoogleAVMIdPerStep()
     {
@@ -35,7 +35,7 @@ public class achievementData : baseData {
         return this.GetListFromValue<string>(descriptionAVMs);
     }
     /// <summary>
-    /// Requirements, such as "10;50;100", are parsed as ints, one target per step.
+    /// Requirements, such as "10:50:100", are parsed as ints, one target per step.
     /// </summary>
     public List<int> GetStepRequirements()
     {
