@@ -5,6 +5,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using AlmeliaServer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -258,6 +261,9 @@ public class FlowTests : ProgramTestBase
         start.campaignMissionStats["mis_1_3"] = 1;
         SaveProfile();
         int coins = (int)start.softCurrency, gems = (int)start.hardCurrency, medics = start.cardCollection["ud_5"].owned;
+        // The server fails the progress update once, as a dropped connection would; the profile upload still saves it.
+        var scripts = (Dictionary<string, Func<JsonObject, Dictionary<string, string>, JsonObject>>)typeof(GameServer).GetField("scripts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+        scripts["CC_UpdateCampaignProgress"] = (player, args) => throw new ApiError(503, "Service unavailable");
 
         game.StartCampaignMission("mis_1_3");
         Assert.True(RunUntil(() => Loaded(MatchScene.Siege)));
@@ -315,5 +321,21 @@ public class FlowTests : ProgramTestBase
         Click("UIOverlay/Tap");
         Assert.True(RunUntil(() => closed && SceneManager.sceneCount == 1));
         Assert.Equal(3, box.cards.Sum(c => c.amount));
+
+        // A box of coins and gems alone shows the gems after the coins, and closes at the next tap.
+        closed = false;
+        LuckyBoxProvider.Instance.ShowLuckyBoxAsync(new luckyBoxInfo { sc = 10, hc = 5, luckyBoxName = "reward_box", cards = new luckyBoxCardInfo[0] }, () => closed = true);
+        Assert.True(RunUntil(() => Find("LuckyBox/UIOverlay/Tap") != null));
+        shown.Clear();
+        for (int i = 0; i < 2; i++)
+        {
+            Click("UIOverlay/Tap");
+            RunFrames(20);
+            shown.Add(TextAt("Item/Name") + " " + TextAt("Item/Amount"));
+        }
+        Assert.Equal(new[] { "Coins +10", "Gems +5" }, shown);
+        Assert.False(closed);
+        Click("UIOverlay/Tap");
+        Assert.True(RunUntil(() => closed));
     }
 }
