@@ -261,7 +261,7 @@ public class FlowTests : ProgramTestBase
         start.campaignMissionStats["mis_1_3"] = 1;
         SaveProfile();
         int coins = (int)start.softCurrency, gems = (int)start.hardCurrency, medics = start.cardCollection["ud_5"].owned;
-        // The server fails the progress update once, as a dropped connection would; the profile upload still saves it.
+        // The server fails the progress update, as a dropped connection would; the profile upload still saves it.
         var scripts = (Dictionary<string, Func<JsonObject, Dictionary<string, string>, JsonObject>>)typeof(GameServer).GetField("scripts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
         scripts["CC_UpdateCampaignProgress"] = (player, args) => throw new ApiError(503, "Service unavailable");
 
